@@ -5,6 +5,9 @@ set -euo pipefail
 root=$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)
 cd "$root"
 run=/tmp/mesrun; mkdir -p "$run"
+# The services started below outlive this script: they must not keep the caller's pipes open.
+for fd in $(ls /proc/$$/fd); do [ "$fd" -gt 2 ] && eval "exec $fd>&-" 2>/dev/null; done
+export MSBUILDDISABLENODEREUSE=1 DOTNET_CLI_USE_MSBUILD_SERVER=0 UseSharedCompilation=false
 
 need=""
 for p in mono-complete xvfb mariadb-server mosquitto; do
@@ -42,7 +45,7 @@ start_stub() {
   local name=$1 port=$2; shift 2
   [ -f "$run/$name/$name.dll" ] || return 0
   if ! (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; then
-    (cd "$run" && nohup dotnet "$run/$name/$name.dll" --port "$port" "$@" > "$run/$name.log" 2>&1 &)
+    nohup dotnet "$run/$name/$name.dll" --port "$port" "$@" > "$run/$name.log" 2>&1 < /dev/null &
     for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.2; done
   fi
 }

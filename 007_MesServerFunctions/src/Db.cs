@@ -32,7 +32,7 @@ namespace MesServerFunctions
                         {
                 new SqlParameter("@工位号",opName)
                         };
-            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, ref dt))
+            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, out dt))
             {
                 if (dt.Rows.Count > 0)
                 {
@@ -78,7 +78,7 @@ namespace MesServerFunctions
                 new SqlParameter("@订单号",OrderForm),
                 new SqlParameter("@合格标志",qualityMask)
                         };
-            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, ref dt))
+            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, out dt))
             {
                 return true;
             }
@@ -98,7 +98,7 @@ namespace MesServerFunctions
                 new SqlParameter("@工位号",opName),
                 new SqlParameter("@待上线数量",Wait_NUM)
                         };
-            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, ref dt))
+            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, out dt))
             {
                 return true;
             }
@@ -127,7 +127,7 @@ namespace MesServerFunctions
                         {
                 new SqlParameter("@工位号",opName)
                         };
-            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, ref dt))
+            if (DataAccess.ExecuteStoredProcedure(ProcName, ref parameter1, out dt))
             {
                 if (dt.Rows.Count > 0)
                 {

@@ -42,7 +42,7 @@ namespace MesServerFunctions
             };
             // Parameters are passed by ref, so the data access layer may replace the array; dt is
             // filled only on success.
-            if (DataLinkMesWork1.DataAccess.ExecuteStoredProcedure(sql, ref parameters, ref dt))
+            if (DataLinkMesWork1.DataAccess.ExecuteStoredProcedure(sql, ref parameters, out dt))
             {
                 if (dt.Rows.Count > 0)
                 {
@@ -90,7 +90,7 @@ namespace MesServerFunctions
             {
             };
             // The procedure takes no parameters, so an empty array is passed.
-            if (DataLinkMesWork1.DataAccess.ExecuteStoredProcedure(sql, ref parameters, ref dt))
+            if (DataLinkMesWork1.DataAccess.ExecuteStoredProcedure(sql, ref parameters, out dt))
             {
                 if (dt.Rows.Count > 0)
                 {

@@ -72,7 +72,7 @@ namespace MisDataSaveDate
                     new SqlParameter("@请求时间", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"))
                 };
                 DataTable dt2 = null;
-                DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_请求记录", ref requestParameters, ref dt2, ref exMsg);
+                DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_请求记录", ref requestParameters, out dt2, out exMsg);
                 if (dt2.Rows.Count > 0)
                 {
                     curAid = Convert.ToInt32(dt2.Rows[0]["AID"].ToString());
@@ -141,7 +141,7 @@ namespace MisDataSaveDate
                             Direction = ParameterDirection.Output
                         }
                     };
-                    DataAccess.ExecuteStoredProcedure("测量数据合格索引_增加_测试设备", ref indexParameters, ref exMsg);
+                    DataAccess.ExecuteStoredProcedure("测量数据合格索引_增加_测试设备", ref indexParameters, out exMsg);
                     if (exMsg != "")
                     {
                         throw new Exception(exMsg);
@@ -172,7 +172,7 @@ namespace MisDataSaveDate
                             new SqlParameter("@测量项目", checkData.CheckName),
                             new SqlParameter("@测量单位", checkData.Unit)
                         };
-                        DataAccess.ExecuteStoredProcedure("测量数据合格_增加_测试设备", ref dataParameters, ref exMsg);
+                        DataAccess.ExecuteStoredProcedure("测量数据合格_增加_测试设备", ref dataParameters, out exMsg);
                         if (exMsg != "")
                         {
                             throw new Exception(exMsg);
@@ -254,7 +254,7 @@ namespace MisDataSaveDate
                 new SqlParameter("@响应内容", returnData)
 
             };
-            DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_响应记录", ref sqlParameters, ref exMsg);
+            DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_响应记录", ref sqlParameters, out exMsg);
             #endregion
             return returnData;
         }
@@ -279,7 +279,7 @@ namespace MisDataSaveDate
                     new SqlParameter("@测量项目", "K值"),
                     new SqlParameter("@测量单位", "")
                 };
-                DataAccess.ExecuteStoredProcedure("测量数据合格_增加_测试设备", ref parameters, ref exMsg);
+                DataAccess.ExecuteStoredProcedure("测量数据合格_增加_测试设备", ref parameters, out exMsg);
             }
         }
         #endregion
@@ -321,7 +321,7 @@ namespace MisDataSaveDate
                       new SqlParameter("@请求时间", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"))
                 };
                 DataTable dt = null;
-                DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_请求记录", ref requestParameters, ref dt, ref exMsg);
+                DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_请求记录", ref requestParameters, out dt, out exMsg);
                 #endregion
 
                 OnlineCheckData oneData = JsonConvert.DeserializeObject<OnlineCheckData>(str);//String->class对象
@@ -347,7 +347,7 @@ namespace MisDataSaveDate
                     new SqlParameter("@工位号", oneData.OpCode)
                 };
                 DataTable dt_rtn = null;
-                DataAccess.ExecuteStoredProcedure("ALDETOR_测量数据合格_查询测试次数_测试设备", ref countParameters, ref dt_rtn, ref exMsg);
+                DataAccess.ExecuteStoredProcedure("ALDETOR_测量数据合格_查询测试次数_测试设备", ref countParameters, out dt_rtn, out exMsg);
                 if (exMsg != "")
                 {
                     throw new Exception(exMsg);
@@ -403,7 +403,7 @@ namespace MisDataSaveDate
                       new SqlParameter("@请求时间", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"))
                 };
                 DataTable dt2 = null;
-                DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_请求记录", ref requestParameters, ref dt2, ref exMsg);
+                DataAccess.ExecuteStoredProcedure("接口_IOT接口交互日志_请求记录", ref requestParameters, out dt2, out exMsg);
                 #endregion
 
                 PrintTaskData printTask = JsonConvert.DeserializeObject<PrintTaskData>(str);//String->class对象

@@ -64,9 +64,7 @@ namespace DataLinkMesWork1
         public static bool ExecuteDataset(string sql, string connectionString, out DataSet ds, out string errorMessage)
         {
             errorMessage = "";
-            // flag starts as true and stays true when the query throws, so this overload reports
-            // success on error. Only errorMessage shows the failure.
-            bool flag=true;
+            bool flag=false;
             errorMessage = "";
             // ds is assigned before the try because an out parameter must be set on every path,
             // including the outer catch.

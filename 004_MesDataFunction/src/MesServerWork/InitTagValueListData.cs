@@ -28,7 +28,9 @@ namespace MesServerWork
         /// </summary>
         private DataTable ReadMesServerData()
         {
-            return null;
+            System.Data.SqlClient.SqlParameter[] param = { new System.Data.SqlClient.SqlParameter("@工位号", "") };
+            DataLinkMesWork1.DataAccess.ExecuteStoredProcedure("MES_基本变量_原始数据_根据工位号查询", ref param, out DataTable dt);
+            return dt;
         }
         
         /// <summary>
@@ -37,7 +39,7 @@ namespace MesServerWork
         public static Hashtable MesReadTagKey_Hash = new Hashtable();
         private void InitMesReadTagKey()
         {
-            DataTable dt = null;
+            DataTable dt = new DataView(ReadMesServerData(), "变量类型代码 = 19", "", DataViewRowState.CurrentRows).ToTable();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 // Workstation numbers are compared as strings; when a number repeats, the last

@@ -4,9 +4,7 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using System.Net.Sockets;
-using DeviceMES.PLC_InterfaceClass;
 using DeviceMES.PLC;
-using MqttTwoConnect;
 
 namespace MisDataFunDll
 {

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Xml.Linq;
 using DataLinkMesWork1;
-using Syrilio.MesWork.DeviceDrivers;
 using MisDataFunDll;
 using Newtonsoft.Json;
 

@@ -1,5 +1,4 @@
-using DataBaseServer.SqlToMySql;
-using DoWhatPlc;
+using DeviceDriver_BasicData;
 using DtWebApi;
 using MesServerData;
 using MesServerWork;
@@ -20,7 +19,7 @@ namespace MesServerWork
     /// 2、二次开发MES/CF数据管理系统
     /// 3、将整个功能整合到一起。
     /// </summary>
-    public class MIS_BASE
+    public partial class MIS_BASE
     {
         #region 触发的方法
 
@@ -107,8 +106,8 @@ namespace MesServerWork
         public static Hashtable m_MachineStatusNoPart_OpName;//卡物料
         public static Hashtable m_MachineStatusBlock_OpName;//机床停止
         #endregion
-        public static Hashtable hashtable_TagTypeDataType;//变量类型
-        public static Hashtable hashtable_TagType;//变量类型
+        public static NameValueCollection hashtable_TagTypeDataType;//变量类型
+        public static NameValueCollection hashtable_TagType;//变量类型
         public static System.Collections.Specialized.NameValueCollection hashtable_TagTypeID_OpName_ToTagID;//变量类型
 
         public delegate void DemoHandler(object sender, CustomeEvetnArgs e); //近程调用，避免了 委托回调传值
@@ -151,7 +150,7 @@ namespace MesServerWork
                     Read_EngineGetOver_PLC(OpName, out IsNeedMaterialCheck);
                     // Records the scanned barcode against the station. MaterialExsit reports
                     // whether the barcode matched a known material.
-                    bizFacade.BaseDataSystemMES.PartMaterial_DM_Update(OpName, LsBarcode, ref MaterialExsit);
+                    bizFacade.BaseDataSystemMES.PartMaterial_DM_Update(OpName, LsBarcode, out MaterialExsit);
                     if (!MaterialExsit)
                     {
                         AsyncSendMessage_Notice(OpName, "条码无效,请确认");
@@ -246,7 +245,7 @@ namespace MesServerWork
                 }
 
                 DataTable ldt = null;
-                bizFacade.BaseDataSystemMES.GetEngineID_Select(OpName, EngineID, ref ldt);
+                bizFacade.BaseDataSystemMES.GetEngineID_Select(OpName, EngineID, out ldt);
                 if (ldt != null && ldt.Rows.Count > 0)
                 {
                     // Only the first matching row is used. The order form stays empty when the
@@ -343,7 +342,7 @@ namespace MesServerWork
             int PalletMobyReadOver = 0;
             string LsEngineDate = "";
             string LsSerialNumer = "";
-            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, ref LsOrderForm, ref engineTypeID, ref engineType, ref engineID, ref LsSerialNumer, ref PalletMobyReadOver, ref LsEngineDate);
+            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out LsOrderForm, out engineTypeID, out engineType, out engineID, out LsSerialNumer, out PalletMobyReadOver, out LsEngineDate);
             // The stored pallet serial must be numeric text. Otherwise Convert throws before the
             // replay starts.
             EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, Convert.ToInt32(LsSerialNumer));
@@ -552,7 +551,7 @@ namespace MesServerWork
                 try
                 {
                     int actuallyCount = 0, errorCount = 0;
-                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, ref actuallyCount, ref errorCount);
+                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out actuallyCount, out errorCount);
                     string WordMessage = "MES|ActuallyCount|" + OpName + "|" + actuallyCount.ToString() + "&" + errorCount.ToString();
                     AsyncSendMessage(WordMessage);
                 }
@@ -1169,7 +1168,7 @@ namespace MesServerWork
             }
 
         }
-        private static void Read_TagValueByTagID(string TagID, out object tagValue)
+        public static void Read_TagValueByTagID(string TagID, out object tagValue)
         {
             // Returns "0" when the read fails.
             tagValue = "0";
@@ -1188,7 +1187,7 @@ namespace MesServerWork
         /// <param name="tagTypeID">变量类型代码</param>
         /// <param name="opName">工位名称</param>
         /// <param name="tagValueStr">返回的数据</param>
-        private static void Read_TagValueByTagTypeID(int tagTypeID, string opName, out string tagValueStr)
+        public static void Read_TagValueByTagTypeID(int tagTypeID, string opName, out string tagValueStr)
         {
             tagValueStr = "-1";
             try
@@ -1208,7 +1207,7 @@ namespace MesServerWork
         /// <param name="tagTypeID">变量类型代码</param>
         /// <param name="opName">工位名称</param>
         /// <param name="tagValueStr">返回的数据</param>
-        private static void Read_TagValueByTagTypeID(int tagTypeID, string opName, out object tagValueStr)
+        public static void Read_TagValueByTagTypeID(int tagTypeID, string opName, out object tagValueStr)
         {
             tagValueStr = "-1";
             try
@@ -1678,7 +1677,7 @@ namespace MesServerWork
             EngineTypeID = 0;
             EngineType = "";
             EngineID = "";
-            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(opName, ref lsString, ref EngineTypeID, ref EngineType, ref EngineID, ref LsPartTuoPanID, ref laAnswer, ref strVal);
+            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(opName, out lsString, out EngineTypeID, out EngineType, out EngineID, out LsPartTuoPanID, out laAnswer, out strVal);
             PartPallet_Code = Convert.ToInt32(LsPartTuoPanID);
         }
 
@@ -1973,7 +1972,7 @@ namespace MesServerWork
             }
         }
 
-        private static void Write_TagValueByTagTypeID(int tagTypeID, string opName, object tagValue)
+        public static void Write_TagValueByTagTypeID(int tagTypeID, string opName, object tagValue)
         {
             object tagValueNew = tagValue;
             try

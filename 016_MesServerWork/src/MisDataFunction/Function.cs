@@ -1,7 +1,7 @@
 namespace MisDataFunction
 {
     using DataLinkMesWork;
-    using DoWhatPlc;
+    using DeviceDriver_BasicData;
     using MesServerWork;
     using System;
     using System.Collections;
@@ -564,7 +564,7 @@ namespace MisDataFunction
                 {
                     int firstCount = 0;
                     int secondCount = 0;
-                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, ref firstCount, ref secondCount);
+                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out firstCount, out secondCount);
                     string message = "MES|ActuallyCount|" + OpName + "|" + firstCount + "&" + secondCount;
                     asyncSendMessage(message);
                 }
