@@ -2,4 +2,4 @@
 # One command: install what is missing, build, start the services and stand-ins, run every test.
 set -euo pipefail
 source "$(dirname "$0")/setup.sh"
-xvfb-run -a dotnet test MesServer.sln --no-build -nologo
+xvfb-run -a dotnet test MesServer.sln --no-build -nologo "$@"
