@@ -488,7 +488,7 @@ namespace MisDataFunction
                 productNo = hashtableOpName_LineType[opName].ToString();
                 if (Convert.ToInt32(m_WorkStart_OpName[opName]) == 1)
                 {
-                    WorkStartInsert(opName, time, now, target, productID, productNo, result, opType);
+                    WorkStartInsert(opName, time, now, target, Convert.ToInt32(hashtableOpName_TargetTime[opName]), productNo, result, opType);
                 }
                 SendActuallyCount(opName, 0);
             }
@@ -525,7 +525,7 @@ namespace MisDataFunction
                 if (Convert.ToInt32(m_WorkStart_OpName[opName]) == 1)
                 {
                     EngineData data = (EngineData) EngineData_Hash_Read(opName);
-                    WorkStartInsert_AutoWorkStation(opName, data.EngineID, data.Pallet, time, now, target, productID, productNo, result, opType);
+                    WorkStartInsert_AutoWorkStation(opName, data.EngineID, data.Pallet, time, now, target, Convert.ToInt32(hashtableOpName_TargetTime[opName]), productNo, result, opType);
                 }
             }
             catch (Exception)
