@@ -35,7 +35,7 @@ namespace MisDataSaveDate
             DataTable api_info;
             MisDataFun.GetApiEnable(Api_string, opName, "", out api_enable, out api_info);
             // A missing configuration returns 500 so the caller can tell it apart from the
-            // disabled case. The disabled case returns the engine type as code instead of 0.
+            // disabled case.
             if (api_info.Rows.Count == 0)
             {// 该工位不要求 申请条码
                 MisDataFun.LogRecording_OP(opName, "WARNING", "MOM", "该工位未配置申请条码接口，将采用离线！");
@@ -49,9 +49,9 @@ namespace MisDataSaveDate
                 int engineType;
                 string engineName;
                 MisDataFun.GetEngineType_EngineID(opName, out sfc, out engineType, out engineName);
-                // In offline mode code holds the engine type, not a success flag. Callers must not
-                // read a non-zero value here as failure.
-                code = engineType.ToString();
+                // The third value is the plan lookup's isCheckOk (1 = serial issued, 2 = none):
+                // 1 is passed on as code 0.
+                code = engineType == 1 ? "0" : engineType.ToString();
                 message = engineName;
                 return;
             }
