@@ -727,7 +727,9 @@ namespace MisDataSaveDate
             ///获取当前日期：年月日
             DateTime date = DateTime.Now;
             ///根据接口名创建文件夹
-            string folderPath = System.IO.Path.Combine(LocalPath_Log, apiNameCreateFile);
+            // A full path, so that the folder and the file are mapped alike (Mono with MONO_IOMAP
+            // maps a relative path for the file but not for the folder).
+            string folderPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(LocalPath_Log, apiNameCreateFile));
             ///文件名称以接口名_log_年月日：xxx_log_2024-09-01.txt
             string fileName = $"{opName}_log_{date:yyyy-MM-dd}.txt";
             ///文件保存路径
