@@ -1,7 +1,7 @@
 -- Stations without a plug-in (MIS_BASE and Function): the station's parts and their scans, the
 -- material trace, terminal notices, NG holds, line state, cycle records and shift counts, the
 -- quality detail insert, and what the terminal answers read (parts, process steps, product
--- pictures, orders), with the demo rows for OP010 and the automatic station OP080.
+-- pictures, the station's orders), with the demo rows for OP010 and the automatic station OP080.
 -- In procedures a parameter hides a column of the same name: columns are always written with
 -- their table's alias.
 
@@ -66,12 +66,7 @@ CREATE TABLE `电子看板_工位名称与产品型号产品图片` (
   `工位号` varchar(50) NOT NULL, `产品型号代码` int NOT NULL, `产品图片` longblob,
   PRIMARY KEY (`工位号`, `产品型号代码`)
 );
-CREATE TABLE `生产计划_派工订单` (
-  `ID` int NOT NULL AUTO_INCREMENT PRIMARY KEY, `订单号` varchar(100), `工位号` varchar(50), `机型代码` int,
-  `发动机型号` varchar(100), `计划数量` int DEFAULT 0, `完成数量` int DEFAULT 0, `选择标志` int DEFAULT 0,
-  `订单选择权限` int DEFAULT 0, `状态` varchar(10) DEFAULT '', `是否超标` int DEFAULT 0, `计划日期` date
-);
--- The workpieces of each order.
+-- The workpieces of each order (the orders: 生产计划_派工订单, db/40_mom.sql).
 CREATE TABLE `生产计划_派工订单_发动机号` (
   `发动机号` varchar(100) NOT NULL PRIMARY KEY, `订单号` varchar(100), `拆解标志` int DEFAULT 0,
   `拆解返修条码` varchar(100) DEFAULT ''
@@ -193,10 +188,14 @@ CREATE PROCEDURE `电子看板_工位名称与产品型号产品图片_查询`(I
 BEGIN
   SELECT g.`产品图片` FROM `电子看板_工位名称与产品型号产品图片` g WHERE g.`工位号` = `工位号` AND g.`产品型号代码` = `产品型号代码`;
 END//
+-- The orders the station may start that are not done: the one running is the selected one,
+-- its issued serials the count done.
 CREATE PROCEDURE `生产计划_派工订单_查询_工位执行`(IN `工位号` varchar(50))
 BEGIN
-  SELECT o.`订单号`, o.`机型代码`, o.`发动机型号`, o.`计划数量`, o.`完成数量`, o.`选择标志`, o.`订单选择权限`, o.`状态`, o.`是否超标`, o.`计划日期`
-  FROM `生产计划_派工订单` o WHERE o.`工位号` = `工位号` ORDER BY o.`计划日期`, o.`ID`;
+  SELECT o.`订单号`, o.`机型代码`, o.`机型`, o.`计划数量`, o.`上线数量` AS `完成数量`, IF(o.`状态` = '执行', 1, 0) AS `选择标志`,
+    0 AS `订单选择权限`, o.`状态`, 0 AS `是否超标`, o.`创建时间`
+  FROM `生产计划_派工订单` o WHERE (o.`上线工位` = '' OR o.`上线工位` = `工位号`) AND o.`状态` <> '完成'
+  ORDER BY o.`创建时间`, o.`订单号`;
 END//
 -- The order of a workpiece and its disassembly data.
 CREATE PROCEDURE `生产计划_派工订单_发动机号_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
@@ -215,10 +214,7 @@ INSERT INTO `电子看板_工序内容` (`工位号`, `机型代码`, `工步号
 -- A 1x1 PNG.
 INSERT INTO `电子看板_工位名称与产品型号产品图片` (`工位号`, `产品型号代码`, `产品图片`) VALUES
   ('OP010', 1, UNHEX('89504E470D0A1A0A0000000D49484452000000010000000108060000001F15C4890000000D49444154789C63F8CFC0F01F0005000201A5F6E5D40000000049454E44AE426082'));
-INSERT INTO `生产计划_派工订单` (`订单号`, `工位号`, `机型代码`, `发动机型号`, `计划数量`, `完成数量`, `选择标志`, `订单选择权限`, `计划日期`) VALUES
-  ('ORD-DEMO-01', 'OP010', 1, '发动机A', 10, 0, 1, 1, CURDATE()),
-  ('ORD-DEMO-02', 'OP010', 1, '发动机A', 5, 0, 0, 1, CURDATE());
-INSERT INTO `生产计划_派工订单_发动机号` (`发动机号`, `订单号`) VALUES ('E010-DEMO', 'ORD-DEMO-01');
+INSERT INTO `生产计划_派工订单_发动机号` (`发动机号`, `订单号`) VALUES ('E010-DEMO', 'DEMO-ORDER-01');
 -- OP010 holds a type-1 workpiece, its part list built.
-CALL `测量数据工位_监控系统_MOBY_增加`('OP010', 'ORD-DEMO-01', 1, '发动机A', 'E010-DEMO', '1', 0, 0, '');
+CALL `测量数据工位_监控系统_MOBY_增加`('OP010', 'DEMO-ORDER-01', 1, '发动机A', 'E010-DEMO', '1', 0, 0, '');
 CALL `电子看板_装配零件_临时表_增加`('OP010');

@@ -106,7 +106,7 @@ namespace MesServer.Tests
         public void KnownBarcodesCompleteTheMaterialsAndRaiseFixAllow()
         {
             string engineID = Unique("MM-");
-            MisDataFun.OpName_MIS_MOBY_Insert("OP010", 1, "发动机A", engineID, 1, "ORD-DEMO-01", 0, 0, "");
+            MisDataFun.OpName_MIS_MOBY_Insert("OP010", 1, "发动机A", engineID, 1, "DEMO-ORDER-01", 0, 0, "");
             MisDataFun.MesServer_Process_EngineTypeOver("OP010");
             PlcMemory.SetFromLine("10044", "1");
             MIS_BASE.Write_FixAllow("OP010", false);
