@@ -18,7 +18,7 @@ namespace MesServerFunctions
 
 
         #region 扫描抽油机尾座条码完
-        public void fun_Barcode(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_Barcode(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             // The handler runs on the thread pool so the PLC event thread is not blocked. Handlers
             // for the same station may therefore run at the same time and in any order.
@@ -27,42 +27,42 @@ namespace MesServerFunctions
         #endregion
 
         #region 队列方式读取值（已经完成）
-        public void fun_EngineTypeGetOverPLC(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_EngineTypeGetOverPLC(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(EngineTypeGetOver_PLC), e);
         }
         #endregion
 
         #region MES确认放行完成
-        public void fun_ConfirmOkGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_ConfirmOkGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(ConfirmOkGo), e);
         }
         #endregion
 
         #region 不放行完成
-        public void fun_FalseGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_FalseGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(FalseGO), e);
         }
         #endregion
 
         #region 读码产品信息把发送MES服务信息给设备完成
-        public void fun_MesReadOver(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesReadOver(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(MesReadOver), e);
         }
         #endregion
 
         #region 尾座工序开始
-        public void fun_WorkStart(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WorkStart(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WorkStart), e);
         }
         #endregion
 
         #region Web封装数据提交
-        public void fun_WebSubmit(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WebSubmit(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WebSubmit), e);
         }
@@ -123,7 +123,7 @@ namespace MesServerFunctions
             EngineID_compound = "";
             // OnlineRepair keeps 0 unless Read_OnlineRepair sets it, and it is stored with the
             // order row below.
-            MesServerWork.MIS_BASE.Read_OnlineRepair(OpName,ref OnlineRepair);
+            MesServerWork.MIS_BASE.Read_OnlineRepair(OpName,out OnlineRepair);
 
             {
                 #region 添加订单
@@ -525,7 +525,7 @@ namespace MesServerFunctions
         #region "Barcode"(扫描抽油机尾座物料条码/中心传动物料条码)
         public void Barcode(object e)
         {
-            DoWhatPlc.CustomeEvetnArgs E;
+            DeviceDriver_BasicData.CustomeEvetnArgs E;
             string OpName;
             string EngineID;
 
@@ -538,7 +538,7 @@ namespace MesServerFunctions
             string EngineID1;
             try
             {
-                E = (DoWhatPlc.CustomeEvetnArgs)e;
+                E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 OpName = Convert.ToString(E.OpName);
                 EngineID = Convert.ToString(E.TagValue);
 
@@ -599,7 +599,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs E = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(E.OpName);
                 // Only a tag value of 1 acts. Other values are ignored, and non-numeric values
                 // throw into the empty catch.
@@ -619,7 +619,7 @@ namespace MesServerFunctions
         #region PLC确认 机型信息传送完成
         private void EngineTypeGetOver_PLC(object e)
         {
-            DoWhatPlc.CustomeEvetnArgs E;
+            DeviceDriver_BasicData.CustomeEvetnArgs E;
             string OpName; int EngineTypeID;
             int PartPallet_Code;
             bool IsexistCF;
@@ -629,7 +629,7 @@ namespace MesServerFunctions
 
             try
             {
-                E = (DoWhatPlc.CustomeEvetnArgs)e;
+                E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 OpName = Convert.ToString(E.OpName);
                 IsOver = Convert.ToInt32(E.TagValue);
                 if (IsOver == 1)
@@ -668,7 +668,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs E = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(E.OpName);
                 int IsOver = Convert.ToInt32(E.TagValue);
                 if (IsOver == 1)
@@ -688,7 +688,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs E = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(E.OpName);
                 int IsOver = Convert.ToInt32(E.TagValue);
                 if (IsOver == 1)
@@ -712,7 +712,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs E = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(E.OpName);
                 string MessageInfo = Convert.ToString(E.TagValue);
                 string repair = "";
@@ -761,7 +761,7 @@ namespace MesServerFunctions
                     return;
                 }
 
-                DoWhatPlc.CustomeEvetnArgs Eve = new DoWhatPlc.CustomeEvetnArgs();
+                DeviceDriver_BasicData.CustomeEvetnArgs Eve = new DeviceDriver_BasicData.CustomeEvetnArgs();
                 Eve.OpName = OpName;
                 Eve.TagValue = ValueMessage;
 
@@ -1050,7 +1050,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs E = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
 
                 string OpName = Convert.ToString(E.OpName);
                 int tagValue = Convert.ToInt32(E.TagValue);

@@ -1,18 +1,15 @@
 using System;
 using System.Threading;
 using System.Data;
-using DtDatabaseAccess;
-using SendMesgToWebMqtt;
 using DtWebApi;
 using Newtonsoft.Json;
-using DtModel;
 
 namespace MesServerFunctions
 {
     public class Function0051
     {
         private object lock1 = new object();
-        public void FunWork(DoWhatPlc.CustomeEvetnArgs e)
+        public void FunWork(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             // A new lock object is created on every call before locking, so two calls never
             // contend on the same object and this lock does not serialize them. The handlers below
@@ -63,35 +60,35 @@ namespace MesServerFunctions
         /// and this field only holds the last value read.
         /// </summary>
         public static int SubLineLoadPartCountMatch = 0;
-        public void fun_Barcode(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_Barcode(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(Barcode, e);
         }
-        public void fun_EngineTypeGetOverPLC(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_EngineTypeGetOverPLC(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(EngineTypeGetOver_PLC, e);
         }
-        public void fun_ConfirmOkGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_ConfirmOkGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(ConfirmOkGo, e);
         }
-        public void fun_FalseGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_FalseGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(FalseGO, e);
         }
-        public void fun_MesReadOver(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesReadOver(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(MesReadOver, e);
         }
-        public void fun_MesRead(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesRead(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(MesRead, e);
         }
-        public void fun_WorkStart(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WorkStart(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(WorkStart, e);
         }
-        public void fun_WebSubmit(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WebSubmit(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(WebSubmit, e);
         }
@@ -336,7 +333,7 @@ namespace MesServerFunctions
         /// <param name="e"></param>
         public void Barcode(object e)
         {
-            DoWhatPlc.CustomeEvetnArgs barcodeEventArgs;
+            DeviceDriver_BasicData.CustomeEvetnArgs barcodeEventArgs;
             string OpName;
             string BarCode;
             string engineID;
@@ -355,7 +352,7 @@ namespace MesServerFunctions
             bool EngineTypeGetOverMES;
             try
             {
-                barcodeEventArgs = (DoWhatPlc.CustomeEvetnArgs)e;
+                barcodeEventArgs = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 OpName = Convert.ToString(barcodeEventArgs.OpName);
                 BarCode = Convert.ToString(barcodeEventArgs.TagValue);
                 exitBarcode = false;
@@ -485,7 +482,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs confirm = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(confirm.OpName);
                 int tagValue = Convert.ToInt32(confirm.TagValue);
                 // Only a rising value of 1 acts. A value of 0 is ignored, so the flag is never
@@ -511,7 +508,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs confirm = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(confirm.OpName);
                 int tagValue = Convert.ToInt32(confirm.TagValue);
                 if (tagValue == 1)
@@ -579,7 +576,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs confirm = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(confirm.OpName);
 
                 int tagValue = Convert.ToInt32(confirm.TagValue);
@@ -599,7 +596,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs confirm = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(confirm.OpName);
                 int tagValue = Convert.ToInt32(confirm.TagValue);
                 // A value of 1 saves the online data and sets the read-over and confirm flags. Any
@@ -663,7 +660,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs webAPI = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs webAPI = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(webAPI.OpName);
                 string TagValue = Convert.ToString(webAPI.TagValue);
                 string MainOpName = "";
@@ -700,7 +697,7 @@ namespace MesServerFunctions
                 {
                     return;
                 }
-                DoWhatPlc.CustomeEvetnArgs webAPIBarConde = new DoWhatPlc.CustomeEvetnArgs();
+                DeviceDriver_BasicData.CustomeEvetnArgs webAPIBarConde = new DeviceDriver_BasicData.CustomeEvetnArgs();
                 webAPIBarConde.OpName = OpName;
                 webAPIBarConde.TagValue = EngineID;
                 switch (command)
@@ -922,12 +919,12 @@ namespace MesServerFunctions
         }
         private void WorkStart(object e)
         {
-            DoWhatPlc.CustomeEvetnArgs confirm;
+            DeviceDriver_BasicData.CustomeEvetnArgs confirm;
             string OpName;
             int tagValue;
             try
             {
-                confirm = (DoWhatPlc.CustomeEvetnArgs)e;
+                confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 OpName = Convert.ToString(confirm.OpName);
                 tagValue = Convert.ToInt32(confirm.TagValue);
                 // A value of 1 means a new part came online, and the recipe tags written during

@@ -21,44 +21,44 @@ namespace MesServerFunctions
         /// </summary>
         public static int SubLineLoadPartCountMatch = 0;
         #region 扫条码
-        public void fun_Barcode(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_Barcode(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(Barcode), e);
         }
         #endregion
         #region 是否允许投料
-        public void fun_EngineTypeGetOverPLC(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_EngineTypeGetOverPLC(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(EngineTypeGetOver_PLC), e);
         }
         #endregion
         #region 检测通过后允许投料
-        public void fun_ConfirmOkGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_ConfirmOkGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(ConfirmOkGo), e);
         }
         #endregion
         #region 检测不通过也允许投料
-        public void fun_FalseGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_FalseGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(FalseGO), e);
 
         }
         #endregion
         #region MES处理完成
-        public void fun_MesReadOver(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesReadOver(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(MesReadOver), e);
         }
         #endregion
         #region 开工
-        public void fun_WorkStart(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WorkStart(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WorkStart), e);
         }
         #endregion
         #region Web提交
-        public void fun_WebSubmit(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WebSubmit(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WebSubmit), e);
         }
@@ -400,7 +400,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 String msg = Convert.ToString(eCE.TagValue);//工件条码                
                 bool isok;
@@ -451,7 +451,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
 
@@ -475,7 +475,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
@@ -518,7 +518,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
@@ -540,7 +540,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
@@ -561,7 +561,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 string msg = Convert.ToString(eCE.TagValue);
                 string MachineNumber = "", EngineID = "";
@@ -594,7 +594,7 @@ namespace MesServerFunctions
                 // Every command, including those that do not use MachineNumber, is refused for a
                 // station without a repair station entry.
                 if (MachineNumber == "") { return; }//防报错
-                DoWhatPlc.CustomeEvetnArgs eceSelf = new DoWhatPlc.CustomeEvetnArgs();
+                DeviceDriver_BasicData.CustomeEvetnArgs eceSelf = new DeviceDriver_BasicData.CustomeEvetnArgs();
                 eceSelf.OpName = OpName;
                 // The value is forwarded as text; commands that convert it throw on non-numeric
                 // input and end in the outer catch.
@@ -824,7 +824,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 //清除匹配正确标志位	

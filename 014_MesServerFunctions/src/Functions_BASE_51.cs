@@ -3,7 +3,7 @@ using System.Threading;
 using MesServerWork;
 using bizFacade;
 using DataLinkMesWork;
-using DoWhatPlc;
+using DeviceDriver_BasicData;
 using MisDataSaveDateMesRead;
 using System.Data;
 using System.Data.SqlClient;
@@ -25,42 +25,42 @@ namespace MesServerFunctions
         /// Every fun_* method queues its handler and returns at once. The caller never sees the
         /// result or any exception, because each handler swallows its own errors.
         /// </summary>
-        public void fun_Barcode(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_Barcode(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(Barcode), e);
         }
 
-        public void fun_EngineTypeGetOverPLC(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_EngineTypeGetOverPLC(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(EngineTypeGetOver_PLC), e);
         }
 
-        public void fun_ConfirmOkGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_ConfirmOkGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(ConfirmOkGo), e);
         }
 
-        public void fun_FalseGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_FalseGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(FalseGO), e);
         }
 
-        public void fun_MesReadOver(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesReadOver(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(MesReadOver), e);
         }
 
-        public void fun_MesRead(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesRead(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(MesRead), e);
         }
 
-        public void fun_WorkStart(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WorkStart(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WorkStart), e);
         }
 
-        public void fun_WebSubmit(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WebSubmit(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WebSubmit), e);
         }
@@ -394,7 +394,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
 
                 string tagValue = Convert.ToString(ee.TagValue);
@@ -526,7 +526,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 // TagValue must parse as an int, or Convert throws and the event is dropped
                 // silently. Only a rising value of 1 acts, and 0 is ignored.
@@ -552,7 +552,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 if (tagValue == 1)
@@ -625,7 +625,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 if (tagValue == 1)
@@ -658,7 +658,7 @@ namespace MesServerFunctions
             {
                 lock (lock1)
                 { 
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 // Value 1 means the fixture went online. It records the line entry, reports work
@@ -733,7 +733,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 string SQLinfo = Convert.ToString(ee.TagValue);
                 string OpNameRepair = "";
@@ -771,7 +771,7 @@ namespace MesServerFunctions
 
                 // This is a fresh event carrying only OpName and the info part, so it is
                 // re-dispatched as if it came from the PLC. TagID stays at its default.
-                DoWhatPlc.CustomeEvetnArgs eAsync = new DoWhatPlc.CustomeEvetnArgs();
+                DeviceDriver_BasicData.CustomeEvetnArgs eAsync = new DeviceDriver_BasicData.CustomeEvetnArgs();
                 eAsync.OpName = opName;
 
                 eAsync.TagValue = info;
@@ -1044,7 +1044,7 @@ namespace MesServerFunctions
 
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 // Value 1 is the product arriving: it closes the previous process and stamps the

@@ -1,7 +1,6 @@
-using DoWhatPlc;
+using DeviceDriver_BasicData;
 using MesServerWork;
 using Newtonsoft.Json;
-using SendMessage;
 using System;
 using System.Threading;
 using bizFacade;
@@ -396,7 +395,7 @@ namespace MesServerFunctions
                         {
                             string dtJsonStr = JsonConvert.SerializeObject(dt);
                             string customerInfoJsonStr = "MES|MaterialList_Dif_Resources|" + OpName + "|" + dtJsonStr;
-                            SendMessage.SendMessage.AsyncSendMessage(customerInfoJsonStr);
+                            SendMessage.AsyncSendMessage(customerInfoJsonStr);
                         }
 
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineTypeID, EngineTypeID.ToString());
@@ -406,7 +405,7 @@ namespace MesServerFunctions
                         // Material_Code from the controller is stored under the PartPallet_Code
                         // tag and later passed in the PartPallet_Code parameter position.
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.PartPallet_Code, Material_Code.ToString());
-                        SendMessage.SendMessage.ShowMoby(OpName);
+                        SendMessage.ShowMoby(OpName);
                         // Runs the shared work only after the Moby records and the ShowMoby push,
                         // so the web screen already shows the new engine when notices follow.
                         EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, Material_Code, OrderForm);
@@ -467,7 +466,7 @@ namespace MesServerFunctions
                         MIS_BASE.Write_ConfirmOkGo(OpName, false);
                         MIS_BASE.Write_FixOver(OpName, false);
                         MIS_BASE.Write_MaterialVerifyOver(OpName, false);
-                        SendMessage.SendMessage.SendActuallyCount(OpName, tagValue);
+                        SendMessage.SendActuallyCount(OpName, tagValue);
                     }
                     else
                     {

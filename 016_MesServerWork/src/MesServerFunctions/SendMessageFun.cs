@@ -61,6 +61,17 @@ namespace MesServerFunctions
             SendInfomation("ShowMoby", value.ToString(), opName);
         }
 
+        /// <summary>
+        /// The station's counts from OpNameCount_New as "MES|ActuallyCount|station|a&amp;b"; the
+        /// plug-ins call it once a part is saved (tagValue is the MesRead value).
+        /// </summary>
+        public static void SendActuallyCount(string opName, int tagValue)
+        {
+            int count1, count2;
+            bizFacade.BaseDataSystemMES.OpNameCount_New(opName, out count1, out count2);
+            SendInfomation("ActuallyCount", count1 + "&" + count2, opName);
+        }
+
         public static void MaterialList(string opName)
         {
             SendInfomation("MaterialList", "1", opName);
