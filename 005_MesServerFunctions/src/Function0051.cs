@@ -6,8 +6,33 @@ using Newtonsoft.Json;
 
 namespace MesServerFunctions
 {
-    public class Function0051
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Function0051).
+    public class FunctionMES
     {
+        //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
+        public void FunWork(string recData)
+        {
+            System.Collections.Generic.List<string> cmdElements = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            DeviceDriver_BasicData.CustomeEvetnArgs e = new DeviceDriver_BasicData.CustomeEvetnArgs();
+            e.OpName = cmdElements[2];
+            switch (cmdElements[0])
+            {
+                case "BarCode":
+                    e.TagValue = cmdElements[3];
+                    this.fun_Barcode(e);
+                    break;
+                case "WEB":
+                    e.TagValue = cmdElements[1] + "|" + cmdElements[3];
+                    this.fun_WebSubmit(e);
+                    break;
+                case "PLC":
+                    e = Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(cmdElements[3]);
+                    // The handlers parse TagValue with Convert.ToInt32: booleans become "1"/"0".
+                    e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
+                    this.FunWork(e);
+                    break;
+            }
+        }
         private object lock1 = new object();
         public void FunWork(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {

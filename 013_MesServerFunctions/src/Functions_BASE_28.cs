@@ -9,8 +9,50 @@ namespace MesServerFunctions
     /// Station handlers for sub-line part matching; the public fun_ methods queue the work on the
     /// thread pool so the caller returns at once and the handlers may run concurrently.
     /// </summary>
-    public class Functions_BASE_28
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_28).
+    public class FunctionMES
     {
+        //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
+        public void FunWork(string recData)
+        {
+            System.Collections.Generic.List<string> cmdElements = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            DeviceDriver_BasicData.CustomeEvetnArgs e = new DeviceDriver_BasicData.CustomeEvetnArgs();
+            e.OpName = cmdElements[2];
+            switch (cmdElements[0])
+            {
+                case "BarCode":
+                    e.TagValue = cmdElements[3];
+                    this.fun_Barcode(e);
+                    break;
+                case "WEB":
+                    e.TagValue = cmdElements[1] + "|" + cmdElements[3];
+                    this.fun_WebSubmit(e);
+                    break;
+                case "PLC":
+                    e = Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(cmdElements[3]);
+                    // The handlers parse TagValue with Convert.ToInt32: booleans become "1"/"0".
+                    e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
+                    switch (e.TagTypeCodeID)
+                    {
+                        case 2:
+                            this.fun_WorkStart(e);
+                            break;
+                        case 20:
+                            this.fun_MesReadOver(e);
+                            break;
+                        case 44:
+                            this.fun_EngineTypeGetOverPLC(e);
+                            break;
+                        case 51:
+                            this.fun_ConfirmOkGo(e);
+                            break;
+                        case 8:
+                            this.fun_FalseGo(e);
+                            break;
+                    }
+                    break;
+            }
+        }
         /// <summary>
         /// Number of sub-line matches needed before the repair signal is released.
         /// </summary>

@@ -7,8 +7,53 @@ using bizFacade;
 
 namespace MesServerFunctions
 {
-    public class Functions_BASE_52
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_52).
+    public class FunctionMES
     {
+        //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
+        public void FunWork(string recData)
+        {
+            System.Collections.Generic.List<string> cmdElements = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            DeviceDriver_BasicData.CustomeEvetnArgs e = new DeviceDriver_BasicData.CustomeEvetnArgs();
+            e.OpName = cmdElements[2];
+            switch (cmdElements[0])
+            {
+                case "BarCode":
+                    e.TagValue = cmdElements[3];
+                    this.fun_Barcode(e);
+                    break;
+                case "WEB":
+                    e.TagValue = cmdElements[1] + "|" + cmdElements[3];
+                    this.fun_WebSubmit(e);
+                    break;
+                case "PLC":
+                    e = Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(cmdElements[3]);
+                    // The handlers parse TagValue with Convert.ToInt32: booleans become "1"/"0".
+                    e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
+                    switch (e.TagTypeCodeID)
+                    {
+                        case 2:
+                            this.fun_WorkStart(e);
+                            break;
+                        case 19:
+                            this.fun_MesRead(e);
+                            break;
+                        case 20:
+                            this.fun_MesReadOver(e);
+                            break;
+                        case 44:
+                            this.fun_EngineTypeGetOverPLC(e);
+                            break;
+                        case 51:
+                            this.fun_ConfirmOkGo(e);
+                            break;
+                        case 8:
+                            this.fun_FalseGo(e);
+                            break;
+                    }
+                    break;
+            }
+        }
         object lock1;
         #region 线程函数
         private void EngineTypeGetOver_PLC_Work(string OpName, int EngineTypeID, string EngineType, string EngineID, int PartPallet_Code, string OrderForm)
