@@ -1,0 +1,277 @@
+-- Plug-ins 003, 005, 013, 014 and 015 (the older generation): their stations (站序 50–69) with
+-- the repair/main-line pairing (返修工位号), the gearbox recipe tag types, and the tables and
+-- procedures their handlers run through bizFacade.BaseDataSystemMES and MisDataFun.
+-- Tables and procedures other plug-ins may share are created only if no earlier file made them.
+-- In procedures a parameter hides a column of the same name: columns always carry their alias.
+
+-- Gearbox power take-off recipe signals (005 writes them on a serial scan, clears them on WorkStart).
+INSERT INTO `MES_基本变量变量类型代码` (`变量类型`, `TagTypeDataType`, `TagName`, `变量类型代码`, `信号点名称`)
+  SELECT v.n, v.d, v.n, v.c, v.n FROM (
+    SELECT 'PTOpenairCase' n, 'Int16' d, 115 c UNION ALL SELECT 'PTOilPump', 'Int16', 118
+    UNION ALL SELECT 'PTBypassValve', 'Int16', 119 UNION ALL SELECT 'PTIAMParameter', 'Int16', 120
+    UNION ALL SELECT 'PTOncoMachine', 'String', 121) v
+  WHERE NOT EXISTS (SELECT 1 FROM `MES_基本变量变量类型代码` y WHERE y.`变量类型代码` = v.c);
+
+-- Stations: each sub-line/line-entry station names its paired main-line station in 返修工位号.
+INSERT INTO `MES_计划BOM_工位与名称` (`工位号`, `站序`, `工位名称`, `返修工位号`, `MesServerCode`, `MesDll`) VALUES
+  ('OP050', 50, '分线匹配工位', 'OP051', '', 'MesServerFunctions003'),
+  ('OP051', 51, '主线匹配工位', '', '', 'MesServerFunctions003'),
+  ('OP053', 53, '变速器上线工位', 'OP054', '', 'MesServerFunctions005'),
+  ('OP054', 54, '变速器主线工位', '', '', 'MesServerFunctions005'),
+  ('OP056', 56, '分线装配匹配工位', 'OP057', '', 'MesServerFunctions013'),
+  ('OP057', 57, '主线装配工位', '', '', 'MesServerFunctions013'),
+  ('OP059', 59, '变速器总线上线工位', 'OP060', '', 'MesServerFunctions014'),
+  ('OP060', 60, '变速器总线主线工位', '', '', 'MesServerFunctions014'),
+  ('OP062', 62, '单工位装配', '', '', 'MesServerFunctions015');
+
+INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`)
+  SELECT s.`站序` * 1000 + y.`变量类型代码`, y.`TagName`, s.`工位号`, y.`变量类型代码`
+  FROM `MES_计划BOM_工位与名称` s JOIN `MES_基本变量变量类型代码` y ON y.`变量类型代码` < 1000 AND y.`变量类型代码` NOT IN (101, 102, 105)
+  WHERE s.`站序` BETWEEN 50 AND 69;
+-- The recipe block of the gearbox line-entry stations (PLCRcipeCurrent's default address), and a
+-- quality item of the single station.
+INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`, `TagAdr`) VALUES
+  (53500, 'Recipe', 'OP053', 0, 'DB411.10'),
+  (59500, 'Recipe', 'OP059', 0, 'DB411.10');
+INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`, `列位置`, `测量位置`, `测量项目`, `变量特点`, `变量排序`, `理论值`, `上限值`, `下限值`, `测量单位`) VALUES
+  (62501, 'QualityData', 'OP062', 101, 1, '输入轴', '扭矩', 2, 1, '50', '55', '45', 'Nm');
+
+-- Pop-up notices for a station's terminal.
+CREATE TABLE IF NOT EXISTS `MES界面显示_弹窗消息` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `Notice` varchar(500),
+  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+
+-- Materials per station and product type, and the station's list for the product on it now.
+CREATE TABLE IF NOT EXISTS `电子看板_装配零件_机型物料` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机型号` varchar(100),
+  `物料编码` varchar(100), `物料名称` varchar(100)
+);
+CREATE TABLE IF NOT EXISTS `电子看板_装配零件_临时表` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100) DEFAULT '',
+  `发动机型号` varchar(100) DEFAULT '', `物料编码` varchar(100), `物料名称` varchar(100),
+  `物料条码` varchar(200) DEFAULT '', `批次号` varchar(100) DEFAULT '', `扫码时间` datetime NULL
+);
+CREATE TABLE IF NOT EXISTS `电子看板_装配零件_物料推送` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100),
+  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+CREATE TABLE IF NOT EXISTS `MES_装配数据_零部件追溯` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `发动机型号` varchar(100),
+  `物料编码` varchar(100), `物料条码` varchar(200), `放行方式` int, `是否合格` int,
+  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+CREATE TABLE IF NOT EXISTS `测量数据发动机在线状态` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `发动机型号` varchar(100),
+  `是否合格` varchar(10), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+CREATE TABLE IF NOT EXISTS `测量数据发动机不合格` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100),
+  `不合格项目` varchar(200), `备注` varchar(200), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+CREATE TABLE IF NOT EXISTS `测量数据工位_监控系统_线态` (
+  `工位号` varchar(50) NOT NULL PRIMARY KEY, `线态` varchar(10), `更新时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+-- One item of a station's MOBY record, by the name the code gives it (MobyTagType).
+CREATE TABLE IF NOT EXISTS `测量数据工位_监控系统_MOBY_单项` (
+  `工位号` varchar(50) NOT NULL, `项目` varchar(50) NOT NULL, `值` varchar(200),
+  `更新时间` datetime NOT NULL DEFAULT current_timestamp(), PRIMARY KEY (`工位号`, `项目`)
+);
+-- Sub-line matching: matched parts per station, and the sub-line → main-line product pairs.
+CREATE TABLE IF NOT EXISTS `测量数据工位_子线匹配数量` (
+  `工位号` varchar(50) NOT NULL PRIMARY KEY, `匹配数量` int DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS `测量数据_主线子线_匹配关系` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `子线发动机号` varchar(100), `产品型号代码` int, `发动机型号` varchar(100),
+  `主线发动机号` varchar(100), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+-- A product's order and disassembly data.
+CREATE TABLE IF NOT EXISTS `生产计划_派工订单_发动机号` (
+  `发动机号` varchar(100) NOT NULL PRIMARY KEY, `订单号` varchar(100), `拆解标志` int DEFAULT 0,
+  `拆解返修条码` varchar(100) DEFAULT ''
+);
+-- 北汽 gearbox line: orders per line-entry station, serials on line, their PTO options, the recipe.
+CREATE TABLE IF NOT EXISTS `生产计划_派工订单_上线工位` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `订单号` varchar(100), `机型代码` int,
+  `机型` varchar(100), `计划数量` int, `完成数量` int DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS `北汽福田变速器序列号总线上线` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `变速器序列号` varchar(100), `基本型号代码` int, `基本型号` varchar(100),
+  `工位号` varchar(50), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+);
+CREATE TABLE IF NOT EXISTS `北汽福田变速器序列号_取力器配置` (
+  `变速器序列号` varchar(100) NOT NULL PRIMARY KEY, `PTOpenairCase` int DEFAULT 0, `PTOilPump` int DEFAULT 0,
+  `PTBypassValve` int DEFAULT 0, `PTIAMParameter` int DEFAULT 0, `PTOncoMachine` varchar(100) DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS `PLC_配方` (
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `配方名称` varchar(100), `配方数据` blob, `配方地址` varchar(50),
+  `是否当前` int DEFAULT 0
+);
+
+DELIMITER //
+CREATE PROCEDURE IF NOT EXISTS `MES界面显示_弹窗消息_增加`(IN `工位号` varchar(50), IN `Notice` varchar(500))
+BEGIN
+  INSERT INTO `MES界面显示_弹窗消息` (`工位号`, `Notice`) VALUES (`工位号`, `Notice`);
+END//
+
+CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_单项_修改`(IN `工位号` varchar(50), IN `项目` varchar(50), IN `值` varchar(200))
+BEGIN
+  REPLACE INTO `测量数据工位_监控系统_MOBY_单项` (`工位号`, `项目`, `值`) VALUES (`工位号`, `项目`, `值`);
+  INSERT IGNORE INTO `测量数据工位_监控系统_MOBY` (`工位号`) VALUES (`工位号`);
+  UPDATE `测量数据工位_监控系统_MOBY` m SET
+    m.`机型代码` = IF(`项目` = 'EngineTypeID', CAST(`值` AS SIGNED), m.`机型代码`),
+    m.`发动机型号` = IF(`项目` = 'EngineType', `值`, m.`发动机型号`),
+    m.`变速器序列号` = IF(`项目` = 'EngineID', `值`, m.`变速器序列号`),
+    m.`订单号` = IF(`项目` = 'OrderForm', `值`, m.`订单号`),
+    m.`托盘号` = IF(`项目` = 'PartPallet_Code', `值`, m.`托盘号`),
+    m.`更新时间` = now()
+  WHERE m.`工位号` = `工位号`;
+END//
+
+CREATE PROCEDURE IF NOT EXISTS `生产计划_派工订单_发动机号_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
+BEGIN
+  SELECT o.`订单号`, o.`拆解标志`, o.`拆解返修条码` FROM `生产计划_派工订单_发动机号` o WHERE o.`发动机号` = `发动机号`;
+END//
+
+-- The station's material list for the type of the product on it (its MOBY record).
+CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加`(IN `工位号` varchar(50))
+BEGIN
+  DELETE t FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号`;
+  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `发动机号`, `发动机型号`, `物料编码`, `物料名称`)
+    SELECT b.`工位号`, m.`变速器序列号`, b.`发动机型号`, b.`物料编码`, b.`物料名称`
+    FROM `电子看板_装配零件_机型物料` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`发动机型号` = b.`发动机型号`
+    WHERE b.`工位号` = `工位号`;
+END//
+CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加_北汽`(IN `工位号` varchar(50))
+BEGIN
+  CALL `电子看板_装配零件_临时表_增加`(`工位号`);
+END//
+-- First station: the product's type is not known yet; the list is the one of the order planned there.
+CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加_北汽_首工位`(IN `工位号` varchar(50))
+BEGIN
+  DELETE t FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号`;
+  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `发动机型号`, `物料编码`, `物料名称`)
+    SELECT b.`工位号`, b.`发动机型号`, b.`物料编码`, b.`物料名称` FROM `电子看板_装配零件_机型物料` b
+    WHERE b.`工位号` = `工位号` AND b.`发动机型号` = (SELECT o.`机型` FROM `生产计划_派工订单_上线工位` o
+      WHERE o.`工位号` = `工位号` AND o.`完成数量` < o.`计划数量` ORDER BY o.`ID` LIMIT 1);
+END//
+CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_物料推送_增加`(IN `工位号` varchar(50))
+BEGIN
+  INSERT INTO `电子看板_装配零件_物料推送` (`工位号`, `发动机号`)
+    SELECT `工位号`, IFNULL((SELECT m.`变速器序列号` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`), '');
+END//
+-- A scanned barcode belongs to the first open material of the list whose code it begins with.
+CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_修改_零件条码_扫码`(IN `工位号` varchar(50), IN `条码` varchar(200), OUT `是否有效` int)
+BEGIN
+  UPDATE `电子看板_装配零件_临时表` t SET t.`物料条码` = `条码`, t.`扫码时间` = now()
+    WHERE t.`工位号` = `工位号` AND t.`物料条码` = '' AND `条码` LIKE CONCAT(t.`物料编码`, '%') ORDER BY t.`ID` LIMIT 1;
+  SET `是否有效` = IF(ROW_COUNT() > 0, 1, 0);
+END//
+CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_判断_是否允许工作`(IN `工位号` varchar(50), OUT `是否允许工作` int)
+BEGIN
+  SET `是否允许工作` = IF(EXISTS (SELECT 1 FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`物料条码` = ''), 0, 1);
+END//
+-- The materials of the given type that the station's present list lacks.
+CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_机型切换_差异物料_查询`(IN `工位号` varchar(50), IN `发动机型号` varchar(100))
+BEGIN
+  SELECT b.`物料编码`, b.`物料名称` FROM `电子看板_装配零件_机型物料` b
+  WHERE b.`工位号` = `工位号` AND b.`发动机型号` = `发动机型号`
+    AND NOT EXISTS (SELECT 1 FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = b.`工位号` AND t.`物料编码` = b.`物料编码`);
+END//
+
+-- Traceability of the parts scanned for the station's product (放行方式 as the caller gives it).
+CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加`(IN `工位号` varchar(50), IN `放行方式` int)
+BEGIN
+  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `发动机型号`, `物料编码`, `物料条码`, `放行方式`, `是否合格`)
+    SELECT m.`工位号`, m.`变速器序列号`, m.`发动机型号`, t.`物料编码`, IFNULL(t.`物料条码`, ''), `放行方式`, 1
+    FROM `测量数据工位_监控系统_MOBY` m LEFT JOIN `电子看板_装配零件_临时表` t ON t.`工位号` = m.`工位号`
+    WHERE m.`工位号` = `工位号`;
+END//
+CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加_不合格`(IN `工位号` varchar(50), IN `放行方式` int)
+BEGIN
+  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `发动机型号`, `物料编码`, `物料条码`, `放行方式`, `是否合格`)
+    SELECT m.`工位号`, m.`变速器序列号`, m.`发动机型号`, t.`物料编码`, IFNULL(t.`物料条码`, ''), `放行方式`, 0
+    FROM `测量数据工位_监控系统_MOBY` m LEFT JOIN `电子看板_装配零件_临时表` t ON t.`工位号` = m.`工位号`
+    WHERE m.`工位号` = `工位号`;
+END//
+-- The cycle record of the station's product.
+CREATE PROCEDURE IF NOT EXISTS `测量数据发动机在线状态_增加数据`(IN `工位号` varchar(50), IN `是否合格` varchar(10))
+BEGIN
+  INSERT INTO `测量数据发动机在线状态` (`工位号`, `发动机号`, `发动机型号`, `是否合格`)
+    SELECT `工位号`, IFNULL(m.`变速器序列号`, ''), IFNULL(m.`发动机型号`, ''), `是否合格`
+    FROM (SELECT 1) x LEFT JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = `工位号`;
+END//
+-- Today's cycles of the station and the mean seconds between them.
+CREATE PROCEDURE IF NOT EXISTS `基本数据_工作日历_班次产量查询_New`(IN `工位号` varchar(50), OUT `在线产量` bigint, OUT `在线节拍` bigint)
+BEGIN
+  SELECT COUNT(*), IF(COUNT(*) > 1, TIMESTAMPDIFF(SECOND, MIN(s.`创建时间`), MAX(s.`创建时间`)) DIV (COUNT(*) - 1), 0)
+    INTO `在线产量`, `在线节拍`
+    FROM `测量数据发动机在线状态` s WHERE s.`工位号` = `工位号` AND s.`创建时间` >= CURDATE();
+END//
+CREATE PROCEDURE IF NOT EXISTS `测量数据发动机不合格_增加`(IN `工位号` varchar(50), IN `发动机号` varchar(100), IN `不合格项目` varchar(200), IN `备注` varchar(200))
+BEGIN
+  INSERT INTO `测量数据发动机不合格` (`工位号`, `发动机号`, `不合格项目`, `备注`) VALUES (`工位号`, `发动机号`, `不合格项目`, `备注`);
+END//
+CREATE PROCEDURE IF NOT EXISTS `测量数据发动机不合格_删除`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
+BEGIN
+  DELETE n FROM `测量数据发动机不合格` n WHERE n.`工位号` = `工位号` AND n.`发动机号` = `发动机号`;
+END//
+CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_线态_修改`(IN `工位号` varchar(50), IN `线态` varchar(10))
+BEGIN
+  REPLACE INTO `测量数据工位_监控系统_线态` (`工位号`, `线态`) VALUES (`工位号`, `线态`);
+END//
+
+CREATE PROCEDURE IF NOT EXISTS `测量数据工位_子线匹配数量_查询`(IN `工位号` varchar(50), OUT `匹配数量` int)
+BEGIN
+  SET `匹配数量` = IFNULL((SELECT c.`匹配数量` FROM `测量数据工位_子线匹配数量` c WHERE c.`工位号` = `工位号`), 0);
+END//
+CREATE PROCEDURE IF NOT EXISTS `测量数据工位_子线匹配数量_修改`(IN `工位号` varchar(50), IN `匹配数量` int)
+BEGIN
+  REPLACE INTO `测量数据工位_子线匹配数量` (`工位号`, `匹配数量`) VALUES (`工位号`, `匹配数量`);
+END//
+CREATE PROCEDURE IF NOT EXISTS `测量数据_主线子线_匹配关系_增加`(IN `子线发动机号` varchar(100), IN `产品型号代码` int, IN `发动机型号` varchar(100), IN `主线发动机号` varchar(100))
+BEGIN
+  INSERT INTO `测量数据_主线子线_匹配关系` (`子线发动机号`, `产品型号代码`, `发动机型号`, `主线发动机号`)
+  VALUES (`子线发动机号`, `产品型号代码`, `发动机型号`, `主线发动机号`);
+END//
+
+-- 北汽 gearbox serials: IsRepeatedNumber 1 for a serial already on the line, with its type.
+CREATE PROCEDURE IF NOT EXISTS `北汽福田变速器序列号总线上线_获得机型信息`(IN `变速器序列号` varchar(100))
+BEGIN
+  SELECT IF(COUNT(u.`ID`) > 0, 1, 0) AS `IsRepeatedNumber`, IFNULL(MAX(u.`基本型号代码`), 0) AS `EngineTypeID`,
+    IFNULL(MAX(u.`基本型号`), '') AS `EngineType`
+  FROM `北汽福田变速器序列号总线上线` u WHERE u.`变速器序列号` = `变速器序列号`;
+END//
+CREATE PROCEDURE IF NOT EXISTS `北汽福田变速器序列号总线上线_增加`(IN `变速器序列号` varchar(100), IN `基本型号代码` int, IN `基本型号` varchar(100), IN `工位号` varchar(50))
+BEGIN
+  INSERT INTO `北汽福田变速器序列号总线上线` (`变速器序列号`, `基本型号代码`, `基本型号`, `工位号`)
+  VALUES (`变速器序列号`, `基本型号代码`, `基本型号`, `工位号`);
+END//
+CREATE PROCEDURE IF NOT EXISTS `生产计划_派工订单_上线工位_当前订单_查询`(IN `工位号` varchar(50))
+BEGIN
+  SELECT o.`机型代码`, o.`机型`, o.`订单号`, o.`完成数量`, o.`计划数量` FROM `生产计划_派工订单_上线工位` o
+  WHERE o.`工位号` = `工位号` AND o.`完成数量` < o.`计划数量` ORDER BY o.`ID` LIMIT 1;
+END//
+CREATE PROCEDURE IF NOT EXISTS `北汽福田变速器序列号_取力器配置_查询`(IN `变速器序列号` varchar(100))
+BEGIN
+  SELECT p.* FROM `北汽福田变速器序列号_取力器配置` p WHERE p.`变速器序列号` = `变速器序列号`;
+END//
+CREATE PROCEDURE IF NOT EXISTS `PLC_配方_当前配方_查询`()
+BEGIN
+  SELECT r.`配方数据`, r.`配方地址` FROM `PLC_配方` r WHERE r.`是否当前` = 1 ORDER BY r.`ID` DESC LIMIT 1;
+END//
+DELIMITER ;
+
+-- Demo rows: materials per station and type, the orders
+-- at the gearbox line-entry stations, a serial already on the line, the current recipe.
+INSERT INTO `电子看板_装配零件_机型物料` (`工位号`, `发动机型号`, `物料编码`, `物料名称`) VALUES
+  ('OP062', 'BJ-6T', 'M62A', '输入轴'),
+  ('OP053', 'BJ-6T', 'M53A', '壳体'),
+  ('OP059', 'BJ-8T', 'M59A', '壳体');
+INSERT INTO `生产计划_派工订单_上线工位` (`工位号`, `订单号`, `机型代码`, `机型`, `计划数量`, `完成数量`) VALUES
+  ('OP053', 'ORD-053', 301, 'BJ-6T', 100, 0),
+  ('OP059', 'ORD-059', 302, 'BJ-8T', 100, 0);
+INSERT INTO `北汽福田变速器序列号总线上线` (`变速器序列号`, `基本型号代码`, `基本型号`, `工位号`) VALUES
+  ('BQ*DEMO*0001', 301, 'BJ-6T', 'OP053');
+INSERT INTO `PLC_配方` (`配方名称`, `配方数据`, `配方地址`, `是否当前`) VALUES
+  ('BJ-6T', X'0A0B0C0D', 'DB411.10', 1);
