@@ -19,9 +19,6 @@ namespace MesServerFunctions
                     {
                         new SqlParameter("@变速器序列号",partSn)
                     };
-            // parms holds one element, so parms[2] throws IndexOutOfRangeException before the
-            // procedure runs.
-            parms[2].Direction = ParameterDirection.Output;
             bool flag = false;
             flag = DataAccess.ExecuteStoredProcedure(spName, ref parms,out dtTemp);
             if (flag)
