@@ -29,12 +29,15 @@ INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `�
   FROM `MES_计划BOM_工位与名称` s JOIN `MES_基本变量变量类型代码` y ON y.`变量类型代码` < 1000 AND y.`变量类型代码` NOT IN (101, 102, 105)
   WHERE s.`站序` BETWEEN 50 AND 69;
 -- The recipe block of the gearbox line-entry stations (PLCRcipeCurrent's default address), and a
--- quality item of the single station.
+-- quality group of the single station (type 105, by four: OK/NG, value, upper, lower limit).
 INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`, `TagAdr`) VALUES
   (53500, 'Recipe', 'OP053', 0, 'DB411.10'),
   (59500, 'Recipe', 'OP059', 0, 'DB411.10');
 INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`, `列位置`, `测量位置`, `测量项目`, `变量特点`, `变量排序`, `理论值`, `上限值`, `下限值`, `测量单位`) VALUES
-  (62501, 'QualityData', 'OP062', 101, 1, '输入轴', '扭矩', 2, 1, '50', '55', '45', 'Nm');
+  (62501, 'QualityGroup', 'OP062', 105, 1, '输入轴', '扭矩', 2, 1, '', '', '', ''),
+  (62502, 'QualityGroup', 'OP062', 105, 1, '输入轴', '扭矩', 2, 2, '50', '55', '45', 'Nm'),
+  (62503, 'QualityGroup', 'OP062', 105, 1, '输入轴', '扭矩', 2, 3, '', '', '', ''),
+  (62504, 'QualityGroup', 'OP062', 105, 1, '输入轴', '扭矩', 2, 4, '', '', '', '');
 
 -- Pop-up notices for a station's terminal.
 CREATE TABLE IF NOT EXISTS `MES界面显示_弹窗消息` (
