@@ -9,8 +9,50 @@ namespace MesServerFunctions
     /// Station handlers for sub-line part matching; the public fun_ methods queue the work on the
     /// thread pool so the caller returns at once and the handlers may run concurrently.
     /// </summary>
-    public class Functions_BASE_28
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_28).
+    public class FunctionMES
     {
+        //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
+        public void FunWork(string recData)
+        {
+            System.Collections.Generic.List<string> cmdElements = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            DeviceDriver_BasicData.CustomeEvetnArgs e = new DeviceDriver_BasicData.CustomeEvetnArgs();
+            e.OpName = cmdElements[2];
+            switch (cmdElements[0])
+            {
+                case "BarCode":
+                    e.TagValue = cmdElements[3];
+                    this.fun_Barcode(e);
+                    break;
+                case "WEB":
+                    e.TagValue = cmdElements[1] + "|" + cmdElements[3];
+                    this.fun_WebSubmit(e);
+                    break;
+                case "PLC":
+                    e = Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(cmdElements[3]);
+                    // The handlers parse TagValue with Convert.ToInt32: booleans become "1"/"0".
+                    e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
+                    switch (e.TagTypeCodeID)
+                    {
+                        case 2:
+                            this.fun_WorkStart(e);
+                            break;
+                        case 20:
+                            this.fun_MesReadOver(e);
+                            break;
+                        case 44:
+                            this.fun_EngineTypeGetOverPLC(e);
+                            break;
+                        case 51:
+                            this.fun_ConfirmOkGo(e);
+                            break;
+                        case 8:
+                            this.fun_FalseGo(e);
+                            break;
+                    }
+                    break;
+            }
+        }
         /// <summary>
         /// Number of sub-line matches needed before the repair signal is released.
         /// </summary>
@@ -21,44 +63,44 @@ namespace MesServerFunctions
         /// </summary>
         public static int SubLineLoadPartCountMatch = 0;
         #region 扫条码
-        public void fun_Barcode(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_Barcode(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(Barcode), e);
         }
         #endregion
         #region 是否允许投料
-        public void fun_EngineTypeGetOverPLC(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_EngineTypeGetOverPLC(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(EngineTypeGetOver_PLC), e);
         }
         #endregion
         #region 检测通过后允许投料
-        public void fun_ConfirmOkGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_ConfirmOkGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(ConfirmOkGo), e);
         }
         #endregion
         #region 检测不通过也允许投料
-        public void fun_FalseGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_FalseGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(FalseGO), e);
 
         }
         #endregion
         #region MES处理完成
-        public void fun_MesReadOver(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesReadOver(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(MesReadOver), e);
         }
         #endregion
         #region 开工
-        public void fun_WorkStart(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WorkStart(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WorkStart), e);
         }
         #endregion
         #region Web提交
-        public void fun_WebSubmit(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WebSubmit(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WebSubmit), e);
         }
@@ -400,7 +442,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 String msg = Convert.ToString(eCE.TagValue);//工件条码                
                 bool isok;
@@ -451,7 +493,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
 
@@ -475,7 +517,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
@@ -518,7 +560,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
@@ -540,7 +582,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
@@ -561,7 +603,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 string msg = Convert.ToString(eCE.TagValue);
                 string MachineNumber = "", EngineID = "";
@@ -594,7 +636,7 @@ namespace MesServerFunctions
                 // Every command, including those that do not use MachineNumber, is refused for a
                 // station without a repair station entry.
                 if (MachineNumber == "") { return; }//防报错
-                DoWhatPlc.CustomeEvetnArgs eceSelf = new DoWhatPlc.CustomeEvetnArgs();
+                DeviceDriver_BasicData.CustomeEvetnArgs eceSelf = new DeviceDriver_BasicData.CustomeEvetnArgs();
                 eceSelf.OpName = OpName;
                 // The value is forwarded as text; commands that convert it throw on non-numeric
                 // input and end in the outer catch.
@@ -824,7 +866,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs eCE = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 String OpName = Convert.ToString(eCE.OpName);
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 //清除匹配正确标志位	

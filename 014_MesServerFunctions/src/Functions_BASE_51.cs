@@ -3,7 +3,7 @@ using System.Threading;
 using MesServerWork;
 using bizFacade;
 using DataLinkMesWork;
-using DoWhatPlc;
+using DeviceDriver_BasicData;
 using MisDataSaveDateMesRead;
 using System.Data;
 using System.Data.SqlClient;
@@ -14,8 +14,53 @@ namespace MesServerFunctions
     /// fun_* entry points, and each one is handed to the thread pool. Handlers for different events
     /// can therefore run at the same time, and only MesRead is serialised by lock1.
     /// </summary>
-    public class Functions_BASE_51
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_51).
+    public class FunctionMES
     {
+        //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
+        public void FunWork(string recData)
+        {
+            System.Collections.Generic.List<string> cmdElements = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            DeviceDriver_BasicData.CustomeEvetnArgs e = new DeviceDriver_BasicData.CustomeEvetnArgs();
+            e.OpName = cmdElements[2];
+            switch (cmdElements[0])
+            {
+                case "BarCode":
+                    e.TagValue = cmdElements[3];
+                    this.fun_Barcode(e);
+                    break;
+                case "WEB":
+                    e.TagValue = cmdElements[1] + "|" + cmdElements[3];
+                    this.fun_WebSubmit(e);
+                    break;
+                case "PLC":
+                    e = Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(cmdElements[3]);
+                    // The handlers parse TagValue with Convert.ToInt32: booleans become "1"/"0".
+                    e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
+                    switch (e.TagTypeCodeID)
+                    {
+                        case 2:
+                            this.fun_WorkStart(e);
+                            break;
+                        case 19:
+                            this.fun_MesRead(e);
+                            break;
+                        case 20:
+                            this.fun_MesReadOver(e);
+                            break;
+                        case 44:
+                            this.fun_EngineTypeGetOverPLC(e);
+                            break;
+                        case 51:
+                            this.fun_ConfirmOkGo(e);
+                            break;
+                        case 8:
+                            this.fun_FalseGo(e);
+                            break;
+                    }
+                    break;
+            }
+        }
         private void aa()
         {
         }
@@ -25,42 +70,42 @@ namespace MesServerFunctions
         /// Every fun_* method queues its handler and returns at once. The caller never sees the
         /// result or any exception, because each handler swallows its own errors.
         /// </summary>
-        public void fun_Barcode(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_Barcode(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(Barcode), e);
         }
 
-        public void fun_EngineTypeGetOverPLC(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_EngineTypeGetOverPLC(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(EngineTypeGetOver_PLC), e);
         }
 
-        public void fun_ConfirmOkGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_ConfirmOkGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(ConfirmOkGo), e);
         }
 
-        public void fun_FalseGo(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_FalseGo(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(FalseGO), e);
         }
 
-        public void fun_MesReadOver(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesReadOver(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(MesReadOver), e);
         }
 
-        public void fun_MesRead(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_MesRead(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(MesRead), e);
         }
 
-        public void fun_WorkStart(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WorkStart(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WorkStart), e);
         }
 
-        public void fun_WebSubmit(DoWhatPlc.CustomeEvetnArgs e)
+        public void fun_WebSubmit(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(WebSubmit), e);
         }
@@ -394,7 +439,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
 
                 string tagValue = Convert.ToString(ee.TagValue);
@@ -526,7 +571,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 // TagValue must parse as an int, or Convert throws and the event is dropped
                 // silently. Only a rising value of 1 acts, and 0 is ignored.
@@ -552,7 +597,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 if (tagValue == 1)
@@ -625,7 +670,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 if (tagValue == 1)
@@ -658,7 +703,7 @@ namespace MesServerFunctions
             {
                 lock (lock1)
                 { 
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 // Value 1 means the fixture went online. It records the line entry, reports work
@@ -733,7 +778,7 @@ namespace MesServerFunctions
         {
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 string SQLinfo = Convert.ToString(ee.TagValue);
                 string OpNameRepair = "";
@@ -771,7 +816,7 @@ namespace MesServerFunctions
 
                 // This is a fresh event carrying only OpName and the info part, so it is
                 // re-dispatched as if it came from the PLC. TagID stays at its default.
-                DoWhatPlc.CustomeEvetnArgs eAsync = new DoWhatPlc.CustomeEvetnArgs();
+                DeviceDriver_BasicData.CustomeEvetnArgs eAsync = new DeviceDriver_BasicData.CustomeEvetnArgs();
                 eAsync.OpName = opName;
 
                 eAsync.TagValue = info;
@@ -1044,7 +1089,7 @@ namespace MesServerFunctions
 
             try
             {
-                DoWhatPlc.CustomeEvetnArgs ee = (DoWhatPlc.CustomeEvetnArgs)e;
+                DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 // Value 1 is the product arriving: it closes the previous process and stamps the

@@ -1,15 +1,59 @@
-using DoWhatPlc;
+using DeviceDriver_BasicData;
 using MesServerWork;
 using Newtonsoft.Json;
-using SendMessage;
 using System;
 using System.Threading;
 using bizFacade;
 
 namespace MesServerFunctions
 {
-    public class Functions_BASE_52
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_52).
+    public class FunctionMES
     {
+        //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
+        public void FunWork(string recData)
+        {
+            System.Collections.Generic.List<string> cmdElements = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            DeviceDriver_BasicData.CustomeEvetnArgs e = new DeviceDriver_BasicData.CustomeEvetnArgs();
+            e.OpName = cmdElements[2];
+            switch (cmdElements[0])
+            {
+                case "BarCode":
+                    e.TagValue = cmdElements[3];
+                    this.fun_Barcode(e);
+                    break;
+                case "WEB":
+                    e.TagValue = cmdElements[1] + "|" + cmdElements[3];
+                    this.fun_WebSubmit(e);
+                    break;
+                case "PLC":
+                    e = Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(cmdElements[3]);
+                    // The handlers parse TagValue with Convert.ToInt32: booleans become "1"/"0".
+                    e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
+                    switch (e.TagTypeCodeID)
+                    {
+                        case 2:
+                            this.fun_WorkStart(e);
+                            break;
+                        case 19:
+                            this.fun_MesRead(e);
+                            break;
+                        case 20:
+                            this.fun_MesReadOver(e);
+                            break;
+                        case 44:
+                            this.fun_EngineTypeGetOverPLC(e);
+                            break;
+                        case 51:
+                            this.fun_ConfirmOkGo(e);
+                            break;
+                        case 8:
+                            this.fun_FalseGo(e);
+                            break;
+                    }
+                    break;
+            }
+        }
         object lock1;
         #region 线程函数
         private void EngineTypeGetOver_PLC_Work(string OpName, int EngineTypeID, string EngineType, string EngineID, int PartPallet_Code, string OrderForm)
@@ -396,7 +440,7 @@ namespace MesServerFunctions
                         {
                             string dtJsonStr = JsonConvert.SerializeObject(dt);
                             string customerInfoJsonStr = "MES|MaterialList_Dif_Resources|" + OpName + "|" + dtJsonStr;
-                            SendMessage.SendMessage.AsyncSendMessage(customerInfoJsonStr);
+                            SendMessage.AsyncSendMessage(customerInfoJsonStr);
                         }
 
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineTypeID, EngineTypeID.ToString());
@@ -406,7 +450,7 @@ namespace MesServerFunctions
                         // Material_Code from the controller is stored under the PartPallet_Code
                         // tag and later passed in the PartPallet_Code parameter position.
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.PartPallet_Code, Material_Code.ToString());
-                        SendMessage.SendMessage.ShowMoby(OpName);
+                        SendMessage.ShowMoby(OpName);
                         // Runs the shared work only after the Moby records and the ShowMoby push,
                         // so the web screen already shows the new engine when notices follow.
                         EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, Material_Code, OrderForm);
@@ -467,7 +511,7 @@ namespace MesServerFunctions
                         MIS_BASE.Write_ConfirmOkGo(OpName, false);
                         MIS_BASE.Write_FixOver(OpName, false);
                         MIS_BASE.Write_MaterialVerifyOver(OpName, false);
-                        SendMessage.SendMessage.SendActuallyCount(OpName, tagValue);
+                        SendMessage.SendActuallyCount(OpName, tagValue);
                     }
                     else
                     {
