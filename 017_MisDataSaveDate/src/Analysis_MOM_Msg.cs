@@ -426,6 +426,7 @@ namespace MisDataSaveDate
                 client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 try
                 {
+                    client.Connect(MesDataFunction.PP.PrintURL.Split(':')[0], Convert.ToInt32(MesDataFunction.PP.PrintURL.Split(':')[1]));
                 }
                 catch (Exception e)
                 {
