@@ -33,7 +33,19 @@ CREATE TABLE IF NOT EXISTS `MOM_数据收集组_实时表` (
   `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 
+-- Station alarms (FuntionMesRead.Send_AlarmMsg → MisDataFun.Alarm_Insert2).
+CREATE TABLE IF NOT EXISTS `报警工位记录表` (
+  `ID` int NOT NULL AUTO_INCREMENT PRIMARY KEY, `TagId` int, `工位号` varchar(50), `Text` varchar(200),
+  `状态` int, `报警类型` varchar(100), `createTime` varchar(30)
+);
+
 DELIMITER //
+CREATE PROCEDURE IF NOT EXISTS `报警工位记录表_新增`(IN `TagId` int, IN `工位号` varchar(50), IN `Text` varchar(200),
+  IN `状态` int, IN `报警类型` varchar(100), IN `createTime` varchar(30))
+BEGIN
+  INSERT INTO `报警工位记录表` (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`)
+  VALUES (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`);
+END//
 CREATE PROCEDURE `接口_IOT接口交互日志_请求记录`(IN `接口地址` varchar(500), IN `接口类型` int,
   IN `请求内容` longtext, IN `请求时间` varchar(30))
 BEGIN
@@ -111,3 +123,6 @@ INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `�
   SELECT s.`站序` * 1000 + y.`变量类型代码`, y.`TagName`, s.`工位号`, y.`变量类型代码`
   FROM `MES_计划BOM_工位与名称` s JOIN `MES_基本变量变量类型代码` y ON y.`变量类型代码` < 1000 AND y.`变量类型代码` NOT IN (101, 102, 105)
   WHERE s.`站序` BETWEEN 70 AND 79;
+-- OP040's test device alarm (TagID 9<站序><nn>).
+INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`, `测量位置`, `测量项目`) VALUES
+  (97001, 'Alarm', 'OP040', 1002, '设备报警', '测试设备故障');

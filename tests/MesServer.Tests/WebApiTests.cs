@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text;
 using DataLinkMesWork1;
 using MesServerWork;
+using MisDataSaveDate;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -121,6 +122,102 @@ namespace MesServer.Tests
             Assert.Equal("500", (string)res["Code"]);
             Assert.Equal("参数MsgId为空！", (string)res["Message"]);
             Assert.Empty(Query("SELECT [Id_tagCF] FROM [测量数据合格索引] WHERE [EngineID] = '" + code + "'").Rows);
+        }
+        // WebSend routes (MOM calls through the MOM stand-in, interfaces from db/40_mom.sql)
+
+        static DataTable MomCall(string api, string op, string sfc)
+        {
+            return Query("SELECT [返回代码] FROM [MOM_接口_Moby] WHERE [接口名称] = '" + api + "' AND [工位号] = '" + op + "' AND [发动机号] = '" + sfc + "'");
+        }
+
+        [Fact]
+        public void OP540ResultGoesToTheMomAndAFailedCheckOutIsRedone()
+        {
+            string code = NewCode();
+            Post("OnlineCheckData", Result("OP540", code, 1, TwoItems));
+            Assert.Equal(2, Query("SELECT [name] FROM [MOM_数据收集组_实时表] WHERE [工件编号] = '" + code + "'").Rows.Count);
+            Assert.NotEqual("0", MomCall("dataCollectForSfcEx", "OP540", code).Rows[0][0]);   // not checked in
+            CallWebService.Call_sfcStart("OP550", code, out string c, out string m);
+
+            JObject res = Post("ApiFailRetry", "{\"MsgId\":\"R1\",\"OpCode\":\"OP540\",\"ProductionCode\":\"" + code + "\",\"ApiName\":\"dataCollectForSfcEx\"}");
+
+            Assert.Equal("200", (string)res["Code"]);
+            Assert.Equal("0", MomCall("dataCollectForSfcEx", "OP540", code).Rows[0][0]);
+        }
+
+        [Fact]
+        public void FirstArticleIsUploadedToTheMom()
+        {
+            JObject res = Post("FirstProductUpLoad", "{\"MsgId\":\"F1\",\"OpCode\":\"OP550\",\"CheckData\":[{\"CheckCode\":\"H1\",\"CheckValue\":\"1.2\"}]}");
+
+            Assert.Equal("200", (string)res["Code"]);
+            Assert.Equal("0", MomCall("dataCollectForResourceInspectTask", "OP550", "").Rows[0][0]);
+        }
+
+        [Fact]
+        public void ImageIsStoredInTheShareFolder()
+        {
+            string name = NewCode() + ".png";
+            JObject res = Post("UploadImageToShare", "{\"MsgId\":\"I1\",\"FileName\":\"" + name + "\",\"ImageData\":\"" + Convert.ToBase64String(new byte[] { 137, 80, 78, 71 }) + "\"}");
+
+            Assert.Equal("200", (string)res["Code"]);
+            Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes((string)res["Data"]));
+            Assert.Equal("/tmp/mesrun/share/" + name, (string)res["Data"]);
+        }
+
+        [Fact]
+        public void SfcStatusAndOperationComeFromTheMom()
+        {
+            string code = NewCode();
+            CallWebService.Call_sfcStart("OP550", code, out string c, out string m);
+
+            JObject res = Post("GetSfcStatusAndOperation", "{\"MsgId\":\"S1\",\"ProductionCode\":\"" + code + "\"}");
+
+            Assert.Equal("200", (string)res["Code"]);
+            JObject data = JObject.Parse((string)res["Data"]);
+            Assert.Equal("403", (string)data["StatusBO"]);
+            Assert.Equal("OP550", (string)data["OpCode"]);
+        }
+
+        [Fact]
+        public void DeviceAlarmReachesTheTerminalAndIsStored()
+        {
+            using (var terminal = new Terminal("MesServer/OP040"))
+            {
+                string time = Query("SELECT NOW()").Rows[0][0].ToString();
+                JObject res = Post("TriggerDeviceAlarm", "{\"MsgId\":\"A1\",\"TagID\":\"97001\",\"TagValue\":\"1\"}");
+
+                Assert.Equal("200", (string)res["Code"]);
+                Assert.True(terminal.Received(msg => msg.StartsWith("MES|PlcAlarm|OP040|97001&1&测试设备故障&设备报警&")));
+                Assert.NotEmpty(Query("SELECT [ID] FROM [报警工位记录表] WHERE [TagId] = 97001 AND [状态] = 1").Rows);
+            }
+        }
+
+        [Fact]
+        public void ClientTagIsTheProductsCustomerLabel()
+        {
+            string code = NewCode();
+            CallWebService.Call_sfcStart("OP550", code, out string c, out string m);
+
+            JObject res = Post("GetClientTagValue", "{\"MsgId\":\"G1\",\"OpCode\":\"OP550\",\"ProductionCode\":\"" + code + "\",\"EngineTypeID\":1}");
+
+            Assert.Equal("200", (string)res["Code"]);
+            Assert.Equal("C9-" + code, (string)res["Data"]);
+        }
+
+        [Theory]
+        [InlineData("ApiFailRetry", "{\"OpCode\":\"OP540\",\"ProductionCode\":\"X1\"}", "参数ApiName为空！")]
+        [InlineData("FirstProductUpLoad", "{\"OpCode\":\"OP550\"}", "参数CheckData为空！")]
+        [InlineData("UploadImageToShare", "{\"FileName\":\"a.png\"}", "参数ImageData为空！")]
+        [InlineData("GetSfcStatusAndOperation", "{\"MsgId\":\"S2\"}", "参数ProductionCode为空！")]
+        [InlineData("TriggerDeviceAlarm", "{\"TagID\":\"97001\"}", "参数TagValue为空！")]
+        [InlineData("GetClientTagValue", "{\"OpCode\":\"OP550\",\"ProductionCode\":\"X1\"}", "参数EngineTypeID为空！")]
+        public void MissingFieldIsAnsweredWithCode500(string route, string body, string message)
+        {
+            JObject res = Post(route, body);
+
+            Assert.Equal("500", (string)res["Code"]);
+            Assert.Equal(message, (string)res["Message"]);
         }
     }
 }
