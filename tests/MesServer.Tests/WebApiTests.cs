@@ -182,13 +182,12 @@ namespace MesServer.Tests
         [Fact]
         public void DeviceAlarmReachesTheTerminalAndIsStored()
         {
-            using (var terminal = new Terminal("MesServer/OP040"))
+            using (var terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/#"))
             {
-                string time = Query("SELECT NOW()").Rows[0][0].ToString();
                 JObject res = Post("TriggerDeviceAlarm", "{\"MsgId\":\"A1\",\"TagID\":\"97001\",\"TagValue\":\"1\"}");
 
                 Assert.Equal("200", (string)res["Code"]);
-                Assert.True(terminal.Received(msg => msg.StartsWith("MES|PlcAlarm|OP040|97001&1&测试设备故障&设备报警&")));
+                Assert.True(terminal.Received(msg => msg.StartsWith("MES|PlcAlarm|OP040|97001&1&测试设备故障&设备报警&", StringComparison.Ordinal)), string.Join(" / ", terminal.Messages));
                 Assert.NotEmpty(Query("SELECT [ID] FROM [报警工位记录表] WHERE [TagId] = 97001 AND [状态] = 1").Rows);
             }
         }
