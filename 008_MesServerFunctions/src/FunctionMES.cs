@@ -227,8 +227,8 @@ namespace MesServerFunctions
                 long OrderFordetailID = 1;
                 // The PDC lookup overwrites EngineTypeID and OrderForm with values tied to
                 // EngineID.
-                MisDataFun.Moby_Select_PDC(EngineID, out OrderFordetailID, out OrderForm, out EngineTypeID);
-                MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, OrderForm, EngineID, PlansPreproductionID, OrderFordetailID, ProductSpecID, 0, "");
+                MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineTypeName, out EngineTypeID);
+                MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineTypeName, EngineID, PlansPreproductionID, OrderForm, ProductSpecID, 0, "");
                 // The barcode passes run only after the carrier record has been inserted.
                 EngineTypeGetOver_PLC_Work(OpName);
             }
@@ -486,7 +486,7 @@ namespace MesServerFunctions
                         if (MisDataFun.GetSpecialOpExist(OpName, "角度检测工位"))
                         {
                             DataTable dt = new DataTable();
-                            MisDataFun.GetPartQualityGroupParams(OpName, productCode, ref dt);
+                            MisDataFun.GetPartQualityGroupParams(OpName, productCode, out dt);
 
                             string Code, Message, qualityResult;
                             MisDataSaveDate.CallWebService.Call_cellCustomOneDCCheck(OpName, productCode, dt, out Code, out Message, out qualityResult);

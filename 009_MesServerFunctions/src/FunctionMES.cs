@@ -278,7 +278,7 @@ namespace MesServerFunctions
             bool isOver = true;
             isHaveNg = false;
 
-            MisDataFun.MesServer_ShaftPosition_Select_FinishResult(opName, ref ProcessCode, ref BoltCode, ref workStepProperty, ref isOver, ref isHaveNg);
+            MisDataFun.MesServer_ShaftPosition_Select_FinishResult(opName, out ProcessCode, out BoltCode, out workStepProperty, out isOver, out isHaveNg);
             if (MesServerWork.MIS_BASE.hashtable_WorkGroupIndex == null)
             {
                 MesServerWork.MIS_BASE.InitHashtable_MesServerCode();
@@ -313,7 +313,7 @@ namespace MesServerFunctions
             MesServerWork.MIS_BASE.Read_RepairStatus_PLC(OpName, out repairStatuPLC);
             SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(repairStatuPLC), OpName);
 
-            MisDataFun.MesServer_Judge_IsCanWork(OpName, ref mesErrorType);
+            MisDataFun.MesServer_Judge_IsCanWork(OpName, out mesErrorType);
 
             // 判断是否扫描物料码，工件工序开始工作
             string barCodeChecked = "";
@@ -366,7 +366,7 @@ namespace MesServerFunctions
             else
             {
                 //PLC传来跳变量
-                MisDataFun.Moby_Select_PDC(EngineID, ref outOrderForm, ref EngineType, ref EngineTypeID);
+                MisDataFun.Moby_Select_PDC(EngineID, out outOrderForm, out EngineType, out EngineTypeID);
 
                 MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, PartPallet_Code, outOrderForm, 0, 0, "");
                 //显示工况图等
@@ -574,7 +574,7 @@ namespace MesServerFunctions
                 string outOrderFrom;
                 MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out EngineType_PLCParameter, out EngineType_PLCString, out EngineID_PLCString, out PartPallet_Code, out outOrderFrom);
                 int engineTypeID_PDC = 0;
-                MisDataFun.Moby_Select_PDC(EngineID_PLCString, ref outOrderFrom, ref EngineType_PLCString, ref engineTypeID_PDC);//对号加工单，机型
+                MisDataFun.Moby_Select_PDC(EngineID_PLCString, out outOrderFrom, out EngineType_PLCString, out engineTypeID_PDC);//对号加工单，机型
                 #endregion
 
 
@@ -605,12 +605,12 @@ namespace MesServerFunctions
                 string materialBatch = null;
                 int materialCount = 0;
                 bool IsSaveBarCode = false; //需要处理 DM里 四个bool值
-                MisDataFun.PartMaterial_DM_Check(opName, materialCode, EngineID_PLCString, ref materialTypeID, ref isMaterialOk, ref isMaterialRepeat, ref isMaterialOver, ref materialName, ref materialRule, ref materialBatch, ref materialCount, ref IsSaveBarCode);
+                MisDataFun.PartMaterial_DM_Check(opName, materialCode, EngineID_PLCString, out materialTypeID, out isMaterialOk, out isMaterialRepeat, out isMaterialOver, out materialName, out materialRule, out materialBatch, out materialCount, out IsSaveBarCode);
                 #endregion
 
                 #region 判断进站条件 4标志位全部满足
                 //判断是否满足开始工作条件
-                MisDataFun.MesServer_Judge_IsCanWork(opName, ref mesErrorType);
+                MisDataFun.MesServer_Judge_IsCanWork(opName, out mesErrorType);
 
                 if (mesErrorType == 1)
                 {
@@ -659,16 +659,16 @@ namespace MesServerFunctions
                     DataTable qualityTable = null;
                     string code = null;
                     string message = null;
-                    MisDataFun.GetPartQualityGroupParams(opName, engineID, ref qualityTable);
+                    MisDataFun.GetPartQualityGroupParams(opName, engineID, out qualityTable);
                     // This assumes the query always fills the table. A null table throws here, and
                     // the empty catch swallows the exception, so no completion is sent.
                     if (qualityTable.Rows.Count > 0)
                     {
-                        MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityTable, 1, ref code, ref message);
+                        MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityTable, 1, out code, out message);
                     }
                     else
                     {
-                        MisDataSaveDate.CallWebService.Call_sfcComplete(opName, engineID, 1, ref code, ref message);
+                        MisDataSaveDate.CallWebService.Call_sfcComplete(opName, engineID, 1, out code, out message);
                     }
 
                     if (code == "0")
@@ -720,7 +720,7 @@ namespace MesServerFunctions
                     string orderForm;
                     MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out partPallet_Code, out orderForm);
                     int engineTypeID_PDC = 0;
-                    MisDataFun.Moby_Select_PDC(engineID, ref orderForm, ref engineType, ref engineTypeID_PDC);
+                    MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID_PDC);
 
                     if (!MisDataBaseFun.EngineTypeVerify(opName, engineID, engineTypeID)) return;
                     if (!MisDataBaseFun.NotAllowWorkVerify(opName, engineID)) return;
@@ -728,7 +728,7 @@ namespace MesServerFunctions
                     //进站申请
                     string code = null;
                     string message = null;
-                    MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(opName, engineID, ref code, ref message);
+                    MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(opName, engineID, out code, out message);
                     if (code == "0")
                     {
                         string str = "进站成功：" + engineID;
@@ -786,14 +786,14 @@ namespace MesServerFunctions
                         DataTable qualityTable = null;
                         string code = null;
                         string message = null;
-                        MisDataFun.GetPartQualityGroupParams(opName, engineID, ref qualityTable);
+                        MisDataFun.GetPartQualityGroupParams(opName, engineID, out qualityTable);
                         if (qualityTable.Rows.Count > 0)
                         {
-                            MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityTable, 0, ref code, ref message);
+                            MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityTable, 0, out code, out message);
                         }
                         else
                         {
-                            MisDataSaveDate.CallWebService.Call_sfcComplete(opName, engineID, 0, ref code, ref message);
+                            MisDataSaveDate.CallWebService.Call_sfcComplete(opName, engineID, 0, out code, out message);
                         }
 
                         // A quality reject (13921) writes an IsOk value of 2 and goes on. Any code
@@ -872,7 +872,7 @@ namespace MesServerFunctions
                 bool isUpdate = true;
                 // The shaft-position result has to be updated before FixOver is raised, because
                 // FixOver reselects the next unfinished group from that table.
-                MisDataFun.MesServer_ShaftPosition_Update(opName, processCode, fixResult, ref isUpdate);
+                MisDataFun.MesServer_ShaftPosition_Update(opName, processCode, fixResult, out isUpdate);
                 MesServerWork.MIS_BASE.Write_FixOver(opName, true);
                 if (MesServerWork.MIS_BASE.hashtable_QualityMesRead == null)
                 {
@@ -1065,7 +1065,7 @@ namespace MesServerFunctions
                     int partPallet_Code;
                     string orderForm;
                     MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out partPallet_Code, out orderForm);
-                    MisDataFun.Moby_Select_PDC(engineID, ref orderForm, ref engineType, ref engineTypeID);
+                    MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID);
                     MesServerWork.MIS_BASE.Write_OpNameIsOk(opName, -99);
                     Thread.Sleep(1000);
                     MesServerWork.MIS_BASE.Write_OpNameIsOk(opName, 1);
@@ -1386,7 +1386,7 @@ namespace MesServerFunctions
         private void InitAlarm(string Opname)
         {
             Hashtable alarmTable = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, ref alarmTable);
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out alarmTable);
             // This assumes the alarm query always fills the table. A null table throws, and
             // nothing catches it in this method.
             foreach (DictionaryEntry entry in alarmTable)
@@ -1481,7 +1481,7 @@ namespace MesServerFunctions
         {
             int fixResult = 2;
             DataTable workingStepTable = null;
-            ShaftPosition.ShaftPosition_Select_WorkingStep(opName, engineTypeID, ref workingStepTable);
+            ShaftPosition.ShaftPosition_Select_WorkingStep(opName, engineTypeID, out workingStepTable);
             if (workingStepTable != null)
             {
                 //第一组时清除旧的质量数据
