@@ -230,14 +230,14 @@ namespace MesServerFunctions
             MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumSeven, flowTime, result7);
             MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumEight, flowTime, result8);
 
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumOn, flowTime, result1, 1);
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumTwo, flowTime, result2, 1);
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumThree, flowTime, result3, 1);
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumFour, flowTime, result4, 1);
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumFive, flowTime, result5, 1);
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumSix, flowTime, result6, 1);
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumSeven, flowTime, result7, 1);
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumEight, flowTime, result8, 1);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumOn, flowTime, 1, result1);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumTwo, flowTime, 1, result2);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumThree, flowTime, 1, result3);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumFour, flowTime, 1, result4);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumFive, flowTime, 1, result5);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumSix, flowTime, 1, result6);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumSeven, flowTime, 1, result7);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumEight, flowTime, 1, result8);
 
 
 

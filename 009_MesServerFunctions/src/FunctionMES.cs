@@ -1568,13 +1568,13 @@ namespace MesServerFunctions
             {
                 try
                 {
-                    CustomeEvetnArgs args = (CustomeEvetnArgs)entry.Value;
-                    int tagProperty = Convert.ToInt32(args.TagProperty);
-                    int tagIDValue = Convert.ToInt32(args.TagID);
-                    int tagTypeID = Convert.ToInt32(args.TagTypeID);
-                    object tagValue = args.TagValue;
-                    int tagOrderBy = Convert.ToInt32(args.TagOrderBy);
-                    int tagItemOrderBy = Convert.ToInt32(args.TagItemOrderBy);
+                    MesServerWork.QualityDataType args = (MesServerWork.QualityDataType)entry.Value;
+                    int tagProperty = Convert.ToInt32(args.tagProperty);
+                    int tagIDValue = Convert.ToInt32(args.tagID);
+                    int tagTypeID = Convert.ToInt32(args.tagTypeID);
+                    object tagValue = args.tagValue;
+                    int tagOrderBy = Convert.ToInt32(args.tagOrderBy);
+                    int tagItemOrderBy = Convert.ToInt32(args.tagItemOrderBy);
                     if (tagValue == null)
                     {
                         tagValue = 0;
