@@ -378,3 +378,17 @@ BEGIN
   WHERE t.`工位号` = `工位号` AND t.`是否已扫描` = 1;
 END//
 DELIMITER ;
+
+DELIMITER //
+-- The product's quality data at the station, as the MOM data collection takes it (name, value,
+-- dataType): the tightening values and the cell values saved there.
+CREATE PROCEDURE IF NOT EXISTS `MOM_质量数据_上传_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
+BEGIN
+  SELECT CONCAT('拧紧', q.`拧紧顺序号`, '_', q.`拧紧类型`) AS `name`, q.`TagValue` AS `value`, 'NUMBER' AS `dataType`
+  FROM `测量数据合格_手动拧紧` q WHERE q.`工位号` = `工位号` AND q.`EngineID` = `发动机号`
+  UNION ALL
+  SELECT d.`测量项目`, d.`TagValue`, 'NUMBER' FROM `测量数据合格` d
+  JOIN `测量数据合格索引` i ON i.`Id_tagCF` = d.`Id_tagCF`
+  WHERE i.`工位号` = `工位号` AND i.`EngineID` = `发动机号`;
+END//
+DELIMITER ;
