@@ -261,13 +261,9 @@ INSERT INTO `电子看板_工位机型_质量数据测量位置` (`工位号`, `
 CREATE TABLE `电子看板_工位机型_质量数据测量位置_临时表` (
   `工位号` varchar(50), `组号` int, `套筒号` int, `工步属性` int, `是否完成` int DEFAULT 0, `合格标志` int DEFAULT 0
 );
-CREATE TABLE `电子看板_工序内容` (`工位号` varchar(50), `工序号` int, `工序内容` varchar(200));
-INSERT INTO `电子看板_工序内容` (`工位号`, `工序号`, `工序内容`) VALUES ('OP036', 1, '按顺序拧紧两颗螺栓');
+-- 电子看板_工序内容 and 电子看板_装配零件(_临时表) with their procedures are db/35_mis_base.sql's.
+INSERT INTO `电子看板_工序内容` (`工位号`, `机型代码`, `工步号`, `工序内容`) VALUES ('OP036', 0, 1, '按顺序拧紧两颗螺栓');
 CREATE TABLE `电子看板_工序内容_临时表` (`工位号` varchar(50), `工序号` int, `工序内容` varchar(200));
-CREATE TABLE `电子看板_装配零件` (`工位号` varchar(50), `物料名称` varchar(100), `物料规则` varchar(100));
-CREATE TABLE `电子看板_装配零件_临时表` (
-  `工位号` varchar(50), `物料名称` varchar(100), `物料规则` varchar(100), `物料条码` varchar(200) DEFAULT '', `是否已扫描` int DEFAULT 0
-);
 CREATE TABLE `测量数据合格_手动拧紧` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `EngineTypeID` int, `EngineType` varchar(100), `EngineID` varchar(100),
   `TagValue` varchar(100), `合格标志` int, `工位号` varchar(50), `托盘编号` varchar(50), `TagID` int, `TagID_CF` int,
@@ -293,19 +289,7 @@ CREATE PROCEDURE `电子看板_工序内容_临时表_增加`(IN `工位号` var
 BEGIN
   DELETE t FROM `电子看板_工序内容_临时表` t WHERE t.`工位号` = `工位号`;
   INSERT INTO `电子看板_工序内容_临时表` (`工位号`, `工序号`, `工序内容`)
-  SELECT c.`工位号`, c.`工序号`, c.`工序内容` FROM `电子看板_工序内容` c WHERE c.`工位号` = `工位号`;
-END//
-CREATE PROCEDURE `电子看板_装配零件_临时表_增加`(IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `物料名称`, `物料规则`)
-  SELECT c.`工位号`, c.`物料名称`, c.`物料规则` FROM `电子看板_装配零件` c WHERE c.`工位号` = `工位号`;
-END//
--- 1: every part is scanned, work may start; 2: parts are still to be scanned.
-CREATE PROCEDURE `电子看板_装配零件_临时表_判断_是否允许工作`(IN `工位号` varchar(50), OUT `是否允许工作` int)
-BEGIN
-  SELECT IF(COUNT(*) = 0, 1, 2) INTO `是否允许工作` FROM `电子看板_装配零件_临时表` t
-  WHERE t.`工位号` = `工位号` AND t.`是否已扫描` = 0;
+  SELECT c.`工位号`, c.`工步号`, c.`工序内容` FROM `电子看板_工序内容` c WHERE c.`工位号` = `工位号`;
 END//
 -- The next bolt to tighten (the lowest unfinished group), whether all are done and whether any
 -- ended NG (合格标志 2).
@@ -362,20 +346,14 @@ CREATE PROCEDURE `测量数据合格_拧紧不合格放行记录_新增`(IN `工
 BEGIN
   INSERT INTO `测量数据合格_拧紧不合格放行记录` (`工位号`, `产品编号`) VALUES (`工位号`, `产品编号`);
 END//
--- The parts scanned at the station go to the product's trace, with how it left (1 OK, 2 NG).
-CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加`(IN `工位号` varchar(50), IN `放行方式` int)
-BEGIN
-  INSERT INTO `MES_装配数据_零部件追溯` (`发动机号`, `工位号`, `物料名称`, `物料条码`, `放行方式`, `合格标志`)
-  SELECT m.`变速器序列号`, t.`工位号`, t.`物料名称`, t.`物料条码`, `放行方式`, 1
-  FROM `电子看板_装配零件_临时表` t JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = t.`工位号`
-  WHERE t.`工位号` = `工位号` AND t.`是否已扫描` = 1;
-END//
+-- The parts scanned at the station go to the product's trace (db/35_mis_base.sql's 零部件追溯_增加),
+-- here for a product released NG.
 CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加_不合格`(IN `工位号` varchar(50), IN `放行方式` int)
 BEGIN
-  INSERT INTO `MES_装配数据_零部件追溯` (`发动机号`, `工位号`, `物料名称`, `物料条码`, `放行方式`, `合格标志`)
-  SELECT m.`变速器序列号`, t.`工位号`, t.`物料名称`, t.`物料条码`, `放行方式`, 2
-  FROM `电子看板_装配零件_临时表` t JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = t.`工位号`
-  WHERE t.`工位号` = `工位号` AND t.`是否已扫描` = 1;
+  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `订单号`, `零件号`, `零件名称`, `零件条码`, `放行方式`)
+  SELECT t.`工位号`, IFNULL(m.`变速器序列号`, ''), IFNULL(m.`订单号`, ''), t.`零件号`, t.`零件名称`, t.`零件条码`, `放行方式`
+  FROM `电子看板_装配零件_临时表` t LEFT JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = t.`工位号`
+  WHERE t.`工位号` = `工位号` AND t.`扫码状态` = 1 ORDER BY t.`ID`;
 END//
 DELIMITER ;
 
