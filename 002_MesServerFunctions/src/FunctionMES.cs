@@ -5,8 +5,6 @@ using DeviceDriver_BasicData;
 using MesWork;
 using Newtonsoft.Json;
 using System.Data;
-using MesWork.BaseFunction;
-using MES_DBModel;
 using System.Web.UI;
 using System.IO.Ports; //引入串口的命名空间
 using System.Threading;
@@ -197,7 +195,7 @@ namespace MesServerFunctions
             //机型获取完成 发送维修状态
             SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(repairFlag), OpName);
             //机型获取完成 是否允许上线
-            MisDataFunDll.MisDataFun.MesServer_Judge_IsCanWork(OpName, ref woekFlag);
+            MisDataFunDll.MisDataFun.MesServer_Judge_IsCanWork(OpName, out woekFlag);
             string tagvalue;
             // Tag 54 holds the pallet-compare result. At stations without the "到站扫托盘码" special op,
             // the compare is treated as passed so that it does not block work.
@@ -258,7 +256,7 @@ namespace MesServerFunctions
             else
             {
                 //基础表的机型名称获取 未绑定的其他数据复制WP相应的后续数据
-                MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, ref OrderFormMoby, ref engineTypeMoby, ref engineTypeIDMoby);
+                MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, out OrderFormMoby, out engineTypeMoby, out engineTypeIDMoby);
                 //数据表新增订单数据 
                 MisDataFunDll.MisDataFun.OpName_MIS_MOBY_Insert(OpName, engineTypeIDMoby, engineTypeMoby, engineIDMoby, PartPallet_CodeMoby, OrderFormMoby, 0, 0,"");
                 EngineTypeGetOver_PLC_Work(OpName, engineTypeIDMoby, engineTypeMoby, engineIDMoby, PartPallet_CodeMoby, OrderFormMoby);
@@ -444,7 +442,7 @@ namespace MesServerFunctions
                 int engineTypeIDPdc = 0;
                 MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeIDMoby, out engineTypeMoby, out engineIDMoby, out PartPallet_CodeMoby, out OrderFormMoby);
                 //通过机型ID获取工单
-                MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, ref OrderFormMoby, ref engineTypeMoby, ref engineTypeIDPdc);
+                MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, out OrderFormMoby, out engineTypeMoby, out engineTypeIDPdc);
                 //以下的功能统一使用Web接口实现数据库保存
                 if (!MisDataFunDll.MisDataBaseFun.CheckMesApiIsOk(OpName, engineIDMoby, "miFindCustomAndSfcData")) return;
                 // The results of the pallet scan drive what happens next: 2 stops here, and 3
@@ -485,12 +483,12 @@ namespace MesServerFunctions
                 int VR_RESULT = 0;
                 bool isMaterialMask = false;
                 //物料检测
-                MisDataFunDll.MisDataFun.PartMaterial_DM_Check(OpName, TagValue, engineIDMoby, ref PartMaterial_Code, ref isMustPartMaterial, ref isPartMaterial_CodeOk,
-                                                              ref physicsmatchingFlag,
-                                                              ref VR_MODEL, ref phyT_VRModel, ref physicsmatching, ref VR_RESULT, ref isMaterialMask);
+                MisDataFunDll.MisDataFun.PartMaterial_DM_Check(OpName, TagValue, engineIDMoby, out PartMaterial_Code, out isMustPartMaterial, out isPartMaterial_CodeOk,
+                                                              out physicsmatchingFlag,
+                                                              out VR_MODEL, out phyT_VRModel, out physicsmatching, out VR_RESULT, out isMaterialMask);
                 //判断工位防呆条件
                 int workflag = 0;
-                MisDataFunDll.MisDataFun.MesServer_Judge_IsCanWork(OpName, ref workflag);
+                MisDataFunDll.MisDataFun.MesServer_Judge_IsCanWork(OpName, out workflag);
                 // workflag 1 means every interlock condition for the station is met. Fix-allow is
                 // set only then; otherwise the operator is asked to scan more material.
                 if (workflag == 1)
@@ -556,7 +554,7 @@ namespace MesServerFunctions
                     string OrderFormMoby;
                     MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeIDMoby, out engineTypeMoby, out engineIDMoby, out PartPallet_CodeMoby, out OrderFormMoby);
                     //通过机型ID获取工单
-                    MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, ref OrderFormMoby, ref engineTypeMoby, ref engineTypeIDMoby);
+                    MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, out OrderFormMoby, out engineTypeMoby, out engineTypeIDMoby);
                     //机型的正确性判断
                     if (!MisDataFunDll.MisDataBaseFun.EngineTypeVerify(OpName, engineIDMoby, engineTypeIDMoby)) return;
                     //下托盘是否允许重新上线，即是否下托后需要消除托盘信息
@@ -564,7 +562,7 @@ namespace MesServerFunctions
                     //调用ws和mom的服务接口 返回结果
                     string resultCode = null;
                     string resultMessage = null;
-                    MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(OpName, engineIDMoby, ref resultCode, ref resultMessage);
+                    MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(OpName, engineIDMoby, out resultCode, out resultMessage);
                     // The plant system reports success with code "0". Only then is the order
                     // record written and the station released; any other code is logged, and the
                     // part stays held.
@@ -672,7 +670,7 @@ namespace MesServerFunctions
                     int PartPallet_CodeMoby;
                     string OrderFormMoby;
                     MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeIDMoby, out engineTypeMoby, out engineIDMoby, out PartPallet_CodeMoby, out OrderFormMoby);
-                    MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, ref OrderFormMoby, ref engineTypeMoby, ref engineTypeIDMoby);
+                    MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, out OrderFormMoby, out engineTypeMoby, out engineTypeIDMoby);
                     //1、记录产出品质数据
                     QualityMask = MisDataSaveDateMesRead.Funtion.MesRead(OpName, tagValue.ToString(), ((CustomeEvetnArgs)e).TagID.ToString(), false);//最新的品质判定依据
                     //2、记录物料置位情况
@@ -684,16 +682,16 @@ namespace MesServerFunctions
                     // Products that have bound quality parameters send them along with check-out.
                     // Products without parameters only complete the SFC. dtParams is read right
                     // after this call, so it must not come back null.
-                    MisDataFunDll.MisDataFun.GetPartQualityGroupParams(OpName, engineIDMoby, ref dtParams);
+                    MisDataFunDll.MisDataFun.GetPartQualityGroupParams(OpName, engineIDMoby, out dtParams);
                     string resultCode = null;
                     string resultMessage = null;
                     if (dtParams.Rows.Count > 0)
                     {
-                        MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(OpName, engineIDMoby, dtParams, QualityMask, ref resultCode, ref resultMessage);
+                        MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(OpName, engineIDMoby, dtParams, QualityMask, out resultCode, out resultMessage);
                     }
                     else
                     {
-                        MisDataSaveDate.CallWebService.Call_sfcComplete(OpName, engineIDMoby, QualityMask, ref resultCode, ref resultMessage);
+                        MisDataSaveDate.CallWebService.Call_sfcComplete(OpName, engineIDMoby, QualityMask, out resultCode, out resultMessage);
                     }
                     if (resultCode == "0") { 
                           
@@ -1079,7 +1077,7 @@ namespace MesServerFunctions
         private void InitAlarm(string Opname)
         {
             Hashtable ht = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, ref ht);
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out ht);
             // Alarm_InitAlarm_Send is expected to fill ht in; if it is left null, the loop throws,
             // and nothing in this method catches it.
             foreach (DictionaryEntry d in ht)

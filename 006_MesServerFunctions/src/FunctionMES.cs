@@ -36,7 +36,7 @@ namespace MesServerFunctions
             SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(iRepairStatus), OpName);
 
             //根据PDC 工程码，查看该工程是否存在
-            MisDataFun.MesServer_Judge_IsCanWork(OpName, ref iWorkOK);
+            MisDataFun.MesServer_Judge_IsCanWork(OpName, out iWorkOK);
 
             //托盘码为OK
             string value = "1";
@@ -128,7 +128,7 @@ namespace MesServerFunctions
                 return;
             }
             //取机型
-            MisDataFun.Moby_Select_PDC(sEngineID, ref sOrderForm, ref sEngineType, ref iEngineTypeID);
+            MisDataFun.Moby_Select_PDC(sEngineID, out sOrderForm, out sEngineType, out iEngineTypeID);
             MisDataFun.OpName_MIS_MOBY_Insert(OpName, iEngineTypeID, sEngineType, sEngineID, iPartPallet_Code, sOrderForm, 0, 0, "");
             EngineTypeGetOver_PLC_Work(OpName, iEngineTypeID, sEngineType, sEngineID, iPartPallet_Code, sOrderForm);
         }
@@ -447,7 +447,7 @@ namespace MesServerFunctions
                 int iCntrlID = 0;
 
                 //去USOM中取机型信息
-                MisDataFun.Moby_Select_PDC(NewEngineID, ref NewOrderForm, ref NewEngineType, ref iCntrlID);
+                MisDataFun.Moby_Select_PDC(NewEngineID, out NewOrderForm, out NewEngineType, out iCntrlID);
 
 
 
@@ -516,7 +516,7 @@ namespace MesServerFunctions
                     //取机型
                     int iCntrlID = 0;
 
-                    MisDataFun.Moby_Select_PDC(sEngineID, ref sOrderForm, ref sEngineType, ref iCntrlID);
+                    MisDataFun.Moby_Select_PDC(sEngineID, out sOrderForm, out sEngineType, out iCntrlID);
 
                     //上送当前工序
                     SendMessageFun.SendMessage("5", "1", OpName);
@@ -530,7 +530,7 @@ namespace MesServerFunctions
 
                     string sCode = "";
                     string sMessage = "";
-                    CallWebService.Call_miFindCustomAndSfcData(OpName, sEngineID, ref sCode, ref sMessage);
+                    CallWebService.Call_miFindCustomAndSfcData(OpName, sEngineID, out sCode, out sMessage);
 
                     if (sCode == "0")
                     {
@@ -651,7 +651,7 @@ namespace MesServerFunctions
                     {
                         string sMomel = MIS_BASE.Read_TagValueByTagTypeID(203, OpName);
 
-                        CallWebService.Call_miAssmebleAndCollectDataForSfc(OpName, sEngineID, sMomel, "", ref sCode, ref sMessage);
+                        CallWebService.Call_miAssmebleAndCollectDataForSfc(OpName, sEngineID, sMomel, "", out sCode, out sMessage);
                         if (sCode != "0")
                         {
                             MisDataFun.LogRecording_OP(OpName, "ERROR", "MIS", "PACK装配模组失败！message: " + sMessage);
@@ -668,7 +668,7 @@ namespace MesServerFunctions
 
                     //取机型
                     int iCntrlID = 0;
-                    MisDataFun.Moby_Select_PDC(sEngineID, ref sOrderForm, ref sEngineType, ref iCntrlID);
+                    MisDataFun.Moby_Select_PDC(sEngineID, out sOrderForm, out sEngineType, out iCntrlID);
 
                     //MES保存机型结束
                     MisDataSaveDateMesRead.Funtion.MesRead(OpName, TagValue.ToString(), tagARR.TagID.ToString(), false);  //保存所有数据               
@@ -685,16 +685,16 @@ namespace MesServerFunctions
 
                     DataTable dt = null;
 
-                   MisDataFun.GetPartQualityGroupParams(OpName, sEngineID, ref dt);
+                   MisDataFun.GetPartQualityGroupParams(OpName, sEngineID, out dt);
 
 
                     if (dt.Rows.Count > 0)
                     {
-                        CallWebService.Call_dataCollectForSfcEx(OpName, sEngineID, dt, iMask, ref sCode, ref sMessage);
+                        CallWebService.Call_dataCollectForSfcEx(OpName, sEngineID, dt, iMask, out sCode, out sMessage);
                     }
                     else
                     {
-                        CallWebService.Call_sfcComplete(OpName, sEngineID, iMask, ref sCode, ref sMessage);
+                        CallWebService.Call_sfcComplete(OpName, sEngineID, iMask, out sCode, out sMessage);
                     }
 
 
@@ -907,7 +907,7 @@ namespace MesServerFunctions
                         {
                             if (Convert.ToInt32(commandValue) == 1)
                             {
-                                MIS_BASE.Write_MesWorkFinish(SMELGo, true);
+                                MIS_BASE.Write_MesWorkFinish(OpName, true);
                             }
                             break;
                         }
@@ -1117,7 +1117,7 @@ namespace MesServerFunctions
         private void InitAlarm(string Opname)
         {
             Hashtable list = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, ref list);
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out list);
 
             foreach (DictionaryEntry e in list)
             {
