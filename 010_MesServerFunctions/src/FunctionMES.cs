@@ -277,7 +277,7 @@ namespace MesServerFunctions
             MIS_BASE.Read_RepairStatus_PLC(OpName, out repairStatus);
             SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(repairStatus), OpName);
 
-            MisDataFun.MesServer_Judge_IsCanWork(OpName, ref isCanWork);
+            MisDataFun.MesServer_Judge_IsCanWork(OpName, out isCanWork);
             // Only 1 counts as "can work". Any other value leaves FixAllow unchanged and asks the
             // operator to scan material.
             if (isCanWork == 1)
@@ -324,7 +324,7 @@ namespace MesServerFunctions
             // The lookup may overwrite the order, type and type ID through ref before they are
             // stored. The insert and the follow-up therefore use the looked-up values when there
             // are any.
-            MisDataFun.Moby_Select_PDC(EngineID, ref OrderForm, ref EngineType, ref EngineTypeID);
+            MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineType, out EngineTypeID);
             //添加事务箱体码对应
             MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, PartPallet_Code, OrderForm, 0, 0, "");
 
@@ -563,7 +563,7 @@ namespace MesServerFunctions
                     if (part1!=null&&part1 != "" && part1.Length > 5)
                     {
                         bool bo_NotAllowWork1 = false;
-                        MisDataFun.Get_NotAllowWork(part1, OpName, ref bo_NotAllowWork1);
+                        MisDataFun.Get_NotAllowWork(part1, OpName, out bo_NotAllowWork1);
                         if (bo_NotAllowWork1)
                         {
                             MIS_BASE.Write_NotAllowWork(OpName, true);
@@ -576,7 +576,7 @@ namespace MesServerFunctions
                             // The web service reports success as code "0". Any other code,
                             // including null when no code is returned, counts as a failed
                             // check-in.
-                            MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(OpName, part1, ref msg_code, ref msg_message);
+                            MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(OpName, part1, out msg_code, out msg_message);
                             if (msg_code=="0")
                             {
                                 string normalData = "进站成功：" + part1 ;
@@ -597,7 +597,7 @@ namespace MesServerFunctions
                     if (part2 != null && part2 != "" && part2.Length > 5)
                     {
                         bool bo_NotAllowWork2 = false;
-                        MisDataFun.Get_NotAllowWork(part2, OpName, ref bo_NotAllowWork2);
+                        MisDataFun.Get_NotAllowWork(part2, OpName, out bo_NotAllowWork2);
                         if (bo_NotAllowWork2)
                         {
                             MIS_BASE.Write_NotAllowWork(OpName, true);
@@ -607,7 +607,7 @@ namespace MesServerFunctions
                         {
                             string msg_code = null;
                             string msg_message = null;   
-                            MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(OpName, part2, ref msg_code, ref msg_message);
+                            MisDataSaveDate.CallWebService.Call_miFindCustomAndSfcData(OpName, part2, out msg_code, out msg_message);
                             if (msg_code == "0")
                             {
                                 string normalData = "进站成功：" + part2;
@@ -677,7 +677,7 @@ namespace MesServerFunctions
                     if (part1 != null && part1 != "" && part1.Length > 5)
                     {
                         bool bo_NotAllowWork1 = false;
-                        MisDataFun.Get_NotAllowWork(part1, OpName, ref bo_NotAllowWork1);
+                        MisDataFun.Get_NotAllowWork(part1, OpName, out bo_NotAllowWork1);
                         if (bo_NotAllowWork1)
                         {
                             MIS_BASE.Write_NotAllowWork(OpName, true);
@@ -740,7 +740,7 @@ namespace MesServerFunctions
                     if (part2 != null && part2 != "" && part2.Length > 5)
                     {
                         bool bo_NotAllowWork1 = false;
-                        MisDataFun.Get_NotAllowWork(part2, OpName, ref bo_NotAllowWork1);
+                        MisDataFun.Get_NotAllowWork(part2, OpName, out bo_NotAllowWork1);
                         if (bo_NotAllowWork1)
                         {
                             MIS_BASE.Write_NotAllowWork(OpName, true);
@@ -865,7 +865,7 @@ namespace MesServerFunctions
                         // Convert.ToInt32 throws and the whole save stops.
                         MisDataFun.WorkStartInsert_JZ(OpName, PlcCode, Convert.ToInt32(ActualCount_ng));
                         DataTable dt = null;
-                        MisDataFun.GetPartQualityGroupParams(OpName, PlcCode, ref dt);
+                        MisDataFun.GetPartQualityGroupParams(OpName, PlcCode, out dt);
 
                         string msg_code = null;
                         string msg_message = null;
@@ -874,11 +874,11 @@ namespace MesServerFunctions
                         // are sent with the check-out; an empty table means a plain complete.
                         if (dt.Rows.Count > 0)
                         {
-                            MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(OpName, PlcCode, dt, Convert.ToInt32(ActualCount_ng), ref msg_code, ref msg_message);
+                            MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(OpName, PlcCode, dt, Convert.ToInt32(ActualCount_ng), out msg_code, out msg_message);
                         }
                         else
                         {
-                            MisDataSaveDate.CallWebService.Call_sfcComplete(OpName, PlcCode, Convert.ToInt32(ActualCount_ng), ref msg_code, ref msg_message);
+                            MisDataSaveDate.CallWebService.Call_sfcComplete(OpName, PlcCode, Convert.ToInt32(ActualCount_ng), out msg_code, out msg_message);
                         }
 
                         if (msg_code == "0")
@@ -902,17 +902,17 @@ namespace MesServerFunctions
                         DataTable dt2 = null;
                         MisDataFun.WorkStartInsert_JZ(OpName, PlcCode2, Convert.ToInt32(ActualCount_ng2));
                         
-                        MisDataFun.GetPartQualityGroupParams(OpName, PlcCode2, ref dt2);
+                        MisDataFun.GetPartQualityGroupParams(OpName, PlcCode2, out dt2);
                         string msg_code = null;
                         string msg_message = null;
 
                         if (dt2.Rows.Count > 0)
                         {
-                            MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(OpName, PlcCode2, dt2, Convert.ToInt32(ActualCount_ng2), ref msg_code, ref msg_message);
+                            MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(OpName, PlcCode2, dt2, Convert.ToInt32(ActualCount_ng2), out msg_code, out msg_message);
                         }
                         else
                         {
-                            MisDataSaveDate.CallWebService.Call_sfcComplete(OpName, PlcCode2, Convert.ToInt32(ActualCount_ng2), ref msg_code, ref msg_message);
+                            MisDataSaveDate.CallWebService.Call_sfcComplete(OpName, PlcCode2, Convert.ToInt32(ActualCount_ng2), out msg_code, out msg_message);
                         }
 
                         if (msg_code == "0")
@@ -1241,7 +1241,7 @@ namespace MesServerFunctions
         private void InitAlarm(string Opname)
         {
             Hashtable hashtable_AlarmMsg_LocalHistory = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, ref hashtable_AlarmMsg_LocalHistory);
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out hashtable_AlarmMsg_LocalHistory);
 
             foreach (DictionaryEntry de in hashtable_AlarmMsg_LocalHistory)
             {
@@ -1269,7 +1269,7 @@ namespace MesServerFunctions
                     MIS_BASE.Read_TagValueByTagTypeID(10, OpName, out LineCode);
 
                     string LinePackCode = null;
-                    MisDataFun.GetPackByXT(OpName, LineCode, ref LinePackCode);
+                    MisDataFun.GetPackByXT(OpName, LineCode, out LinePackCode);
                     MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "获取箱体码1对应的PACK码1：" + LinePackCode);
 
                     // Tag 31, the done flag, is raised even when no pack code was found. The
@@ -1323,7 +1323,7 @@ namespace MesServerFunctions
                     MIS_BASE.Read_TagValueByTagTypeID(11, OpName, out  SpeedCode);
 
                      string SpeedPackCode = null;
-                    MisDataFun.GetPackByXT(OpName, SpeedCode, ref SpeedPackCode);
+                    MisDataFun.GetPackByXT(OpName, SpeedCode, out SpeedPackCode);
                     MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "获取箱体码2对应的PACK码2：" + SpeedPackCode);
 
                     if (SpeedPackCode != "")

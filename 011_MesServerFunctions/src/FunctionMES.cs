@@ -122,7 +122,7 @@ namespace MesServerFunctions
             isHaveNg = false;
 
             //从数据库中取出未拧紧的最小组序号
-            MisDataFun.MesServer_ShaftPosition_Select_FinishResult(opName, ref ProcessCode, ref BoltCode, ref workStepProperty, ref isFinish, ref isHaveNg);
+            MisDataFun.MesServer_ShaftPosition_Select_FinishResult(opName, out ProcessCode, out BoltCode, out workStepProperty, out isFinish, out isHaveNg);
 
             if (MIS_BASE.hashtable_WorkGroupIndex == null)
             {
@@ -374,7 +374,7 @@ namespace MesServerFunctions
             int isCanWork = 0;
             // 1 means all materials are already verified, so tightening is released at once.
             // Otherwise the operator is asked to scan.
-            MisDataFun.MesServer_Judge_IsCanWork(OpName, ref isCanWork);
+            MisDataFun.MesServer_Judge_IsCanWork(OpName, out isCanWork);
             string notice = "拧紧信息转入临时表完成！";
             MisDataFun.LogRecording_OP(OpName, "INFO", "EngineTypeGetOver", notice);
             if (isCanWork == 1)
@@ -450,7 +450,7 @@ namespace MesServerFunctions
             {
                 // The PDC lookup can replace the controller's sequence, type and type ID before
                 // the product is recorded.
-                MisDataFun.Moby_Select_PDC(engineID, ref HandleSeq, ref engineType, ref engineTypeID);
+                MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID);
                 MisDataFun.OpName_MIS_MOBY_Insert(OpName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq, 0, 0, "");
                 EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq);
             }
@@ -477,7 +477,7 @@ namespace MesServerFunctions
             // tightening, never an OK one.
             int result = 2;
             DataTable workingStep = null;
-            ShaftPosition.ShaftPosition_Select_WorkingStep(opName, engineTypeID, ref workingStep);
+            ShaftPosition.ShaftPosition_Select_WorkingStep(opName, engineTypeID, out workingStep);
             if (workingStep != null)
             {
                 // On the first group (ProcessCode 0 or 1) this product's old quality sub-table
@@ -895,11 +895,11 @@ namespace MesServerFunctions
 
                     // The material check records its outcome in the database. Whether work may
                     // start is read back below instead of from these ref values.
-                    MisDataFun.PartMaterial_DM_Check(opname, barcode, orderNumber_Get, ref Material_isNeedVerify, ref part_IsNormalSupplier, ref part_NonStandardBarcode,
-                       ref part_RepeatOccupyAssembly, ref partScanErrorNotice, ref partLocationVerifySwith, ref partLocationStandard, ref partLocationVerifyError, ref partBarcodeIsVerificate_OK);
+                    MisDataFun.PartMaterial_DM_Check(opname, barcode, orderNumber_Get, out Material_isNeedVerify, out part_IsNormalSupplier, out part_NonStandardBarcode,
+                       out part_RepeatOccupyAssembly, out partScanErrorNotice, out partLocationVerifySwith, out partLocationStandard, out partLocationVerifyError, out partBarcodeIsVerificate_OK);
 
                     int isCanWork = 0;
-                    MisDataFun.MesServer_Judge_IsCanWork(opname, ref isCanWork);
+                    MisDataFun.MesServer_Judge_IsCanWork(opname, out isCanWork);
                     // 1 means every required material for this product has been verified, so
                     // tightening may be released.
                     if (isCanWork == 1)
@@ -968,7 +968,7 @@ namespace MesServerFunctions
                         int engineTypeID_Moby = 0;
                         // The lookup can change HandleSeq and engineType, but the type check below
                         // still uses the type ID read from the controller.
-                        MisDataFun.Moby_Select_PDC(engineID, ref HandleSeq, ref engineType, ref engineTypeID_Moby);
+                        MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID_Moby);
 
                         if (!MisDataBaseFun.EngineTypeVerify(opName, engineID, engineTypeID))
                         {
@@ -987,7 +987,7 @@ namespace MesServerFunctions
                         // Check-in with the central production service must succeed (code "0")
                         // before the product is recorded at the station and tightening data is
                         // prepared.
-                        CallWebService.Call_miFindCustomAndSfcData(opName, engineID, ref ResultCode, ref ResultMessage);
+                        CallWebService.Call_miFindCustomAndSfcData(opName, engineID, out ResultCode, out ResultMessage);
                         if (ResultCode == "0")
                         {
                             string logNotice = "进站成功：" + engineID;
@@ -1080,7 +1080,7 @@ namespace MesServerFunctions
                 bool result = true;
                 // The step result is saved before FixOver is raised, so the controller sees
                 // completion only after the database holds the result.
-                MisDataFun.MesServer_ShaftPosition_Update(opName, workGroupIndex, result_tigten, ref result);
+                MisDataFun.MesServer_ShaftPosition_Update(opName, workGroupIndex, result_tigten, out result);
 
                 MIS_BASE.Write_FixOver(opName, true);
 
@@ -1303,7 +1303,7 @@ namespace MesServerFunctions
                     MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
 
                     #region 保存数据
-                    MisDataFun.Moby_Select_PDC(engineID, ref HandleSeq, ref engineType, ref engineTypeID);
+                    MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID);
 
                     // Materials and work-start records are written before check-out. If check-out
                     // fails they stay saved, but the station is not released.
@@ -1314,16 +1314,16 @@ namespace MesServerFunctions
                     DataTable resultResult = null;
                     string rt_code = null;
                     string rt_message = null;
-                    MisDataFun.GetPartQualityGroupParams(opName, engineID, ref resultResult);
+                    MisDataFun.GetPartQualityGroupParams(opName, engineID, out resultResult);
                     // If quality parameter groups are configured, the data is uploaded with
                     // check-out; otherwise a plain completion is sent.
                     if (resultResult.Rows.Count > 0)
                     {
-                        CallWebService.Call_dataCollectForSfcEx(opName, engineID, resultResult, qualityResult_Read, ref rt_code, ref rt_message);
+                        CallWebService.Call_dataCollectForSfcEx(opName, engineID, resultResult, qualityResult_Read, out rt_code, out rt_message);
                     }
                     else
                     {
-                        CallWebService.Call_sfcComplete(opName, engineID, qualityResult_Read, ref rt_code, ref rt_message);
+                        CallWebService.Call_sfcComplete(opName, engineID, qualityResult_Read, out rt_code, out rt_message);
                     }
 
                     if (rt_code == "0")
@@ -1402,7 +1402,7 @@ namespace MesServerFunctions
                     string rt_message = null;
                     // The service hands out the next serial number. It becomes HandleSeq and is
                     // written to the controller as the product ID.
-                    CallWebService.Call_miReleaseSfcWithActivity(opName, ref barcode, ref rt_code, ref rt_message);
+                    CallWebService.Call_miReleaseSfcWithActivity(opName, out barcode, out rt_code, out rt_message);
                     string logNotice = $"申请条码完成：{barcode}，code：{rt_code}，message：{rt_message}";
 
                     MisDataFun.LogRecording_OP(opName, "INFO", "MOM", logNotice);
@@ -1424,7 +1424,7 @@ namespace MesServerFunctions
                         string engineID = null;
                         int ProcessLine = 0;
                         string workTaskInfoId = null;
-                        MisDataFun.GetEngineType_PackOrder(HandleSeq, ref engineTypeID, ref engineType, ref engineID, ref ProcessLine, ref workTaskInfoId);
+                        MisDataFun.GetEngineType_PackOrder(HandleSeq, out engineTypeID, out engineType, out engineID, out ProcessLine, out workTaskInfoId);
 
                         int palletCode;
                         MIS_BASE.Read_PalletCode(opName, out palletCode);
@@ -1825,7 +1825,7 @@ namespace MesServerFunctions
         private void InitAlarm(string Opname)
         {
             Hashtable palletTerminalalarms = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, ref palletTerminalalarms);
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out palletTerminalalarms);
 
             // Each entry is sent as a separate alarm message: key as the alarm code, value as its
             // text.

@@ -2,7 +2,6 @@ using DeviceDriver_BasicData;
 using MesServerWork;
 using MisDataFunDll;
 using Newtonsoft.Json;
-using Quality;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -197,7 +196,7 @@ namespace MesServerFunctions
             SendMessageFun.SendMessage("5123", "1111", OpName);
             MIS_BASE.Read_RepairStatus_PLC(OpName, out RepairStatus);
             SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(RepairStatus), OpName);
-            MisDataFun.MesServer_Judge_IsCanWork(OpName, ref IsCanWork);
+            MisDataFun.MesServer_Judge_IsCanWork(OpName, out IsCanWork);
             if (IsCanWork == 1)
             {
                 MIS_BASE.Write_FixAllow(OpName, true);
@@ -229,7 +228,7 @@ namespace MesServerFunctions
             }
             // The lookup may overwrite the PLC-supplied values through ref. The insert and the
             // follow-up call then use the looked-up values.
-            MisDataFun.Moby_Select_PDC(EngineID, ref VehicleModel, ref EngineType, ref EngineTypeID);
+            MisDataFun.Moby_Select_PDC(EngineID, out VehicleModel, out EngineType, out EngineTypeID);
             MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel, 0, 0, "");
             EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel);
         }
@@ -406,7 +405,7 @@ namespace MesServerFunctions
                         MisDataFun.LogRecording_OP(opname, "ERROR", "EngineTypeGetOver", msgInfo);
                         return;
                     }
-                    MisDataFun.Moby_Select_PDC(EngineID, ref VehicleModel, ref EngineType, ref EngineTypeID);
+                    MisDataFun.Moby_Select_PDC(EngineID, out VehicleModel, out EngineType, out EngineTypeID);
                     MisDataFun.OpName_MIS_MOBY_FX_Insert(opname, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel);
                     // Work-finish is set only after the offline record has been inserted.
                     MIS_BASE.Write_MesWorkFinish(opname, true);
@@ -487,12 +486,12 @@ namespace MesServerFunctions
                 {
                     MisDataFun.LogRecording_OP(opname, "INFO", "MIS", "PLC允许保存数据！");
                     int IsOk = 1;
-                    MIS_BASE.Read_TagValueByTagTypeID(74, opname, out var VIN);
+                    MIS_BASE.Read_TagValueByTagTypeID(74, opname, out string VIN);
                     MIS_BASE.Read_TagValueByTagTypeID(110, opname, out PartPalletCode);
                     string BC = null;
                     string model = null;
                     int CX = 0;
-                    MisDataFun.Moby_Select_PDC(VIN, ref BC, ref model, ref CX);
+                    MisDataFun.Moby_Select_PDC(VIN, out BC, out model, out CX);
                     MisDataFun.WorkStartInsert_FX(opname, PartPalletCode, VIN, IsOk);
                     // Read-over is raised only after the insert has completed.
                     MIS_BASE.Write_MesReadOver(opname, true);
@@ -727,7 +726,7 @@ namespace MesServerFunctions
         private void InitAlarm(string Opname)
         {
             Hashtable hs_AlarmData = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, ref hs_AlarmData);
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out hs_AlarmData);
             foreach (DictionaryEntry item in hs_AlarmData)
             {
                 string mesAlarmID = item.Key.ToString();
