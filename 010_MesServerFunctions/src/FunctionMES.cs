@@ -100,12 +100,12 @@ namespace MesServerFunctions
                             fun_EngineTypeGetOverPLC(customizeEvents);
 
                             break;
-                        // Codes 62 and 63 use the same handler as 44.
+                        // Codes 62 and 63: position 1 / position 2 reported NG.
                         case "62":
-                            fun_EngineTypeGetOverPLC(customizeEvents);
+                            fun_EngineTypeGetOverPLC_part1Ng(customizeEvents);
                             break;
                         case "63":
-                            fun_EngineTypeGetOverPLC(customizeEvents);
+                            fun_EngineTypeGetOverPLC_part2Ng(customizeEvents);
                             break;
                         case "51"://允许上线
                             fun_ConfirmOkGo(customizeEvents);
@@ -1077,7 +1077,7 @@ namespace MesServerFunctions
                     case "PalletGO":
                         if (Convert.ToInt32(Value) == 1)
                         {
-                            MIS_BASE.Write_MesWorkFinish(SN, true);
+                            MIS_BASE.Write_MesWorkFinish(OpName, true);
                         }
                         break;
                     case "ContinueMatch":

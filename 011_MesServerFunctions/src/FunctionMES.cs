@@ -561,13 +561,13 @@ namespace MesServerFunctions
             {
                 try
                 {
-                    CustomeEvetnArgs tag = (CustomeEvetnArgs)item.Value;
-                    int tagProperty = Convert.ToInt32(tag.TagProperty);
-                    int currentTagID = Convert.ToInt32(tag.TagID);
-                    int tagTypeID = Convert.ToInt32(tag.TagTypeID);
-                    object tagValue = tag.TagValue;
-                    int tagOrderBy = Convert.ToInt32(tag.TagOrderBy);
-                    int tagItemOrderBy = Convert.ToInt32(tag.TagItemOrderBy);
+                    QualityDataType tag = (QualityDataType)item.Value;
+                    int tagProperty = Convert.ToInt32(tag.tagProperty);
+                    int currentTagID = Convert.ToInt32(tag.tagID);
+                    int tagTypeID = Convert.ToInt32(tag.tagTypeID);
+                    object tagValue = tag.tagValue;
+                    int tagOrderBy = Convert.ToInt32(tag.tagOrderBy);
+                    int tagItemOrderBy = Convert.ToInt32(tag.tagItemOrderBy);
                     // A missing value is read as 0, which counts as not OK rather than throwing
                     // later in the conversions.
                     if (tagValue == null)
@@ -1590,7 +1590,7 @@ namespace MesServerFunctions
                     case "PalletGO":
                         if (Convert.ToInt32(tagValue) == 1)
                         {
-                            MIS_BASE.Write_MesWorkFinish(BarCode, true);
+                            MIS_BASE.Write_MesWorkFinish(opName, true);
                         }
                         break;
 
