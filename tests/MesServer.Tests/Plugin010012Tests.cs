@@ -1,0 +1,171 @@
+using System;
+using System.Data;
+using DataLinkMesWork1;
+using DeviceDriver_BasicData;
+using MesServerWork;
+using MisDataFunDll;
+using Xunit;
+
+namespace MesServer.Tests
+{
+    /// <summary>
+    /// Plug-ins 010 (OP041, static station), 011 (OP044, manual tightening) and 012 (OP047, repair
+    /// offline/online), reached as the program reaches them: PLC changes by the line and terminal
+    /// messages through MisDataFun.TransferInfToMES.
+    /// </summary>
+    [Collection("Server")]
+    public class Plugin010012Tests
+    {
+        static string Tag(int tagID) => PlcMemory.Text(PlcMemory.Read(tagID.ToString()));
+
+        static bool TagIs(int tagID, string value, int ms = 5000) => ServerFixture.WaitFor(() => Tag(tagID) == value, ms);
+
+        /// <summary>A PLC signal raised by the line: dropped first, so the change reaches the plug-in.</summary>
+        static void Raise(int tagID)
+        {
+            PlcMemory.SetFromLine(tagID.ToString(), "0");
+            System.Threading.Thread.Sleep(300);
+            PlcMemory.SetFromLine(tagID.ToString(), "1");
+        }
+
+        static string Id(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        static int Rows(string table, string column, string value)
+        {
+            DataAccess.ExecuteDataTable("SELECT COUNT(*) AS n FROM [" + table + "] WHERE [" + column + "] = '" + value + "'", out DataTable dt);
+            return Convert.ToInt32(dt.Rows[0]["n"]);
+        }
+
+        [Fact]
+        public void Static010_BoxCodeGivesThePackCode()
+        {
+            PlcMemory.SetFromLine("41010", "BOX-041-01");
+            Raise(41064);
+            Assert.True(TagIs(41074, "PACK-041-01"));
+            Assert.True(TagIs(41031, "1"));
+        }
+
+        [Fact]
+        public void Static010_CheckInRefusesWhenNoPartCodeIsRead()
+        {
+            MIS_BASE.Write_FixAllow("OP041", true);
+            PlcMemory.SetFromLine("41203", "");
+            PlcMemory.SetFromLine("41204", "");
+            Raise(41044);
+            Assert.True(TagIs(41034, "1"));
+            Assert.Equal("0", Tag(41066));
+        }
+
+        [Fact]
+        public void Static010_Code62ReportsPosition1Blocked()
+        {
+            MIS_BASE.Write_NotAllowWork("OP041", false);
+            MIS_BASE.Write_FixAllow("OP041", false);
+            PlcMemory.SetFromLine("41203", "BLOCK-041-01");
+            Raise(41062);
+            Assert.True(TagIs(41301, "1"));
+            Assert.Equal("0", Tag(41066));
+        }
+
+        [Fact]
+        public void Static010_PalletGoFinishesTheStation()
+        {
+            MIS_BASE.Write_MesWorkFinish("OP041", false);
+            MisDataFun.TransferInfToMES("WEB|PalletGO|OP041|1");
+            Assert.True(TagIs(41303, "1"));
+        }
+
+        /// <summary>Sets OP044 up as check-in leaves it: product of type 1, its steps in the temp table.</summary>
+        static string Op044Product()
+        {
+            string engineID = Id("T44-");
+            MisDataFun.OpName_MIS_MOBY_Insert("OP044", 1, "PACK-DEMO", engineID, 0, "DEMO-ORDER-01", 0, 0, "");
+            MisDataFun.MesServer_ShaftPosition_EngineTypeOver("OP044");
+            if (MIS_BASE.hashtable_WorkGroupIndex == null)
+            {
+                MIS_BASE.InitHashtable_MesServerCode();
+            }
+            MIS_BASE.hashtable_WorkGroupIndex["OP044"] = 1;
+            return engineID;
+        }
+
+        static void Tighten(string result)
+        {
+            PlcMemory.SetFromLine("44501", result);
+            PlcMemory.SetFromLine("44502", "10.5");
+            PlcMemory.SetFromLine("44505", result);
+            PlcMemory.SetFromLine("44506", "45");
+            Raise(44059);
+        }
+
+        [Fact]
+        public void Tighten011_OkStepHandsOutTheNextBolt()
+        {
+            string engineID = Op044Product();
+            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
+            {
+                Tighten("1");
+                Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality_Tight|OP044|1&1"));
+                Assert.True(terminal.Received(m => m == "MES|FixAllowGuid|OP044|2&2"));
+            }
+            Assert.True(TagIs(44077, "2"));
+            Assert.True(TagIs(44066, "1"));
+            Assert.Equal(2, Rows("测量数据合格_手动拧紧", "EngineID", engineID));
+        }
+
+        [Fact]
+        public void Tighten011_NgStepHoldsTheStation()
+        {
+            string engineID = Op044Product();
+            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
+            {
+                Tighten("2");
+                Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality_Tight|OP044|1&2"));
+                Assert.True(TagIs(44067, "1"));
+                Assert.False(terminal.Received(m => m.StartsWith("MES|FixAllowGuid|OP044|"), 1500));
+            }
+            Assert.Equal("0", Tag(44066));
+            MisDataFun.MesServer_ShaftPosition_Select_FinishResult("OP044", out int step, out int bolt, out int property, out bool finished, out bool ng);
+            Assert.Equal(2, step);
+            Assert.True(ng);
+        }
+
+        [Fact]
+        public void Repair012_ProductGoesOffLine()
+        {
+            string engineID = Id("R47-");
+            PlcMemory.SetFromLine("47009", "3");
+            PlcMemory.SetFromLine("47010", engineID);
+            MIS_BASE.Write_MesWorkFinish("OP047", false);
+            Raise(47044);
+            Assert.True(TagIs(47303, "1"));
+            Assert.Equal(1, Rows("测量数据工位_监控系统_返修_MOBY", "发动机号", engineID));
+        }
+
+        [Fact]
+        public void Repair012_OffLineRefusesAnEmptyProduct()
+        {
+            PlcMemory.SetFromLine("47009", "3");
+            PlcMemory.SetFromLine("47010", "");
+            MIS_BASE.Write_MesWorkFinish("OP047", true);
+            Raise(47044);
+            Assert.True(TagIs(47034, "1"));
+            Assert.True(TagIs(47303, "0"));
+        }
+
+        [Fact]
+        public void Repair012_ProductComesBackOnLine()
+        {
+            string vin = Id("R47-");
+            PlcMemory.SetFromLine("47028", "0");
+            using (Terminal pad = new Terminal(MIS_BASE.MqttTargetTopic + "/RepairUplinePAD"))
+            {
+                MisDataFun.TransferInfToMES("WEB|RepairUplineMES|OP047|OP044^" + vin + "^DEMO-ORDER-01^PACK-DEMO^1");
+                Assert.True(pad.Received(m => m == "MES|RepairUplineMES|OP047|" + vin));
+            }
+            Assert.Equal(vin, Tag(47074));
+            Assert.Equal("044", Tag(47118));
+            Assert.Equal("1", Tag(47028));
+        }
+    }
+}
