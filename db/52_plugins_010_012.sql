@@ -329,3 +329,13 @@ INSERT INTO `MES_持久化变量` (`工位号`, `名称`, `值`) VALUES ('OP044'
 INSERT INTO `测量数据工位_箱体码与PACK码` (`箱体码`, `发动机号`) VALUES ('BOX-041-01', 'PACK-041-01');
 INSERT INTO `OL_Repair_Print_Template` (`IDG`, `TemplateName`, `TemplateContent`, `DefSelect`) VALUES
   ('T1', '默认', '^XA^FO20,20^BQN,2,4^FDQA,@TowCode^FS^FO200,20^A0N,30,30^FD@LeftTop^FS^FO200,60^A0N,30,30^FD@RightTop^FS^FO200,100^A0N,30,30^FD@LeftBottom^FS^XZ', 'True');
+-- OP044's own executing order of type 2 (labelled); MOM serials carry its prefix. 生产计划_派工订单
+-- comes with db/40_mom.sql: the row goes in only when that table is there.
+DELIMITER //
+BEGIN NOT ATOMIC
+  IF EXISTS (SELECT 1 FROM information_schema.TABLES t WHERE t.TABLE_SCHEMA = DATABASE() AND t.TABLE_NAME = '生产计划_派工订单') THEN
+    INSERT INTO `生产计划_派工订单` (`订单号`, `机型代码`, `机型`, `上线工位`, `产品码前缀`, `计划数量`, `上线数量`, `状态`) VALUES
+      ('DEMO-ORDER-44', 2, 'PACK-DEMO2', 'OP044', 'MOM', 9999, 0, '执行');
+  END IF;
+END//
+DELIMITER ;

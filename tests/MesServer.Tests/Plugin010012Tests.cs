@@ -167,5 +167,67 @@ namespace MesServer.Tests
             Assert.Equal("044", Tag(47118));
             Assert.Equal("1", Tag(47028));
         }
+    
+        // MOM paths: need the MOM interface rows of db/40_mom.sql.
+
+        [Fact]
+        public void Static010_BothPartsCheckInAndOut()
+        {
+            string part1 = Id("P41A-"), part2 = Id("P41B-");
+            PlcMemory.SetFromLine("41203", part1);
+            PlcMemory.SetFromLine("41204", part2);
+            MIS_BASE.Write_FixAllow("OP041", false);
+            Raise(41044);
+            Assert.True(TagIs(41066, "1", 10000));
+            Assert.Equal(1, Rows("测量数据工位_监控系统_MOBY_静置工位", "发动机号", part2));
+
+            PlcMemory.SetFromLine("41205", part1);
+            PlcMemory.SetFromLine("41206", part2);
+            PlcMemory.SetFromLine("41018", "0");
+            PlcMemory.SetFromLine("41202", "0");
+            Raise(41019);
+            Assert.True(TagIs(41303, "1", 10000));
+            Assert.Equal("1", Tag(41020));
+            Assert.Equal(1, Rows("测量数据发动机在线状态", "发动机号", part1));
+        }
+
+        [Fact]
+        public void Station011_SerialCheckInMaterialAndLabel()
+        {
+            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
+            using (Terminal printer = new Terminal("MesPrint"))
+            {
+                Raise(44043);
+                Assert.True(TagIs(44005, "1", 10000));
+                string serial = Tag(44074);
+                Assert.StartsWith("MOM", serial);
+
+                PlcMemory.SetFromLine("44009", Tag(44073));
+                PlcMemory.SetFromLine("44010", serial);
+                PlcMemory.SetFromLine("44011", Tag(44075));
+                MIS_BASE.Write_FixAllow("OP044", false);
+                Raise(44044);
+                Assert.True(terminal.Received(m => m == "MES|Notice|OP044|1", 10000));
+                Assert.Equal("0", Tag(44066));
+
+                MisDataFun.TransferInfToMES("BarCode|T|OP044|M44-" + serial);
+                Assert.True(TagIs(44066, "1", 10000));
+                Assert.True(terminal.Received(m => m == "MES|MaterialList|OP044|1"));
+                Assert.True(printer.Received(m => m.Contains(serial)));
+            }
+        }
+
+        [Fact]
+        public void Station011_ScanRefusedWithoutProduct()
+        {
+            PlcMemory.SetFromLine("44044", "0");
+            MIS_BASE.Write_FixAllow("OP044", false);
+            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
+            {
+                MisDataFun.TransferInfToMES("BarCode|T|OP044|M44-X");
+                Assert.True(terminal.Received(m => m == "MES|Notice|OP044|1"));
+            }
+            Assert.Equal("0", Tag(44066));
+        }
     }
 }
