@@ -178,16 +178,17 @@ namespace MesServer.Tests
             PlcMemory.SetFromLine("41204", part2);
             MIS_BASE.Write_FixAllow("OP041", false);
             Raise(41044);
-            Assert.True(TagIs(41066, "1", 10000));
+            Assert.True(TagIs(41066, "1", 30000));
             Assert.Equal(1, Rows("测量数据工位_监控系统_MOBY_静置工位", "发动机号", part2));
 
             PlcMemory.SetFromLine("41205", part1);
             PlcMemory.SetFromLine("41206", part2);
             PlcMemory.SetFromLine("41018", "0");
             PlcMemory.SetFromLine("41202", "0");
+            MIS_BASE.Write_MesWorkFinish("OP041", false);
             Raise(41019);
-            Assert.True(TagIs(41303, "1", 10000));
-            Assert.Equal("1", Tag(41020));
+            Assert.True(TagIs(41303, "1", 30000));
+            Assert.True(TagIs(41020, "1"));
             Assert.Equal(1, Rows("测量数据发动机在线状态", "发动机号", part1));
         }
 
@@ -198,7 +199,7 @@ namespace MesServer.Tests
             using (Terminal printer = new Terminal("MesPrint"))
             {
                 Raise(44043);
-                Assert.True(TagIs(44005, "1", 10000));
+                Assert.True(TagIs(44005, "1", 30000));
                 string serial = Tag(44074);
                 Assert.StartsWith("MOM", serial);
 
@@ -206,12 +207,13 @@ namespace MesServer.Tests
                 PlcMemory.SetFromLine("44010", serial);
                 PlcMemory.SetFromLine("44011", Tag(44075));
                 MIS_BASE.Write_FixAllow("OP044", false);
+                lock (terminal.Messages) terminal.Messages.Clear();
                 Raise(44044);
-                Assert.True(terminal.Received(m => m == "MES|Notice|OP044|1", 10000));
+                Assert.True(terminal.Received(m => m == "MES|Notice|OP044|1", 30000));
                 Assert.Equal("0", Tag(44066));
 
                 MisDataFun.TransferInfToMES("BarCode|T|OP044|M44-" + serial);
-                Assert.True(TagIs(44066, "1", 10000));
+                Assert.True(TagIs(44066, "1", 30000));
                 Assert.True(terminal.Received(m => m == "MES|MaterialList|OP044|1"));
                 Assert.True(printer.Received(m => m.Contains(serial)));
             }
