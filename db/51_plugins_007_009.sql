@@ -253,13 +253,16 @@ DELIMITER ;
 -- ---------------------------------------------------------------------------------------------
 -- 009: the bolt steps of a tightening station (机型代码 0: every type), their state for the
 -- product at the station (临时表), the parts to scan, the tightening results and NG releases.
+-- 011 (db/52) gives a group's bolts (序号) and the groups' working order (工作顺序).
 CREATE TABLE `电子看板_工位机型_质量数据测量位置` (
-  `工位号` varchar(50), `机型代码` int DEFAULT 0, `组号` int, `套筒号` int, `工步属性` int DEFAULT 16
+  `工位号` varchar(50), `机型代码` int DEFAULT 0, `组号` int, `序号` int DEFAULT 1, `工作顺序` int DEFAULT 0,
+  `套筒号` int, `工步属性` int DEFAULT 16
 );
 INSERT INTO `电子看板_工位机型_质量数据测量位置` (`工位号`, `机型代码`, `组号`, `套筒号`, `工步属性`) VALUES
   ('OP036', 0, 1, 1, 16), ('OP036', 0, 2, 2, 16);
 CREATE TABLE `电子看板_工位机型_质量数据测量位置_临时表` (
-  `工位号` varchar(50), `组号` int, `套筒号` int, `工步属性` int, `是否完成` int DEFAULT 0, `合格标志` int DEFAULT 0
+  `工位号` varchar(50), `组号` int, `工作顺序` int DEFAULT 0, `套筒号` int, `工步属性` int, `是否完成` int DEFAULT 0,
+  `合格标志` int DEFAULT 0, `拧紧次数` int DEFAULT 0
 );
 -- 电子看板_工序内容 and 电子看板_装配零件(_临时表) with their procedures are db/35_mis_base.sql's.
 INSERT INTO `电子看板_工序内容` (`工位号`, `机型代码`, `工步号`, `工序内容`) VALUES ('OP036', 0, 1, '按顺序拧紧两颗螺栓');
@@ -280,10 +283,11 @@ DELIMITER //
 CREATE PROCEDURE `电子看板_工位机型_质量数据测量位置_临时表_增加`(IN `工位号` varchar(50))
 BEGIN
   DELETE t FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_工位机型_质量数据测量位置_临时表` (`工位号`, `组号`, `套筒号`, `工步属性`)
-  SELECT c.`工位号`, c.`组号`, c.`套筒号`, c.`工步属性` FROM `电子看板_工位机型_质量数据测量位置` c
+  INSERT INTO `电子看板_工位机型_质量数据测量位置_临时表` (`工位号`, `组号`, `工作顺序`, `套筒号`, `工步属性`)
+  SELECT c.`工位号`, c.`组号`, MIN(c.`工作顺序`), MIN(c.`套筒号`), MIN(c.`工步属性`) FROM `电子看板_工位机型_质量数据测量位置` c
   WHERE c.`工位号` = `工位号` AND (c.`机型代码` = 0 OR c.`机型代码` =
-    (SELECT m.`机型代码` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`));
+    (SELECT m.`机型代码` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`))
+  GROUP BY c.`工位号`, c.`组号`;
 END//
 CREATE PROCEDURE `电子看板_工序内容_临时表_增加`(IN `工位号` varchar(50))
 BEGIN
@@ -291,7 +295,7 @@ BEGIN
   INSERT INTO `电子看板_工序内容_临时表` (`工位号`, `工序号`, `工序内容`)
   SELECT c.`工位号`, c.`工步号`, c.`工序内容` FROM `电子看板_工序内容` c WHERE c.`工位号` = `工位号`;
 END//
--- The next bolt to tighten (the lowest unfinished group), whether all are done and whether any
+-- The next bolt to tighten (the first unfinished group in working order), whether all are done and whether any
 -- ended NG (合格标志 2).
 CREATE PROCEDURE `电子看板_工位机型_质量数据测量位置_临时表_查询_完成情况`(IN `工位号` varchar(50), OUT `拧紧序号` int,
   OUT `套筒号` int, OUT `工步属性` int, OUT `是否全部完成` int, OUT `是否存在不合格` int)
@@ -299,15 +303,15 @@ BEGIN
   SET `拧紧序号` = 0, `套筒号` = 0, `工步属性` = 0;
   SELECT t.`组号`, t.`套筒号`, t.`工步属性` INTO `拧紧序号`, `套筒号`, `工步属性`
   FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否完成` = 0
-  ORDER BY t.`组号` LIMIT 1;
+  ORDER BY t.`工作顺序`, t.`组号` LIMIT 1;
   SELECT IF(SUM(t.`是否完成` = 0) > 0, 0, 1), IF(SUM(t.`合格标志` = 2) > 0, 1, 0) INTO `是否全部完成`, `是否存在不合格`
   FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号`;
   SET `是否全部完成` = IFNULL(`是否全部完成`, 1), `是否存在不合格` = IFNULL(`是否存在不合格`, 0);
 END//
 CREATE PROCEDURE `电子看板_工位机型_质量数据测量位置_临时表_修改`(IN `工位号` varchar(50), IN `组号` int, IN `合格标志` int, OUT `是否全部完成` int)
 BEGIN
-  UPDATE `电子看板_工位机型_质量数据测量位置_临时表` t SET t.`是否完成` = 1, t.`合格标志` = `合格标志`
-  WHERE t.`工位号` = `工位号` AND t.`组号` = `组号`;
+  UPDATE `电子看板_工位机型_质量数据测量位置_临时表` t SET t.`是否完成` = 1, t.`合格标志` = `合格标志`,
+    t.`拧紧次数` = t.`拧紧次数` + 1 WHERE t.`工位号` = `工位号` AND t.`组号` = `组号`;
   SELECT IF(SUM(t.`是否完成` = 0) > 0, 0, 1) INTO `是否全部完成`
   FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号`;
   SET `是否全部完成` = IFNULL(`是否全部完成`, 1);
@@ -325,8 +329,8 @@ END//
 -- The station's bolt groups for a type, in working order.
 CREATE PROCEDURE `电子看板_工位机型_质量数据测量位置_查询_工作顺序`(IN `工位号` varchar(50), IN `机型代码` int)
 BEGIN
-  SELECT c.`组号`, c.`套筒号`, c.`工步属性` FROM `电子看板_工位机型_质量数据测量位置` c
-  WHERE c.`工位号` = `工位号` AND (c.`机型代码` = 0 OR c.`机型代码` = `机型代码`) ORDER BY c.`组号`;
+  SELECT c.`组号`, c.`序号`, c.`工作顺序`, c.`套筒号`, c.`工步属性` FROM `电子看板_工位机型_质量数据测量位置` c
+  WHERE c.`工位号` = `工位号` AND (c.`机型代码` = 0 OR c.`机型代码` = `机型代码`) ORDER BY c.`工作顺序`, c.`组号`, c.`序号`;
 END//
 CREATE PROCEDURE `测量数据合格_手动拧紧_增加`(IN `EngineTypeID` int, IN `EngineType` varchar(100), IN `EngineID` varchar(100),
   IN `TagValue` varchar(100), IN `合格标志` int, IN `工位号` varchar(50), IN `托盘编号` varchar(50), IN `TagID` int,

@@ -89,22 +89,8 @@ CREATE TABLE IF NOT EXISTS `MES_装配数据_零部件追溯` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `物料号` varchar(100),
   `物料条码` varchar(200), `批次号` varchar(200), `放行方式` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
--- Manual tightening: the steps of a station and type (组号 = step, 套筒号 = socket), the station's
--- steps for its current product (合格标志 0 open, 1 OK, 2 NG), and the values saved per channel.
-CREATE TABLE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置` (
-  `工位号` varchar(50) NOT NULL, `机型代码` int NOT NULL, `组号` int NOT NULL, `序号` int NOT NULL,
-  `工作顺序` int NOT NULL, `套筒号` int DEFAULT 0, `工步属性` int DEFAULT 0
-);
-CREATE TABLE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_临时表` (
-  `工位号` varchar(50) NOT NULL, `组号` int NOT NULL, `工作顺序` int NOT NULL, `套筒号` int DEFAULT 0,
-  `工步属性` int DEFAULT 0, `合格标志` int DEFAULT 0, `拧紧次数` int DEFAULT 0
-);
-CREATE TABLE IF NOT EXISTS `测量数据合格_手动拧紧` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `EngineTypeID` int, `EngineType` varchar(100), `EngineID` varchar(100),
-  `TagValue` varchar(100), `合格标志` int, `工位号` varchar(50), `托盘编号` varchar(50), `TagID` int, `TagID_CF` int,
-  `上限值` varchar(50), `下限值` varchar(50), `拧紧顺序号` int, `拧紧类型` int,
-  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
+-- Manual tightening (steps, the station's steps for its product, the values saved per channel):
+-- tables and procedures are db/51_plugins_007_009.sql's.
 CREATE TABLE IF NOT EXISTS `MES_持久化变量` (
   `工位号` varchar(50) NOT NULL, `名称` varchar(100) NOT NULL, `值` varchar(200) DEFAULT '',
   PRIMARY KEY (`工位号`, `名称`)
@@ -240,55 +226,6 @@ BEGIN
   SELECT t.`工位号`, IFNULL((SELECT m.`变速器序列号` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`), ''),
     t.`物料号`, t.`物料条码`, t.`批次号`, `放行方式`
   FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否已校验` = 1;
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_临时表_增加`(IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_工位机型_质量数据测量位置_临时表` (`工位号`, `组号`, `工作顺序`, `套筒号`, `工步属性`)
-  SELECT b.`工位号`, b.`组号`, MIN(b.`工作顺序`), MIN(b.`套筒号`), MIN(b.`工步属性`)
-  FROM `电子看板_工位机型_质量数据测量位置` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`机型代码` = b.`机型代码`
-  WHERE b.`工位号` = `工位号` GROUP BY b.`工位号`, b.`组号`;
-END//
--- The first open step (by work order); all done when none is open; NG when a step is NG.
-CREATE PROCEDURE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_临时表_查询_完成情况`(IN `工位号` varchar(50), OUT `拧紧序号` int,
-  OUT `套筒号` int, OUT `工步属性` int, OUT `是否全部完成` int, OUT `是否存在不合格` int)
-BEGIN
-  SET `拧紧序号` = 0, `套筒号` = 0, `工步属性` = 0;
-  SELECT t.`组号`, t.`套筒号`, t.`工步属性` INTO `拧紧序号`, `套筒号`, `工步属性` FROM `电子看板_工位机型_质量数据测量位置_临时表` t
-  WHERE t.`工位号` = `工位号` AND t.`合格标志` = 0 ORDER BY t.`工作顺序`, t.`组号` LIMIT 1;
-  SET `是否全部完成` = IF(`拧紧序号` = 0, 1, 0);
-  SET `是否存在不合格` = IF(EXISTS (SELECT 1 FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号` AND t.`合格标志` = 2), 1, 0);
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_临时表_修改`(IN `工位号` varchar(50), IN `组号` int, IN `合格标志` int, OUT `是否全部完成` int)
-BEGIN
-  UPDATE `电子看板_工位机型_质量数据测量位置_临时表` t SET t.`合格标志` = `合格标志`, t.`拧紧次数` = t.`拧紧次数` + 1
-  WHERE t.`工位号` = `工位号` AND t.`组号` = `组号`;
-  SET `是否全部完成` = IF(EXISTS (SELECT 1 FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号` AND t.`合格标志` = 0), 0, 1);
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_临时表_修改_重新拧紧`(IN `工位号` varchar(50), IN `组号` int)
-BEGIN
-  UPDATE `电子看板_工位机型_质量数据测量位置_临时表` t SET t.`合格标志` = 0 WHERE t.`工位号` = `工位号` AND t.`组号` = `组号`;
-END//
--- The rework popup shows when a step is NG.
-CREATE PROCEDURE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_临时表_查询_是否重新拧紧弹窗`(IN `工位号` varchar(50))
-BEGIN
-  SELECT IF(EXISTS (SELECT 1 FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号` AND t.`合格标志` = 2), 1, 0) AS `isShowAgainWork`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_查询_工作顺序`(IN `工位号` varchar(50), IN `机型代码` int)
-BEGIN
-  SELECT b.`组号`, b.`序号`, b.`工作顺序` FROM `电子看板_工位机型_质量数据测量位置` b
-  WHERE b.`工位号` = `工位号` AND b.`机型代码` = `机型代码` ORDER BY b.`工作顺序`, b.`序号`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `测量数据合格索引_分线数据_删除`(IN `EngineID` varchar(100), IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `测量数据合格_手动拧紧` t WHERE t.`EngineID` = `EngineID` AND t.`工位号` = `工位号`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `测量数据合格_手动拧紧_增加`(IN `EngineTypeID` int, IN `EngineType` varchar(100), IN `EngineID` varchar(100),
-  IN `TagValue` varchar(100), IN `合格标志` int, IN `工位号` varchar(50), IN `托盘编号` varchar(50), IN `TagID` int, IN `TagID_CF` int,
-  IN `上限值` varchar(50), IN `下限值` varchar(50), IN `拧紧顺序号` int, IN `拧紧类型` int)
-BEGIN
-  INSERT INTO `测量数据合格_手动拧紧` (`EngineTypeID`, `EngineType`, `EngineID`, `TagValue`, `合格标志`, `工位号`, `托盘编号`, `TagID`, `TagID_CF`, `上限值`, `下限值`, `拧紧顺序号`, `拧紧类型`)
-  VALUES (`EngineTypeID`, `EngineType`, `EngineID`, `TagValue`, `合格标志`, `工位号`, `托盘编号`, `TagID`, `TagID_CF`, `上限值`, `下限值`, `拧紧顺序号`, `拧紧类型`);
 END//
 CREATE PROCEDURE IF NOT EXISTS `报警工位记录表_新增`(IN `TagId` int, IN `工位号` varchar(50), IN `Text` varchar(200), IN `状态` int,
   IN `报警类型` varchar(100), IN `createTime` varchar(30))
