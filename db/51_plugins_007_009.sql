@@ -295,8 +295,8 @@ BEGIN
   INSERT INTO `电子看板_工序内容_临时表` (`工位号`, `工序号`, `工序内容`)
   SELECT c.`工位号`, c.`工步号`, c.`工序内容` FROM `电子看板_工序内容` c WHERE c.`工位号` = `工位号`;
 END//
--- The next bolt to tighten (the first unfinished group in working order), whether all are done and whether any
--- ended NG (合格标志 2).
+-- The next bolt to tighten (the first unfinished group in working order), whether all are done
+-- and whether any ended NG (合格标志 2).
 CREATE PROCEDURE `电子看板_工位机型_质量数据测量位置_临时表_查询_完成情况`(IN `工位号` varchar(50), OUT `拧紧序号` int,
   OUT `套筒号` int, OUT `工步属性` int, OUT `是否全部完成` int, OUT `是否存在不合格` int)
 BEGIN
