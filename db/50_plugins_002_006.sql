@@ -10,7 +10,7 @@
 CREATE TABLE `生产计划_派工订单_执行列表` (
   `发动机号` varchar(100) NOT NULL PRIMARY KEY, `订单号` varchar(100) DEFAULT '', `产品型号` varchar(100) DEFAULT '',
   `机型代码` int DEFAULT 0, `箱体码` varchar(100) DEFAULT '', `标注编号` varchar(100) DEFAULT '', `转线类型` int DEFAULT 0,
-  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+  `创建时间` datetime NOT NULL DEFAULT current_timestamp(), `序号` int NOT NULL AUTO_INCREMENT UNIQUE
 );
 
 -- What the screen shows per station and type: the process steps and the parts to fit. A part whose
@@ -63,25 +63,26 @@ CREATE TABLE `电子看板_质量数据_首件数据` (
   `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 
-CREATE TABLE `报警工位记录表` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `TagId` int, `工位号` varchar(50), `Text` varchar(200), `状态` int,
-  `报警类型` varchar(100), `createTime` varchar(30)
-);
-
 -- Label templates (DefSelect 'True' = the default) and the labels printed.
 CREATE TABLE `OL_Repair_Print_Template` (
   `IDG` varchar(50) NOT NULL PRIMARY KEY, `TemplateName` varchar(100), `TemplateContent` text,
-  `DefSelect` varchar(5) DEFAULT 'False', `UpdateTime` datetime NOT NULL DEFAULT current_timestamp()
+  `DefSelect` varchar(10) DEFAULT 'False', `UpdateTime` datetime NOT NULL DEFAULT current_timestamp()
 );
 CREATE TABLE `工位_打码记录` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `OpName` varchar(50), `BarCode` varchar(100), `LeftTop` varchar(100),
-  `RightTop` varchar(100), `LeftBottom` varchar(100), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
+  `ID` int AUTO_INCREMENT PRIMARY KEY, `OpName` varchar(50), `BarCode` varchar(100), `LeftTop` varchar(200),
+  `RightTop` varchar(200), `LeftBottom` varchar(200), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 
 DELIMITER //
+-- The plan row of a product: its order, type and type code; else its row in the product master
+-- written at the line start (测量数据工位_监控系统_PDC, db/52_plugins_010_012.sql).
 CREATE PROCEDURE `测量数据工位_监控系统_MOBY_查询_PDC`(IN `发动机号` varchar(100))
 BEGIN
-  SELECT p.`订单号`, p.`产品型号`, p.`机型代码` FROM `生产计划_派工订单_执行列表` p WHERE p.`发动机号` = `发动机号`;
+  SELECT x.`订单号`, x.`产品型号`, x.`机型代码` FROM (
+    SELECT p.`订单号`, p.`产品型号`, p.`机型代码`, 1 AS k FROM `生产计划_派工订单_执行列表` p WHERE p.`发动机号` = `发动机号`
+    UNION ALL
+    SELECT c.`订单号`, c.`产品型号`, c.`机型代码`, 2 FROM `测量数据工位_监控系统_PDC` c WHERE c.`发动机号` = `发动机号`
+  ) x ORDER BY x.k LIMIT 1;
 END//
 -- The product a scanned code names: its serial or the box it travels in.
 CREATE PROCEDURE `生产计划_派工订单_执行列表_获取产品信息`(IN `工位号` varchar(50), IN `BarCode` varchar(100))
@@ -103,19 +104,31 @@ BEGIN
   SELECT IF(EXISTS (SELECT 1 FROM `MOM_接口_Moby` m WHERE m.`接口名称` = `接口名称` AND m.`工位号` = `工位号`
     AND m.`发动机号` = `产品编号` AND m.`返回代码` = '0'), 1, 2) AS `result`;
 END//
--- Blocked when the product's last save at another station was not OK.
+-- Blocked when the product is on the block list for this station or all ('') (工位状态监控MOBY_不允许工作,
+-- db/52_plugins_010_012.sql), when its last save at another station was not OK, or when another
+-- station let it go NG (是否合格 '2').
 CREATE PROCEDURE `工位状态监控MOBY_不允许工作_查询`(IN `发动机号` varchar(100), IN `工位号` varchar(50))
 BEGIN
-  SELECT IFNULL((SELECT q.`合格标志` <> 1 FROM `测量数据合格索引` q WHERE q.`EngineID` = `发动机号` AND q.`工位号` <> `工位号`
-    ORDER BY q.`Id_tagCF` DESC LIMIT 1), 0) AS `不允许工作`;
+  SELECT (EXISTS (SELECT 1 FROM `工位状态监控MOBY_不允许工作` n WHERE n.`发动机号` = `发动机号`
+      AND (n.`工位号` = `工位号` OR n.`工位号` = '') AND n.`不允许工作` <> 0)
+    OR IFNULL((SELECT q.`合格标志` <> 1 FROM `测量数据合格索引` q WHERE q.`EngineID` = `发动机号` AND q.`工位号` <> `工位号`
+      ORDER BY q.`Id_tagCF` DESC LIMIT 1), 0)
+    OR EXISTS (SELECT 1 FROM `测量数据发动机在线状态` z WHERE z.`发动机号` = `发动机号` AND z.`工位号` <> `工位号` AND z.`是否合格` = '2')) + 0
+    AS `不允许工作`;
 END//
+-- The process steps of the station's current product type: the screen's list (电子看板_工序内容) and
+-- the plan BOM's (MES_计划BOM_工位工序, db/52_plugins_010_012.sql).
 CREATE PROCEDURE `电子看板_工序内容_临时表_增加`(IN `工位号` varchar(50))
 BEGIN
   DELETE t FROM `电子看板_工序内容_临时表` t WHERE t.`工位号` = `工位号`;
   INSERT INTO `电子看板_工序内容_临时表` (`工位号`, `发动机号`, `工步`, `工序内容`)
-  SELECT c.`工位号`, m.`变速器序列号`, c.`工步`, c.`工序内容`
+  SELECT c.`工位号`, m.`变速器序列号`, c.`工步号`, c.`工序内容`
   FROM `电子看板_工序内容` c JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = c.`工位号` AND m.`机型代码` = c.`机型代码`
-  WHERE c.`工位号` = `工位号` ORDER BY c.`工步`;
+  WHERE c.`工位号` = `工位号`
+  UNION ALL
+  SELECT b.`工位号`, m.`变速器序列号`, b.`序号`, b.`工序内容`
+  FROM `MES_计划BOM_工位工序` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`机型代码` = b.`机型代码`
+  WHERE b.`工位号` = `工位号`;
 END//
 CREATE PROCEDURE `电子看板_装配零件_临时表_增加`(IN `工位号` varchar(50))
 BEGIN
@@ -161,9 +174,11 @@ BEGIN
   SELECT t.`工位号`, t.`发动机号`, t.`物料号`, t.`物料条码`, t.`批次号`, `放行方式`
   FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否完成` = 1;
 END//
+-- The pallet has arrived at the station: its arrival time is kept and the station's MOBY row stamped.
 CREATE PROCEDURE `测量数据工位_监控系统_MOBY_托盘到位`(IN `工位号` varchar(50))
 BEGIN
   REPLACE INTO `测量数据工位_托盘到位` (`工位号`, `到位时间`) VALUES (`工位号`, NOW());
+  UPDATE `测量数据工位_监控系统_MOBY` m SET m.`更新时间` = NOW() WHERE m.`工位号` = `工位号`;
 END//
 -- A cycle of the station's current product; times not given are its arrival and now.
 CREATE PROCEDURE `测量数据发动机在线状态_增加数据`(IN `工位号` varchar(50), IN `到达时间` datetime, IN `离开时间` datetime,
@@ -176,14 +191,6 @@ BEGIN
   INSERT INTO `测量数据发动机在线状态` (`工位号`, `发动机号`, `到达时间`, `离开时间`, `在线时间`, `目标时间`, `线体类型`, `是否合格`, `工位上下线类型`)
   VALUES (`工位号`, IFNULL((SELECT m.`变速器序列号` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`), ''),
     a, l, IFNULL(`在线时间`, TIMESTAMPDIFF(SECOND, a, l)), `目标时间`, `线体类型`, `是否合格`, `工位上下线类型`);
-END//
--- The quality points of the product's last save at the station, for the MOM check-out.
-CREATE PROCEDURE `MOM_质量数据_上传_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
-BEGIN
-  SELECT CONCAT(d.`测量位置`, d.`测量项目`) AS `name`, d.`TagValue` AS `value`, 'NUMBER' AS `dataType`
-  FROM `测量数据合格` d
-  WHERE d.`Id_tagCF` = (SELECT MAX(q.`Id_tagCF`) FROM `测量数据合格索引` q WHERE q.`工位号` = `工位号` AND q.`EngineID` = `发动机号`)
-  ORDER BY d.`变量排序`, d.`列位置`;
 END//
 -- Upper cover: every station's last save of the scanned part must be OK.
 CREATE PROCEDURE `测量数据合格_产品数据合格校验`(IN `工位号` varchar(50), IN `产品编号` varchar(100))
@@ -225,18 +232,19 @@ BEGIN
     END IF;
   END IF;
 END//
+-- First-piece record: the station's first product of the day is noted once (result 1); another one
+-- that day is refused (result 2).
 CREATE PROCEDURE `电子看板_质量数据_首件数据_moby_首件数据记录`(IN `工位号` varchar(50), IN `产品编号` varchar(100))
 BEGIN
-  INSERT INTO `电子看板_质量数据_首件数据` (`工位号`, `产品编号`) VALUES (`工位号`, `产品编号`);
-  SELECT 1 AS `result`, '' AS `msg`;
+  IF EXISTS (SELECT 1 FROM `电子看板_质量数据_首件数据` f WHERE f.`工位号` = `工位号` AND f.`创建时间` >= CURDATE()) THEN
+    SELECT 2 AS `result`, CONCAT('今日首件已记录，', `产品编号`, ' 不是首件') AS `msg`;
+  ELSE
+    INSERT INTO `电子看板_质量数据_首件数据` (`工位号`, `产品编号`) VALUES (`工位号`, `产品编号`);
+    SELECT 1 AS `result`, CONCAT('首件数据记录：', `产品编号`) AS `msg`;
+  END IF;
 END//
-CREATE PROCEDURE `报警工位记录表_新增`(IN `TagId` int, IN `工位号` varchar(50), IN `Text` varchar(200), IN `状态` int,
-  IN `报警类型` varchar(100), IN `createTime` varchar(30))
-BEGIN
-  INSERT INTO `报警工位记录表` (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`) VALUES (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`);
-END//
-CREATE PROCEDURE `工位_打码记录_增加`(IN `OpName` varchar(50), IN `BarCode` varchar(100), IN `LeftTop` varchar(100),
-  IN `RightTop` varchar(100), IN `LeftBottom` varchar(100))
+CREATE PROCEDURE `工位_打码记录_增加`(IN `OpName` varchar(50), IN `BarCode` varchar(100), IN `LeftTop` varchar(200),
+  IN `RightTop` varchar(200), IN `LeftBottom` varchar(200))
 BEGIN
   INSERT INTO `工位_打码记录` (`OpName`, `BarCode`, `LeftTop`, `RightTop`, `LeftBottom`) VALUES (`OpName`, `BarCode`, `LeftTop`, `RightTop`, `LeftBottom`);
 END//

@@ -51,24 +51,12 @@ INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `�
 -- ---------------------------------------------------------------------------------------------
 -- Shared by many handlers: the station operation log, the system log, terminal notices, alarm
 -- records, the production plan (PDC) and the product's pass records.
-CREATE TABLE IF NOT EXISTS `日志_工位操作` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `消息类型` varchar(20), `操作类型` varchar(50),
-  `内容` text, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
 CREATE TABLE IF NOT EXISTS `合力_系统日志` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `日志类型` varchar(20), `日志文本` text,
   `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 CREATE TABLE IF NOT EXISTS `MES界面显示_弹窗消息` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `Notice` text, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
-CREATE TABLE IF NOT EXISTS `报警工位记录表` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `TagId` int, `工位号` varchar(50), `Text` varchar(200), `状态` int,
-  `报警类型` varchar(100), `createTime` varchar(30)
-);
-CREATE TABLE IF NOT EXISTS `生产计划_派工订单_执行列表` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `订单号` varchar(100), `发动机号` varchar(100), `产品型号` varchar(100),
-  `机型代码` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 CREATE TABLE IF NOT EXISTS `测量数据发动机在线状态` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `发动机号` varchar(100), `工位号` varchar(50), `是否合格` varchar(10),
@@ -80,42 +68,15 @@ CREATE TABLE IF NOT EXISTS `MES_装配数据_零部件追溯` (
 );
 
 DELIMITER //
-CREATE PROCEDURE IF NOT EXISTS `日志_工位操作_增加`(IN `工位号` varchar(50), IN `消息类型` varchar(20), IN `操作类型` varchar(50), IN `内容` text)
-BEGIN
-  INSERT INTO `日志_工位操作` (`工位号`, `消息类型`, `操作类型`, `内容`) VALUES (`工位号`, `消息类型`, `操作类型`, `内容`);
-END//
 CREATE PROCEDURE IF NOT EXISTS `MES界面显示_弹窗消息_增加`(IN `工位号` varchar(50), IN `Notice` text)
 BEGIN
   INSERT INTO `MES界面显示_弹窗消息` (`工位号`, `Notice`) VALUES (`工位号`, `Notice`);
-END//
-CREATE PROCEDURE IF NOT EXISTS `报警工位记录表_新增`(IN `TagId` int, IN `工位号` varchar(50), IN `Text` varchar(200),
-  IN `状态` int, IN `报警类型` varchar(100), IN `createTime` varchar(30))
-BEGIN
-  INSERT INTO `报警工位记录表` (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`)
-  VALUES (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`);
-END//
--- The plan row of a product: its order, type and type code.
-CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_查询_PDC`(IN `发动机号` varchar(100))
-BEGIN
-  SELECT p.`订单号`, p.`产品型号`, p.`机型代码` FROM `生产计划_派工订单_执行列表` p
-  WHERE p.`发动机号` = `发动机号` ORDER BY p.`序号` DESC LIMIT 1;
-END//
--- The pallet has arrived at the station: the station's MOBY row is stamped.
-CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_托盘到位`(IN `工位号` varchar(50))
-BEGIN
-  UPDATE `测量数据工位_监控系统_MOBY` m SET m.`更新时间` = now() WHERE m.`工位号` = `工位号`;
 END//
 -- The product the station holds passed (1) or failed (2) the station.
 CREATE PROCEDURE IF NOT EXISTS `测量数据发动机在线状态_增加数据`(IN `工位号` varchar(50), IN `是否合格` varchar(10))
 BEGIN
   INSERT INTO `测量数据发动机在线状态` (`发动机号`, `工位号`, `是否合格`)
   SELECT m.`变速器序列号`, m.`工位号`, `是否合格` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`;
-END//
--- A product may not be worked when an earlier station let it go NG.
-CREATE PROCEDURE IF NOT EXISTS `工位状态监控MOBY_不允许工作_查询`(IN `发动机号` varchar(100), IN `工位号` varchar(50))
-BEGIN
-  SELECT (COUNT(*) > 0) + 0 AS `不允许工作` FROM `测量数据发动机在线状态` z
-  WHERE z.`发动机号` = `发动机号` AND z.`工位号` <> `工位号` AND z.`是否合格` = '2';
 END//
 DELIMITER ;
 
@@ -125,21 +86,11 @@ CREATE TABLE `测量数据合格_电芯` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `操作时间` varchar(30),
   `合格标志` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
-CREATE TABLE `测量数据发动机在线状态_电芯` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `发动机号` varchar(100), `操作时间` varchar(30), `合格标志` int,
-  `工位号` varchar(50), `过站类型` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
 
 DELIMITER //
 CREATE PROCEDURE `测量数据合格_增加数据_电芯`(IN `工位号` varchar(50), IN `发动机号` varchar(100), IN `操作时间` varchar(30), IN `合格标志` int)
 BEGIN
   INSERT INTO `测量数据合格_电芯` (`工位号`, `发动机号`, `操作时间`, `合格标志`) VALUES (`工位号`, `发动机号`, `操作时间`, `合格标志`);
-END//
-CREATE PROCEDURE `测量数据发动机在线状态_增加数据_电芯`(IN `发动机号` varchar(100), IN `操作时间` varchar(30), IN `合格标志` int,
-  IN `工位号` varchar(50), IN `过站类型` int)
-BEGIN
-  INSERT INTO `测量数据发动机在线状态_电芯` (`发动机号`, `操作时间`, `合格标志`, `工位号`, `过站类型`)
-  VALUES (`发动机号`, `操作时间`, `合格标志`, `工位号`, `过站类型`);
 END//
 CREATE PROCEDURE `测量数据合格索引_增加_电芯`(IN `EngineID` varchar(100), IN `TagID_CF` varchar(50),
   IN `EngineType` varchar(100), IN `EngineTypeID` int, IN `工位号` varchar(50), IN `托盘编号` varchar(50),
@@ -158,16 +109,6 @@ BEGIN
     `工位号`, `理论值`, `上限值`, `下限值`, `测量单位`, `列位置`, `变量排序`)
   VALUES (`Id_tagCF`, `EngineTypeID`, `EngineID`, `TagID`, `TagValue`, `IsGoodBad`, `测量位置`, `测量项目`,
     `工位号`, `理论值`, `上限值`, `下限值`, `测量单位`, `列位置`, `变量排序`);
-END//
--- First-piece record: the station's first product of the day is noted once.
-CREATE PROCEDURE `电子看板_质量数据_首件数据_moby_首件数据记录`(IN `工位号` varchar(50), IN `产品编号` varchar(100))
-BEGIN
-  IF EXISTS (SELECT 1 FROM `日志_工位操作` g WHERE g.`工位号` = `工位号` AND g.`操作类型` = '首件' AND g.`创建时间` >= CURDATE()) THEN
-    SELECT 2 AS `result`, CONCAT('今日首件已记录，', `产品编号`, ' 不是首件') AS `msg`;
-  ELSE
-    INSERT INTO `日志_工位操作` (`工位号`, `消息类型`, `操作类型`, `内容`) VALUES (`工位号`, 'INFO', '首件', `产品编号`);
-    SELECT 1 AS `result`, CONCAT('首件数据记录：', `产品编号`) AS `msg`;
-  END IF;
 END//
 DELIMITER ;
 
@@ -263,7 +204,6 @@ CREATE TABLE `电子看板_工位机型_质量数据测量位置_临时表` (
 );
 -- 电子看板_工序内容 and 电子看板_装配零件(_临时表) with their procedures are db/35_mis_base.sql's.
 INSERT INTO `电子看板_工序内容` (`工位号`, `机型代码`, `工步号`, `工序内容`) VALUES ('OP036', 0, 1, '按顺序拧紧两颗螺栓');
-CREATE TABLE `电子看板_工序内容_临时表` (`工位号` varchar(50), `工序号` int, `工序内容` varchar(200));
 CREATE TABLE `测量数据合格_手动拧紧` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `EngineTypeID` int, `EngineType` varchar(100), `EngineID` varchar(100),
   `TagValue` varchar(100), `合格标志` int, `工位号` varchar(50), `托盘编号` varchar(50), `TagID` int, `TagID_CF` int,
@@ -284,12 +224,6 @@ BEGIN
   SELECT c.`工位号`, c.`组号`, c.`套筒号`, c.`工步属性` FROM `电子看板_工位机型_质量数据测量位置` c
   WHERE c.`工位号` = `工位号` AND (c.`机型代码` = 0 OR c.`机型代码` =
     (SELECT m.`机型代码` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`));
-END//
-CREATE PROCEDURE `电子看板_工序内容_临时表_增加`(IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `电子看板_工序内容_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_工序内容_临时表` (`工位号`, `工序号`, `工序内容`)
-  SELECT c.`工位号`, c.`工步号`, c.`工序内容` FROM `电子看板_工序内容` c WHERE c.`工位号` = `工位号`;
 END//
 -- The next bolt to tighten (the lowest unfinished group), whether all are done and whether any
 -- ended NG (合格标志 2).
@@ -354,19 +288,5 @@ BEGIN
   SELECT t.`工位号`, IFNULL(m.`变速器序列号`, ''), IFNULL(m.`订单号`, ''), t.`零件号`, t.`零件名称`, t.`零件条码`, `放行方式`
   FROM `电子看板_装配零件_临时表` t LEFT JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = t.`工位号`
   WHERE t.`工位号` = `工位号` AND t.`扫码状态` = 1 ORDER BY t.`ID`;
-END//
-DELIMITER ;
-
-DELIMITER //
--- The product's quality data at the station, as the MOM data collection takes it (name, value,
--- dataType): the tightening values and the cell values saved there.
-CREATE PROCEDURE IF NOT EXISTS `MOM_质量数据_上传_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
-BEGIN
-  SELECT CONCAT('拧紧', q.`拧紧顺序号`, '_', q.`拧紧类型`) AS `name`, q.`TagValue` AS `value`, 'NUMBER' AS `dataType`
-  FROM `测量数据合格_手动拧紧` q WHERE q.`工位号` = `工位号` AND q.`EngineID` = `发动机号`
-  UNION ALL
-  SELECT d.`测量项目`, d.`TagValue`, 'NUMBER' FROM `测量数据合格` d
-  JOIN `测量数据合格索引` i ON i.`Id_tagCF` = d.`Id_tagCF`
-  WHERE i.`工位号` = `工位号` AND i.`EngineID` = `发动机号`;
 END//
 DELIMITER ;

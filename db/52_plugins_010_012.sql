@@ -71,9 +71,6 @@ CREATE TABLE IF NOT EXISTS `测量数据工位_监控系统_返修_MOBY` (
 CREATE TABLE IF NOT EXISTS `MES_计划BOM_工位工序` (
   `工位号` varchar(50) NOT NULL, `机型代码` int NOT NULL, `序号` int NOT NULL, `工序内容` varchar(200) DEFAULT ''
 );
-CREATE TABLE IF NOT EXISTS `电子看板_工序内容_临时表` (
-  `工位号` varchar(50) NOT NULL, `序号` int NOT NULL, `工序内容` varchar(200) DEFAULT ''
-);
 -- 条码前缀: a scan whose code starts with it is this material; MesCheck: assembled at the MOM;
 -- isBatch: a batch material, checked against the MOM's inventory by batch (批追).
 CREATE TABLE IF NOT EXISTS `MES_计划BOM_工位物料` (
@@ -109,30 +106,8 @@ CREATE TABLE IF NOT EXISTS `MES_持久化变量` (
   `工位号` varchar(50) NOT NULL, `名称` varchar(100) NOT NULL, `值` varchar(200) DEFAULT '',
   PRIMARY KEY (`工位号`, `名称`)
 );
-CREATE TABLE IF NOT EXISTS `报警工位记录表` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `TagId` int, `工位号` varchar(50), `Text` varchar(200), `状态` int,
-  `报警类型` varchar(100), `createTime` varchar(30)
-);
-CREATE TABLE IF NOT EXISTS `工位_打码记录` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `OpName` varchar(50), `BarCode` varchar(100), `LeftTop` varchar(200),
-  `RightTop` varchar(200), `LeftBottom` varchar(200), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
--- Label templates (ZPL); DefSelect 'True' marks the default one.
-CREATE TABLE IF NOT EXISTS `OL_Repair_Print_Template` (
-  `IDG` varchar(50) NOT NULL PRIMARY KEY, `TemplateName` varchar(100), `TemplateContent` text,
-  `DefSelect` varchar(10) DEFAULT 'False', `UpdateTime` datetime NOT NULL DEFAULT current_timestamp()
-);
 
 DELIMITER //
-CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_查询_PDC`(IN `发动机号` varchar(100))
-BEGIN
-  SELECT p.`订单号`, p.`产品型号`, p.`机型代码` FROM `测量数据工位_监控系统_PDC` p WHERE p.`发动机号` = `发动机号`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `工位状态监控MOBY_不允许工作_查询`(IN `发动机号` varchar(100), IN `工位号` varchar(50))
-BEGIN
-  SELECT MAX(n.`不允许工作`) AS `不允许工作` FROM `工位状态监控MOBY_不允许工作` n
-  WHERE n.`发动机号` = `发动机号` AND (n.`工位号` = `工位号` OR n.`工位号` = '') HAVING COUNT(*) > 0;
-END//
 CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_静置工位_增加`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
 BEGIN
   REPLACE INTO `测量数据工位_监控系统_MOBY_静置工位` (`工位号`, `发动机号`) VALUES (`工位号`, `发动机号`);
@@ -154,10 +129,6 @@ END//
 CREATE PROCEDURE IF NOT EXISTS `测量数据工位_静止工位获取PAC_通过箱体码`(IN `工位号` varchar(50), IN `箱体码` varchar(100))
 BEGIN
   SELECT b.`发动机号` FROM `测量数据工位_箱体码与PACK码` b WHERE b.`箱体码` = `箱体码`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_托盘到位`(IN `工位号` varchar(50))
-BEGIN
-  UPDATE `测量数据工位_监控系统_MOBY` m SET m.`更新时间` = NOW() WHERE m.`工位号` = `工位号`;
 END//
 CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_返修_MOBY_增加`(IN `工位号` varchar(50), IN `产品型号代码` int, IN `发动机型号` varchar(100),
   IN `发动机号` varchar(100), IN `托盘号` int, IN `订单号` varchar(100))
@@ -186,13 +157,6 @@ END//
 CREATE PROCEDURE IF NOT EXISTS `MES_持久化变量_读取`(IN `工位号` varchar(50), IN `名称` varchar(100))
 BEGIN
   SELECT v.`值` FROM `MES_持久化变量` v WHERE v.`工位号` = `工位号` AND v.`名称` = `名称`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_工序内容_临时表_增加`(IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `电子看板_工序内容_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_工序内容_临时表` (`工位号`, `序号`, `工序内容`)
-  SELECT b.`工位号`, b.`序号`, b.`工序内容` FROM `MES_计划BOM_工位工序` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`机型代码` = b.`机型代码`
-  WHERE b.`工位号` = `工位号`;
 END//
 CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加`(IN `工位号` varchar(50))
 BEGIN
@@ -290,34 +254,11 @@ BEGIN
   INSERT INTO `测量数据合格_手动拧紧` (`EngineTypeID`, `EngineType`, `EngineID`, `TagValue`, `合格标志`, `工位号`, `托盘编号`, `TagID`, `TagID_CF`, `上限值`, `下限值`, `拧紧顺序号`, `拧紧类型`)
   VALUES (`EngineTypeID`, `EngineType`, `EngineID`, `TagValue`, `合格标志`, `工位号`, `托盘编号`, `TagID`, `TagID_CF`, `上限值`, `下限值`, `拧紧顺序号`, `拧紧类型`);
 END//
-CREATE PROCEDURE IF NOT EXISTS `报警工位记录表_新增`(IN `TagId` int, IN `工位号` varchar(50), IN `Text` varchar(200), IN `状态` int,
-  IN `报警类型` varchar(100), IN `createTime` varchar(30))
-BEGIN
-  INSERT INTO `报警工位记录表` (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`) VALUES (`TagId`, `工位号`, `Text`, `状态`, `报警类型`, `createTime`);
-END//
-CREATE PROCEDURE IF NOT EXISTS `工位_打码记录_增加`(IN `OpName` varchar(50), IN `BarCode` varchar(100), IN `LeftTop` varchar(200),
-  IN `RightTop` varchar(200), IN `LeftBottom` varchar(200))
-BEGIN
-  INSERT INTO `工位_打码记录` (`OpName`, `BarCode`, `LeftTop`, `RightTop`, `LeftBottom`) VALUES (`OpName`, `BarCode`, `LeftTop`, `RightTop`, `LeftBottom`);
-END//
--- Check-in state of a product at a station for a MOM interface (MOM_接口_Moby from db/40_mom.sql):
--- result 1 when its last call there succeeded, 2 when not checked in.
-CREATE PROCEDURE IF NOT EXISTS `MOM_接口_Moby_执行状态_查询`(IN `产品编号` varchar(100), IN `工位号` varchar(50), IN `接口名称` varchar(100))
-BEGIN
-  SELECT IF(EXISTS (SELECT 1 FROM `MOM_接口_Moby` m WHERE m.`发动机号` = `产品编号` AND m.`工位号` = `工位号`
-    AND m.`接口名称` = `接口名称` AND m.`返回代码` = '0'), 1, 2) AS `result`;
-END//
--- The quality items of a product at a station for the check-out: its manual tightening values.
-CREATE PROCEDURE IF NOT EXISTS `MOM_质量数据_上传_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
-BEGIN
-  SELECT CONCAT('T', t.`拧紧顺序号`, '_', t.`拧紧类型`) AS `name`, t.`TagValue` AS `value`, 'NUMBER' AS `dataType`
-  FROM `测量数据合格_手动拧紧` t WHERE t.`工位号` = `工位号` AND t.`EngineID` = `发动机号` ORDER BY t.`序号`;
-END//
 DELIMITER ;
 
 -- Demo rows: types 1 and 2 at OP044 have two bolt steps and one material (prefix 'M44-', assembled
 -- at the MOM; type 2 also gets a label); OP044 issues serials itself; a box code and a blocked part
--- for OP041; the default label template.
+-- for OP041 (the default label template is db/50_plugins_002_006.sql's).
 INSERT INTO `MES_计划BOM_工位工序` (`工位号`, `机型代码`, `序号`, `工序内容`) VALUES
   ('OP044', 1, 1, '装配盖板'), ('OP044', 1, 2, '拧紧盖板螺栓'), ('OP044', 2, 1, '装配盖板'), ('OP044', 2, 2, '拧紧盖板螺栓');
 INSERT INTO `MES_计划BOM_工位物料` (`工位号`, `机型代码`, `物料号`, `物料名称`, `条码前缀`, `MesCheck`, `isBatch`) VALUES
@@ -327,8 +268,6 @@ INSERT INTO `电子看板_工位机型_质量数据测量位置` (`工位号`, `
 INSERT INTO `工位状态监控MOBY_不允许工作` (`发动机号`, `工位号`, `不允许工作`) VALUES ('BLOCK-041-01', '', 1);
 INSERT INTO `MES_持久化变量` (`工位号`, `名称`, `值`) VALUES ('OP044', '自动申请条码', '1');
 INSERT INTO `测量数据工位_箱体码与PACK码` (`箱体码`, `发动机号`) VALUES ('BOX-041-01', 'PACK-041-01');
-INSERT INTO `OL_Repair_Print_Template` (`IDG`, `TemplateName`, `TemplateContent`, `DefSelect`) VALUES
-  ('T1', '默认', '^XA^FO20,20^BQN,2,4^FDQA,@TowCode^FS^FO200,20^A0N,30,30^FD@LeftTop^FS^FO200,60^A0N,30,30^FD@RightTop^FS^FO200,100^A0N,30,30^FD@LeftBottom^FS^XZ', 'True');
 -- OP044's own executing order of type 2 (labelled); MOM serials carry its prefix. 生产计划_派工订单
 -- comes with db/40_mom.sql: the row goes in only when that table is there.
 DELIMITER //
