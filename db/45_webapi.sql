@@ -108,15 +108,16 @@ BEGIN
     WHERE i.`工位号` = `工位号` AND i.`EngineID` = `工件编号`);
 END//
 -- The quality items of a product at a station for the MOM check-out (name, value, dataType): its
--- data group when one was made (MOM_数据收集组_实时表_增加), else the points of its last save there;
--- then its manual tightening values there (测量数据合格_手动拧紧, db/51_plugins_007_009.sql).
+-- data group when one was made (MOM_数据收集组_实时表_增加), else the points of its last save there
+-- (position and item; a cell selector position '$n'/'$ALL' is no name part); then its manual
+-- tightening values there (测量数据合格_手动拧紧, db/51_plugins_007_009.sql).
 CREATE PROCEDURE IF NOT EXISTS `MOM_质量数据_上传_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
 BEGIN
   SELECT x.`name`, x.`value`, x.`dataType` FROM (
     SELECT r.`name`, r.`value`, r.`dataType`, 1 AS k, r.`ID` AS s1, 0 AS s2 FROM `MOM_数据收集组_实时表` r
     WHERE r.`工位号` = `工位号` AND r.`工件编号` = `发动机号`
     UNION ALL
-    SELECT CONCAT(IFNULL(d.`测量位置`, ''), IFNULL(d.`测量项目`, '')), d.`TagValue`,
+    SELECT IF(d.`测量位置` LIKE '$%', d.`测量项目`, CONCAT(IFNULL(d.`测量位置`, ''), IFNULL(d.`测量项目`, ''))), d.`TagValue`,
       IF(d.`TagValue` REGEXP '^-?[0-9]+(\\.[0-9]+)?$', 'NUMBER', 'TEXT'), 2, d.`变量排序`, d.`列位置`
     FROM `测量数据合格` d
     WHERE d.`Id_tagCF` = (SELECT MAX(q.`Id_tagCF`) FROM `测量数据合格索引` q WHERE q.`工位号` = `工位号` AND q.`EngineID` = `发动机号`)
