@@ -23,6 +23,9 @@ namespace MisDataSaveDate
         {
             config = new HttpSelfHostConfiguration(url);
             config.MaxReceivedMessageSize = 104857600;
+            // Each request the host waits for holds a pool thread under Mono; the default (100 per CPU)
+            // would take the threads the stations' work needs.
+            config.MaxConcurrentRequests = 8;
 
             config.EnableCors(new EnableCorsAttribute("*", "*", "*"));
             config.MessageHandlers.Add(new CorsPreflightHandler());
