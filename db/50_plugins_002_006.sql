@@ -15,38 +15,13 @@ CREATE TABLE `生产计划_派工订单_执行列表` (
 
 -- What the screen shows per station and type: the process steps and the parts to fit. A part whose
 -- 条码规则 starts a scanned code is that part; 是否MES校验 = it is assembled to the SFC at the MOM.
-CREATE TABLE `电子看板_工序内容` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `机型代码` int, `工步` int, `工序内容` varchar(200)
-);
 CREATE TABLE `电子看板_工序内容_临时表` (
   `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `工步` int, `工序内容` varchar(200)
-);
-CREATE TABLE `电子看板_装配零件` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `机型代码` int, `物料号` varchar(100),
-  `物料名称` varchar(100), `条码规则` varchar(100), `是否MES校验` int DEFAULT 0, `是否批追` int DEFAULT 0
-);
-CREATE TABLE `电子看板_装配零件_临时表` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `物料号` varchar(100),
-  `物料名称` varchar(100), `条码规则` varchar(100), `是否MES校验` int DEFAULT 0, `是否批追` int DEFAULT 0,
-  `物料条码` varchar(100) DEFAULT '', `批次号` varchar(100) DEFAULT '', `是否完成` int DEFAULT 0
-);
-
--- The parts fitted to a product at a station, kept when the station saves.
-CREATE TABLE `MES_装配数据_零部件追溯` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `物料号` varchar(100),
-  `物料条码` varchar(100), `批次号` varchar(100), `放行方式` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 
 -- When the current part arrived at the station (PLC WorkStart = 1).
 CREATE TABLE `测量数据工位_托盘到位` (
   `工位号` varchar(50) NOT NULL PRIMARY KEY, `到位时间` datetime NOT NULL
-);
-
--- One row per product cycle at a station: arrival, leave, time online and its result.
-CREATE TABLE `测量数据发动机在线状态` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `到达时间` datetime,
-  `离开时间` datetime, `在线时间` int, `目标时间` int, `线体类型` varchar(20), `是否合格` varchar(10),
-  `工位上下线类型` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 
 -- Glue: the time allowed between a glue scan (物料码值) and the product's save, per station and gun.
@@ -117,65 +92,39 @@ BEGIN
   FROM `电子看板_工序内容` c JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = c.`工位号` AND m.`机型代码` = c.`机型代码`
   WHERE c.`工位号` = `工位号` ORDER BY c.`工步`;
 END//
-CREATE PROCEDURE `电子看板_装配零件_临时表_增加`(IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `发动机号`, `物料号`, `物料名称`, `条码规则`, `是否MES校验`, `是否批追`)
-  SELECT b.`工位号`, m.`变速器序列号`, b.`物料号`, b.`物料名称`, b.`条码规则`, b.`是否MES校验`, b.`是否批追`
-  FROM `电子看板_装配零件` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`机型代码` = b.`机型代码`
-  WHERE b.`工位号` = `工位号` ORDER BY b.`ID`;
-END//
--- May work once every part of the station's list is fitted.
-CREATE PROCEDURE `电子看板_装配零件_临时表_判断_是否允许工作`(IN `工位号` varchar(50), OUT `是否允许工作` int)
-BEGIN
-  SET `是否允许工作` = IF(EXISTS (SELECT 1 FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否完成` = 0), 0, 1);
-END//
--- The first unfitted part whose rule starts the code. A part without MOM check is fitted here; one
--- with it is fitted by the caller once the MOM has assembled it (…_修改_零件条码).
-CREATE PROCEDURE `电子看板_装配零件_临时表_校验_零件条码`(IN `工位号` varchar(50), IN `条码` varchar(100))
+-- The first unscanned part whose rule starts the code (isOk 1), else isOk 0. A part that is neither
+-- assembled at the MOM nor a batch part is fitted here; a MOM part is fitted by the caller once the
+-- MOM has assembled it (…_修改_零件条码); a batch part without MOM assembly is checked by batch
+-- (isAllBatchCheck).
+CREATE PROCEDURE `电子看板_装配零件_临时表_校验_零件条码`(IN `工位号` varchar(50), IN `条码` varchar(200))
 BEGIN
   DECLARE i int DEFAULT NULL;
-  SET i = (SELECT t.`ID` FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否完成` = 0
+  SET i = (SELECT t.`ID` FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`扫码状态` = 0
     AND t.`条码规则` <> '' AND `条码` LIKE CONCAT(t.`条码规则`, '%') ORDER BY t.`ID` LIMIT 1);
   IF i IS NULL THEN
     SELECT 0 AS `isOk`, 0 AS `ID`, 0 AS `MesCheck`, 0 AS `isAllBatchCheck`, 0 AS `showBox`, 0 AS `isBatch`,
       CONCAT('条码 ', IFNULL(`条码`, ''), ' 不是本工位待装物料') AS `msg`, '' AS `物料条码`, '' AS `批次号`;
   ELSE
-    UPDATE `电子看板_装配零件_临时表` t SET t.`物料条码` = `条码`, t.`批次号` = `条码`, t.`是否完成` = 1
-    WHERE t.`ID` = i AND t.`是否MES校验` = 0;
-    SELECT 1 AS `isOk`, t.`ID`, t.`是否MES校验` AS `MesCheck`, 0 AS `isAllBatchCheck`, 0 AS `showBox`, t.`是否批追` AS `isBatch`,
-      '' AS `msg`, `条码` AS `物料条码`, `条码` AS `批次号`
+    UPDATE `电子看板_装配零件_临时表` t SET t.`物料条码` = `条码`, t.`批次号` = '', t.`扫码状态` = 1, t.`扫码时间` = NOW()
+    WHERE t.`ID` = i AND t.`是否MES校验` = 0 AND t.`是否批次` = 0;
+    SELECT 1 AS `isOk`, t.`ID`, t.`是否MES校验` AS `MesCheck`, IF(t.`是否批次` = 1 AND t.`是否MES校验` = 0, 1, 0) AS `isAllBatchCheck`,
+      0 AS `showBox`, t.`是否批次` AS `isBatch`, CONCAT('物料', t.`物料号`, '扫码成功') AS `msg`, `条码` AS `物料条码`,
+      IF(t.`是否批次` = 1, `条码`, '') AS `批次号`
     FROM `电子看板_装配零件_临时表` t WHERE t.`ID` = i;
   END IF;
 END//
+-- A part of the list fitted (是否清空 0) with its codes, or cleared to be scanned again (1).
 CREATE PROCEDURE `电子看板_装配零件_临时表_修改_零件条码`(IN `ID` int, IN `是否清空` int, IN `工位号` varchar(50),
-  IN `批次号` varchar(100), IN `物料条码` varchar(100))
+  IN `批次号` varchar(200), IN `物料条码` varchar(200))
 BEGIN
   UPDATE `电子看板_装配零件_临时表` t
-  SET t.`物料条码` = IF(`是否清空` = 1, '', `物料条码`), t.`批次号` = IF(`是否清空` = 1, '', `批次号`), t.`是否完成` = IF(`是否清空` = 1, 0, 1)
+  SET t.`物料条码` = IF(`是否清空` = 1, '', IFNULL(`物料条码`, '')), t.`批次号` = IF(`是否清空` = 1, '', IFNULL(`批次号`, '')),
+    t.`扫码状态` = IF(`是否清空` = 1, 0, 1), t.`扫码时间` = IF(`是否清空` = 1, NULL, NOW())
   WHERE t.`ID` = `ID` AND t.`工位号` = `工位号`;
-END//
-CREATE PROCEDURE `MES_装配数据_零部件追溯_增加`(IN `工位号` varchar(50), IN `放行方式` int)
-BEGIN
-  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `物料号`, `物料条码`, `批次号`, `放行方式`)
-  SELECT t.`工位号`, t.`发动机号`, t.`物料号`, t.`物料条码`, t.`批次号`, `放行方式`
-  FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否完成` = 1;
 END//
 CREATE PROCEDURE `测量数据工位_监控系统_MOBY_托盘到位`(IN `工位号` varchar(50))
 BEGIN
   REPLACE INTO `测量数据工位_托盘到位` (`工位号`, `到位时间`) VALUES (`工位号`, NOW());
-END//
--- A cycle of the station's current product; times not given are its arrival and now.
-CREATE PROCEDURE `测量数据发动机在线状态_增加数据`(IN `工位号` varchar(50), IN `到达时间` datetime, IN `离开时间` datetime,
-  IN `在线时间` int, IN `目标时间` int, IN `线体类型` varchar(20), IN `是否合格` varchar(10), IN `工位上下线类型` int)
-BEGIN
-  DECLARE a datetime;
-  DECLARE l datetime;
-  SET a = IFNULL(`到达时间`, IFNULL((SELECT w.`到位时间` FROM `测量数据工位_托盘到位` w WHERE w.`工位号` = `工位号`), NOW()));
-  SET l = IFNULL(`离开时间`, NOW());
-  INSERT INTO `测量数据发动机在线状态` (`工位号`, `发动机号`, `到达时间`, `离开时间`, `在线时间`, `目标时间`, `线体类型`, `是否合格`, `工位上下线类型`)
-  VALUES (`工位号`, IFNULL((SELECT m.`变速器序列号` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`), ''),
-    a, l, IFNULL(`在线时间`, TIMESTAMPDIFF(SECOND, a, l)), `目标时间`, `线体类型`, `是否合格`, `工位上下线类型`);
 END//
 -- The quality points of the product's last save at the station, for the MOM check-out.
 CREATE PROCEDURE `MOM_质量数据_上传_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
@@ -265,9 +214,9 @@ INSERT INTO `生产计划_派工订单_执行列表` (`发动机号`, `订单号
   ('DEMO-SN-0001', 'DEMO-ORDER-01', 'PACK-DEMO', 1, 'BOX-0001'),
   ('DEMO-SN-0002', 'DEMO-ORDER-01', 'PACK-DEMO', 1, 'BOX-0002');
 
-INSERT INTO `电子看板_工序内容` (`工位号`, `机型代码`, `工步`, `工序内容`) VALUES
+INSERT INTO `电子看板_工序内容` (`工位号`, `机型代码`, `工步号`, `工序内容`) VALUES
   ('OP020', 1, 1, '装螺栓并拧紧'), ('OP021', 1, 1, '装上盖'), ('OP025', 1, 1, '模组入箱'), ('OP026', 1, 1, '托盘校验');
-INSERT INTO `电子看板_装配零件` (`工位号`, `机型代码`, `物料号`, `物料名称`, `条码规则`, `是否MES校验`, `是否批追`) VALUES
+INSERT INTO `电子看板_装配零件` (`工位号`, `机型代码`, `物料号`, `物料名称`, `条码规则`, `是否MES校验`, `是否批次`) VALUES
   ('OP020', 1, 'BOLT-M8', '螺栓M8', 'M8-', 1, 1),
   ('OP021', 1, 'COVER-01', '上盖', 'P000', 0, 0);
 

@@ -59,9 +59,6 @@ CREATE TABLE IF NOT EXISTS `合力_系统日志` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `日志类型` varchar(20), `日志文本` text,
   `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
-CREATE TABLE IF NOT EXISTS `MES界面显示_弹窗消息` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `Notice` text, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
 CREATE TABLE IF NOT EXISTS `报警工位记录表` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `TagId` int, `工位号` varchar(50), `Text` varchar(200), `状态` int,
   `报警类型` varchar(100), `createTime` varchar(30)
@@ -70,23 +67,11 @@ CREATE TABLE IF NOT EXISTS `生产计划_派工订单_执行列表` (
   `序号` int AUTO_INCREMENT PRIMARY KEY, `订单号` varchar(100), `发动机号` varchar(100), `产品型号` varchar(100),
   `机型代码` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
-CREATE TABLE IF NOT EXISTS `测量数据发动机在线状态` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `发动机号` varchar(100), `工位号` varchar(50), `是否合格` varchar(10),
-  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
-CREATE TABLE IF NOT EXISTS `MES_装配数据_零部件追溯` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `发动机号` varchar(100), `工位号` varchar(50), `物料名称` varchar(100),
-  `物料条码` varchar(200), `放行方式` int, `合格标志` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
 
 DELIMITER //
 CREATE PROCEDURE IF NOT EXISTS `日志_工位操作_增加`(IN `工位号` varchar(50), IN `消息类型` varchar(20), IN `操作类型` varchar(50), IN `内容` text)
 BEGIN
   INSERT INTO `日志_工位操作` (`工位号`, `消息类型`, `操作类型`, `内容`) VALUES (`工位号`, `消息类型`, `操作类型`, `内容`);
-END//
-CREATE PROCEDURE IF NOT EXISTS `MES界面显示_弹窗消息_增加`(IN `工位号` varchar(50), IN `Notice` text)
-BEGIN
-  INSERT INTO `MES界面显示_弹窗消息` (`工位号`, `Notice`) VALUES (`工位号`, `Notice`);
 END//
 CREATE PROCEDURE IF NOT EXISTS `报警工位记录表_新增`(IN `TagId` int, IN `工位号` varchar(50), IN `Text` varchar(200),
   IN `状态` int, IN `报警类型` varchar(100), IN `createTime` varchar(30))
@@ -104,12 +89,6 @@ END//
 CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_托盘到位`(IN `工位号` varchar(50))
 BEGIN
   UPDATE `测量数据工位_监控系统_MOBY` m SET m.`更新时间` = now() WHERE m.`工位号` = `工位号`;
-END//
--- The product the station holds passed (1) or failed (2) the station.
-CREATE PROCEDURE IF NOT EXISTS `测量数据发动机在线状态_增加数据`(IN `工位号` varchar(50), IN `是否合格` varchar(10))
-BEGIN
-  INSERT INTO `测量数据发动机在线状态` (`发动机号`, `工位号`, `是否合格`)
-  SELECT m.`变速器序列号`, m.`工位号`, `是否合格` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`;
 END//
 -- A product may not be worked when an earlier station let it go NG.
 CREATE PROCEDURE IF NOT EXISTS `工位状态监控MOBY_不允许工作_查询`(IN `发动机号` varchar(100), IN `工位号` varchar(50))
@@ -347,11 +326,12 @@ BEGIN
   INSERT INTO `测量数据合格_拧紧不合格放行记录` (`工位号`, `产品编号`) VALUES (`工位号`, `产品编号`);
 END//
 -- The parts scanned at the station go to the product's trace (db/35_mis_base.sql's 零部件追溯_增加),
--- here for a product released NG.
-CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加_不合格`(IN `工位号` varchar(50), IN `放行方式` int)
+-- here for a product released NG (是否合格 0).
+CREATE PROCEDURE `MES_装配数据_零部件追溯_增加_不合格`(IN `工位号` varchar(50), IN `放行方式` int)
 BEGIN
-  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `订单号`, `零件号`, `零件名称`, `零件条码`, `放行方式`)
-  SELECT t.`工位号`, IFNULL(m.`变速器序列号`, ''), IFNULL(m.`订单号`, ''), t.`零件号`, t.`零件名称`, t.`零件条码`, `放行方式`
+  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `订单号`, `发动机型号`, `物料号`, `物料名称`, `物料条码`, `批次号`, `放行方式`, `是否合格`)
+  SELECT t.`工位号`, COALESCE(NULLIF(t.`发动机号`, ''), m.`变速器序列号`, ''), IFNULL(m.`订单号`, ''),
+    COALESCE(NULLIF(t.`发动机型号`, ''), m.`发动机型号`, ''), t.`物料号`, t.`物料名称`, t.`物料条码`, t.`批次号`, `放行方式`, 0
   FROM `电子看板_装配零件_临时表` t LEFT JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = t.`工位号`
   WHERE t.`工位号` = `工位号` AND t.`扫码状态` = 1 ORDER BY t.`ID`;
 END//

@@ -53,11 +53,6 @@ CREATE TABLE IF NOT EXISTS `测量数据工位_监控系统_MOBY_静置工位` (
   `工位号` varchar(50) NOT NULL, `发动机号` varchar(100) NOT NULL, `更新时间` datetime NOT NULL DEFAULT current_timestamp(),
   PRIMARY KEY (`工位号`, `发动机号`)
 );
--- Result rows per product and station.
-CREATE TABLE IF NOT EXISTS `测量数据发动机在线状态` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `上线工位号` varchar(50) DEFAULT '',
-  `是否合格` varchar(10), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
 -- Box code → pack code at the static station.
 CREATE TABLE IF NOT EXISTS `测量数据工位_箱体码与PACK码` (
   `箱体码` varchar(100) NOT NULL PRIMARY KEY, `发动机号` varchar(100) NOT NULL
@@ -73,21 +68,6 @@ CREATE TABLE IF NOT EXISTS `MES_计划BOM_工位工序` (
 );
 CREATE TABLE IF NOT EXISTS `电子看板_工序内容_临时表` (
   `工位号` varchar(50) NOT NULL, `序号` int NOT NULL, `工序内容` varchar(200) DEFAULT ''
-);
--- 条码前缀: a scan whose code starts with it is this material; MesCheck: assembled at the MOM;
--- isBatch: a batch material, checked against the MOM's inventory by batch (批追).
-CREATE TABLE IF NOT EXISTS `MES_计划BOM_工位物料` (
-  `工位号` varchar(50) NOT NULL, `机型代码` int NOT NULL, `物料号` varchar(100) NOT NULL, `物料名称` varchar(100) DEFAULT '',
-  `条码前缀` varchar(100) NOT NULL, `MesCheck` int DEFAULT 0, `isBatch` int DEFAULT 0
-);
-CREATE TABLE IF NOT EXISTS `电子看板_装配零件_临时表` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50) NOT NULL, `物料号` varchar(100), `物料名称` varchar(100),
-  `条码前缀` varchar(100), `MesCheck` int DEFAULT 0, `isBatch` int DEFAULT 0,
-  `物料条码` varchar(200) DEFAULT '', `批次号` varchar(200) DEFAULT '', `是否已校验` int DEFAULT 0
-);
-CREATE TABLE IF NOT EXISTS `MES_装配数据_零部件追溯` (
-  `序号` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `物料号` varchar(100),
-  `物料条码` varchar(200), `批次号` varchar(200), `放行方式` int, `创建时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 -- Manual tightening: the steps of a station and type (组号 = step, 套筒号 = socket), the station's
 -- steps for its current product (合格标志 0 open, 1 OK, 2 NG), and the values saved per channel.
@@ -145,12 +125,6 @@ CREATE PROCEDURE IF NOT EXISTS `测量数据发动机在线状态_增加数据_F
 BEGIN
   INSERT INTO `测量数据发动机在线状态` (`工位号`, `发动机号`, `上线工位号`, `是否合格`) VALUES (`工位号`, `发动机号`, IFNULL(`上线工位号`, ''), `是否合格`);
 END//
--- The product is the one the station holds (MOBY).
-CREATE PROCEDURE IF NOT EXISTS `测量数据发动机在线状态_增加数据`(IN `工位号` varchar(50), IN `是否合格` varchar(10))
-BEGIN
-  INSERT INTO `测量数据发动机在线状态` (`工位号`, `发动机号`, `是否合格`)
-  SELECT `工位号`, IFNULL((SELECT m.`变速器序列号` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`), ''), `是否合格`;
-END//
 CREATE PROCEDURE IF NOT EXISTS `测量数据工位_静止工位获取PAC_通过箱体码`(IN `工位号` varchar(50), IN `箱体码` varchar(100))
 BEGIN
   SELECT b.`发动机号` FROM `测量数据工位_箱体码与PACK码` b WHERE b.`箱体码` = `箱体码`;
@@ -194,52 +168,10 @@ BEGIN
   SELECT b.`工位号`, b.`序号`, b.`工序内容` FROM `MES_计划BOM_工位工序` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`机型代码` = b.`机型代码`
   WHERE b.`工位号` = `工位号`;
 END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加`(IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `物料号`, `物料名称`, `条码前缀`, `MesCheck`, `isBatch`)
-  SELECT b.`工位号`, b.`物料号`, b.`物料名称`, b.`条码前缀`, b.`MesCheck`, b.`isBatch`
-  FROM `MES_计划BOM_工位物料` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`机型代码` = b.`机型代码`
-  WHERE b.`工位号` = `工位号`;
-END//
--- Work may start when every material of the station's list is verified.
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_判断_是否允许工作`(IN `工位号` varchar(50), OUT `是否允许工作` int)
-BEGIN
-  SET `是否允许工作` = IF(EXISTS (SELECT 1 FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否已校验` = 0), 0, 1);
-END//
--- A scan: the first unverified material whose prefix the code carries (isOk 1), else isOk 0.
--- A batch material with no MOM assembly of its own is checked by batch (isAllBatchCheck).
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_校验_零件条码`(IN `工位号` varchar(50), IN `条码` varchar(200))
-BEGIN
-  DECLARE v_id int DEFAULT NULL;
-  SET v_id = (SELECT t.`ID` FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否已校验` = 0
-    AND `条码` LIKE CONCAT(t.`条码前缀`, '%') ORDER BY t.`ID` LIMIT 1);
-  IF v_id IS NULL THEN
-    SELECT 0 AS `isOk`, 0 AS `MesCheck`, 0 AS `isAllBatchCheck`, 1 AS `showBox`, CONCAT('条码', IFNULL(`条码`, ''), '不是本工位待装物料') AS `msg`,
-      '' AS `物料条码`, '' AS `批次号`, 0 AS `ID`, 0 AS `isBatch`;
-  ELSE
-    SELECT 1 AS `isOk`, t.`MesCheck`, IF(t.`isBatch` = 1 AND t.`MesCheck` = 0, 1, 0) AS `isAllBatchCheck`, 0 AS `showBox`,
-      CONCAT('物料', t.`物料号`, '扫码成功') AS `msg`, `条码` AS `物料条码`, IF(t.`isBatch` = 1, `条码`, '') AS `批次号`, t.`ID`, t.`isBatch`
-    FROM `电子看板_装配零件_临时表` t WHERE t.`ID` = v_id;
-  END IF;
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_修改_零件条码`(IN `ID` int, IN `是否清空` int, IN `工位号` varchar(50), IN `批次号` varchar(200), IN `物料条码` varchar(200))
-BEGIN
-  UPDATE `电子看板_装配零件_临时表` t SET t.`是否已校验` = IF(`是否清空` = 1, 0, 1),
-    t.`物料条码` = IF(`是否清空` = 1, '', IFNULL(`物料条码`, '')), t.`批次号` = IF(`是否清空` = 1, '', IFNULL(`批次号`, ''))
-  WHERE t.`ID` = `ID` AND t.`工位号` = `工位号`;
-END//
+-- The station's batch materials still to be verified (电子看板_装配零件_临时表 is db/35_mis_base.sql's).
 CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_校验_获取批追列表`(IN `工位号` varchar(50))
 BEGIN
-  SELECT t.`物料号`, t.`ID` FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`isBatch` = 1 AND t.`是否已校验` = 0;
-END//
--- The station's verified materials are traced to its product with how it was released.
-CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加`(IN `工位号` varchar(50), IN `放行方式` int)
-BEGIN
-  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `物料号`, `物料条码`, `批次号`, `放行方式`)
-  SELECT t.`工位号`, IFNULL((SELECT m.`变速器序列号` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`), ''),
-    t.`物料号`, t.`物料条码`, t.`批次号`, `放行方式`
-  FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否已校验` = 1;
+  SELECT t.`物料号`, t.`ID` FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`是否批次` = 1 AND t.`扫码状态` = 0;
 END//
 CREATE PROCEDURE IF NOT EXISTS `电子看板_工位机型_质量数据测量位置_临时表_增加`(IN `工位号` varchar(50))
 BEGIN
@@ -320,7 +252,7 @@ DELIMITER ;
 -- for OP041; the default label template.
 INSERT INTO `MES_计划BOM_工位工序` (`工位号`, `机型代码`, `序号`, `工序内容`) VALUES
   ('OP044', 1, 1, '装配盖板'), ('OP044', 1, 2, '拧紧盖板螺栓'), ('OP044', 2, 1, '装配盖板'), ('OP044', 2, 2, '拧紧盖板螺栓');
-INSERT INTO `MES_计划BOM_工位物料` (`工位号`, `机型代码`, `物料号`, `物料名称`, `条码前缀`, `MesCheck`, `isBatch`) VALUES
+INSERT INTO `电子看板_装配零件` (`工位号`, `机型代码`, `物料号`, `物料名称`, `条码规则`, `是否MES校验`, `是否批次`) VALUES
   ('OP044', 1, 'M44', '盖板', 'M44-', 1, 0), ('OP044', 2, 'M44', '盖板', 'M44-', 1, 0);
 INSERT INTO `电子看板_工位机型_质量数据测量位置` (`工位号`, `机型代码`, `组号`, `序号`, `工作顺序`, `套筒号`, `工步属性`) VALUES
   ('OP044', 1, 1, 1, 1, 1, 0), ('OP044', 1, 2, 1, 2, 2, 0), ('OP044', 2, 1, 1, 1, 1, 0), ('OP044', 2, 2, 1, 2, 2, 0);

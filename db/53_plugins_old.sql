@@ -39,41 +39,14 @@ INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `�
   (62503, 'QualityGroup', 'OP062', 105, 1, '输入轴', '扭矩', 2, 3, '', '', '', ''),
   (62504, 'QualityGroup', 'OP062', 105, 1, '输入轴', '扭矩', 2, 4, '', '', '', '');
 
--- Pop-up notices for a station's terminal.
-CREATE TABLE IF NOT EXISTS `MES界面显示_弹窗消息` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `Notice` varchar(500),
-  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
-
--- Materials per station and product type, and the station's list for the product on it now.
-CREATE TABLE IF NOT EXISTS `电子看板_装配零件_机型物料` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机型号` varchar(100),
-  `物料编码` varchar(100), `物料名称` varchar(100)
-);
-CREATE TABLE IF NOT EXISTS `电子看板_装配零件_临时表` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100) DEFAULT '',
-  `发动机型号` varchar(100) DEFAULT '', `物料编码` varchar(100), `物料名称` varchar(100),
-  `物料条码` varchar(200) DEFAULT '', `批次号` varchar(100) DEFAULT '', `扫码时间` datetime NULL
-);
+-- Pop-up notices, the materials per station and product type (by type name) and the station's
+-- list for the product on it now, the part trace, cycle records, NG holds, line state and the
+-- products' orders are db/35_mis_base.sql's (the materials of these stations are its
+-- 电子看板_装配零件 rows by type name, below). The material pushes per product: nothing writes
+-- them since 电子看板_装配零件_临时表_物料推送_增加 is db/35's.
 CREATE TABLE IF NOT EXISTS `电子看板_装配零件_物料推送` (
   `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100),
   `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
-CREATE TABLE IF NOT EXISTS `MES_装配数据_零部件追溯` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `发动机型号` varchar(100),
-  `物料编码` varchar(100), `物料条码` varchar(200), `放行方式` int, `是否合格` int,
-  `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
-CREATE TABLE IF NOT EXISTS `测量数据发动机在线状态` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100), `发动机型号` varchar(100),
-  `是否合格` varchar(10), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
-CREATE TABLE IF NOT EXISTS `测量数据发动机不合格` (
-  `ID` int AUTO_INCREMENT PRIMARY KEY, `工位号` varchar(50), `发动机号` varchar(100),
-  `不合格项目` varchar(200), `备注` varchar(200), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
-CREATE TABLE IF NOT EXISTS `测量数据工位_监控系统_线态` (
-  `工位号` varchar(50) NOT NULL PRIMARY KEY, `线态` varchar(10), `更新时间` datetime NOT NULL DEFAULT current_timestamp()
 );
 -- One item of a station's MOBY record, by the name the code gives it (MobyTagType).
 CREATE TABLE IF NOT EXISTS `测量数据工位_监控系统_MOBY_单项` (
@@ -87,11 +60,6 @@ CREATE TABLE IF NOT EXISTS `测量数据工位_子线匹配数量` (
 CREATE TABLE IF NOT EXISTS `测量数据_主线子线_匹配关系` (
   `ID` int AUTO_INCREMENT PRIMARY KEY, `子线发动机号` varchar(100), `产品型号代码` int, `发动机型号` varchar(100),
   `主线发动机号` varchar(100), `创建时间` datetime NOT NULL DEFAULT current_timestamp()
-);
--- A product's order and disassembly data.
-CREATE TABLE IF NOT EXISTS `生产计划_派工订单_发动机号` (
-  `发动机号` varchar(100) NOT NULL PRIMARY KEY, `订单号` varchar(100), `拆解标志` int DEFAULT 0,
-  `拆解返修条码` varchar(100) DEFAULT ''
 );
 -- 北汽 gearbox line: orders per line-entry station, serials on line, their PTO options, the recipe.
 CREATE TABLE IF NOT EXISTS `生产计划_派工订单_上线工位` (
@@ -112,11 +80,6 @@ CREATE TABLE IF NOT EXISTS `PLC_配方` (
 );
 
 DELIMITER //
-CREATE PROCEDURE IF NOT EXISTS `MES界面显示_弹窗消息_增加`(IN `工位号` varchar(50), IN `Notice` varchar(500))
-BEGIN
-  INSERT INTO `MES界面显示_弹窗消息` (`工位号`, `Notice`) VALUES (`工位号`, `Notice`);
-END//
-
 CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_MOBY_单项_修改`(IN `工位号` varchar(50), IN `项目` varchar(50), IN `值` varchar(200))
 BEGIN
   REPLACE INTO `测量数据工位_监控系统_MOBY_单项` (`工位号`, `项目`, `值`) VALUES (`工位号`, `项目`, `值`);
@@ -131,20 +94,6 @@ BEGIN
   WHERE m.`工位号` = `工位号`;
 END//
 
-CREATE PROCEDURE IF NOT EXISTS `生产计划_派工订单_发动机号_查询`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
-BEGIN
-  SELECT o.`订单号`, o.`拆解标志`, o.`拆解返修条码` FROM `生产计划_派工订单_发动机号` o WHERE o.`发动机号` = `发动机号`;
-END//
-
--- The station's material list for the type of the product on it (its MOBY record).
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加`(IN `工位号` varchar(50))
-BEGIN
-  DELETE t FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `发动机号`, `发动机型号`, `物料编码`, `物料名称`)
-    SELECT b.`工位号`, m.`变速器序列号`, b.`发动机型号`, b.`物料编码`, b.`物料名称`
-    FROM `电子看板_装配零件_机型物料` b JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = b.`工位号` AND m.`发动机型号` = b.`发动机型号`
-    WHERE b.`工位号` = `工位号`;
-END//
 CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加_北汽`(IN `工位号` varchar(50))
 BEGIN
   CALL `电子看板_装配零件_临时表_增加`(`工位号`);
@@ -153,75 +102,17 @@ END//
 CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_增加_北汽_首工位`(IN `工位号` varchar(50))
 BEGIN
   DELETE t FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号`;
-  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `发动机型号`, `物料编码`, `物料名称`)
-    SELECT b.`工位号`, b.`发动机型号`, b.`物料编码`, b.`物料名称` FROM `电子看板_装配零件_机型物料` b
+  INSERT INTO `电子看板_装配零件_临时表` (`工位号`, `发动机型号`, `物料号`, `物料名称`, `条码规则`, `数量`, `是否批次`, `是否MES校验`)
+    SELECT b.`工位号`, b.`发动机型号`, b.`物料号`, b.`物料名称`, b.`条码规则`, b.`数量`, b.`是否批次`, b.`是否MES校验` FROM `电子看板_装配零件` b
     WHERE b.`工位号` = `工位号` AND b.`发动机型号` = (SELECT o.`机型` FROM `生产计划_派工订单_上线工位` o
       WHERE o.`工位号` = `工位号` AND o.`完成数量` < o.`计划数量` ORDER BY o.`ID` LIMIT 1);
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_物料推送_增加`(IN `工位号` varchar(50))
-BEGIN
-  INSERT INTO `电子看板_装配零件_物料推送` (`工位号`, `发动机号`)
-    SELECT `工位号`, IFNULL((SELECT m.`变速器序列号` FROM `测量数据工位_监控系统_MOBY` m WHERE m.`工位号` = `工位号`), '');
-END//
--- A scanned barcode belongs to the first open material of the list whose code it begins with.
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_修改_零件条码_扫码`(IN `工位号` varchar(50), IN `条码` varchar(200), OUT `是否有效` int)
-BEGIN
-  UPDATE `电子看板_装配零件_临时表` t SET t.`物料条码` = `条码`, t.`扫码时间` = now()
-    WHERE t.`工位号` = `工位号` AND t.`物料条码` = '' AND `条码` LIKE CONCAT(t.`物料编码`, '%') ORDER BY t.`ID` LIMIT 1;
-  SET `是否有效` = IF(ROW_COUNT() > 0, 1, 0);
-END//
-CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_临时表_判断_是否允许工作`(IN `工位号` varchar(50), OUT `是否允许工作` int)
-BEGIN
-  SET `是否允许工作` = IF(EXISTS (SELECT 1 FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = `工位号` AND t.`物料条码` = ''), 0, 1);
 END//
 -- The materials of the given type that the station's present list lacks.
 CREATE PROCEDURE IF NOT EXISTS `电子看板_装配零件_机型切换_差异物料_查询`(IN `工位号` varchar(50), IN `发动机型号` varchar(100))
 BEGIN
-  SELECT b.`物料编码`, b.`物料名称` FROM `电子看板_装配零件_机型物料` b
+  SELECT b.`物料号` AS `物料编码`, b.`物料名称` FROM `电子看板_装配零件` b
   WHERE b.`工位号` = `工位号` AND b.`发动机型号` = `发动机型号`
-    AND NOT EXISTS (SELECT 1 FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = b.`工位号` AND t.`物料编码` = b.`物料编码`);
-END//
-
--- Traceability of the parts scanned for the station's product (放行方式 as the caller gives it).
-CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加`(IN `工位号` varchar(50), IN `放行方式` int)
-BEGIN
-  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `发动机型号`, `物料编码`, `物料条码`, `放行方式`, `是否合格`)
-    SELECT m.`工位号`, m.`变速器序列号`, m.`发动机型号`, t.`物料编码`, IFNULL(t.`物料条码`, ''), `放行方式`, 1
-    FROM `测量数据工位_监控系统_MOBY` m LEFT JOIN `电子看板_装配零件_临时表` t ON t.`工位号` = m.`工位号`
-    WHERE m.`工位号` = `工位号`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `MES_装配数据_零部件追溯_增加_不合格`(IN `工位号` varchar(50), IN `放行方式` int)
-BEGIN
-  INSERT INTO `MES_装配数据_零部件追溯` (`工位号`, `发动机号`, `发动机型号`, `物料编码`, `物料条码`, `放行方式`, `是否合格`)
-    SELECT m.`工位号`, m.`变速器序列号`, m.`发动机型号`, t.`物料编码`, IFNULL(t.`物料条码`, ''), `放行方式`, 0
-    FROM `测量数据工位_监控系统_MOBY` m LEFT JOIN `电子看板_装配零件_临时表` t ON t.`工位号` = m.`工位号`
-    WHERE m.`工位号` = `工位号`;
-END//
--- The cycle record of the station's product.
-CREATE PROCEDURE IF NOT EXISTS `测量数据发动机在线状态_增加数据`(IN `工位号` varchar(50), IN `是否合格` varchar(10))
-BEGIN
-  INSERT INTO `测量数据发动机在线状态` (`工位号`, `发动机号`, `发动机型号`, `是否合格`)
-    SELECT `工位号`, IFNULL(m.`变速器序列号`, ''), IFNULL(m.`发动机型号`, ''), `是否合格`
-    FROM (SELECT 1) x LEFT JOIN `测量数据工位_监控系统_MOBY` m ON m.`工位号` = `工位号`;
-END//
--- Today's cycles of the station and the mean seconds between them.
-CREATE PROCEDURE IF NOT EXISTS `基本数据_工作日历_班次产量查询_New`(IN `工位号` varchar(50), OUT `在线产量` bigint, OUT `在线节拍` bigint)
-BEGIN
-  SELECT COUNT(*), IF(COUNT(*) > 1, TIMESTAMPDIFF(SECOND, MIN(s.`创建时间`), MAX(s.`创建时间`)) DIV (COUNT(*) - 1), 0)
-    INTO `在线产量`, `在线节拍`
-    FROM `测量数据发动机在线状态` s WHERE s.`工位号` = `工位号` AND s.`创建时间` >= CURDATE();
-END//
-CREATE PROCEDURE IF NOT EXISTS `测量数据发动机不合格_增加`(IN `工位号` varchar(50), IN `发动机号` varchar(100), IN `不合格项目` varchar(200), IN `备注` varchar(200))
-BEGIN
-  INSERT INTO `测量数据发动机不合格` (`工位号`, `发动机号`, `不合格项目`, `备注`) VALUES (`工位号`, `发动机号`, `不合格项目`, `备注`);
-END//
-CREATE PROCEDURE IF NOT EXISTS `测量数据发动机不合格_删除`(IN `工位号` varchar(50), IN `发动机号` varchar(100))
-BEGIN
-  DELETE n FROM `测量数据发动机不合格` n WHERE n.`工位号` = `工位号` AND n.`发动机号` = `发动机号`;
-END//
-CREATE PROCEDURE IF NOT EXISTS `测量数据工位_监控系统_线态_修改`(IN `工位号` varchar(50), IN `线态` varchar(10))
-BEGIN
-  REPLACE INTO `测量数据工位_监控系统_线态` (`工位号`, `线态`) VALUES (`工位号`, `线态`);
+    AND NOT EXISTS (SELECT 1 FROM `电子看板_装配零件_临时表` t WHERE t.`工位号` = b.`工位号` AND t.`物料号` = b.`物料号`);
 END//
 
 CREATE PROCEDURE IF NOT EXISTS `测量数据工位_子线匹配数量_查询`(IN `工位号` varchar(50), OUT `匹配数量` int)
@@ -265,12 +156,12 @@ BEGIN
 END//
 DELIMITER ;
 
--- Demo rows: materials per station and type, the orders
+-- Demo rows: materials per station and type (name), the orders
 -- at the gearbox line-entry stations, a serial already on the line, the current recipe.
-INSERT INTO `电子看板_装配零件_机型物料` (`工位号`, `发动机型号`, `物料编码`, `物料名称`) VALUES
-  ('OP062', 'BJ-6T', 'M62A', '输入轴'),
-  ('OP053', 'BJ-6T', 'M53A', '壳体'),
-  ('OP059', 'BJ-8T', 'M59A', '壳体');
+INSERT INTO `电子看板_装配零件` (`工位号`, `发动机型号`, `物料号`, `物料名称`, `条码规则`) VALUES
+  ('OP062', 'BJ-6T', 'M62A', '输入轴', 'M62A'),
+  ('OP053', 'BJ-6T', 'M53A', '壳体', 'M53A'),
+  ('OP059', 'BJ-8T', 'M59A', '壳体', 'M59A');
 INSERT INTO `生产计划_派工订单_上线工位` (`工位号`, `订单号`, `机型代码`, `机型`, `计划数量`, `完成数量`) VALUES
   ('OP053', 'ORD-053', 301, 'BJ-6T', 100, 0),
   ('OP059', 'ORD-059', 302, 'BJ-8T', 100, 0);

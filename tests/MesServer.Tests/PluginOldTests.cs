@@ -179,6 +179,33 @@ namespace MesServer.Tests
         }
 
         [Fact]
+        public void P015MaterialScannedForTheTypeAllowsFixAndTheSaveEndsTheCycle()
+        {
+            string engineID = Id("E");
+            Set(62066, 0);
+            Set(62019, 0);
+            Set(62020, 0);
+            Product(62, 11, "BJ-6T", engineID);
+            Assert.True(Notice("OP062", "请扫描物料！"));
+            Assert.Equal("0", Tag(62066));
+
+            MisDataFun.TransferInfToMES("BarCode|T|OP062|M62A-" + engineID);
+            Assert.True(TagIs(62066, "1"));
+
+            Set(62501, 1);
+            Set(62502, "50.5");
+            Set(62503, "55");
+            Set(62504, "45");
+            Set(62021, 1);
+            Set(62019, 1);
+            Assert.True(TagIs(62020, "1"));
+            Assert.True(ServerFixture.WaitFor(() => Rows("SELECT [ID] FROM [测量数据发动机在线状态] WHERE [工位号] = 'OP062' AND [发动机号] = '" + engineID + "' AND [是否合格] = '1'") == 1));
+            Assert.Equal(1, Rows("SELECT [Id_tagCF] FROM [测量数据合格索引] WHERE [EngineID] = '" + engineID + "' AND [合格标志] = 1"));
+            Assert.Equal(1, Rows("SELECT [TagID] FROM [测量数据合格] WHERE [EngineID] = '" + engineID + "' AND [TagValue] = '50.5'"));
+            Assert.Equal(1, Rows("SELECT [ID] FROM [MES_装配数据_零部件追溯] WHERE [发动机号] = '" + engineID + "' AND [物料条码] = 'M62A-" + engineID + "'"));
+        }
+
+        [Fact]
         public void P015BarcodeOfNoListedMaterialIsRefused()
         {
             MisDataFun.TransferInfToMES("BarCode|T|OP062|XX-" + Id("B"));
