@@ -236,6 +236,12 @@ BEGIN
   SELECT IF(SUM(t.`合格标志` = 2) > 0, 1, 0) AS `isShowAgainWork`
   FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号`;
 END//
+-- The station's bolt steps for its current product, for the terminal's ShaftPosition screen.
+CREATE PROCEDURE `电子看板_工位机型_质量数据测量位置_临时表_查询`(IN `工位号` varchar(50), IN `产品型号代码` int)
+BEGIN
+  SELECT t.`组号`, t.`套筒号`, t.`工步属性`, t.`是否完成`, t.`合格标志`, t.`拧紧次数`
+  FROM `电子看板_工位机型_质量数据测量位置_临时表` t WHERE t.`工位号` = `工位号` ORDER BY t.`工作顺序`, t.`组号`;
+END//
 -- The station's bolt groups for a type, in working order.
 CREATE PROCEDURE `电子看板_工位机型_质量数据测量位置_查询_工作顺序`(IN `工位号` varchar(50), IN `机型代码` int)
 BEGIN

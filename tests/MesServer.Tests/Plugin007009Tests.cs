@@ -45,6 +45,19 @@ namespace MesServer.Tests
         }
 
         [Fact]
+        public void Op030ChecksEightMaterialsWithTheMomAndRecordsEachPass()
+        {
+            PlcMemory.SetFromLine("30007", 0);
+            string[] codes = SetSlots(30);
+            Pulse("30044");
+
+            Assert.True(ServerFixture.WaitFor(() => Tag("30007") == "1", 60000));
+            for (int i = 0; i < 8; i++) Assert.Equal("1", Tag((30114 + i).ToString()));
+            // the check result is the pass record's 合格标志, the pass type 1
+            Assert.Equal("1|1", Scalar("SELECT CONCAT(合格标志, '|', 过站类型) FROM 测量数据发动机在线状态_电芯 WHERE 发动机号 = '" + codes[3] + "'"));
+        }
+
+        [Fact]
         public void Op030EmptySlotIsRefusedWith999()
         {
             PlcMemory.SetFromLine("30007", 0);
