@@ -2562,7 +2562,7 @@ namespace MisDataFunDll
                 //获取指定工位dll
                 Assembly assembly = null;
                 // Loaded assemblies are cached by name, so each DLL is loaded only once. The cache
-                // is a shared static Hashtable, and this check and add do not use the locker.
+                // is a shared static Hashtable; its add takes the locker.
                 if (MisDataFun.Hashtable_assembly.ContainsKey(path))
                 {
                     assembly = (Assembly)MisDataFun.Hashtable_assembly[path];
@@ -2577,9 +2577,9 @@ namespace MisDataFunDll
                     {
                         return;//无法加载dll文件
                     }
-                    // If two threads load the same name at once, the second Add throws a
-                    // duplicate-key exception, and that command is dropped.
-                    MisDataFun.Hashtable_assembly.Add(path, assembly);
+                    // Two threads may load the same name at once (a station's first tag changes
+                    // and commands arrive together); both store the same assembly.
+                    lock (locker) MisDataFun.Hashtable_assembly[path] = assembly;
 
                 }
 
@@ -2618,7 +2618,7 @@ namespace MisDataFunDll
         }
 
         /// <summary>
-        /// Declared, but no member shown here locks on it.
+        /// Guards the adds to Hashtable_assembly.
         /// </summary>
         private static object locker = new object();
 
