@@ -212,9 +212,11 @@ INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `�
   SELECT s.`站序` * 1000 + y.`变量类型代码`, y.`TagName`, s.`工位号`, y.`变量类型代码`
   FROM `MES_计划BOM_工位与名称` s JOIN `MES_基本变量变量类型代码` y ON y.`变量类型代码` < 1000 AND y.`变量类型代码` NOT IN (101, 102, 105)
   WHERE s.`工位号` IN ('OP020', 'OP021', 'OP025', 'OP026');
+-- Their quality items are type 2005: the save (004 Funtion.MesRead) keeps 2005 tags one row each
+-- (and 105 tags in groups of four); 101 tags it does not read.
 INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`, `列位置`, `测量位置`, `测量项目`, `变量特点`, `变量排序`, `理论值`, `上限值`, `下限值`, `测量单位`) VALUES
-  (20501, 'QualityData', 'OP020', 101, 1, '螺栓1', '扭矩', 2, 1, '25.0', '27.0', '23.0', 'Nm'),
-  (25501, 'QualityData', 'OP025', 101, 1, '模组', '电压', 2, 1, '3.70', '3.80', '3.60', 'V'),
+  (20501, 'QualityData', 'OP020', 2005, 1, '螺栓1', '扭矩', 2, 1, '25.0', '27.0', '23.0', 'Nm'),
+  (25501, 'QualityData', 'OP025', 2005, 1, '模组', '电压', 2, 1, '3.70', '3.80', '3.60', 'V'),
   (92001, 'Alarm', 'OP020', 0, 0, '设备报警', '拧紧枪故障', 0, 0, '', '', '', ''),
   (92501, 'Alarm', 'OP025', 0, 0, '设备报警', '模组抓手故障', 0, 0, '', '', '', '');
 

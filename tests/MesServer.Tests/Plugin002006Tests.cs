@@ -51,9 +51,11 @@ namespace MesServer.Tests
             PlcMemory.SetFromLine(Tag(station, 44), "1");
         }
 
-        /// <summary>The PLC asks for the save (type 19 rising) with the station's quality value and mask.</summary>
+        /// <summary>The PLC asks for the save (type 19 rising) with the station's quality value and mask.
+        /// A finish left by an earlier test (PalletGO) is cleared: 19 may already be 0, so no falling edge clears it.</summary>
         static void Save(int station, string quality, string mask)
         {
+            MIS_BASE.Write_MesWorkFinish("OP0" + station, false);
             PlcMemory.SetFromLine(Tag(station, 501), quality);
             PlcMemory.SetFromLine(Tag(station, 21), mask);
             PlcMemory.SetFromLine(Tag(station, 19), "0");
