@@ -41,9 +41,6 @@ namespace MesServerWork
         public static void Start()
         {
             ConfigureLogging();
-            // Each tag change, scan and terminal message runs on a pool thread that waits on the database and
-            // the MOM; a pool the size of the CPU count would hold the others back for seconds.
-            ThreadPool.SetMinThreads(64, 64);
             PP.ConnectionString_MES = DataLinkMesWork1.DataAccess.ConnectionString_MES;
             PP.PrintURL = ConfigurationManager.AppSettings["PrintURL"];
             PP.IsDemoMesServer = Convert.ToInt32(ConfigurationManager.AppSettings["IsDemoMesServer"]);
