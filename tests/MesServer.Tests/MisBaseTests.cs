@@ -78,6 +78,8 @@ namespace MesServer.Tests
             PlcMemory.SetFromLine("80080", "7");
             PlcMemory.SetFromLine("80044", "0");
             PlcMemory.SetFromLine("80044", "1");
+            // each change runs on its own pool thread: the handover must be taken before the work starts
+            Assert.True(ServerFixture.WaitFor(() => MisDataFunction.Function.IsEngTypeGetOver_Read("OP080")));
             PlcMemory.SetFromLine("80002", "1");
             Assert.True(ServerFixture.WaitFor(() => Convert.ToInt32(MIS_BASE.m_WorkStart_OpName["OP080"]) == 1));
             PlcMemory.SetFromLine("80021", "2");
