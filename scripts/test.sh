@@ -2,8 +2,8 @@
 # One command: install what is missing, build, start the services and stand-ins, run every test.
 set -euo pipefail
 source "$(dirname "$0")/setup.sh"
-# Mono now and then aborts the test host natively (no managed exception, nothing on its stderr); a run
-# that ends that way is run once more on a freshly loaded database. Failing tests are not run again.
+# Should Mono abort the test host natively (no managed exception, nothing on its stderr), that run is
+# run once more on a freshly loaded database. Failing tests are not run again.
 log=$(mktemp)
 if ! xvfb-run -a dotnet test MesServer.sln --no-build -nologo "$@" 2>&1 | tee "$log"; then
   grep -q "Test host process crashed" "$log" || exit 1

@@ -2561,8 +2561,11 @@ namespace MisDataFunDll
 
                 //获取指定工位dll
                 Assembly assembly = null;
-                // Loaded assemblies are cached by name, so each DLL is loaded only once. The cache
-                // is a shared static Hashtable; its add takes the locker.
+                // Loaded assemblies are cached by name, so each DLL is loaded only once. The check,
+                // the load and the add take the locker: a station's first tag changes and commands
+                // arrive together, and under Mono loading one name on two threads at once crashed.
+                lock (locker)
+                {
                 if (MisDataFun.Hashtable_assembly.ContainsKey(path))
                 {
                     assembly = (Assembly)MisDataFun.Hashtable_assembly[path];
@@ -2577,10 +2580,9 @@ namespace MisDataFunDll
                     {
                         return;//无法加载dll文件
                     }
-                    // Two threads may load the same name at once (a station's first tag changes
-                    // and commands arrive together); both store the same assembly.
-                    lock (locker) MisDataFun.Hashtable_assembly[path] = assembly;
+                    MisDataFun.Hashtable_assembly.Add(path, assembly);
 
+                }
                 }
 
                 //执行dll方法
@@ -2618,7 +2620,7 @@ namespace MisDataFunDll
         }
 
         /// <summary>
-        /// Guards the adds to Hashtable_assembly.
+        /// Guards the loads into Hashtable_assembly.
         /// </summary>
         private static object locker = new object();
 
