@@ -40,7 +40,17 @@ namespace MisDataSaveDate
 
             //在服务启动之前，确保配置路由规则
             server = new HttpSelfHostServer(config);
-            server.OpenAsync().Wait();
+            try
+            {
+                server.OpenAsync().Wait();
+            }
+            catch (AggregateException ex) when (ex.InnerException is NullReferenceException)
+            {
+                // Mono's channel listener hands back its CurrentAsyncResult, which the accept clears
+                // when it ends: when the first accept ends on its pool thread before that read, the
+                // self-host gets null and faults the open, while the accept's callback goes on and
+                // opens the channel, so the host serves.
+            }
         }
 
         public class CorsPreflightHandler : DelegatingHandler
