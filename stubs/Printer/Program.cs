@@ -20,6 +20,7 @@ for (int i = 0; i < args.Length; i++)
 }
 outFile = Path.GetFullPath(outFile);
 Directory.CreateDirectory(Path.GetDirectoryName(outFile)!);
+File.AppendAllText(outFile, "");   // the file is there before the first label
 var fileLock = new object();
 int lastWriter = 0;   // connection that wrote last; a different one starts on a new line
 bool fileEndsWithNewline = true;
