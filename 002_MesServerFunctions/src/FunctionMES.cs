@@ -284,7 +284,7 @@ namespace MesServerFunctions
 
         /// <summary>
         /// MessageNumm and Value are read position by position, so Value must be at least as long
-        /// as MessageNumm. For example, ("5123", "1111") sends ShowMoby, MaterialList, ProcessList
+        /// as MessageNumm. For example, ("5123", "1111") sends ShowMoby, ProcessList, MaterialList
         /// and PicShow, each with the value "1".
         /// </summary>
         private void Sendmessage(string MessageNumm, string Value, string OpName)

@@ -724,7 +724,7 @@ namespace MesServerFunctions
             {
                 MIS_BASE.Write_ClearMesMoby(OpName);
                 bizFacade.BaseDataSystemMES.MesServer_Process_EngineTypeOver(OpName);
-                // "5123" with "1111" pushes ShowMoby, MaterialList, ProcessList and OrderFormList,
+                // "5123" with "1111" pushes ShowMoby, ProcessList, MaterialList and PicShow,
                 // each with value 1, in that order, so the screens reload after the controller
                 // data was cleared.
                 Sendmessage("5123", "1111", OpName);

@@ -67,8 +67,17 @@ namespace MesServer.Tests
         public void Cycle002_CheckInMaterialScanSaveAndCheckOut()
         {
             string sn = NewProduct();
-            HandOver(20, sn);
-            // Checked in; the bolt on the part list is still to be scanned.
+            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP020"))
+            {
+                HandOver(20, sn);
+                // Checked in; the terminal's screens ("5123"/"1111") are refreshed with the new product.
+                foreach (string screen in new[] { "ShowMoby", "ProcessList", "MaterialList", "PicShow" })
+                {
+                    Assert.True(terminal.Received(m => m == "MES|" + screen + "|OP020|1", 10000), screen);
+                }
+                Assert.True(terminal.Received(m => m.StartsWith("MES|ShowMoby_Resources|OP020|") && m.Contains(sn)));
+            }
+            // The bolt on the part list is still to be scanned.
             Assert.True(ServerFixture.WaitFor(() => Scalar("SELECT [变速器序列号] FROM [测量数据工位_监控系统_MOBY] WHERE [工位号] = 'OP020'") == sn));
             Assert.Equal("0", Scalar("SELECT [返回代码] FROM [MOM_接口_Moby] WHERE [接口名称] = 'miFindCustomAndSfcData' AND [发动机号] = '" + sn + "'"));
             Assert.False(On(20, 66));

@@ -18,9 +18,13 @@ namespace MesServerFunctions
             return AsyncSendMessage("MES|" + command + "|" + opName + "|" + value);
         }
 
-        public static string SendMessage(string command, string value, string opName)
+        /// <summary>
+        /// One screen message per code character, with the value character at the same index, as
+        /// MIS_BASE's Sendmessage sends them ("5123" with "1111": ShowMoby, ProcessList, MaterialList, PicShow).
+        /// </summary>
+        public static void SendMessage(string codes, string values, string opName)
         {
-            return SendInfomation(command, value, opName);
+            MIS_BASE.Sendmessage(codes, values, opName);
         }
 
         /// <summary>

@@ -208,7 +208,7 @@ namespace MesServerWork
                     if (PLC_Ancwser_Str == 1)
                     {
                         // The code string "24" with values "11" sends MaterialList=1 and then
-                        // WorkStart=1 to the terminal.
+                        // OrderFormList=1 to the terminal.
                         Sendmessage("24", "11", OpName);
                         Write_MaterialVerifyOver(OpName, true);
                     }
@@ -374,7 +374,7 @@ namespace MesServerWork
 
 
         /// <summary>
-        /// Unlike Barcode, this sends MaterialList/WorkStart and writes MaterialVerifyOver before
+        /// Unlike Barcode, this sends MaterialList/OrderFormList and writes MaterialVerifyOver before
         /// raising FixAllow.
         /// </summary>
         public static void Material_Insert(string OpName)
@@ -480,9 +480,9 @@ namespace MesServerWork
         /// <summary>
         /// Pairs each command character with the character at the same index of Value, so Value
         /// must be at least as long as MessageNumm. For example, "24" with "11" sends
-        /// MaterialList=1 and WorkStart=1.
+        /// MaterialList=1 and OrderFormList=1.
         /// </summary>
-        private static void Sendmessage(string MessageNumm, string Value, string OpName)
+        internal static void Sendmessage(string MessageNumm, string Value, string OpName)
         {
             for (int i = 0; i < MessageNumm.Length; i++)
             {
