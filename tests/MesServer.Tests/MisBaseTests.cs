@@ -27,46 +27,62 @@ namespace MesServer.Tests
 
         static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
 
+        /// <summary>
+        /// One cycle at OP010 as the line drives it (handover, WorkStart, values, QualityMask, MesRead):
+        /// the server saves the quality, raises MesReadOver and releases the part by the mask itself.
+        /// </summary>
+        static DataRow Cycle(Terminal terminal, string engineID, string mask)
+        {
+            int lastRecord = Count("SELECT IFNULL(MAX(ID), 0) FROM 测量数据发动机在线状态");
+            lock (terminal.Messages) terminal.Messages.Clear();
+            PlcMemory.SetFromLine("10010", engineID);
+            PlcMemory.SetFromLine("10009", "1");
+            PlcMemory.SetFromLine("10044", "0");
+            PlcMemory.SetFromLine("10044", "1");
+            Assert.True(ServerFixture.WaitFor(() => MisDataFunction.Function.IsEngTypeGetOver_Read("OP010")));
+            PlcMemory.SetFromLine("10501", "80.01");
+            PlcMemory.SetFromLine("10502", "80.09");
+            PlcMemory.SetFromLine("10503", "1");
+            PlcMemory.SetFromLine("10504", "2");
+            PlcMemory.SetFromLine("10021", mask);
+            PlcMemory.SetFromLine("10002", "1");
+            Assert.True(ServerFixture.WaitFor(() => Convert.ToInt32(MIS_BASE.m_WorkStart_OpName["OP010"]) == 1));
+
+            PlcMemory.SetFromLine("10019", "1");
+            Assert.True(ServerFixture.WaitFor(() => Plc("10020") == "1"));
+            Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality|OP010|1&" + mask));
+            Assert.True(ServerFixture.WaitFor(() => Count("SELECT COUNT(*) FROM 测量数据发动机在线状态 WHERE ID > " + lastRecord) == 1));
+            Assert.True(terminal.Received(m => m == "MES|MaterialList|OP010|1") && terminal.Received(m => m == "MES|OrderFormList|OP010|1"));
+            Assert.True(terminal.Received(m => m.StartsWith("MES|ActuallyCount|OP010|")));
+
+            PlcMemory.SetFromLine("10019", "0");
+            PlcMemory.SetFromLine("10002", "0");
+            Assert.True(ServerFixture.WaitFor(() => Plc("10020") == "0" && Plc("10051") == "0" && Plc("10008") == "0"));
+            return Sql("SELECT 工位号, 是否合格, 目标时间 FROM 测量数据发动机在线状态 WHERE ID > " + lastRecord).Rows[0];
+        }
+
         [Fact]
-        public void FullCycleSavesQualityAndTheCycleRecordAndClearsTheFlags()
+        public void FullCyclesSaveQualityAndReleaseThePartByItsQualityMask()
         {
             string engineID = Unique("MB-");
-            int lastRecord = Count("SELECT IFNULL(MAX(ID), 0) FROM 测量数据发动机在线状态");
+            // A release left set by an earlier test would hide this leave; its reset is a leave too.
+            PlcMemory.SetFromLine("10051", "0");
+            PlcMemory.SetFromLine("10008", "0");
+            Thread.Sleep(500);
             using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP010"))
             {
-                // A release left set by an earlier test would hide this leave; its reset is a leave too.
-                PlcMemory.SetFromLine("10051", "0");
-                Thread.Sleep(500);
-                PlcMemory.SetFromLine("10044", "0");
-                PlcMemory.SetFromLine("10044", "1");
-                PlcMemory.SetFromLine("10010", engineID);
-                PlcMemory.SetFromLine("10009", "1");
-                PlcMemory.SetFromLine("10501", "80.01");
-                PlcMemory.SetFromLine("10502", "80.09");
-                PlcMemory.SetFromLine("10503", "1");
-                PlcMemory.SetFromLine("10504", "2");
-                PlcMemory.SetFromLine("10002", "1");
-                Assert.True(ServerFixture.WaitFor(() => Convert.ToInt32(MIS_BASE.m_WorkStart_OpName["OP010"]) == 1));
-
-                PlcMemory.SetFromLine("10019", "1");
-                Assert.True(ServerFixture.WaitFor(() => Plc("10020") == "1"));
+                DataRow good = Cycle(terminal, engineID, "1");
+                Assert.Equal("OP010", good["工位号"]);
+                Assert.Equal("PASS", good["是否合格"]);
+                Assert.Equal(60, Convert.ToInt32(good["目标时间"]));   // 目标循环时间, not the product ID 0
                 DataTable index = Sql("SELECT Id_tagCF, 合格标志 FROM 测量数据合格索引 WHERE EngineID = '" + engineID + "'");
-                Assert.Equal(2, Convert.ToInt32(index.Rows[0]["合格标志"]));
+                Assert.Equal(1, Convert.ToInt32(index.Rows[0]["合格标志"]));   // the PLC's QualityMask
                 DataTable items = Sql("SELECT TagID, TagValue, IsGoodBad FROM 测量数据合格 WHERE Id_tagCF = " + index.Rows[0]["Id_tagCF"] + " AND TagID IN ('10501', '10502') ORDER BY TagID");
                 Assert.Equal("80.01", items.Rows[0]["TagValue"]);
                 Assert.Equal(1, Convert.ToInt32(items.Rows[0]["IsGoodBad"]));
                 Assert.Equal(2, Convert.ToInt32(items.Rows[1]["IsGoodBad"]));
 
-                PlcMemory.SetFromLine("10051", "1");
-                Assert.True(ServerFixture.WaitFor(() => Count("SELECT COUNT(*) FROM 测量数据发动机在线状态 WHERE ID > " + lastRecord) == 1));
-                DataTable record = Sql("SELECT 工位号, 是否合格, 目标时间 FROM 测量数据发动机在线状态 WHERE ID > " + lastRecord);
-                Assert.Equal("OP010", record.Rows[0]["工位号"]);
-                Assert.Equal("PASS", record.Rows[0]["是否合格"]);
-                Assert.Equal(60, Convert.ToInt32(record.Rows[0]["目标时间"]));   // 目标循环时间, not the product ID 0
-                Assert.True(terminal.Received(m => m.StartsWith("MES|ActuallyCount|OP010|")));
-
-                PlcMemory.SetFromLine("10002", "0");
-                Assert.True(ServerFixture.WaitFor(() => Plc("10020") == "0" && Plc("10051") == "0"));
+                Assert.Equal("FAIL", Cycle(terminal, Unique("MB-"), "2")["是否合格"]);
             }
         }
 

@@ -63,7 +63,7 @@ namespace MesServerWork
             new MisDataFunction.Function().InitHashtableTagID();
             MisDataSaveDate.FuntionMesRead.GetAlarmInit();
 
-            // The PLC link: each tag change goes to the station's plug-in, else to Function.
+            // The PLC link: each tag change goes to the station's plug-in, else to Function and MIS_BASE.
             PlcLink = new MesWorkPlc();
             MesWorkPlc.D_OPCTagData_TagDataOnChangeMIS = OnTagChange;
             PlcMemory.Listen(Convert.ToInt32(ConfigurationManager.AppSettings["PlcLinePort"]));
@@ -89,6 +89,14 @@ namespace MesServerWork
             else
             {
                 ThreadPool.QueueUserWorkItem(MisDataFunction.Function.MIS_Funtion, e);
+                // MIS_BASE's own handlers of the PLC events, by the tag type's name.
+                switch (MIS_BASE.hashtable_TagTypeTagName[e.TagType.ToString()])
+                {
+                    case "MesReadOver": ThreadPool.QueueUserWorkItem(MIS_BASE.MesReadOver, e); break;
+                    case "ConfirmOkGo": ThreadPool.QueueUserWorkItem(MIS_BASE.ConfirmOkGo, e); break;
+                    case "FalseGo": ThreadPool.QueueUserWorkItem(MIS_BASE.FalseGO, e); break;
+                    case "WorkStart": ThreadPool.QueueUserWorkItem(MIS_BASE.WorkStart, e); break;
+                }
             }
         }
 
