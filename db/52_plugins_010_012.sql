@@ -13,10 +13,11 @@ INSERT INTO `MES_基本变量变量类型代码` (`变量类型`, `TagTypeDataTy
     UNION ALL SELECT 'RepairUplineOpNo', 'Int16', 118) x
   WHERE NOT EXISTS (SELECT 1 FROM `MES_基本变量变量类型代码` y WHERE y.`变量类型代码` = x.`c`);
 
-INSERT INTO `MES_计划BOM_工位与名称` (`工位号`, `站序`, `工位名称`, `MesServerCode`, `MesDll`) VALUES
-  ('OP041', 41, '静置工位', '', 'MesServerFunctions010'),
-  ('OP044', 44, '手动拧紧工位', '', 'MesServerFunctions011'),
-  ('OP047', 47, '返修下线工位', '', 'MesServerFunctions012');
+-- (工步属性 0x10: tightening).
+INSERT INTO `MES_计划BOM_工位与名称` (`工位号`, `站序`, `工位名称`, `工步属性`, `MesServerCode`, `MesDll`) VALUES
+  ('OP041', 41, '静置工位', 0, '', 'MesServerFunctions010'),
+  ('OP044', 44, '手动拧紧工位', 16, '', 'MesServerFunctions011'),
+  ('OP047', 47, '返修下线工位', 0, '', 'MesServerFunctions012');
 
 INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`)
   SELECT s.`站序` * 1000 + y.`变量类型代码`, y.`TagName`, s.`工位号`, y.`变量类型代码`

@@ -372,14 +372,14 @@ namespace MesServerFunctions
         {
             MisDataFun.MesServer_ShaftPosition_EngineTypeOver(OpName);
             int isCanWork = 0;
-            // 1 means all materials are already verified, so tightening is released at once.
+            // 1 means all materials are already verified, so the first open bolt group is released at once.
             // Otherwise the operator is asked to scan.
             MisDataFun.MesServer_Judge_IsCanWork(OpName, out isCanWork);
             string notice = "拧紧信息转入临时表完成！";
             MisDataFun.LogRecording_OP(OpName, "INFO", "EngineTypeGetOver", notice);
             if (isCanWork == 1)
             {
-                MIS_BASE.Write_FixAllow(OpName, true);
+                InitWorkStep(OpName, EngineTypeID, EngineType, EngineID);
             }
             else
             {
@@ -910,7 +910,7 @@ namespace MesServerFunctions
                         if (engineTypeID == 2 || engineTypeID == 3)
                             PrinterCommandCenter.PrintToPrinter(opname, engineID);
 
-                        MIS_BASE.Write_FixAllow(opname, true);
+                        InitWorkStep(opname, engineTypeID, engineType, engineID);
                         MisDataFun.LogRecording_OP(opname, "INFO", "Barcode", "物料验证完成 允许工作！");
                     }
                     else

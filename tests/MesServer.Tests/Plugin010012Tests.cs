@@ -75,18 +75,31 @@ namespace MesServer.Tests
             Assert.True(TagIs(41303, "1"));
         }
 
-        /// <summary>Sets OP044 up as check-in leaves it: product of type 1, its steps in the temp table.</summary>
-        static string Op044Product()
+        /// <summary>A product at OP044 as the line brings it: serial from the MOM, check-in, its material
+        /// scanned; the tightening is released (FixAllow).</summary>
+        static string Op044Product(Terminal terminal)
         {
-            string engineID = Id("T44-");
-            MisDataFun.OpName_MIS_MOBY_Insert("OP044", 1, "PACK-DEMO", engineID, 0, "DEMO-ORDER-01", 0, 0, "");
-            MisDataFun.MesServer_ShaftPosition_EngineTypeOver("OP044");
-            if (MIS_BASE.hashtable_WorkGroupIndex == null)
-            {
-                MIS_BASE.InitHashtable_MesServerCode();
-            }
-            MIS_BASE.hashtable_WorkGroupIndex["OP044"] = 1;
-            return engineID;
+            string before = Tag(44074);
+            Raise(44043);
+            Assert.True(ServerFixture.WaitFor(() => Tag(44005) == "1" && Tag(44074) != before, 30000));
+            string serial = Tag(44074);
+            Assert.StartsWith("MOM", serial);
+
+            PlcMemory.SetFromLine("44009", Tag(44073));
+            PlcMemory.SetFromLine("44010", serial);
+            PlcMemory.SetFromLine("44011", Tag(44075));
+            MIS_BASE.Write_FixAllow("OP044", false);
+            lock (terminal.Messages) terminal.Messages.Clear();
+            Raise(44044);
+            Assert.True(terminal.Received(m => m == "MES|Notice|OP044|1", 30000));
+            Assert.Equal("0", Tag(44066));
+
+            MisDataFun.TransferInfToMES("BarCode|T|OP044|M44-" + serial);
+            Assert.True(TagIs(44066, "1", 30000));
+            Assert.True(terminal.Received(m => m == "MES|MaterialList|OP044|1"));
+            Assert.True(terminal.Received(m => m == "MES|FixAllowGuid|OP044|1&1"));
+            lock (terminal.Messages) terminal.Messages.Clear();
+            return serial;
         }
 
         static void Tighten(string result)
@@ -99,26 +112,31 @@ namespace MesServer.Tests
         }
 
         [Fact]
-        public void Tighten011_OkStepHandsOutTheNextBolt()
+        public void Tighten011_FirstBoltOfEachProductIsItsFirstGroupAndOkHandsOutTheNext()
         {
-            string engineID = Op044Product();
             using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
+            using (Terminal printer = new Terminal("MesPrint"))
             {
-                Tighten("1");
-                Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality_Tight|OP044|1&1"));
-                Assert.True(terminal.Received(m => m == "MES|FixAllowGuid|OP044|2&2"));
+                for (int product = 0; product < 2; product++)
+                {
+                    string serial = Op044Product(terminal);
+                    Assert.True(printer.Received(m => m.Contains(serial)));
+                    Tighten("1");
+                    Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality_Tight|OP044|1&1"));
+                    Assert.True(terminal.Received(m => m == "MES|FixAllowGuid|OP044|2&2"));
+                    Assert.True(TagIs(44077, "2"));
+                    Assert.True(TagIs(44066, "1"));
+                    Assert.Equal(2, Rows("测量数据合格_手动拧紧", "EngineID", serial));
+                }
             }
-            Assert.True(TagIs(44077, "2"));
-            Assert.True(TagIs(44066, "1"));
-            Assert.Equal(2, Rows("测量数据合格_手动拧紧", "EngineID", engineID));
         }
 
         [Fact]
         public void Tighten011_NgStepHoldsTheStation()
         {
-            string engineID = Op044Product();
             using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
             {
+                Op044Product(terminal);
                 Tighten("2");
                 Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality_Tight|OP044|1&2"));
                 Assert.True(TagIs(44067, "1"));
@@ -190,33 +208,6 @@ namespace MesServer.Tests
             Assert.True(TagIs(41303, "1", 30000));
             Assert.True(TagIs(41020, "1"));
             Assert.Equal(1, Rows("测量数据发动机在线状态", "发动机号", part1));
-        }
-
-        [Fact]
-        public void Station011_SerialCheckInMaterialAndLabel()
-        {
-            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
-            using (Terminal printer = new Terminal("MesPrint"))
-            {
-                Raise(44043);
-                Assert.True(TagIs(44005, "1", 30000));
-                string serial = Tag(44074);
-                Assert.StartsWith("MOM", serial);
-
-                PlcMemory.SetFromLine("44009", Tag(44073));
-                PlcMemory.SetFromLine("44010", serial);
-                PlcMemory.SetFromLine("44011", Tag(44075));
-                MIS_BASE.Write_FixAllow("OP044", false);
-                lock (terminal.Messages) terminal.Messages.Clear();
-                Raise(44044);
-                Assert.True(terminal.Received(m => m == "MES|Notice|OP044|1", 30000));
-                Assert.Equal("0", Tag(44066));
-
-                MisDataFun.TransferInfToMES("BarCode|T|OP044|M44-" + serial);
-                Assert.True(TagIs(44066, "1", 30000));
-                Assert.True(terminal.Received(m => m == "MES|MaterialList|OP044|1"));
-                Assert.True(printer.Received(m => m.Contains(serial)));
-            }
         }
 
         [Fact]
