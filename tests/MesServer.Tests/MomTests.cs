@@ -105,6 +105,25 @@ namespace MesServer.Tests
         }
 
         [Fact]
+        public void CallThatGetsNoAnswerIsNotSuccess()
+        {
+            string sfc = NewId("NA");
+            // nothing listens on the discard port
+            string address = "UPDATE [MOM_基础数据_接口列表] SET [访问地址] = 'http://127.0.0.1:{0}/mom/sfcComplete' WHERE [接口名称] = 'sfcComplete'";
+            DataAccess.ExecuteSQL(string.Format(address, 9));
+            try
+            {
+                CallWebService.Call_sfcComplete("OP011", sfc, 1, out string code, out string message);
+                Assert.NotEqual("0", code);
+                Assert.Equal(code, LastCode("sfcComplete", "OP011", sfc));
+            }
+            finally
+            {
+                DataAccess.ExecuteSQL(string.Format(address, 18090));
+            }
+        }
+
+        [Fact]
         public void AssembledMaterialIsRefusedToAnotherSfc()
         {
             string sfc = CheckIn("OP011", NewId("AS")), inventory = NewId("INV");

@@ -560,7 +560,7 @@ namespace MisDataSaveDate
                 MesWebRequest.ContentType = "text/xml";
                 // HttpWebRequest.Timeout is in milliseconds and covers GetRequestStream and
                 // GetResponse. A timeout surfaces as a WebException with no Response, so message
-                // gets ex.Message and code keeps its prior value.
+                // gets ex.Message and code the WebException status (for example "Timeout").
                 MesWebRequest.Timeout = timeOut;//设定发送超时
                 // This builds the HTTP Basic header from the UTF-8 bytes of "user:password". For
                 // example, user "u" with password "p" gives "u:p", which encodes to "dTpw", so the
@@ -627,6 +627,7 @@ namespace MisDataSaveDate
                     }
                     else
                     {
+                        code = ex.Status.ToString();
                         message = ex.Message;
                     }
                 }
@@ -692,7 +693,8 @@ namespace MisDataSaveDate
                 {
                     responseTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
                     // When the exception carries no HTTP response, such as a DNS failure, refused
-                    // connection or timeout, only the exception text becomes the message.
+                    // connection or timeout, the exception text becomes the message and its
+                    // status (for example "ConnectFailure") the code.
                     if (ex.Response != null)
                     {
                         using (HttpWebResponse webResponse = (HttpWebResponse)ex.Response)//异常响应错误
@@ -706,6 +708,7 @@ namespace MisDataSaveDate
                     }
                     else
                     {
+                        code = ex.Status.ToString();
                         message = ex.Message;
                     }
                 }
@@ -904,6 +907,7 @@ namespace MisDataSaveDate
                     }
                     else
                     {
+                        code = ex.Status.ToString();
                         message = ex.Message;
                     }
                 }
