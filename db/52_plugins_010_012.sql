@@ -13,7 +13,7 @@ INSERT INTO `MES_基本变量变量类型代码` (`变量类型`, `TagTypeDataTy
     UNION ALL SELECT 'RepairUplineOpNo', 'Int16', 118) x
   WHERE NOT EXISTS (SELECT 1 FROM `MES_基本变量变量类型代码` y WHERE y.`变量类型代码` = x.`c`);
 
--- (工步属性 0x10: tightening).
+-- OP044 is a tightening station (工步属性 0x10), so 011 hands out its bolt groups.
 INSERT INTO `MES_计划BOM_工位与名称` (`工位号`, `站序`, `工位名称`, `工步属性`, `MesServerCode`, `MesDll`) VALUES
   ('OP041', 41, '静置工位', 0, '', 'MesServerFunctions010'),
   ('OP044', 44, '手动拧紧工位', 16, '', 'MesServerFunctions011'),
