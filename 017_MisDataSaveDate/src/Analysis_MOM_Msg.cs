@@ -97,7 +97,7 @@ namespace MisDataSaveDate
                     case JTokenType.String:
                     case JTokenType.Boolean:
                     case JTokenType.Null:
-                        break;
+                        throw new Exception("参数格式错误！");
                     default:
                         break;
                 }
@@ -149,7 +149,7 @@ namespace MisDataSaveDate
                     //拿出自增索引值
                     Id_tagCF = Convert.ToInt32(indexParameters[5].Value.ToString());
 
-                    Id_tagCF_DC.Add(oneData.ProductionCode, Id_tagCF);
+                    Id_tagCF_DC[oneData.ProductionCode] = Id_tagCF;
                     productCode_Array += string.Format("{0},", Id_tagCF);
                     #endregion
 
@@ -280,6 +280,10 @@ namespace MisDataSaveDate
                     new SqlParameter("@测量单位", "")
                 };
                 DataAccess.ExecuteStoredProcedure("测量数据合格_增加_测试设备", ref parameters, out exMsg);
+                if (exMsg != "")
+                {
+                    throw new Exception(exMsg);
+                }
             }
         }
         #endregion
@@ -456,8 +460,8 @@ namespace MisDataSaveDate
                         if (client.Connected)
                         {
                             client.Shutdown(SocketShutdown.Both);
-                            client.Close(100);
                         }
+                        client.Close(100);
                     }
                     catch (Exception)
                     {

@@ -31,7 +31,7 @@ namespace MesServer.Tests
         /// One cycle at OP010 as the line drives it (handover, WorkStart, values, QualityMask, MesRead):
         /// the server saves the quality, raises MesReadOver and releases the part by the mask itself.
         /// </summary>
-        static DataRow Cycle(Terminal terminal, string engineID, string mask)
+        static DataRow Cycle(Terminal terminal, string engineID, object mask, string shown = null)
         {
             int lastRecord = Count("SELECT IFNULL(MAX(ID), 0) FROM 测量数据发动机在线状态");
             lock (terminal.Messages) terminal.Messages.Clear();
@@ -50,7 +50,7 @@ namespace MesServer.Tests
 
             PlcMemory.SetFromLine("10019", "1");
             Assert.True(ServerFixture.WaitFor(() => Plc("10020") == "1"));
-            Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality|OP010|1&" + mask));
+            Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality|OP010|1&" + (shown ?? mask)));
             Assert.True(ServerFixture.WaitFor(() => Count("SELECT COUNT(*) FROM 测量数据发动机在线状态 WHERE ID > " + lastRecord) == 1));
             Assert.True(terminal.Received(m => m == "MES|MaterialList|OP010|1") && terminal.Received(m => m == "MES|OrderFormList|OP010|1"));
             Assert.True(terminal.Received(m => m.StartsWith("MES|ActuallyCount|OP010|")));
@@ -83,6 +83,8 @@ namespace MesServer.Tests
                 Assert.Equal(2, Convert.ToInt32(items.Rows[1]["IsGoodBad"]));
 
                 Assert.Equal("FAIL", Cycle(terminal, Unique("MB-"), "2")["是否合格"]);
+                // a controller answering the mask as a boolean: false is a bad part
+                Assert.Equal("FAIL", Cycle(terminal, Unique("MB-"), false, "0")["是否合格"]);
             }
         }
 
@@ -138,6 +140,20 @@ namespace MesServer.Tests
                 terminal.Publish("MesClient/OP010", "BarCode|T1|OP010|P1002-" + engineID);
                 Assert.True(ServerFixture.WaitFor(() => Plc("10066") == "1"));
                 Assert.Equal(2, Count("SELECT COUNT(*) FROM MES_装配数据_零部件追溯 WHERE 发动机号 = '" + engineID + "'"));
+            }
+        }
+
+        [Fact]
+        public void ScanWaitsForTheHandoverWhenTheStationsHandoverCannotBeRead()
+        {
+            // A station the PLC holds no tags for: its handover read fails.
+            string opName = Unique("OPT");
+            Sql("INSERT INTO 电子看板_装配零件_临时表 (工位号, 物料号, 物料名称, 条码规则) VALUES ('" + opName + "', 'P1001', '缸盖螺栓', 'P1001-')");
+            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/" + opName))
+            {
+                terminal.Publish("MesClient/" + opName, "BarCode|T1|" + opName + "|P1001-" + opName);
+                Assert.True(terminal.Received(m => m.StartsWith("MES|Notice_Resources|" + opName + "|") && m.Contains("PLC未传递机型")));
+                Assert.Equal(0, Count("SELECT COUNT(*) FROM MES_装配数据_零部件追溯 WHERE 工位号 = '" + opName + "'"));
             }
         }
 

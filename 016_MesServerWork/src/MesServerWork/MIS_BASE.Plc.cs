@@ -76,14 +76,14 @@ namespace MesServerWork
         {
             string tagValueStr;
             Read_TagValueByTagTypeName("FalseGo", opName, out tagValueStr);
-            tagValue = Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_MesRead(string opName, ref bool tagValue)
         {
             string tagValueStr;
             Read_TagValueByTagTypeName("MesRead", opName, out tagValueStr);
-            tagValue = Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Write_MesErrorType(string opName, int tagValue)

@@ -1157,7 +1157,8 @@ namespace MesServerWork
         /// <param name="tagValue">返回的数据</param>
         private static void Read_TagValueByTagTypeName(string cmd, string opName, out string tagValue)
         {
-            // Returns "-1" when the read fails. Callers that parse this get -1, not an exception.
+            // Returns "-1" when the read fails. Callers that parse this get -1, not an exception;
+            // the bool readers take only a positive value as true, so -1 reads as false.
             tagValue = "-1";
             try
             {
@@ -1282,7 +1283,7 @@ namespace MesServerWork
             string Cmd = "MesReadOver";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
         /// <summary>
         /// 启动开始
@@ -1295,7 +1296,7 @@ namespace MesServerWork
             string Cmd = "WorkStart";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
         /// <summary>
         /// 机型代码
@@ -1352,7 +1353,7 @@ namespace MesServerWork
             string Cmd = "PartPalletStatus";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_MachineTime_TargetTime(string opName, out int tagValue)
@@ -1383,10 +1384,14 @@ namespace MesServerWork
             string Cmd = "QualityMask";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            // Normalises a boolean text reply so that "true" in any casing parses as 1.
+            // Normalises a boolean text reply so that "true" in any casing parses as 1 and "false" as 0.
             if (tagValueStr == "1" | tagValueStr.ToLower() == "true")
             {
                 tagValueStr = "1";
+            }
+            else if (tagValueStr.ToLower() == "false")
+            {
+                tagValueStr = "0";
             }
             tagValue = Convert.ToInt32(tagValueStr);
         }
@@ -1443,7 +1448,7 @@ namespace MesServerWork
             string Cmd = "EngineTypeGetOverPLC";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         //CF质量读取是否完成
@@ -1454,7 +1459,7 @@ namespace MesServerWork
             string Cmd = "MesRead";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt64(tagValueStr));
+            tagValue = Convert.ToInt64(tagValueStr) > 0;
         }
         /// <summary>
         /// Mes传递机型完成
@@ -1467,7 +1472,7 @@ namespace MesServerWork
             string Cmd = "EngineTypeGetOverMES";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
         /// <summary>
         /// 物料检查完成
@@ -1480,7 +1485,7 @@ namespace MesServerWork
             string Cmd = "MaterialVerifyOver";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_PartLoad(string opName, out bool tagValue)
@@ -1489,7 +1494,7 @@ namespace MesServerWork
             string Cmd = "PartLoad";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_PartLoad_OK(string opName, out bool tagValue)
@@ -1498,7 +1503,7 @@ namespace MesServerWork
             string Cmd = "PartLoadOK";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         /// <summary>
@@ -1512,7 +1517,7 @@ namespace MesServerWork
             string Cmd = "ConfirmOkGo";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
         /// <summary>
         /// 返修完成
@@ -1525,7 +1530,7 @@ namespace MesServerWork
             string Cmd = "FixOK";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_NextPushButton(string opName, out bool tagValue)
@@ -1534,7 +1539,7 @@ namespace MesServerWork
             string Cmd = "NextPushButton";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_FixAllow(string opName, out bool tagValue)
@@ -1543,7 +1548,7 @@ namespace MesServerWork
             string Cmd = "FixAllow";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         /// <summary>
@@ -1557,7 +1562,7 @@ namespace MesServerWork
             string Cmd = "FixOver";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
 
@@ -1849,7 +1854,7 @@ namespace MesServerWork
             string Cmd = "OutLineRepair";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_UpdatePalletOK(string opName, out bool tagValue)
@@ -1858,7 +1863,7 @@ namespace MesServerWork
             string Cmd = "UpdatePalletOK";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         public static void Read_PalletDown(string opName, out bool tagValue)
@@ -1867,7 +1872,7 @@ namespace MesServerWork
             string Cmd = "PalletDown";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
         //CheckMaterial
@@ -1878,7 +1883,7 @@ namespace MesServerWork
             string Cmd = "CheckMaterial";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
 
         }
         /// <summary>
@@ -1892,7 +1897,7 @@ namespace MesServerWork
             string Cmd = "BakOpNameIsWork";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
         /// <summary>
         /// 质量呼叫按钮是否被按下
@@ -1905,7 +1910,7 @@ namespace MesServerWork
             string Cmd = "QualityCall";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
         public static void Read_MaterialCall(string opName, out bool tagValue)
         {
@@ -1913,7 +1918,7 @@ namespace MesServerWork
             string Cmd = "MaterialCall";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
         public static void Read_FaultCall(string opName, out bool tagValue)
         {
@@ -1921,7 +1926,7 @@ namespace MesServerWork
             string Cmd = "FaultCall";
             string tagValueStr;
             Read_TagValueByTagTypeName(Cmd, opName, out tagValueStr);
-            tagValue = System.Convert.ToBoolean(Convert.ToInt32(tagValueStr));
+            tagValue = Convert.ToInt32(tagValueStr) > 0;
         }
 
 

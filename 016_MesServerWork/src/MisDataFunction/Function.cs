@@ -392,14 +392,14 @@ namespace MisDataFunction
                         return;
 
                     // Engine id and pallet are read from tags "10" and "80" when this tag reads
-                    // "1". The ready flag is set just before, so the next leave save for the
-                    // station can go ahead.
+                    // "1". The ready flag is set just after they are stored, so the next leave
+                    // save for the station can go ahead with this product's data.
                     case 0x2c:
                         if (tagValue == "1")
                         {
-                            IsEngTypeGetOver_Write(opName, true);
                             EngineData data = new EngineData(DtWebApi.ReadWritePLC.ReadPLC("10", opName).ToString(), Convert.ToInt32(DtWebApi.ReadWritePLC.ReadPLC("80", opName)));
                             EngineData_Hash_Write(opName, data);
+                            IsEngTypeGetOver_Write(opName, true);
                         }
                         break;
                 }
@@ -492,8 +492,9 @@ namespace MisDataFunction
                 }
                 SendActuallyCount(opName, 0);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(opName, "ERROR", "SaveProductLeaveData", ex.Message);
             }
         }
 
