@@ -151,6 +151,20 @@ namespace MesServer.Tests
         }
 
         [Fact]
+        public void Quality002_RealTimeDataShowsADecimalValue()
+        {
+            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP020"))
+            {
+                PlcMemory.SetFromLine(Tag(20, 501), "46.5");
+                PlcMemory.SetFromLine(Tag(20, 65), "0");
+                Thread.Sleep(300);
+                PlcMemory.SetFromLine(Tag(20, 65), "1");
+
+                Assert.True(terminal.Received(m => m.StartsWith("MES|ShowTimelyQuality_Resources|OP020|") && m.Contains("\"测量项目1\":\"46.5\"")));
+            }
+        }
+
+        [Fact]
         public void Web002_IniSingalToWebSendsFlagsAndRaisedAlarm()
         {
             using (var terminal = new Terminal("MesServer/OP020"))

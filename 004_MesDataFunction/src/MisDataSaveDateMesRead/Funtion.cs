@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace MisDataSaveDateMesRead
@@ -53,12 +54,11 @@ namespace MisDataSaveDateMesRead
                 for (int i = 0; i < engineIDList.Length; i++)
                 {
                     string engineID = engineIDList[i];
-                    // Cell i matches a 测量位置 that contains "$" plus its 1-based index, or "$ALL".
-                    // The match is a LIKE substring test, so "$1" also matches "$10".
-                    // CopyToDataTable throws when no rows match, and the shared catch then stops
-                    // all the remaining cells.
-                    DataTable newTable_row = newTable.Select(
-                        string.Format("测量位置 like '*${0}*' or 测量位置 like '*$ALL*'",i+1)).CopyToDataTable();           //根据测量 字段筛选
+                    // Cell i matches a 测量位置 that ends in "$" plus its 1-based index (so "$1" does
+                    // not match "$10"), or one that holds "$ALL". A cell that no row matches gets an
+                    // empty detail table, and the remaining cells are still saved.
+                    DataTable newTable_row = new DataView(newTable,
+                        string.Format("测量位置 like '*${0}' or 测量位置 like '*$ALL*'",i+1), "", DataViewRowState.CurrentRows).ToTable();           //根据测量 字段筛选
                     // tagValeNormal, qualityMaskPLC and tagIDPLC always stay at their initial
                     // values here, so each header row gets "", 0 and "".
                     MisDataFun.BaseData_tagTable_QualityData_B5A_IndexInsert_cell(
@@ -70,7 +70,10 @@ namespace MisDataSaveDateMesRead
                                                                              engineID.ToString(), qualityMask, opName);
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                MisDataFun.LogRecording_OP(opName, "ERROR", "MesRead_Cell", ex.Message.ToString());
+            }
         }
         /// <summary>
         /// 获取实时质量数据
@@ -90,12 +93,12 @@ namespace MisDataSaveDateMesRead
                 // 转换为标准DataTable
                 DataTable dt;
                 GetQualityDataTable(valuList, out dt);
-                // CopyToDataTable throws when no row has 变量排序 1 or 2. The catch then leaves dt_r
-                // with no columns, and the method returns the JSON of an empty table.
-                DataTable dt1 = dt.Copy().Select("变量排序 = 1").CopyToDataTable();
+                // A group with no row (变量排序 1 or 2) gives an empty table, so the other group is
+                // still shown.
+                DataTable dt1 = new DataView(dt, "变量排序 = 1", "", DataViewRowState.CurrentRows).ToTable();
                 dt1.DefaultView.Sort = "列位置 DESC";
                 dt1 = dt1.DefaultView.ToTable();
-                DataTable dt2 = dt.Copy().Select("变量排序 = 2").CopyToDataTable();
+                DataTable dt2 = new DataView(dt, "变量排序 = 2", "", DataViewRowState.CurrentRows).ToTable();
                 dt2.DefaultView.Sort = "列位置 DESC";
                 dt2 = dt2.DefaultView.ToTable();
                 dt_r.Columns.Add("列位置", Type.GetType("System.String"));
@@ -105,10 +108,9 @@ namespace MisDataSaveDateMesRead
                 dt_r.Columns.Add("名称", Type.GetType("System.String"));
                 for (int i = 0; i < dt1.Rows.Count; i++)
                 {
-                    // Only values above 45 are returned. Convert.ToInt32 throws on non-integer
-                    // text such as "12.05" or "1|0|", and that ends the whole method through the
-                    // catch.
-                    if(Convert.ToInt32(dt1.Rows[i]["TagValue"]) > 45)
+                    // Only values above 45 are returned. Decimal text such as "12.05" is read as a
+                    // number; text that is no number, such as "1|0|", is not shown.
+                    if(double.TryParse(dt1.Rows[i]["TagValue"].ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) && value > 45)
                     {
                         DataRow newrow = dt_r.NewRow();
                         newrow["列位置"] = dt1.Rows[i]["列位置"].ToString();
@@ -120,7 +122,7 @@ namespace MisDataSaveDateMesRead
                 }
                 for (int i = 0; i < dt2.Rows.Count; i++)
                 {
-                    if (Convert.ToInt32(dt2.Rows[i]["TagValue"]) > 45)
+                    if (double.TryParse(dt2.Rows[i]["TagValue"].ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) && value > 45)
                     {
                         DataRow newrow = dt_r.NewRow();
                         newrow["列位置"] = dt2.Rows[i]["列位置"].ToString();
@@ -132,7 +134,9 @@ namespace MisDataSaveDateMesRead
                 }
             }
             catch (Exception ex)
-            {}
+            {
+                MisDataFun.LogRecording_OP(opName, "ERROR", "GetRealTimeQualityData", ex.Message.ToString());
+            }
             // Serialization runs outside the try, so a JSON string is always returned, even after
             // a failure.
             Datastr = Newtonsoft.Json.JsonConvert.SerializeObject(dt_r); 
@@ -198,7 +202,7 @@ namespace MisDataSaveDateMesRead
                     }
                 }
                 // This mask is the method's return value. It stays 0 if anything earlier throws,
-                // and the catch returns it without raising an error.
+                // and the catch logs the error and returns it.
                 qualityMaskPLC = Convert.ToInt32(GetValueByTagTypeCodeID(tagValues, Convert.ToInt32(EnumTagTypeCodeID.QualityMask)));
 
                 // A mask other than 1 is only logged; the data is still saved.
@@ -280,7 +284,9 @@ namespace MisDataSaveDateMesRead
 
             }
             catch (Exception ex)
-            {}
+            {
+                MisDataFun.LogRecording_OP(opName, "ERROR", "SaveQualityData", ex.Message.ToString());
+            }
             // The caller receives 0, 1 or 2 from the paths above, or the raw controller value when
             // it differs from these.
             return qualityMaskPLC;
@@ -359,10 +365,10 @@ namespace MisDataSaveDateMesRead
                     switch (tagValue.TagTypeID)
                     {
                         case 8203:
-                            // Type 8203 is a bool array stored as text such as "1|0|1|". This row
-                            // and the 8209 row are never added to the table; only 8210 and the
-                            // default case call Rows.Add.
+                            // Type 8203 is a bool array stored as text such as "1|0|1|". The 8209
+                            // row (a date array, nothing read from it) is never added to the table.
                             dr["TagValue"] = GetQualityData_GoodBad_String((bool[])tagValue.TagValue);
+                            dt.Rows.Add(dr);
                             break;
                         case 8209: //日期数组
                             dr["TagValue"] = "";
