@@ -218,10 +218,13 @@ namespace MesServer.Tests
             Assert.Equal("0", code);
             CallWebService.Call_dataCollectForSfcEx("OP019", sfc, Quality("直径", "NG", "NUMBER"), 2, out code, out _);
             Assert.Equal("0", code);
+            CallWebService.Call_dataCollectForMoudleTest("OP019", sfc, Quality("电压", "3.21", "NUMBER"), 1, out code, out _);
+            Assert.Equal("0", code);
             CallWebService.Call_getAllLabelContents("OP019", sfc, out code, out _, out LabelContent label);
             Assert.Equal("1P4S", label.LabelFields[0].Value);
             Assert.Null(LastCode("miFindCustomAndSfcData", "OP019", sfc));
             Assert.Null(LastCode("dataCollectForSfcEx", "OP019", sfc));
+            Assert.Null(LastCode("dataCollectForMoudleTest", "OP019", sfc));
         }
     }
 }

@@ -835,12 +835,19 @@ namespace MisDataSaveDate
             String api_enable;
             DataTable api_info;
             MisDataFun.GetApiEnable(Api_string, opName, sfc, out api_enable, out api_info);
-            // This method has no enable check: once configured, it always calls the service.
             if (api_info.Rows.Count == 0)
             {// 该工位不要求 出站接口
                 MisDataFun.LogRecording_OP(opName, "WARNING", "MOM", "该工位未配置出站接口，将采用离线模式！");
                 code = "500";
                 message = "该工位未配置出站接口 却意外调用";
+                return;
+            }
+
+            if (api_enable == "0")
+            {// 接口不用 禁用
+                MisDataFun.LogRecording_OP(opName, "WARNING", "MOM", sfc + "出站接口被禁用!");
+                code = "0";
+                message = "";
                 return;
             }
 
@@ -1820,6 +1827,8 @@ namespace MisDataSaveDate
                         }
                         else if (!string.IsNullOrEmpty(resultMessage))
                         {
+                            code = "500";
+                            message = resultMessage;
                             MisDataFun.LogRecording_OP(logIdentifier, "ERROR", "MOM", 
                                 $"调用存储过程转换失败：{resultMessage}");
                         }
@@ -1827,6 +1836,8 @@ namespace MisDataSaveDate
                 }
                 catch (Exception parseEx)
                 {
+                    code = "500";
+                    message = parseEx.Message;
                     MisDataFun.LogRecording_OP(logIdentifier, "ERROR", "MOM", 
                         $"解析返回结果失败：{parseEx.Message}");
                 }
