@@ -72,5 +72,13 @@ namespace MesServer.Tests
             Assert.False(DataAccess.ExecuteStoredProcedure("不存在的过程", ref param, out string error));
             Assert.Contains("不存在的过程", error);
         }
+
+        [Fact]
+        public void FailingQueryWithParametersGivesNoTable()
+        {
+            SqlParameter[] param = { new SqlParameter("@工位号", "OP010") };
+
+            Assert.Null(DataAccess.ExecuteSQL("SELECT [TagID] FROM [不存在的表] WHERE [工位号] = @工位号", ref param));
+        }
     }
 }

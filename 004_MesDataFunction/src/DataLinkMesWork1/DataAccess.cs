@@ -536,7 +536,8 @@ namespace DataLinkMesWork1
                 }
 
             }
-            return dt;
+            // A failed query gives null, so it is not taken for a query that matched nothing.
+            return flag ? dt : null;
         }
 
         /// <summary>
@@ -740,10 +741,10 @@ namespace DataLinkMesWork1
         /// <param name="sql">傳入的SQL Server的命令</param>
         public static bool ExecuteNonQuery_newID(string sql, out long newID)
         {
-            // @@identity returns the last identity value made in the session, including one made
-            // by a trigger on another table. If the statement inserts nothing, it yields null,
-            // Convert gives 0, and the method still returns true.
-            sql += ";select @@identity";
+            // SCOPE_IDENTITY() returns the identity value made by the statement itself, not one
+            // made by a trigger on another table. If the statement inserts nothing, it yields
+            // NULL, the conversion throws and the method returns false.
+            sql += ";select SCOPE_IDENTITY()";
             string connectionString = ConnectionString_MES;
             using (SqlConnection SqlConn = new SqlConnection(connectionString))
             {
@@ -821,20 +822,21 @@ namespace DataLinkMesWork1
             try
             {
                 //使用事務進行數據的備份
-                SqlBulkCopy a = new SqlBulkCopy(connectionString,
-                    SqlBulkCopyOptions.UseInternalTransaction);
-
-                a.DestinationTableName = dt.TableName;
-                // Columns are mapped by name, one to one. Every dt column must exist in the
-                // destination table under the same name, otherwise WriteToServer throws.
-                for (int i = 0; i < dt.Columns.Count; i++)  //dt數據性盤點表結構
-
+                using (SqlBulkCopy a = new SqlBulkCopy(connectionString,
+                    SqlBulkCopyOptions.UseInternalTransaction))
                 {
-                    string columnName = dt.Columns[i].ColumnName.ToString();
-                    a.ColumnMappings.Add(columnName, columnName);
-                }
+                    a.DestinationTableName = dt.TableName;
+                    // Columns are mapped by name, one to one. Every dt column must exist in the
+                    // destination table under the same name, otherwise WriteToServer throws.
+                    for (int i = 0; i < dt.Columns.Count; i++)  //dt數據性盤點表結構
 
-                a.WriteToServer(dt);//寫入數據庫
+                    {
+                        string columnName = dt.Columns[i].ColumnName.ToString();
+                        a.ColumnMappings.Add(columnName, columnName);
+                    }
+
+                    a.WriteToServer(dt);//寫入數據庫
+                }
                 flag = true;
             }
             catch (System.Exception ex)  //抓取數據問題
