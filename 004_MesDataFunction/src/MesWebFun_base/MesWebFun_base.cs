@@ -7,9 +7,9 @@ using Newtonsoft.Json;
 namespace MesWebFun_base
 {
     /// <summary>
-    /// Static wrappers that return station data as text for the web layer. Every method swallows
-    /// exceptions and returns an empty string on failure or on no rows, so callers cannot tell an
-    /// error apart from an empty result.
+    /// Static wrappers that return station data as text for the web layer. Every method returns an
+    /// empty string on failure or on no rows; MobySelect and MaterialList log a failure for the
+    /// station.
     /// </summary>
     public class MesWebFun_base
     {
@@ -40,6 +40,7 @@ namespace MesWebFun_base
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "MobySelect", ex.Message.ToString());
             }
             return strReturn;
         }
@@ -102,7 +103,8 @@ namespace MesWebFun_base
                 MisDataFun.Moby_Select(OpName, out strMobyModelName, out intIdentifyingMode, out strTagCode, out strMarks, out strMsg, out ProcessID, out _TM, out _TMName);
                 
                 DataTable dt;
-                MisDataFun.PartMaterialVerify_Select(OpName, intIdentifyingMode, strTagCode, out dt);
+                if (!MisDataFun.PartMaterialVerify_Select(OpName, intIdentifyingMode, strTagCode, out dt))
+                    MisDataFun.LogRecording_OP(OpName, "ERROR", "MaterialList", "电子看板_装配零件_临时表_查询 失败");
 
                 // A null table and an empty table both give an empty string instead of "[]".
                 if (dt != null)
@@ -115,6 +117,7 @@ namespace MesWebFun_base
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "MaterialList", ex.Message.ToString());
             }
             return strReturn;
         }

@@ -1303,7 +1303,7 @@ namespace MisDataFunDll
                 if (result == 1)//ok
                 {
                     if (msg != "")
-                        LogRecording_OP(opName, "ERRPR", "Barcode", msg);
+                        LogRecording_OP(opName, "ERROR", "Barcode", msg);
                 }
                 else
                 {
@@ -2529,8 +2529,8 @@ namespace MisDataFunDll
         public static void TransferInfToMES(object text)
         {
             // Forwards a command of the form "type|from|to|content" to the plug-in DLL registered
-            // for the target station. Any failure along the way is swallowed, so an unknown
-            // station or a load error simply drops the command.
+            // for the target station. A station without a plug-in gets nothing here; an exception
+            // on the way (a malformed command, a load error, a plug-in's own) is logged.
             try
             {
                 //text格式：
@@ -2589,8 +2589,9 @@ namespace MisDataFunDll
                 string result = MesWork.General.Reflection.ReflectionMethod(assembly, "MesServerFunctions", "FunctionMES", "FunWork", new object[] { text });
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SystemFramework.ApplicationLog.WriteLog(ex, "TransferInfToMES");
             }
         }
 
