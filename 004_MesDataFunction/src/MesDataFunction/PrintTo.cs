@@ -40,20 +40,22 @@ namespace MesDataFunction
                 bool returnState = false;
                 try
                 {
-                    TcpClient client = new TcpClient();
-                    client.Connect(url.Split(':')[0], Convert.ToInt32(url.Split(':')[1]));
-                    foreach (string strLb in strArray)
+                    using (TcpClient client = new TcpClient())
                     {
-                        string singleStrLb = strLb;
-                        if (isSinglePrint)
+                        client.Connect(url.Split(':')[0], Convert.ToInt32(url.Split(':')[1]));
+                        foreach (string strLb in strArray)
                         {
-                            singleStrLb = strLb.Replace(@"^XB", "");
+                            string singleStrLb = strLb;
+                            if (isSinglePrint)
+                            {
+                                singleStrLb = strLb.Replace(@"^XB", "");
+                            }
+                            // ASCII encoding turns non-ASCII characters into '?', so label text must
+                            // be ASCII for this path.
+                            client.Client.Send(Encoding.ASCII.GetBytes(singleStrLb));
                         }
-                        // ASCII encoding turns non-ASCII characters into '?', so label text must
-                        // be ASCII for this path.
-                        client.Client.Send(Encoding.ASCII.GetBytes(singleStrLb));
+                        client.Close();
                     }
-                    client.Close();
                     returnState = true;
                 }
                 catch (Exception)
@@ -65,8 +67,8 @@ namespace MesDataFunction
 
         /// <summary>
         /// The topic is the second comma-separated item of MqttUrl. Publishing is fire-and-forget
-        /// on the thread pool, so a publish failure never reaches the catch; true is never
-        /// returned.
+        /// on the thread pool, so a publish failure never reaches the catch; true means the
+        /// message was handed to the publish.
         /// </summary>
         public static bool PrintByMqtt(string OpName, string LeftTop, string RightTop, string LeftBottom, string BarCode)
         {
@@ -80,6 +82,7 @@ namespace MesDataFunction
                 // the fields the printer reads.
                 string sendMsg = $"{head}~1~ZT411{OpName}~{PrintTempleName}{OpName}|BarCode^Code0^{BarCode}|TEXT^TEXT1^{RightTop}|TEXT^TEXT0^{LeftTop}|TEXT^TEXT2^{LeftBottom}|TEXT^TEXT3^{BarCode}";
                 Task.Run(() => MesServerFunctions.Mqtt.Publish(topic, sendMsg));
+                returnState = true;
             }
             catch (Exception)
             {

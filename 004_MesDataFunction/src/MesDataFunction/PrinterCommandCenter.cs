@@ -6,8 +6,7 @@ namespace MesDataFunction
     {
         /// <summary>
         /// Fills TEXT1..TEXT3 into the default template, but sends over MQTT only when all three
-        /// are non-empty. Returns false on missing fields and otherwise still returns false, since
-        /// ret is never set.
+        /// are non-empty. Returns false on missing fields, otherwise whether the print was sent.
         /// </summary>
         public static bool PrintToPrinter(string opName, string code)
         {
@@ -52,7 +51,7 @@ namespace MesDataFunction
             if (p1 != "" && p2 != "" && p3 != "")
             {
                 MisDataFunDll.MisDataFun.OpPrintBarCodeRecord_Add(opName, code, p1, p2, p3);
-                PrintTo.PrintByMqtt(opName, p1, p2, p3, code);
+                ret = PrintTo.PrintByMqtt(opName, p1, p2, p3, code);
             }
             else
             {
