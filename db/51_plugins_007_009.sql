@@ -3,11 +3,12 @@
 -- Tables and procedures other parts may share are created only if no earlier file has them.
 
 -- The stations: 007 a material check station, 008 a cell station, 009 a manual tightening station
--- (工步属性 0x10: tightening).
+-- (工步属性 0x10: tightening); OP037 another one whose gun reports the torque only.
 INSERT INTO `MES_计划BOM_工位与名称` (`工位号`, `站序`, `工位名称`, `工步属性`, `MesServerCode`, `MesDll`) VALUES
   ('OP030', 30, '上料核对工位', 0, '', 'MesServerFunctions007'),
   ('OP033', 33, '电芯工位', 0, '', 'MesServerFunctions008'),
-  ('OP036', 36, '手动拧紧工位', 16, '', 'MesServerFunctions009');
+  ('OP036', 36, '手动拧紧工位', 16, '', 'MesServerFunctions009'),
+  ('OP037', 37, '手动拧紧工位（扭矩）', 16, '', 'MesServerFunctions009');
 
 -- The signals 007 and 008 read and write by type code: results of the eight slots 114-121 and
 -- the eight material/cell codes 200-207.
@@ -23,14 +24,14 @@ INSERT INTO `MES_基本变量变量类型代码` (`变量类型`, `TagTypeDataTy
     SELECT 'SlotCode7', 'String', 206 UNION ALL SELECT 'SlotCode8', 'String', 207) v
   WHERE NOT EXISTS (SELECT 1 FROM `MES_基本变量变量类型代码` y WHERE y.`变量类型代码` = v.c);
 
--- Every signal type for the three stations, as db/20_line.sql does.
+-- Every signal type for the stations, as db/20_line.sql does.
 INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`)
   SELECT s.`站序` * 1000 + y.`变量类型代码`, y.`TagName`, s.`工位号`, y.`变量类型代码`
   FROM `MES_计划BOM_工位与名称` s JOIN `MES_基本变量变量类型代码` y ON y.`变量类型代码` < 1000 AND y.`变量类型代码` NOT IN (101, 102, 105)
-  WHERE s.`工位号` IN ('OP030', 'OP033', 'OP036');
+  WHERE s.`工位号` IN ('OP030', 'OP033', 'OP036', 'OP037');
 -- OP033: one cell quality group of four (flag, value, upper, lower) for all eight cells ($ALL).
 -- OP036: the tightening values, group 1 torque and group 2 angle: 变量排序 0 result, 1 value,
--- 2 max, 3 min. Alarm tags 9<站序><nn>.
+-- 2 max, 3 min; OP037 group 1 only. Alarm tags 9<站序><nn>.
 INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `变量类型代码`, `列位置`, `测量位置`, `测量项目`, `变量特点`, `变量排序`, `理论值`, `上限值`, `下限值`, `测量单位`) VALUES
   (33501, 'CellK_OK', 'OP033', 105, 1, '$ALL', 'K值结果', 0, 0, '', '', '', ''),
   (33502, 'CellK', 'OP033', 105, 1, '$ALL', 'K值', 0, 1, '', '', '', 'mV/h'),
@@ -44,6 +45,10 @@ INSERT INTO `MES_基本变量_原始数据` (`TagID`, `TagName`, `工位号`, `�
   (36506, 'Tight2', 'OP036', 101, 2, '螺栓', '角度', 0, 1, '90', '120', '60', '°'),
   (36507, 'Tight2_Max', 'OP036', 101, 2, '螺栓', '角度上限', 0, 2, '', '', '', '°'),
   (36508, 'Tight2_Min', 'OP036', 101, 2, '螺栓', '角度下限', 0, 3, '', '', '', '°'),
+  (37501, 'Tight1_OK', 'OP037', 101, 1, '螺栓', '扭矩结果', 0, 0, '', '', '', ''),
+  (37502, 'Tight1', 'OP037', 101, 1, '螺栓', '扭矩', 0, 1, '25', '28', '22', 'Nm'),
+  (37503, 'Tight1_Max', 'OP037', 101, 1, '螺栓', '扭矩上限', 0, 2, '', '', '', 'Nm'),
+  (37504, 'Tight1_Min', 'OP037', 101, 1, '螺栓', '扭矩下限', 0, 3, '', '', '', 'Nm'),
   (93001, 'Alarm', 'OP030', 1002, 0, '上料', '物料核对报警', 0, 0, '', '', '', ''),
   (93301, 'Alarm', 'OP033', 1002, 0, '电芯', '电芯读码报警', 0, 0, '', '', '', ''),
   (93601, 'Alarm', 'OP036', 1002, 0, '拧紧枪', '拧紧枪报警', 0, 0, '', '', '', '');
@@ -176,7 +181,7 @@ CREATE TABLE `电子看板_工位机型_质量数据测量位置` (
   `套筒号` int, `工步属性` int DEFAULT 16
 );
 INSERT INTO `电子看板_工位机型_质量数据测量位置` (`工位号`, `机型代码`, `组号`, `套筒号`, `工步属性`) VALUES
-  ('OP036', 0, 1, 1, 16), ('OP036', 0, 2, 2, 16);
+  ('OP036', 0, 1, 1, 16), ('OP036', 0, 2, 2, 16), ('OP037', 0, 1, 1, 16), ('OP037', 0, 2, 2, 16);
 CREATE TABLE `电子看板_工位机型_质量数据测量位置_临时表` (
   `工位号` varchar(50), `组号` int, `工作顺序` int DEFAULT 0, `套筒号` int, `工步属性` int, `是否完成` int DEFAULT 0,
   `合格标志` int DEFAULT 0, `拧紧次数` int DEFAULT 0

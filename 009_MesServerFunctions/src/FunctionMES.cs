@@ -1510,7 +1510,8 @@ namespace MesServerFunctions
 
         /// <summary>
         /// Returns 1 when both result values are 1. Otherwise it returns the failing value, with
-        /// the second group taking priority over the first. It returns 0 when the result tag or the
+        /// the second group taking priority over the first; a second result that is not read (no
+        /// second group, or an array result) counts as 1. It returns 0 when the result tag or the
         /// first value tag is missing. The data is saved before the result is judged.
         /// </summary>
         private int GetTagValue_DCT(string opName, int engineTypeID, string engineType, string engineID, int sn_ShaftStep, int PartPallet_Code)
@@ -1562,7 +1563,9 @@ namespace MesServerFunctions
             MinValue1 = "";
             MinValue2 = "";
             isGoodBad1 = 0;
-            isGoodBad2 = 0;
+            // No second result group (or an array result, which is the first group's) leaves it
+            // at 1, so the step is judged by the first group alone.
+            isGoodBad2 = 1;
             string tagValueStr = "0";
             foreach (DictionaryEntry entry in valueList)
             {

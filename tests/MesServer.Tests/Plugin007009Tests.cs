@@ -8,7 +8,7 @@ using Xunit;
 namespace MesServer.Tests
 {
     /// <summary>
-    /// Plug-ins 007 (OP030, material check), 008 (OP033, cells) and 009 (OP036, manual tightening),
+    /// Plug-ins 007 (OP030, material check), 008 (OP033, cells) and 009 (OP036/OP037, manual tightening),
     /// reached as the program reaches them: PLC changes and terminal messages through
     /// MisDataFun.TransferInfToMES. A station's tags are 站序*1000 + type code.
     /// </summary>
@@ -147,6 +147,28 @@ namespace MesServer.Tests
             System.Threading.Thread.Sleep(1000);
             Assert.Equal("0", Tag("36066"));
             Assert.Equal("1", Tag("36077"));
+        }
+
+        [Fact]
+        public void Op037TorqueOnlyTighteningOkReleasesTheNextBolt()
+        {
+            // OP037's gun reports one result group (torque), no second one.
+            string engineID = Id("T");
+            PlcMemory.SetFromLine("37066", 0);
+            PlcMemory.SetFromLine("37009", 5);
+            PlcMemory.SetFromLine("37010", engineID);
+            MisDataFun.TransferInfToMES("WEB|twoWork|OP037|1");
+            Assert.True(ServerFixture.WaitFor(() => Tag("37066") == "1" && Tag("37077") == "1", 10000));
+
+            PlcMemory.SetFromLine("37501", "1");
+            PlcMemory.SetFromLine("37502", "25.4");
+            PlcMemory.SetFromLine("37067", 0);
+            Pulse("37059");
+            Assert.True(ServerFixture.WaitFor(() => Tag("37067") == "1", 10000));
+            PlcMemory.SetFromLine("37059", 0);
+
+            Assert.Equal("1", Scalar("SELECT 合格标志 FROM 电子看板_工位机型_质量数据测量位置_临时表 WHERE 工位号 = 'OP037' AND 组号 = 1"));
+            Assert.True(ServerFixture.WaitFor(() => Tag("37066") == "1" && Tag("37077") == "2", 10000));
         }
 
         [Fact]
