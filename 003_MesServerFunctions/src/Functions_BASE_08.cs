@@ -290,9 +290,10 @@ namespace MesServerFunctions
             bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out Order_Form, out EngineTypeID, out EngineType, out EngineID, out PartPallet_Code, out IsOnlineRepair, out IsAutoGetEngine);
 
             // Replays the model-transfer handling with the values saved earlier by
-            // OpName_MIS_MOBY_Insert. PartPallet_Code comes back as a string, and Convert.ToInt32
-            // throws on a non-numeric value. Inside WebSubmit that exception is swallowed.
-            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, Convert.ToInt32(PartPallet_Code));
+            // OpName_MIS_MOBY_Insert. PartPallet_Code comes back as a string; an empty or
+            // non-numeric value counts as 0 (the table's default), so the replay still runs.
+            int.TryParse(PartPallet_Code, out int palletNo);
+            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, palletNo);
         }
 
         #region 匹配函数

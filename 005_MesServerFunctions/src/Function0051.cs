@@ -204,10 +204,11 @@ namespace MesServerFunctions
             string palletCode = "";
             string orderForm = "";
             string otherInfo = "";
-            // The pallet code is read as a string and converted below. An empty or non-numeric
-            // code throws here, and the exception ends up in the WebSubmit catch.
+            // The pallet code is read as a string; an empty or non-numeric code counts as 0 (the
+            // table's default), so the model check still runs.
             bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out palletID, out otherInfo);
-            EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, Convert.ToInt32(palletCode), orderForm);
+            int.TryParse(palletCode, out int palletNo);
+            EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, palletNo, orderForm);
         }
         /// <summary>
         /// 子线匹配码块电子标签与工件电子标签

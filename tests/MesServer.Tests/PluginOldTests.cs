@@ -147,6 +147,19 @@ namespace MesServer.Tests
         }
 
         [Fact]
+        public void P005RepairOfAStoredProductWithoutPalletCodeRunsItsTypeCheck()
+        {
+            DataAccess.ExecuteSQL("DELETE FROM [测量数据工位_监控系统_MOBY] WHERE [工位号] = 'OP053'");
+            DataAccess.ExecuteSQL("INSERT INTO [测量数据工位_监控系统_MOBY] ([工位号], [订单号], [机型代码], [发动机型号], [变速器序列号], [托盘号]) VALUES ('OP053', 'ORD-053', 301, 'BJ-6T', '" + Id("BQ*") + "*04', '')");
+            DataAccess.ExecuteSQL("DELETE FROM [MES界面显示_弹窗消息] WHERE [工位号] = 'OP053' AND [Notice] = '请扫描物料！'");
+
+            MisDataFun.TransferInfToMES("WEB|IsNeedRepaire|OP053|1");
+
+            // The type check ran again: the type's material is still to be scanned.
+            Assert.True(Notice("OP053", "请扫描物料！"));
+        }
+
+        [Fact]
         public void P014SerialThenRfidMatchThenSaveGoesOnLine()
         {
             string serial = Id("BQ*") + "*02";
