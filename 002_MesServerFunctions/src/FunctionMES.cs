@@ -509,8 +509,9 @@ namespace MesServerFunctions
                     SendMessageFun.AsyncSendMessage_Notice(OpName, "请扫描物料！", "misServer");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "Barcode", ex.Message.ToString());
             }
         }
 
@@ -588,8 +589,9 @@ namespace MesServerFunctions
                 #endregion
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
             }
 
         }
@@ -739,8 +741,9 @@ namespace MesServerFunctions
                     MisDataFunDll.MisDataFun.LogRecording_OP(OpName, "INFO", "MesRead", "PLC允许保存数据取消！");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
             }
         }
         private void MesReadOver(object e)
@@ -833,8 +836,7 @@ namespace MesServerFunctions
                         MesServerWork.MIS_BASE.Write_ResetDevice(OpName, false);
                         break;
                     case "IsNeedRepaire":
-                        // A body that is not a number throws here; the outer catch swallows it and
-                        // writes no log.
+                        // A body that is not a number throws here; the outer catch logs it.
                         if (Convert.ToInt32(bodyvalue) == 1)//只允许从Web触发然后进行后续发送PLC
                         {
                             // 1 sends an empty product number (pallet info 3) and marks the pallet
@@ -977,8 +979,9 @@ namespace MesServerFunctions
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
             }
         }
         /// <summary>

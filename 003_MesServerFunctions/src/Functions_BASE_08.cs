@@ -952,8 +952,9 @@ namespace MesServerFunctions
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((DeviceDriver_BasicData.CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
             }
         }
         #endregion

@@ -852,6 +852,7 @@ namespace MesServerFunctions
             }
             catch (Exception ep)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((DeviceDriver_BasicData.CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ep.Message.ToString());
             }
         }
         private void SetMoby(string OpName)

@@ -465,6 +465,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "Barcode", ex.Message.ToString());
             }
         }
 
@@ -557,6 +558,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
             }
         }
 
@@ -763,7 +765,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
             }
         }
 

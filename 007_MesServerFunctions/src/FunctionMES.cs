@@ -661,7 +661,7 @@ namespace MesServerFunctions
 
                     case "IsNeedRepaire":
                         // The argument must be an integer; text such as "yes" throws and the
-                        // command is lost without a message. Values other than 0 or 1 do nothing.
+                        // command is lost (the error is logged). Values other than 0 or 1 do nothing.
                         if (Convert.ToInt32(reOpName) == 1)
                         {
                             MIS_BASE.Write_PalletInfo(OpName, 3);
@@ -733,8 +733,9 @@ namespace MesServerFunctions
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                FuntionMesRead.Alarm_SaveFileLog4Error(MethodBase.GetCurrentMethod().Name, e, "Fun1053", ex);
             }
         }
 

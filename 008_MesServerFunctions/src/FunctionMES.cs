@@ -542,6 +542,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
             }
         }
 
@@ -734,6 +735,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
             }
         }
 

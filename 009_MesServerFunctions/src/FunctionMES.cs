@@ -661,7 +661,7 @@ namespace MesServerFunctions
                     string message = null;
                     MisDataFun.GetPartQualityGroupParams(opName, engineID, out qualityTable);
                     // This assumes the query always fills the table. A null table throws here, and
-                    // the empty catch swallows the exception, so no completion is sent.
+                    // the catch logs the exception, so no completion is sent.
                     if (qualityTable.Rows.Count > 0)
                     {
                         MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityTable, 1, out code, out message);
@@ -692,6 +692,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "ConfirmOkGo", ex.Message.ToString());
             }
         }
 
