@@ -874,17 +874,18 @@ namespace MesServerFunctions
                 // The shaft-position result has to be updated before FixOver is raised, because
                 // FixOver reselects the next unfinished group from that table.
                 MisDataFun.MesServer_ShaftPosition_Update(opName, processCode, fixResult, out isUpdate);
-                MesServerWork.MIS_BASE.Write_FixOver(opName, true);
                 if (MesServerWork.MIS_BASE.hashtable_QualityMesRead == null)
                 {
                     MesServerWork.MIS_BASE.InitHashtable_MesServerCode();
                 }
-                // The result is cached here for FixOver. If the station has no key, FixOver falls
-                // back to assuming 1 (OK).
+                // The result is cached here for FixOver, before FixOver is raised, so the handler
+                // the PLC's answer starts reads this bolt's result. If the station has no key,
+                // FixOver falls back to assuming 1 (OK).
                 if (MesServerWork.MIS_BASE.hashtable_QualityMesRead.ContainsKey(opName))
                 {
                     MesServerWork.MIS_BASE.hashtable_QualityMesRead[opName] = fixResult;
                 }
+                MesServerWork.MIS_BASE.Write_FixOver(opName, true);
                 MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "MES保存本次拧紧数据完成！");
             }
             catch (Exception ex)
