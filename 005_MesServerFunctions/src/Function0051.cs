@@ -407,12 +407,12 @@ namespace MesServerFunctions
                     if (BarCode.Split('*').Length > 2)
                     {
                         engineID = BarCode;
-                        // The scanned serial number is stored before the duplicate check, so a
-                        // duplicate is still recorded even though it is rejected below.
-                        bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineID_MES, engineID);
                         exitBarcode = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(BarCode);
                         if (exitBarcode == true)
                         {
+                            // The scanned serial number is stored only once the duplicate check
+                            // has passed; a duplicate is rejected below without being recorded.
+                            bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineID_MES, engineID);
                             bizFacade.BaseDataSystemMES.GetEngineTypeUpLoadOpName(OpName, ref EngineTypeID, ref EngineType, ref orderForm, ref MCOver, ref MxEngineGetOver);
                             bizFacade.BaseDataSystemMES.UpLoadPTO(BarCode, ref PTOpenairCase, ref PTOilPump, ref PTBypassValve, ref PTIAMParameter, ref PTOncoMachine);
                             // Recipe values are written to the controller through numbered tag
