@@ -108,9 +108,8 @@ namespace MesServerFunctions
                                 // Case 63 reads the heartbeat tag by its type id and ignores the
                                 // value carried in the event.
                                 MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, opname, out plcHeart);
-                                // The screen is sent "0" for any value other than "true", so a
-                                // value of "1" also shows up as status 0.
-                                if (plcHeart.ToLower() != "true" || plcHeart.ToLower() == "1")
+                                // The screen is sent "1" for "true" or "1", "0" for any other value.
+                                if (plcHeart.ToLower() != "true" && plcHeart.ToLower() != "1")
                                 {
                                     SendMessageFun.SendInfomation("PlcStatus", "0", opname);
                                 }
@@ -1053,8 +1052,8 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
             }
-            string str = "false";
-            if (str.ToLower() == "false")
+            string str = MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
+            if (str.ToLower() != "true" && str.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }

@@ -1093,8 +1093,8 @@ namespace MesServerFunctions
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(Value_QualityMask)), Opname);
             }
 
-            string tagValue = "false";
-            if (tagValue.ToLower() == "false")
+            string tagValue = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
+            if (tagValue.ToLower() != "true" && tagValue.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }

@@ -827,9 +827,9 @@ namespace MesServerFunctions
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
             }
 
-            // PlcStatus is fixed at "false", so "0" is always the value sent.
-            string PlcStatus = "false";
-            if (PlcStatus.ToLower() == "false")
+            // The PLC's communication state (type 63): "true" or "1" is sent as 1, any other as 0.
+            string PlcStatus = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
+            if (PlcStatus.ToLower() != "true" && PlcStatus.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }

@@ -816,10 +816,10 @@ namespace MesServerFunctions
             }
 
 
-            // strPlcactive is fixed at "false", so the PLC status is always sent as 0.
-            string strPlcactive = "false";
+            // The PLC's communication state (type 63): "true" or "1" is sent as 1, any other as 0.
+            string strPlcactive = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
 
-            if (strPlcactive.ToLower() == "false")
+            if (strPlcactive.ToLower() != "true" && strPlcactive.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }

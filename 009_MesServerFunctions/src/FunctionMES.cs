@@ -101,9 +101,8 @@ namespace MesServerFunctions
                         case "63":
                             string PlcStatusStr = "";
                             MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, opName, out PlcStatusStr);
-                            // The second condition is already covered by the first, so any value
-                            // other than "true", including "1", is reported as 0.
-                            if (PlcStatusStr.ToLower() != "true" || PlcStatusStr.ToLower() == "1")
+                            // "true" or "1" is reported as 1 (running), any other value as 0.
+                            if (PlcStatusStr.ToLower() != "true" && PlcStatusStr.ToLower() != "1")
                             {
                                 SendMessageFun.SendInfomation("PlcStatus", "0", opName);
                             }
@@ -1291,8 +1290,8 @@ namespace MesServerFunctions
             bool isHaveNg;
             bool fixAllow, fixOK, fixOver, workStart, partLoad, engineGetOverPLC, qualityDataRead, mesReadOver, materialVerifyOver;
             int qualityMask;
-            // plcStatus is never read from the PLC here, so this always reports PlcStatus 0.
-            string plcStatus = "false";
+            // The PLC's communication state (type 63), as FunWork reports its changes.
+            string plcStatus = MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
             MesServerWork.MIS_BASE.GetEngineTypeFromDB(Opname, out engineTypeID, out engineType, out engineID, out partPallet_Code);
             MesServerWork.MIS_BASE.Read_FixAllow(Opname, out fixAllow);
             MesServerWork.MIS_BASE.Read_FixOK(Opname, out fixOK);
@@ -1362,7 +1361,7 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(qualityMask)), Opname);
             }
-            if (plcStatus.ToLower() == "false")
+            if (plcStatus.ToLower() != "true" && plcStatus.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }
