@@ -1003,7 +1003,8 @@ namespace MesServerFunctions
             }
 
             //传油机尾座工位信息
-            sendmessage(Opname, System.Convert.ToInt32(WorkStart), "EngineTypeGetOverMES_Subline");
+            MesServerWork.MIS_BASE.Read_EngineTypeGetOver_MES(Opname, out bool EngineTypeGetOverMES);
+            sendmessage(Opname, System.Convert.ToInt32(EngineTypeGetOverMES), "EngineTypeGetOverMES_Subline");
 
             //油机尾座工件传送完成信号
             MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(Opname, out EngineTypeGetOverPLC);

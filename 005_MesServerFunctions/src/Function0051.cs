@@ -889,7 +889,8 @@ namespace MesServerFunctions
                 SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(workStart)), Opname);
                 sendmessage(Opname, Convert.ToInt32(workStart), "WorkStart_Subline");
             }
-            sendmessage(Opname, Convert.ToInt32(workStart), "EngineTypeGetOverMES_Subline");
+            MesServerWork.MIS_BASE.Read_EngineTypeGetOver_MES(Opname, out bool engineTypeGetOver_MES);
+            sendmessage(Opname, Convert.ToInt32(engineTypeGetOver_MES), "EngineTypeGetOverMES_Subline");
             MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(Opname, out engineTypeGetOver_PLC);
             if (engineTypeGetOver_PLC)
             {
