@@ -108,9 +108,8 @@ namespace MesServerFunctions
                                 // Case 63 reads the heartbeat tag by its type id and ignores the
                                 // value carried in the event.
                                 MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, opname, out plcHeart);
-                                // The screen is sent "0" for any value other than "true", so a
-                                // value of "1" also shows up as status 0.
-                                if (plcHeart.ToLower() != "true" || plcHeart.ToLower() == "1")
+                                // The screen is sent "1" for "true" or "1", "0" for any other value.
+                                if (plcHeart.ToLower() != "true" && plcHeart.ToLower() != "1")
                                 {
                                     SendMessageFun.SendInfomation("PlcStatus", "0", opname);
                                 }
@@ -509,8 +508,9 @@ namespace MesServerFunctions
                     SendMessageFun.AsyncSendMessage_Notice(OpName, "请扫描物料！", "misServer");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "Barcode", ex.Message.ToString());
             }
         }
 
@@ -588,8 +588,9 @@ namespace MesServerFunctions
                 #endregion
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
             }
 
         }
@@ -739,8 +740,9 @@ namespace MesServerFunctions
                     MisDataFunDll.MisDataFun.LogRecording_OP(OpName, "INFO", "MesRead", "PLC允许保存数据取消！");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
             }
         }
         private void MesReadOver(object e)
@@ -833,8 +835,7 @@ namespace MesServerFunctions
                         MesServerWork.MIS_BASE.Write_ResetDevice(OpName, false);
                         break;
                     case "IsNeedRepaire":
-                        // A body that is not a number throws here; the outer catch swallows it and
-                        // writes no log.
+                        // A body that is not a number throws here; the outer catch logs it.
                         if (Convert.ToInt32(bodyvalue) == 1)//只允许从Web触发然后进行后续发送PLC
                         {
                             // 1 sends an empty product number (pallet info 3) and marks the pallet
@@ -977,8 +978,9 @@ namespace MesServerFunctions
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
             }
         }
         /// <summary>
@@ -1050,8 +1052,8 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
             }
-            string str = "false";
-            if (str.ToLower() == "false")
+            string str = MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
+            if (str.ToLower() != "true" && str.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }

@@ -204,10 +204,11 @@ namespace MesServerFunctions
             string palletCode = "";
             string orderForm = "";
             string otherInfo = "";
-            // The pallet code is read as a string and converted below. An empty or non-numeric
-            // code throws here, and the exception ends up in the WebSubmit catch.
+            // The pallet code is read as a string; an empty or non-numeric code counts as 0 (the
+            // table's default), so the model check still runs.
             bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out palletID, out otherInfo);
-            EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, Convert.ToInt32(palletCode), orderForm);
+            int.TryParse(palletCode, out int palletNo);
+            EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, palletNo, orderForm);
         }
         /// <summary>
         /// 子线匹配码块电子标签与工件电子标签
@@ -406,12 +407,12 @@ namespace MesServerFunctions
                     if (BarCode.Split('*').Length > 2)
                     {
                         engineID = BarCode;
-                        // The scanned serial number is stored before the duplicate check, so a
-                        // duplicate is still recorded even though it is rejected below.
-                        bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineID_MES, engineID);
                         exitBarcode = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(BarCode);
                         if (exitBarcode == true)
                         {
+                            // The scanned serial number is stored only once the duplicate check
+                            // has passed; a duplicate is rejected below without being recorded.
+                            bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineID_MES, engineID);
                             bizFacade.BaseDataSystemMES.GetEngineTypeUpLoadOpName(OpName, ref EngineTypeID, ref EngineType, ref orderForm, ref MCOver, ref MxEngineGetOver);
                             bizFacade.BaseDataSystemMES.UpLoadPTO(BarCode, ref PTOpenairCase, ref PTOilPump, ref PTBypassValve, ref PTIAMParameter, ref PTOncoMachine);
                             // Recipe values are written to the controller through numbered tag
@@ -851,6 +852,7 @@ namespace MesServerFunctions
             }
             catch (Exception ep)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(((DeviceDriver_BasicData.CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ep.Message.ToString());
             }
         }
         private void SetMoby(string OpName)
@@ -887,7 +889,8 @@ namespace MesServerFunctions
                 SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(workStart)), Opname);
                 sendmessage(Opname, Convert.ToInt32(workStart), "WorkStart_Subline");
             }
-            sendmessage(Opname, Convert.ToInt32(workStart), "EngineTypeGetOverMES_Subline");
+            MesServerWork.MIS_BASE.Read_EngineTypeGetOver_MES(Opname, out bool engineTypeGetOver_MES);
+            sendmessage(Opname, Convert.ToInt32(engineTypeGetOver_MES), "EngineTypeGetOverMES_Subline");
             MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(Opname, out engineTypeGetOver_PLC);
             if (engineTypeGetOver_PLC)
             {

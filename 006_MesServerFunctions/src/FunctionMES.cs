@@ -465,6 +465,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "Barcode", ex.Message.ToString());
             }
         }
 
@@ -557,6 +558,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
             }
         }
 
@@ -763,7 +765,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
             }
         }
 
@@ -1091,8 +1093,8 @@ namespace MesServerFunctions
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(Value_QualityMask)), Opname);
             }
 
-            string tagValue = "false";
-            if (tagValue.ToLower() == "false")
+            string tagValue = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
+            if (tagValue.ToLower() != "true" && tagValue.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }

@@ -661,7 +661,7 @@ namespace MesServerFunctions
 
                     case "IsNeedRepaire":
                         // The argument must be an integer; text such as "yes" throws and the
-                        // command is lost without a message. Values other than 0 or 1 do nothing.
+                        // command is lost (the error is logged). Values other than 0 or 1 do nothing.
                         if (Convert.ToInt32(reOpName) == 1)
                         {
                             MIS_BASE.Write_PalletInfo(OpName, 3);
@@ -733,8 +733,9 @@ namespace MesServerFunctions
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                FuntionMesRead.Alarm_SaveFileLog4Error(MethodBase.GetCurrentMethod().Name, e, "Fun1053", ex);
             }
         }
 
@@ -826,9 +827,9 @@ namespace MesServerFunctions
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
             }
 
-            // PlcStatus is fixed at "false", so "0" is always the value sent.
-            string PlcStatus = "false";
-            if (PlcStatus.ToLower() == "false")
+            // The PLC's communication state (type 63): "true" or "1" is sent as 1, any other as 0.
+            string PlcStatus = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
+            if (PlcStatus.ToLower() != "true" && PlcStatus.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }

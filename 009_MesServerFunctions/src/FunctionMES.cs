@@ -101,9 +101,8 @@ namespace MesServerFunctions
                         case "63":
                             string PlcStatusStr = "";
                             MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, opName, out PlcStatusStr);
-                            // The second condition is already covered by the first, so any value
-                            // other than "true", including "1", is reported as 0.
-                            if (PlcStatusStr.ToLower() != "true" || PlcStatusStr.ToLower() == "1")
+                            // "true" or "1" is reported as 1 (running), any other value as 0.
+                            if (PlcStatusStr.ToLower() != "true" && PlcStatusStr.ToLower() != "1")
                             {
                                 SendMessageFun.SendInfomation("PlcStatus", "0", opName);
                             }
@@ -661,7 +660,7 @@ namespace MesServerFunctions
                     string message = null;
                     MisDataFun.GetPartQualityGroupParams(opName, engineID, out qualityTable);
                     // This assumes the query always fills the table. A null table throws here, and
-                    // the empty catch swallows the exception, so no completion is sent.
+                    // the catch logs the exception, so no completion is sent.
                     if (qualityTable.Rows.Count > 0)
                     {
                         MisDataSaveDate.CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityTable, 1, out code, out message);
@@ -692,6 +691,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "ConfirmOkGo", ex.Message.ToString());
             }
         }
 
@@ -873,17 +873,18 @@ namespace MesServerFunctions
                 // The shaft-position result has to be updated before FixOver is raised, because
                 // FixOver reselects the next unfinished group from that table.
                 MisDataFun.MesServer_ShaftPosition_Update(opName, processCode, fixResult, out isUpdate);
-                MesServerWork.MIS_BASE.Write_FixOver(opName, true);
                 if (MesServerWork.MIS_BASE.hashtable_QualityMesRead == null)
                 {
                     MesServerWork.MIS_BASE.InitHashtable_MesServerCode();
                 }
-                // The result is cached here for FixOver. If the station has no key, FixOver falls
-                // back to assuming 1 (OK).
+                // The result is cached here for FixOver, before FixOver is raised, so the handler
+                // the PLC's answer starts reads this bolt's result. If the station has no key,
+                // FixOver falls back to assuming 1 (OK).
                 if (MesServerWork.MIS_BASE.hashtable_QualityMesRead.ContainsKey(opName))
                 {
                     MesServerWork.MIS_BASE.hashtable_QualityMesRead[opName] = fixResult;
                 }
+                MesServerWork.MIS_BASE.Write_FixOver(opName, true);
                 MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "MES保存本次拧紧数据完成！");
             }
             catch (Exception ex)
@@ -1289,8 +1290,8 @@ namespace MesServerFunctions
             bool isHaveNg;
             bool fixAllow, fixOK, fixOver, workStart, partLoad, engineGetOverPLC, qualityDataRead, mesReadOver, materialVerifyOver;
             int qualityMask;
-            // plcStatus is never read from the PLC here, so this always reports PlcStatus 0.
-            string plcStatus = "false";
+            // The PLC's communication state (type 63), as FunWork reports its changes.
+            string plcStatus = MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
             MesServerWork.MIS_BASE.GetEngineTypeFromDB(Opname, out engineTypeID, out engineType, out engineID, out partPallet_Code);
             MesServerWork.MIS_BASE.Read_FixAllow(Opname, out fixAllow);
             MesServerWork.MIS_BASE.Read_FixOK(Opname, out fixOK);
@@ -1360,7 +1361,7 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(qualityMask)), Opname);
             }
-            if (plcStatus.ToLower() == "false")
+            if (plcStatus.ToLower() != "true" && plcStatus.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }
@@ -1510,7 +1511,8 @@ namespace MesServerFunctions
 
         /// <summary>
         /// Returns 1 when both result values are 1. Otherwise it returns the failing value, with
-        /// the second group taking priority over the first. It returns 0 when the result tag or the
+        /// the second group taking priority over the first; a second result that is not read (no
+        /// second group, or an array result) counts as 1. It returns 0 when the result tag or the
         /// first value tag is missing. The data is saved before the result is judged.
         /// </summary>
         private int GetTagValue_DCT(string opName, int engineTypeID, string engineType, string engineID, int sn_ShaftStep, int PartPallet_Code)
@@ -1562,7 +1564,9 @@ namespace MesServerFunctions
             MinValue1 = "";
             MinValue2 = "";
             isGoodBad1 = 0;
-            isGoodBad2 = 0;
+            // No second result group (or an array result, which is the first group's) leaves it
+            // at 1, so the step is judged by the first group alone.
+            isGoodBad2 = 1;
             string tagValueStr = "0";
             foreach (DictionaryEntry entry in valueList)
             {
