@@ -343,9 +343,10 @@ namespace MesServerWork
             string LsEngineDate = "";
             string LsSerialNumer = "";
             bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out LsOrderForm, out engineTypeID, out engineType, out engineID, out LsSerialNumer, out PalletMobyReadOver, out LsEngineDate);
-            // The stored pallet serial must be numeric text. Otherwise Convert throws before the
-            // replay starts.
-            EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, Convert.ToInt32(LsSerialNumer));
+            // The stored pallet serial is text; an empty or non-numeric one counts as 0 (the
+            // table's default), so the replay still runs.
+            int.TryParse(LsSerialNumer, out int palletNo);
+            EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, palletNo);
         }
 
         /// <summary>
