@@ -542,9 +542,10 @@ namespace MesServerFunctions
                     string part2;
                     MIS_BASE.Read_TagValueByTagTypeID(204, OpName, out part2);
 
-                    // The run stops when neither position holds a usable code. The fix permission
-                    // is withdrawn and tag 34 marks the failure.
-                    if ((part2 == "" && part1 == "") || (part2 == null && part1 == null) || (part2.Length < 5 && part1.Length < 5))
+                    // The run stops when neither position holds a code longer than five characters,
+                    // the only codes processed below. The fix permission is withdrawn and tag 34
+                    // marks the failure.
+                    if ((part2 == "" && part1 == "") || (part2 == null && part1 == null) || (part2.Length <= 5 && part1.Length <= 5))
                     {
                         MIS_BASE.Write_FixAllow(OpName, false);
                         MIS_BASE.Write_TagValueByTagTypeID(34, OpName, true);
@@ -638,8 +639,9 @@ namespace MesServerFunctions
                     MIS_BASE.Write_NotAllowWork(OpName, false);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP("Function1057", "ERROR", "EngineTypeGetOver", ex.Message.ToString());
             }
         }
 
@@ -664,7 +666,7 @@ namespace MesServerFunctions
                     string part1;
                     MIS_BASE.Read_TagValueByTagTypeID(203, OpName, out part1);
 
-                    if ((part1 == "" ||part1 == null)||part1.Length<5)
+                    if ((part1 == "" ||part1 == null)||part1.Length<=5)
                     {
                         MIS_BASE.Write_TagValueByTagTypeID(34, OpName, true);
 
@@ -727,7 +729,7 @@ namespace MesServerFunctions
                     string part2;
                     MIS_BASE.Read_TagValueByTagTypeID(204, OpName, out part2);
 
-                    if ((part2 == "" || part2 == null) ||part2.Length<5)
+                    if ((part2 == "" || part2 == null) ||part2.Length<=5)
                     {
                         MIS_BASE.Write_TagValueByTagTypeID(34, OpName, true);
 
@@ -848,7 +850,7 @@ namespace MesServerFunctions
                     MIS_BASE.Read_TagValueByTagTypeID(202, OpName, out ActualCount_ng2);
                     bool bo_part1 = true;
                     bool bo_part2 = true;
-                    if ((PlcCode2 == "" && PlcCode == "") || (PlcCode2 == null && PlcCode == null) || (PlcCode2.Length < 5 && PlcCode.Length < 5))
+                    if ((PlcCode2 == "" && PlcCode == "") || (PlcCode2 == null && PlcCode == null) || (PlcCode2.Length <= 5 && PlcCode.Length <= 5))
                     {
                         MIS_BASE.Write_TagValueByTagTypeID(34, OpName, true);
 
