@@ -26,11 +26,11 @@ namespace MesServerFunctions
         public static int SubLineLoadPartCountMatch = 0;
 
         /// <summary>
-        /// This is an instance lock, so it serialises scans only within this FunctionMES object,
-        /// across all stations it serves.
+        /// Static, as the host makes a new FunctionMES for every message: it serialises scans
+        /// across all stations this plug-in serves.
         /// </summary>
-        private object lockBarcode = new object();
-        private object lockBarcodeEngineTypeGetOver = new object();
+        private static object lockBarcode = new object();
+        private static object lockBarcodeEngineTypeGetOver = new object();
         /// <summary>
         /// 工作中锁
         /// </summary>
@@ -490,8 +490,9 @@ namespace MesServerFunctions
                 for (int i = 0; i < workingStep.Rows.Count; i++)
                 {
                     int groupNo = Convert.ToInt32(workingStep.Rows[i]["组号"]);
-                    // Only rows of the current group are evaluated. The last matching row decides
-                    // the result; with no matching row the result stays 2 (NG).
+                    // Only rows of the current group are evaluated. The controller holds one result
+                    // per group, so the first matching row reads and saves it once; with no
+                    // matching row the result stays 2 (NG).
                     if (groupNo == ProcessCode)
                     {
                         int serialNo = Convert.ToInt32(workingStep.Rows[i]["序号"]);
@@ -504,6 +505,7 @@ namespace MesServerFunctions
                         {
                             result = 2;
                         }
+                        break;
                     }
                 }
             }
@@ -1078,11 +1080,10 @@ namespace MesServerFunctions
 
                 MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "PLC本次拧紧结果！" + result_tigten.ToString());
                 bool result = true;
-                // The step result is saved before FixOver is raised, so the controller sees
-                // completion only after the database holds the result.
+                // The step result is saved and cached before FixOver is raised, so the controller
+                // sees completion only after the database holds the result and the FixOver handler
+                // reads this step's result.
                 MisDataFun.MesServer_ShaftPosition_Update(opName, workGroupIndex, result_tigten, out result);
-
-                MIS_BASE.Write_FixOver(opName, true);
 
                 if (MIS_BASE.hashtable_QualityMesRead == null)
                 {
@@ -1097,6 +1098,7 @@ namespace MesServerFunctions
                     MIS_BASE.hashtable_QualityMesRead[opName] = result_tigten;
                 }
 
+                MIS_BASE.Write_FixOver(opName, true);
                 MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "MES保存本次拧紧数据完成！");
             }
             catch (Exception ex)
@@ -1753,7 +1755,6 @@ namespace MesServerFunctions
                     {
                         SendMessageFun.SendInfomation("ShaftPosition", "1", Opname);
 
-                        int tagValue = GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, ProcessLine);
                         SendMessageFun.SendInfomation("ShowTimelyQuality_Tight", workStep.ToString() + "&" + 2, Opname);
                         SendMessageFun.SendInfomation("FixAllowGuid", Convert.ToString(workStep) + "&" + Convert.ToString(boltCode), Opname);
                     }
