@@ -419,6 +419,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
             }
         }
 
@@ -521,6 +522,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message.ToString());
             }
         }
 
@@ -530,7 +532,7 @@ namespace MesServerFunctions
 
         /// <summary>
         /// Expects TagValue in the form "action|status". Status parts are separated by '&amp;' and,
-        /// for repair upline, by '^'. All errors are swallowed.
+        /// for repair upline, by '^'. An error is logged.
         /// </summary>
         private void WebSubmit(object e)
         {
@@ -640,7 +642,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                _ = ex.Message;
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message.ToString());
             }
         }
 
