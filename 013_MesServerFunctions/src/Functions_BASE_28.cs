@@ -59,9 +59,10 @@ namespace MesServerFunctions
         public static int SubLineLoadPartCount = 2;
         /// <summary>
         /// Static and shared by every station and thread; Match overwrites it from the database for
-        /// the station it is handling.
+        /// the station it is handling, under lockSubLineLoadPartCountMatch.
         /// </summary>
         public static int SubLineLoadPartCountMatch = 0;
+        private static readonly object lockSubLineLoadPartCountMatch = new object();
         #region 扫条码
         public void fun_Barcode(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
@@ -269,6 +270,8 @@ namespace MesServerFunctions
                                     out EngineType_EngineID, out OperatorCount, out CharacterNumber);
 
                         //机型匹配
+                        // One match at a time: the shared count is read, raised and stored under the lock.
+                        lock (lockSubLineLoadPartCountMatch)
                         if (EngineTypeID_EngineID == engineTypeID)
                         {
                             //机型匹配成功                        
@@ -314,6 +317,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP(opName, "ERROR", "Match", ex.Message.ToString());
             }
         }
         /// <summary>
@@ -763,6 +767,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message.ToString());
             }
         }
         /// <summary>
