@@ -125,10 +125,11 @@ namespace MesServerFunctions
         /// <summary>
         /// The counter is static, so all instances and all stations share it. Match reloads it from
         /// the database for the given station before incrementing, so the database row is the real
-        /// per-station count. Concurrent matches can still interleave between the read and the
-        /// write.
+        /// per-station count. Matches read, increment and write it one at a time, under
+        /// lockSubLineLoadPartCountMatch.
         /// </summary>
         public static int SubLineLoadPartCountMatch = 0;
+        private static readonly object lockSubLineLoadPartCountMatch = new object();
 
         /// <summary>
         /// 写标签到MARK
@@ -320,6 +321,8 @@ namespace MesServerFunctions
                     return;
                 MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpNameRepair, out plc_engineTypeID, out plc_engineType, out plc_engineID, out num, out MD);
                 //2）读取对比PLC机型是否与MES一致
+                // One match at a time: the shared count is read, raised and stored under the lock.
+                lock (lockSubLineLoadPartCountMatch)
                 if (plc_engineTypeID == engineTypeID)
                 {
                     // Read, increment, write back. Example: stored 1 becomes 2, which equals
@@ -689,9 +692,9 @@ namespace MesServerFunctions
 
         /// <summary>
         /// Serialises MesRead so that two go-online events cannot insert and count at the same
-        /// time. It is an instance lock, so it only covers calls made through this same instance.
+        /// time. It is static, as the host makes a new instance for every message.
         /// </summary>
-        private object lock1 = new object();
+        private static object lock1 = new object();
         /// <summary>
         /// 工装上线通知MES 线体2/3
         /// </summary>
@@ -746,13 +749,14 @@ namespace MesServerFunctions
                     MesServerWork.MIS_BASE.Write_MesReadOver(opName, false);
                     MesServerWork.MIS_BASE.Write_ConfirmOkGo(opName, false);
                     MesServerWork.MIS_BASE.Write_FixAllow(opName, false);
-                    MesServerWork.MIS_BASE.Write_ConfirmOkGo(opName, false);
+                    MesServerWork.MIS_BASE.Write_FalseGO(opName, false);
                     MesServerWork.MIS_BASE.Write_MaterialVerifyOver(opName, false);
                 }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message.ToString());
             }
         }
 

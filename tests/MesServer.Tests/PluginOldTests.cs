@@ -179,6 +179,23 @@ namespace MesServer.Tests
         }
 
         [Fact]
+        public void P014HandshakeResetClearsTheNokSignal()
+        {
+            Set(59019, 0);
+            Set(59009, "302");
+            Set(59011, "BJ-8T");
+            Set(59010, Id("BQ*") + "*04");
+            MisDataFun.TransferInfToMES("WEB|FalseGO|OP059|1");
+            Assert.True(TagIs(59008, "1"));
+
+            Set(59019, 1);
+            Assert.True(TagIs(59020, "1"));
+            Set(59019, 0);
+            Assert.True(TagIs(59020, "0"));
+            Assert.True(TagIs(59008, "0"));
+        }
+
+        [Fact]
         public void P015MaterialScannedForTheTypeAllowsFixAndTheSaveEndsTheCycle()
         {
             string engineID = Id("E");
