@@ -54,7 +54,7 @@ namespace MesServerFunctions
                     break;
             }
         }
-        object lock1;
+        static object lock1 = new object();
         #region 线程函数
         private void EngineTypeGetOver_PLC_Work(string OpName, int EngineTypeID, string EngineType, string EngineID, int PartPallet_Code, string OrderForm)
         {
@@ -336,10 +336,9 @@ namespace MesServerFunctions
         /// <param name="e"></param>
         public void Barcode(object e)
         {
-             // LockThis is a new object on every call, so this lock never excludes a concurrent
-             // Barcode run; any ordering between calls comes from the callers, not from this
-             // block.
-             object LockThis = new object();
+             // LockThis is the one static lock1 (the host makes a new instance for every
+             // message), so Barcode, engine type and save runs take their turn.
+             object LockThis = lock1;
             lock (LockThis)
             {
                 try
@@ -385,6 +384,7 @@ namespace MesServerFunctions
                 }
                 catch (Exception ex)
                 {
+                    MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "Barcode", ex.Message.ToString());
                 }
             }
         }
@@ -412,9 +412,9 @@ namespace MesServerFunctions
 
         private void EngineTypeGetOver_PLC(object e)
         {
-             // A fresh lock object per call, as in Barcode, so two engine type signals for the
-             // same station can run at the same time.
-             object LockThis = new object();
+             // The same static lock as in Barcode, so two engine type signals for the same
+             // station, or a scan, do not run at the same time.
+             object LockThis = lock1;
             lock (LockThis)
             {
                 try
@@ -458,6 +458,7 @@ namespace MesServerFunctions
                 }
                 catch (Exception ex)
                 {
+                    MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
                 }
             }
         }
@@ -487,7 +488,7 @@ namespace MesServerFunctions
 
         private void MesRead(object e)
         {
-            object LockThis = new object();
+            object LockThis = lock1;
             lock (LockThis)
             {
                 try
@@ -520,7 +521,7 @@ namespace MesServerFunctions
                         MIS_BASE.Write_MesReadOver(OpName, false);
                         MIS_BASE.Write_ConfirmOkGo(OpName, false);
                         MIS_BASE.Write_FixAllow(OpName, false);
-                        MIS_BASE.Write_ConfirmOkGo(OpName, false);
+                        MIS_BASE.Write_FixOver(OpName, false);
                         MIS_BASE.Write_MaterialVerifyOver(OpName, false);
                     }
                 }
