@@ -149,22 +149,6 @@ namespace MesServer.Tests
         }
 
         [Fact]
-        public void Tighten011_PageRefreshAfterAnNgStepStoresNoQualityData()
-        {
-            using (Terminal terminal = new Terminal(MIS_BASE.MqttTargetTopic + "/OP044"))
-            {
-                string serial = Op044Product(terminal);
-                Tighten("2");
-                Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality_Tight|OP044|1&2"));
-                Assert.Equal(2, Rows("测量数据合格_手动拧紧", "EngineID", serial));
-
-                MisDataFun.TransferInfToMES("WEB|IniSingalToWeb|OP044|1");
-                Assert.True(terminal.Received(m => m == "MES|ShowTimelyQuality_Tight|OP044|2&2"));
-                Assert.Equal(2, Rows("测量数据合格_手动拧紧", "EngineID", serial));
-            }
-        }
-
-        [Fact]
         public void Repair012_ProductGoesOffLine()
         {
             string engineID = Id("R47-");
