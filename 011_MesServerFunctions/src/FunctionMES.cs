@@ -556,7 +556,9 @@ namespace MesServerFunctions
             MinValue1 = "";
             MinValue2 = "";
             isGoodBad1 = 0;
-            isGoodBad2 = 0;
+            // No second result group (or an array result, which is the first group's) leaves it
+            // at 1, so the step is judged by the first group alone.
+            isGoodBad2 = 1;
             string valueText = "0";
 
             foreach (DictionaryEntry item in valueList)
@@ -1755,6 +1757,7 @@ namespace MesServerFunctions
                     {
                         SendMessageFun.SendInfomation("ShaftPosition", "1", Opname);
 
+                        int tagValue = GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, ProcessLine);
                         SendMessageFun.SendInfomation("ShowTimelyQuality_Tight", workStep.ToString() + "&" + 2, Opname);
                         SendMessageFun.SendInfomation("FixAllowGuid", Convert.ToString(workStep) + "&" + Convert.ToString(boltCode), Opname);
                     }
@@ -1790,9 +1793,10 @@ namespace MesServerFunctions
 
             #endregion
 
-            string PlcStatus = "false";
+            // The PLC's communication state (type 63), read as 009 and 012 read it.
+            string PlcStatus = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
 
-            if (PlcStatus.ToLower() == "false")
+            if (PlcStatus.ToLower() != "true" && PlcStatus.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }
