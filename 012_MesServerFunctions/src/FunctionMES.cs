@@ -653,8 +653,8 @@ namespace MesServerFunctions
         private void InitializeSingalToWeb(string Opname)
         {
             MIS_BASE.GetEngineTypeFromDB(Opname, out var EngineTypeID, out var EngineCode, out var EngineID, out var OrderFrom);
-            // PlcOnline is fixed to "false" here, so this path always reports PlcStatus 0.
-            string PlcOnline = "false";
+            // The PLC's communication state (type 63), as FunWork reports its changes.
+            string PlcOnline = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
             MIS_BASE.Read_FixAllow(Opname, out var FixAllow);
             MIS_BASE.Read_FixOK(Opname, out var FixOK);
             MIS_BASE.Read_FixOver(Opname, out var FixOver);
@@ -698,7 +698,7 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
             }
-            if (PlcOnline.ToLower() == "false")
+            if (PlcOnline.ToLower() != "true" && PlcOnline.ToLower() != "1")
             {
                 SendMessageFun.SendInfomation("PlcStatus", "0", Opname);
             }
