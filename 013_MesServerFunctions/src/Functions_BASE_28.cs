@@ -221,9 +221,11 @@ namespace MesServerFunctions
             bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out PartyNumberList, out RepairsTatus,
                                         out EngineType, out OperatorNumber,
                                         out PartPallet_Code, out QualityMask, out CharacterNumber);
-            // The repair status read from the record is passed in the engine type ID position.
+            // The repair status read from the record is passed in the engine type ID position. An
+            // empty or non-numeric pallet code counts as 0 (the table's default).
+            int.TryParse(PartPallet_Code, out int palletNo);
             EngineTypeGetOver_PLC_Work(OpName, RepairsTatus, EngineType, OperatorNumber,
-                Convert.ToInt32(PartPallet_Code), PartyNumberList);
+                palletNo, PartyNumberList);
         }
         /// <summary>
         /// 物料校验及机型匹配判断
@@ -808,7 +810,8 @@ namespace MesServerFunctions
                 SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(WorkStart_Load)), Opname);
                 sendmessage(Opname, Convert.ToInt32(WorkStart_Load), "WorkStart_Subline");
             }
-            sendmessage(Opname, Convert.ToInt32(WorkStart_Load), "EngineTypeGetOverMES_Subline");
+            MIS_BASE.Read_EngineTypeGetOver_MES(Opname, out bool EngineTypeGetOverMES_Load);
+            sendmessage(Opname, Convert.ToInt32(EngineTypeGetOverMES_Load), "EngineTypeGetOverMES_Subline");
             MIS_BASE.Read_EngineGetOver_PLC(Opname, out EngineTypeGetOver_Load);
             if (EngineTypeGetOver_Load)
             {

@@ -252,8 +252,8 @@ namespace MesServerFunctions
 
         /// <summary>
         /// This replays the machine-type-over flow from the stored MOBY record after the operator
-        /// confirms repair. PartPallet_Code is stored as a string and must parse as an int, or
-        /// Convert.ToInt32 throws.
+        /// confirms repair. PartPallet_Code is stored as a string; an empty or non-numeric one
+        /// counts as 0 (the table's default).
         /// </summary>
         private void IsNeedRepaire_OK(string OpName)
         {
@@ -265,7 +265,8 @@ namespace MesServerFunctions
             string OrderForm = "";
             string MobyRemark = "";
             bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out OrderForm, out EngineTypeID, out EngineType, out EngineID, out PartPallet_Code, out MobyStatus, out MobyRemark);
-            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, Convert.ToInt32(PartPallet_Code), OrderForm);
+            int.TryParse(PartPallet_Code, out int palletNo);
+            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, palletNo, OrderForm);
         }
 
 
@@ -1019,10 +1020,10 @@ namespace MesServerFunctions
                 SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(WorkStart_Subline)), Opname);
                 sendmessage(Opname, Convert.ToInt32(WorkStart_Subline), "WorkStart_Subline");
             }
-            // Unlike the others, this signal is sent even when the bit is 0. It carries the
-            // WorkStart value under the EngineTypeGetOverMES_Subline name and is resent with the
-            // real value below when set.
-            sendmessage(Opname, Convert.ToInt32(WorkStart_Subline), "EngineTypeGetOverMES_Subline");
+            // Unlike the others, this signal is sent even when the bit is 0. It carries the MES
+            // type-received flag and is resent with the PLC's handover below when that is set.
+            MesServerWork.MIS_BASE.Read_EngineTypeGetOver_MES(Opname, out bool EngineTypeGetOverMES);
+            sendmessage(Opname, Convert.ToInt32(EngineTypeGetOverMES), "EngineTypeGetOverMES_Subline");
 
             MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(Opname, out EngineTypeGetOverMES_Subline);
             if (EngineTypeGetOverMES_Subline)
