@@ -102,15 +102,15 @@ namespace MesServer.Tests
             Assert.Equal("0", Scalar("SELECT COUNT(*) FROM 测量数据发动机在线状态_电芯 WHERE 发动机号 = '" + codes[0] + "'"));
         }
 
-        /// <summary>OP036 has two bolts; the product comes by the terminal's twoWork.</summary>
-        static string StartTightening()
+        /// <summary>OP036 (or OP037) has two bolts; the product comes by the terminal's twoWork.</summary>
+        static string StartTightening(int station = 36)
         {
             string engineID = Id("T");
-            PlcMemory.SetFromLine("36066", 0);
-            PlcMemory.SetFromLine("36009", 5);
-            PlcMemory.SetFromLine("36010", engineID);
-            MisDataFun.TransferInfToMES("WEB|twoWork|OP036|1");
-            Assert.True(ServerFixture.WaitFor(() => Tag("36066") == "1" && Tag("36077") == "1", 10000));
+            PlcMemory.SetFromLine(station + "066", 0);
+            PlcMemory.SetFromLine(station + "009", 5);
+            PlcMemory.SetFromLine(station + "010", engineID);
+            MisDataFun.TransferInfToMES("WEB|twoWork|OP0" + station + "|1");
+            Assert.True(ServerFixture.WaitFor(() => Tag(station + "066") == "1" && Tag(station + "077") == "1", 10000));
             return engineID;
         }
 
@@ -153,12 +153,7 @@ namespace MesServer.Tests
         public void Op037TorqueOnlyTighteningOkReleasesTheNextBolt()
         {
             // OP037's gun reports one result group (torque), no second one.
-            string engineID = Id("T");
-            PlcMemory.SetFromLine("37066", 0);
-            PlcMemory.SetFromLine("37009", 5);
-            PlcMemory.SetFromLine("37010", engineID);
-            MisDataFun.TransferInfToMES("WEB|twoWork|OP037|1");
-            Assert.True(ServerFixture.WaitFor(() => Tag("37066") == "1" && Tag("37077") == "1", 10000));
+            StartTightening(37);
 
             PlcMemory.SetFromLine("37501", "1");
             PlcMemory.SetFromLine("37502", "25.4");
