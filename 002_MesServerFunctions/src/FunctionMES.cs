@@ -21,10 +21,10 @@ namespace MesServerFunctions
             // workstation name and value; fewer fields throw here, and nothing in this method
             // catches that.
             List<string> cmdElements = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
-            string eventType = cmdElements[0].ToString();
-            string webEqquestType = cmdElements[1].ToString();
-            string opname = cmdElements[2].ToString();
-            string value = cmdElements[3].ToString();
+            string eventType = cmdElements[0];
+            string webRequestType = cmdElements[1];
+            string opname = cmdElements[2];
+            string value = cmdElements[3];
 
             DeviceDriver_BasicData.CustomeEvetnArgs e = new CustomeEvetnArgs();
 
@@ -45,7 +45,7 @@ namespace MesServerFunctions
                         // Web events carry the request type and the form body joined by '|', and
                         // WebSubmit splits them back apart; a body that itself contains '|' gives
                         // more than two parts, and WebSubmit then ignores the request.
-                        e.TagValue = webEqquestType + "|" + value;
+                        e.TagValue = webRequestType + "|" + value;
                         this.fun_WebSubmit(e);
                     }
                     break;
@@ -174,7 +174,7 @@ namespace MesServerFunctions
         {
             ThreadPool.QueueUserWorkItem(MesSaveNowData, e);
         }
-        #region xxxx
+        #region 机型传递完成 处理函数
         
         /// <summary>
         /// This runs once the product type is known and accepted. It refreshes the operator screen,
@@ -183,7 +183,7 @@ namespace MesServerFunctions
         /// </summary>
         private void EngineTypeGetOver_PLC_Work(string OpName, int EngineTypeID, string EngineType, string EngineID, int PartPallet_Code, string OrderForm)
         {
-            int woekFlag = 0;
+            int workFlag = 0;
             int repairFlag = 0;
             MisDataFunDll.MisDataFun.MesServer_ProcessList_EngineTypeOver(OpName);
             //机型先通过不进行其他操作
@@ -194,7 +194,7 @@ namespace MesServerFunctions
             //机型获取完成 发送维修状态
             SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(repairFlag), OpName);
             //机型获取完成 是否允许上线
-            MisDataFunDll.MisDataFun.MesServer_Judge_IsCanWork(OpName, out woekFlag);
+            MisDataFunDll.MisDataFun.MesServer_Judge_IsCanWork(OpName, out workFlag);
             string tagvalue;
             // Tag 54 holds the pallet-compare result. At stations without the "到站扫托盘码" special op,
             // the compare is treated as passed so that it does not block work.
@@ -202,7 +202,7 @@ namespace MesServerFunctions
             if (!MisDataFunDll.MisDataFun.GetSpecialOpExist(OpName, "到站扫托盘码")) tagvalue = "1";
             // Manual boxing stations get the work-finish flag straight away, because no fixture
             // work takes place there. Every other station gets the fix-allow flag.
-            if (woekFlag == 1 && tagvalue == "1")
+            if (workFlag == 1 && tagvalue == "1")
             {
                 if (MisDataFunDll.MisDataFun.GetSpecialOpExist(OpName, "手动入箱工位"))
                 {
@@ -407,7 +407,6 @@ namespace MesServerFunctions
                 CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(eventArgs.OpName);
                 string TagValue = Convert.ToString(eventArgs.TagValue);
-                string str = "", OrderForm = "";
                 //扫描托盘不需要判断 只用从数据库查询锁住的机型
                 bool PartLoad;//工件上料
                 bool EngineTypeGetOver;
@@ -458,12 +457,12 @@ namespace MesServerFunctions
                 //涂胶检验防错接口
                 if (MisDataFunDll.MisDataFun.GetSpecialOpExist(OpName, "涂胶时间差校验") && TagValue.IndexOf("P000") != -1 && TagValue.Length > 21)
                 {
-                    int TJ_Filaure = MisDataFunDll.MisDataFun.CheckTJTimeAndSave(OpName, engineIDMoby, TagValue, 0,1);
+                    int TJ_Failure = MisDataFunDll.MisDataFun.CheckTJTimeAndSave(OpName, engineIDMoby, TagValue, 0,1);
                 }
                 //第二把胶枪
                 if (MisDataFunDll.MisDataFun.GetSpecialOpExist(OpName, "涂胶时间差校验2") && TagValue.IndexOf("P000") != -1 && TagValue.Length > 21)
                 {
-                    int TJ_Filaure = MisDataFunDll.MisDataFun.CheckTJTimeAndSave(OpName, engineIDMoby, TagValue, 0, 2);
+                    int TJ_Failure = MisDataFunDll.MisDataFun.CheckTJTimeAndSave(OpName, engineIDMoby, TagValue, 0, 2);
                 }
                 //如果上盖产品需验证流水码是否存在并且pass
                 if (MisDataFunDll.MisDataFun.GetSpecialOpExist(OpName, "上盖固定架扫码校验") && TagValue.IndexOf("P000") != -1 && TagValue.Length > 21 && (engineTypeIDMoby == 1 | engineTypeIDMoby == 5))
@@ -510,7 +509,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "Barcode", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "Barcode", ex.Message);
             }
         }
 
@@ -590,7 +589,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message);
             }
 
         }
@@ -673,7 +672,7 @@ namespace MesServerFunctions
                     MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeIDMoby, out engineTypeMoby, out engineIDMoby, out PartPallet_CodeMoby, out OrderFormMoby);
                     MisDataFunDll.MisDataFun.Moby_Select_PDC(engineIDMoby, out OrderFormMoby, out engineTypeMoby, out engineTypeIDMoby);
                     //1、记录产出品质数据
-                    QualityMask = MisDataSaveDateMesRead.Funtion.MesRead(OpName, tagValue.ToString(), ((CustomeEvetnArgs)e).TagID.ToString(), false);//最新的品质判定依据
+                    QualityMask = MisDataSaveDateMesRead.Funtion.MesRead(OpName, tagValue.ToString(), eventArgs.TagID.ToString(), false);//最新的品质判定依据
                     //2、记录物料置位情况
                     MisDataFunDll.MisDataFun.Material_Insert(OpName, QualityMask);
                     //记录到立即过站
@@ -742,7 +741,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message);
             }
         }
         private void MesReadOver(object e)
@@ -766,8 +765,8 @@ namespace MesServerFunctions
                 string EngineID = "";
                 string[] ss = TagValue.Split('|');
                 if (ss.Length != 2) return;
-                string type = ss[0].ToString();
-                string bodyvalue = ss[1].ToString();
+                string type = ss[0];
+                string bodyvalue = ss[1];
                 string[] formdata = bodyvalue.Split('&');
                 int count = formdata.Length;//根据传值字段数量判断
                 // The lookup tables for the workstations are filled in on first use if they are
@@ -928,16 +927,16 @@ namespace MesServerFunctions
                     case "selectOkGo":
                         MesServerWork.MIS_BASE.Write_ConfirmOkGo(OpName, true);
                         MesServerWork.MIS_BASE.Write_FalseGO(OpName, false);
-                        bool PartLoad1 = false;
+                        bool isRead1 = false;
 
                         // Only when the PLC is already asking to save does this run MesRead again
                         // with the operator's choice, inline on this thread. The values "1" for
                         // both fields make it act like a save request. Otherwise, only the go
                         // flags are set.
-                        MesServerWork.MIS_BASE.Read_MesRead(OpName, ref PartLoad1);
+                        MesServerWork.MIS_BASE.Read_MesRead(OpName, ref isRead1);
                         eventArgs.TagValue = "1";
                         eventArgs.TagID = "1";
-                        if(PartLoad1)this.MesRead(eventArgs);
+                        if(isRead1)this.MesRead(eventArgs);
 
 
                         break;
@@ -946,12 +945,12 @@ namespace MesServerFunctions
 
                         MesServerWork.MIS_BASE.Write_ConfirmOkGo(OpName, false);
                         MesServerWork.MIS_BASE.Write_FalseGO(OpName, true);
-                        bool PartLoad2 = false;
+                        bool isRead2 = false;
 
-                        MesServerWork.MIS_BASE.Read_MesRead(OpName, ref PartLoad2);
+                        MesServerWork.MIS_BASE.Read_MesRead(OpName, ref isRead2);
                         eventArgs.TagValue = "1";
                         eventArgs.TagID = "1";
-                        if (PartLoad2)this.MesRead(eventArgs);
+                        if (isRead2)this.MesRead(eventArgs);
                         break;
                     case "VisionOK":
                         MesServerWork.MIS_BASE.Write_TagValueByTagTypeID(31, OpName, true);
@@ -980,7 +979,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message);
             }
         }
         /// <summary>
@@ -1129,9 +1128,9 @@ namespace MesServerFunctions
                     MesServerWork.MIS_BASE.Write_MesErrorType(OpName, 0);
                 }
             }
-            catch (Exception final)
+            catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", final.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", ex.Message);
             }
         }
 
