@@ -143,7 +143,7 @@ namespace MesServerFunctions
         #region 让线复位OpName工序的LED灯闪烁1次
         private void asyncSendMessageLED(string OpName)
         {
-            string asss = "MIS" + "|" + OpName + "|" + '0' + "|" +"1";
+            string Message = "MIS" + "|" + OpName + "|" + '0' + "|" +"1";
      
         }
         #endregion
@@ -570,7 +570,7 @@ namespace MesServerFunctions
         {
             DeviceDriver_BasicData.CustomeEvetnArgs E;
             string OpName;
-            string EngineID;
+            string ScanCode;
 
             bool IsMaterialCorrect;
             bool EngineGetOver_PLC;
@@ -578,16 +578,16 @@ namespace MesServerFunctions
             int EngineTypeID;
             int PartPalletCode;
             string EngineType;
-            string EngineID1;
+            string EngineID;
             try
             {
                 E = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 OpName = Convert.ToString(E.OpName);
-                EngineID = Convert.ToString(E.TagValue);
+                ScanCode = Convert.ToString(E.TagValue);
 
                 IsMaterialCorrect = false;
                 //1判断物料是否合法  如果是则继续执行 如果不是则发送信息提示
-                bizFacade.BaseDataSystemMES.PartMaterial_DM_Update(OpName, EngineID, out IsMaterialCorrect);
+                bizFacade.BaseDataSystemMES.PartMaterial_DM_Update(OpName, ScanCode, out IsMaterialCorrect);
                 // An invalid barcode stops the scan flow here, and the operator gets a notice
                 // through the alarm center.
                 if (!IsMaterialCorrect)
@@ -613,11 +613,10 @@ namespace MesServerFunctions
                     bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName,out Barcode_IsCorrect);
                     if (Barcode_IsCorrect == 1)
                     {
-                        // The scanned code sits in EngineID, but matching uses the workpiece ID
-                        // the PLC reports in EngineID1.
-                        MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpName, out EngineTypeID, out EngineType, out EngineID1, out PartPalletCode);
+                        // Matching uses the workpiece ID the PLC reports, not the scanned code.
+                        MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpName, out EngineTypeID, out EngineType, out EngineID, out PartPalletCode);
                         
-                         Match(OpName, EngineID1, EngineTypeID, EngineType, PartPalletCode);
+                         Match(OpName, EngineID, EngineTypeID, EngineType, PartPalletCode);
                        
                     }
                     else
@@ -768,8 +767,8 @@ namespace MesServerFunctions
 
                 if (messageItem.Length != 2) return;
 
-                string cmd = messageItem[0].ToString();
-                string ValueMessage = messageItem[1].ToString();
+                string cmd = messageItem[0];
+                string ValueMessage = messageItem[1];
 
                 string[] message = ValueMessage.Split(new char[] { '&' });
 
@@ -954,7 +953,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP(((DeviceDriver_BasicData.CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP(((DeviceDriver_BasicData.CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message);
             }
         }
         #endregion
