@@ -9,7 +9,7 @@ namespace MesServerFunctions
     /// Station handlers for sub-line part matching; the public fun_ methods queue the work on the
     /// thread pool so the caller returns at once and the handlers may run concurrently.
     /// </summary>
-    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_28).
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string).
     public class FunctionMES
     {
         //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
