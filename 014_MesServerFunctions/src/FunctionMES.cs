@@ -14,7 +14,7 @@ namespace MesServerFunctions
     /// fun_* entry points, and each one is handed to the thread pool. Handlers for different events
     /// can therefore run at the same time, and only MesRead is serialised by lock1.
     /// </summary>
-    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_51).
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string).
     public class FunctionMES
     {
         //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
