@@ -7,7 +7,7 @@ using bizFacade;
 
 namespace MesServerFunctions
 {
-    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Functions_BASE_52).
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string).
     public class FunctionMES
     {
         //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
