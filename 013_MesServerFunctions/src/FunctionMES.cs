@@ -212,20 +212,19 @@ namespace MesServerFunctions
         /// <param name="OpName"></param>
         private void IsNeedRepaire_OK(string OpName)
         {
-            int RepairsTatus, QualityMask;
+            int EngineTypeID, IsRepairBarcode;
             string EngineType = "";
-            string OperatorNumber = "";
+            string EngineID = "";
             string PartPallet_Code = "";
-            string PartyNumberList = "";
-            string CharacterNumber = "";
-            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out PartyNumberList, out RepairsTatus,
-                                        out EngineType, out OperatorNumber,
-                                        out PartPallet_Code, out QualityMask, out CharacterNumber);
-            // The repair status read from the record is passed in the engine type ID position. An
-            // empty or non-numeric pallet code counts as 0 (the table's default).
+            string OrderForm = "";
+            string RepairBarcode = "";
+            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out OrderForm, out EngineTypeID,
+                                        out EngineType, out EngineID,
+                                        out PartPallet_Code, out IsRepairBarcode, out RepairBarcode);
+            // An empty or non-numeric pallet code counts as 0 (the table's default).
             int.TryParse(PartPallet_Code, out int palletNo);
-            EngineTypeGetOver_PLC_Work(OpName, RepairsTatus, EngineType, OperatorNumber,
-                palletNo, PartyNumberList);
+            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID,
+                palletNo, OrderForm);
         }
         /// <summary>
         /// 物料校验及机型匹配判断
@@ -237,7 +236,7 @@ namespace MesServerFunctions
         private void Match(string opName, string engineID, int engineTypeID, string engineType, int PartPallet_Code)
         {
             bool EngineGetOver;
-            int EngineTypeID_EngineID, OperatorCount, PalletCode;
+            int EngineTypeID_EngineID, PartPallet_Code_MachineNumber, PalletCode;
             string EngineType_EngineID, EngineTypeName, MachineNumber;
             try
             {
@@ -267,9 +266,9 @@ namespace MesServerFunctions
                     {
                         //这里是分线的Match等
                         //从plc中取数据 OpName为 Assemble_Cover_2等  
-                        string CharacterNumber;
+                        string OrderForm_MachineNumber;
                         MIS_BASE.GetEngineTypeFromPLC(MachineNumber, out EngineTypeID_EngineID, out EngineTypeName,
-                                    out EngineType_EngineID, out OperatorCount, out CharacterNumber);
+                                    out EngineType_EngineID, out PartPallet_Code_MachineNumber, out OrderForm_MachineNumber);
 
                         //机型匹配
                         // One match at a time: the shared count is read, raised and stored under the lock.
@@ -332,10 +331,10 @@ namespace MesServerFunctions
             try
             {
                 bool MbyOK, MbyOK_Current;
-                int EngineTypeID_EngineID, EngineTypeID_EngineID_Current, EngineBarcode_Number, EngineBarcode_Number_Current;
+                int EngineTypeID_EngineID, EngineTypeID_EngineID_Current, PartPallet_Code_MachineNumber, PartPallet_Code_Current;
                 string EngineType_EngineID, EngineType_MachineNumber, EngineType_MachineNumber_Current, EngineType_EngineID_Current;
                 string MachineNumber = "";
-                string CharacterNumber;
+                string OrderForm;
                 //获取该工位的返修公用工位名称
                 if (MIS_BASE.hashtable_OpNameRepair == null)
                 {
@@ -356,10 +355,10 @@ namespace MesServerFunctions
 
                 //读取此工位的PLC机型
                 MIS_BASE.GetEngineTypeFromPLC(MachineNumber, out EngineTypeID_EngineID, out EngineType_MachineNumber,
-                    out EngineType_EngineID, out EngineBarcode_Number, out CharacterNumber);
+                    out EngineType_EngineID, out PartPallet_Code_MachineNumber, out OrderForm);
                 //读取当前工位的PLC机型
                 MIS_BASE.GetEngineTypeFromPLC(opName, out EngineTypeID_EngineID_Current, out EngineType_MachineNumber_Current,
-                    out EngineType_EngineID_Current, out EngineBarcode_Number_Current, out CharacterNumber);
+                    out EngineType_EngineID_Current, out PartPallet_Code_Current, out OrderForm);
 
                 //插入数据
                 bizFacade.BaseDataSystemMES.MailLineAndSubLineData_Insert(EngineType_EngineID_Current, EngineTypeID_EngineID_Current,
@@ -429,11 +428,11 @@ namespace MesServerFunctions
             {
                 try
                 {
-                    int num1 = 0, num2 = 0;
+                    int opNameCount = 0, opNameCountTime = 0;
                     //取得已加工量和良品率
-                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out num1, out num2);
+                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out opNameCount, out opNameCountTime);
                     //向网页发送已加工量和良品率
-                    SendInfomation("ActuallyCount", (num1.ToString() + "&" + num2.ToString()), OpName);
+                    SendInfomation("ActuallyCount", (opNameCount.ToString() + "&" + opNameCountTime.ToString()), OpName);
                 }
                 catch (Exception ex)
                 {
@@ -471,10 +470,10 @@ namespace MesServerFunctions
                     {
                         //获取工位是否允许投料
                         int EngineTypeID_EngineID, PartPallet_Code;
-                        string EngineType_EngineID, MachineNumber, EngineTypeName, seg; //MachineNumber--设备编号
+                        string EngineType_EngineID, MachineNumber, EngineTypeName, OrderForm; //MachineNumber--设备编号
                         MIS_BASE.GetEngineTypeFromPLC(OpName, out EngineTypeID_EngineID, out EngineTypeName,
-                            out EngineType_EngineID, out PartPallet_Code, out seg);
-                        // Here the engine ID passed to Match is the type text read from this
+                            out EngineType_EngineID, out PartPallet_Code, out OrderForm);
+                        // Here the engine ID passed to Match is the one read from this
                         // station's controller.
                         Match(OpName, EngineType_EngineID, EngineTypeID_EngineID, EngineTypeName, PartPallet_Code);
                     }
@@ -538,21 +537,21 @@ namespace MesServerFunctions
                         SendInfomation("AskReset", "1", OpName);
                         return;
                     }
-                    int EngineTypeID_EngineID;
-                    int PartyNumberID;
-                    string EngineType_EngineID, EngineType_MachineNumber, NmemoseId;
+                    int EngineTypeID;
+                    int PartPallet_Code;
+                    string EngineType, EngineID, OrderForm;
                     //从工位读取PLC机型
-                    MIS_BASE.GetEngineTypeFromPLC(OpName, out EngineTypeID_EngineID, out EngineType_EngineID,
-                        out EngineType_MachineNumber, out PartyNumberID, out NmemoseId);
-                    // Both type texts must be non-empty; an empty one is reported and nothing is
-                    // stored.
-                    if (EngineType_EngineID == "" || EngineType_MachineNumber == "")
+                    MIS_BASE.GetEngineTypeFromPLC(OpName, out EngineTypeID, out EngineType,
+                        out EngineID, out PartPallet_Code, out OrderForm);
+                    // The type and the engine ID must both be non-empty; an empty one is
+                    // reported and nothing is stored.
+                    if (EngineType == "" || EngineID == "")
                     {
                         AsyncSendMessage_Notice(OpName, "传递信号为空值！");
                         return;
                     }
-                    EngineTypeGetOver_PLC_Work(OpName, EngineTypeID_EngineID, EngineType_EngineID,
-                                                EngineType_MachineNumber, PartyNumberID, NmemoseId);
+                    EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType,
+                                                EngineID, PartPallet_Code, OrderForm);
                 }
             }
             catch (Exception ex)
@@ -615,13 +614,13 @@ namespace MesServerFunctions
                 string MachineNumber = "", EngineID = "";
                 // The page sends "Command|Value"; any other number of "|" parts is ignored. A
                 // value with "&" makes several parts, and the commands that check this reject it.
-                string[] ss = msg.Split(new char[] { '|' });
-                if (ss.Length != 2)
+                string[] parts = msg.Split(new char[] { '|' });
+                if (parts.Length != 2)
                     return;
-                string fff = ss[0].ToString();
-                string fff1 = ss[1].ToString();
-                string[] fff2 = fff1.Split(new char[] { '&' });
-                int lenght = fff2.Length;
+                string command = parts[0].ToString();
+                string value = parts[1].ToString();
+                string[] values = value.Split(new char[] { '&' });
+                int valueCount = values.Length;
                 //获取该工位的返修公用工位名称
                 if (MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
                 {
@@ -646,11 +645,11 @@ namespace MesServerFunctions
                 eceSelf.OpName = OpName;
                 // The value is forwarded as text; commands that convert it throw on non-numeric
                 // input and end in the outer catch.
-                eceSelf.TagValue = fff1;
-                switch (fff)
+                eceSelf.TagValue = value;
+                switch (command)
                 {             
                     case "Barcode":  //扫条码 Barcode
-                        if (lenght > 1) return;
+                        if (valueCount > 1) return;
                         fun_Barcode(eceSelf);
 						break;
                     case "ConfirmOkGo"://检测通过后允许投料  
@@ -671,13 +670,13 @@ namespace MesServerFunctions
                     case "OnLineState"://设置web显示线态，不允许其它性质的作业顺序发生
                         try
                         {
-                            if (lenght > 1) return;
-                            int num = Convert.ToInt32(fff1);                            
+                            if (valueCount > 1) return;
+                            int onLineState = Convert.ToInt32(value);                            
                             // Only values up to 2 are written; larger ones are ignored.
-                            if (num <= 2)
+                            if (onLineState <= 2)
                             {
-                                bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, fff1.ToString());
-                                MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(fff1));
+                                bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, value.ToString());
+                                MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(value));
                             }
                         }
                         catch
@@ -692,8 +691,8 @@ namespace MesServerFunctions
                     case "FixAllow":  //允许修理
 						break;
                     case "IsAutoGetEngineID"://设置是否自动取得机型ID
-                        if (lenght > 1) return;
-                        MIS_BASE.Write_IsAutoGetEngineID(OpName, Convert.ToInt32(fff1));
+                        if (valueCount > 1) return;
+                        MIS_BASE.Write_IsAutoGetEngineID(OpName, Convert.ToInt32(value));
                         break;
                     case "PartPalletGoOver":
                         // These writes go to the shared repair station, not the station that sent
@@ -713,8 +712,8 @@ namespace MesServerFunctions
                     case "PartPalletCode":  //工件隔盘号	
                         break;
                     case "WritePartPalletCode"://写工件托盘号
-                        if (lenght > 1) return;
-                        MIS_BASE.Write_PalletCode(OpName, Convert.ToInt32(fff1));
+                        if (valueCount > 1) return;
+                        MIS_BASE.Write_PalletCode(OpName, Convert.ToInt32(value));
                         break;
                     case "Normal"://正常
                         MIS_BASE.Write_Normal(OpName, 1);
@@ -734,7 +733,7 @@ namespace MesServerFunctions
                         break;
                     case "IsNeedRepaire"://是否需要更换发动机
 									 //读取物料检测
-						if (Convert.ToInt32(fff1) == 1)
+						if (Convert.ToInt32(value) == 1)
 						{
 							//写入issue$_DAT.iDivision=3
 							MIS_BASE.Write_PalletInfo(OpName, 3);
@@ -742,18 +741,18 @@ namespace MesServerFunctions
 							MIS_BASE.Write_UpdatePalletOK(OpName, true);
 							IsNeedRepaire_OK(OpName);
 						}
-						else if (Convert.ToInt32(fff1) == 0)//GO
+						else if (Convert.ToInt32(value) == 0)//GO
 						{
 							//分线
 							MIS_BASE.Write_MaterialVerifyOver(OpName, true);
 						}
 						break;
                     case "ForceMatch":
-						if (Convert.ToInt32(fff1) == 1)
+						if (Convert.ToInt32(value) == 1)
 							ForceMatch(OpName);				
 						break;
                     case "PalletGO"://机油盘			 
-						if (Convert.ToInt32(fff1) == 1)
+						if (Convert.ToInt32(value) == 1)
 							MIS_BASE.Write_MaterialVerifyOver(MachineNumber, true);				
 						break;
                     case "ContinueMatch"://允许继续投料		 
