@@ -162,9 +162,9 @@ namespace MesServerFunctions
         private void EngineTypeGetOver_PLC_Work(string OpName, int EngineTypeID, string EngineType, string EngineID,int PartPallet_Code,string OrderForm)
         {
            
-            // workstart has no initial value. It relies on MesServer_Judge_IsCanWork always
+            // IsCanWork has no initial value. It relies on MesServer_Judge_IsCanWork always
             // assigning it as an out parameter.
-            int workstart;
+            int IsCanWork;
             int IsNeedQualityVerify = 1;
             int IsOnlineRepair;
             int IsNeedRepaire = 0;
@@ -207,10 +207,10 @@ namespace MesServerFunctions
                 return;
             }
             //判断是否可以柴油机下线，允许自已获得变速器序列号
-            bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out workstart);
+            bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out IsCanWork);
             // Matching only happens when the station is allowed to work (value 1). Any other value
             // leaves the part unmatched and sends no signal.
-            if (workstart == 1)
+            if (IsCanWork == 1)
             {
                 //匹配生成工件的过程
                 Match(OpName, EngineID, EngineTypeID, EngineType, PartPallet_Code);
@@ -284,9 +284,9 @@ namespace MesServerFunctions
             // The PLC reads below use out parameters, so these locals need no initial values.
             int plc_engineTypeID;
             int IsPartPallet = 1;
-            int num;
+            int plc_partPalletCode;
             string plc_engineType;
-            string MD;
+            string plc_orderForm;
             string plc_engineID;
             string OpNameRepair = "";
             try
@@ -320,7 +320,7 @@ namespace MesServerFunctions
                 // attempted in that case.
                 if (IsPartPallet == 2)//无箱分拣
                     return;
-                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpNameRepair, out plc_engineTypeID, out plc_engineType, out plc_engineID, out num, out MD);
+                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpNameRepair, out plc_engineTypeID, out plc_engineType, out plc_engineID, out plc_partPalletCode, out plc_orderForm);
                 //2）读取对比PLC机型是否与MES一致
                 // One match at a time: the shared count is read, raised and stored under the lock.
                 lock (lockSubLineLoadPartCountMatch)
@@ -390,7 +390,7 @@ namespace MesServerFunctions
                 string subengineType;
                 string plc_engineID;
                 string subengineID;
-                string MD;
+                string orderForm;
                 string OpNameRepair = "";
                 if (MesServerWork.MIS_BASE.hashtable_OpNameRepair == null)
                 {
@@ -413,13 +413,13 @@ namespace MesServerFunctions
                 if (!EngineGetOver2)
                     return;
                 //读取并对比机型
-                int num1;
-                int num2;
+                int plc_partPalletCode;
+                int subPartPalletCode;
 
-                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpNameRepair, out plc_engineTypeID, out plc_engineType, out plc_engineID, out num1, out MD);
-                // MD is written by both calls, and only the second value survives. num1 and num2
-                // are read but not used.
-                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out subEngineTypeID, out subengineType, out subengineID, out num2, out MD);
+                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(OpNameRepair, out plc_engineTypeID, out plc_engineType, out plc_engineID, out plc_partPalletCode, out orderForm);
+                // orderForm is written by both calls, and only the second value survives. The
+                // pallet codes are read but not used.
+                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out subEngineTypeID, out subengineType, out subengineID, out subPartPalletCode, out orderForm);
                 //分线的变速器序列号传给主线
                 bizFacade.BaseDataSystemMES.MailLineAndSubLineData_Insert(subengineID, subEngineTypeID, subengineType, plc_engineID);
                 MesServerWork.MIS_BASE.Write_Match(opName, true);
@@ -447,20 +447,20 @@ namespace MesServerFunctions
                 string opName = Convert.ToString(ee.OpName);
 
                 string tagValue = Convert.ToString(ee.TagValue);
-                bool IsReplace = false;
-                bool isNumber=false;
+                bool IsWorkStart = false;
+                bool isNotRepeatedNumber=false;
                 int EngineTypeID = 0;
                 string EngineType = null;
-                int orderFormNumber = 0;
+                int planCount = 0;
                 string orderForm = null;
-                int engineTypeID = 0;
+                int completeCount = 0;
                 string EngineID;
 
                 // Nothing is saved unless the PLC reports the device in position. The page gets a
                 // notice and the scan is discarded.
-                MesServerWork.MIS_BASE.Read_WorkStart(opName, out IsReplace);
+                MesServerWork.MIS_BASE.Read_WorkStart(opName, out IsWorkStart);
                 
-                if (!IsReplace)//没有到位 ，无法保存条码
+                if (!IsWorkStart)//没有到位 ，无法保存条码
                 {
                     SendMessageFun.AsyncSendMessage_Notice(opName, "请检查设备是否到位（DBX500.1=1）");
                     return;
@@ -476,13 +476,13 @@ namespace MesServerFunctions
                     bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(opName, bizFacade.MobyTagType.EngineID_MES, EngineID);
 
                     //序列号查重  
-                    isNumber = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(x);
+                    isNotRepeatedNumber = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(x);
 
                     // EngineTypeID_IsNotRepeatedNumber returns true for a new serial. Only then
                     // are the type and order pushed to the PLC and EngineTypeGetOver_MES raised.
-                    if (isNumber == true)
+                    if (isNotRepeatedNumber == true)
                     {
-                        bizFacade.BaseDataSystemMES.GetEngineTypeUpLoadOpName(opName, ref EngineTypeID, ref EngineType, ref orderForm, ref engineTypeID, ref orderFormNumber);
+                        bizFacade.BaseDataSystemMES.GetEngineTypeUpLoadOpName(opName, ref EngineTypeID, ref EngineType, ref orderForm, ref completeCount, ref planCount);
                         MesServerWork.MIS_BASE.Write_EngineTypeID_MES(opName, EngineTypeID); //因为这3个都只是这个线体启动需要用到的数据，而且不需要显示到页面，所以故意不保存
                         MesServerWork.MIS_BASE.Write_EngineType_MES(opName, EngineType);
                         MesServerWork.MIS_BASE.Write_EngineID_MES(opName, EngineID);
@@ -502,12 +502,12 @@ namespace MesServerFunctions
                  
 
                     //工件扫描
-                    bool IsPartNumber;
+                    bool EngineGetOver;
                     // Material is only accepted after the PLC has reported the product's type scan
                     // as done.
-                    MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opName, out IsPartNumber);
+                    MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opName, out EngineGetOver);
 
-                    if (IsPartNumber)
+                    if (EngineGetOver)
                     {
 
                         bool IsSave = false;
@@ -608,13 +608,13 @@ namespace MesServerFunctions
                 {
                     //机型扫描
                     //保存MES/PLC机型工件条码、类型等信息，用于上位显示 借 Moby3栏位  1 OrderForm 2 EngineID 3 EngineType 4 EngineTypeID
-                    bool IsQualified = false;
+                    bool IsQualityDataRead = false;
                     // A set quality bit means the previous cycle is not cleared. Only the
                     // operator's touch-screen Reset clears it, so no data is saved and no
                     // comparison is made until then.
-                    MesServerWork.MIS_BASE.Read_QualityData_Read_CF(opName, out IsQualified);
+                    MesServerWork.MIS_BASE.Read_QualityData_Read_CF(opName, out IsQualityDataRead);
 
-                    if(IsQualified)
+                    if(IsQualityDataRead)
                     {
                         SendMessageFun.SendInfomation("AskReset", "1", opName);
                         return;
@@ -634,10 +634,10 @@ namespace MesServerFunctions
                     string engineType_MES;
                     string engineID_MES;
                     string orderForm;
-                    string MD;
+                    string orderForm_PLC;
                     // The PLC copy comes from the carrier RFID. The MES copy is what Barcode wrote
                     // earlier. Both are read so they can be compared below.
-                    MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID_PLC, out engineType_PLC, out engineID_PLC, out PartPallet_Code, out MD);
+                    MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID_PLC, out engineType_PLC, out engineID_PLC, out PartPallet_Code, out orderForm_PLC);
                     MesServerWork.MIS_BASE.GetEngineTypeFromPLC_MES(opName, out engineTypeID_MES, out engineType_MES, out engineID_MES, out orderForm);
 
                     // PLC values are stored for display even when the comparison fails, so the
@@ -718,19 +718,19 @@ namespace MesServerFunctions
                     int engineTypeID_PLC;
                     int partpallet;
                     string engineType_PLC;
-                    string MD;
+                    string orderForm_PLC;
                     string engineID_PLC;
-                    MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID_PLC, out engineType_PLC, out engineID_PLC, out partpallet, out MD);
+                    MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID_PLC, out engineType_PLC, out engineID_PLC, out partpallet, out orderForm_PLC);
                     //非维修正常上线
                     if (Db.UpLoadOpNameInsert(engineID_PLC, engineTypeID_PLC, engineType_PLC, opName))
                     {
-                        // The workID returned here becomes the work-start record below, so the
+                        // The quality mask returned here becomes the work-start record below, so the
                         // online-data save must come first.
-                        int workID = MisDataSaveDateMesRead.Funtion.MesRead(opName, tagValue.ToString(), ee.TagID.ToString());
+                        int qualityMask = MisDataSaveDateMesRead.Funtion.MesRead(opName, tagValue.ToString(), ee.TagID.ToString());
                         
                         //插入这个工序物料号给自动入库
                         bizFacade.BaseDataSystemMES.Material_Insert(opName,tagValue);
-                        bizFacade.BaseDataSystemMES.WorkStartInsert(opName,workID);
+                        bizFacade.BaseDataSystemMES.WorkStartInsert(opName,qualityMask);
 
                         MesServerWork.MIS_BASE.Write_ConfirmOkGo(opName, true); //通知DB506.6 = 1 完活
 
@@ -785,17 +785,17 @@ namespace MesServerFunctions
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 string opName = Convert.ToString(ee.OpName);
-                string SQLinfo = Convert.ToString(ee.TagValue);
+                string msg = Convert.ToString(ee.TagValue);
                 string OpNameRepair = "";
                 string engineID = "";
-                string[] strSQLinfo = SQLinfo.Split(new char[] { '|' });
-                if (strSQLinfo.Length != 2)
+                string[] parts = msg.Split(new char[] { '|' });
+                if (parts.Length != 2)
                     return;
               
-                string Command = strSQLinfo[0].ToString();
-                string info = strSQLinfo[1].ToString();
+                string Command = parts[0].ToString();
+                string info = parts[1].ToString();
                 string[] arrInfo = info.Split(new char[] { '&' });
-                int num = arrInfo.Length;
+                int infoCount = arrInfo.Length;
                     if (MesServerWork.MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
                     {
                         MesServerWork.MIS_BASE.InitHashtable_MesServerCode();
@@ -831,7 +831,7 @@ namespace MesServerFunctions
                     switch (Command)
                     {
                         case "Barcode":
-                            if (num > 1)
+                            if (infoCount > 1)
                             {
                                 return;
                             }
@@ -866,7 +866,7 @@ namespace MesServerFunctions
                         case "OnLineState":
                             try
                             {
-                                if (num > 1)
+                                if (infoCount > 1)
                                 {
                                     return;
                                 }
@@ -890,7 +890,7 @@ namespace MesServerFunctions
                             break;
 
                         case "IsAutoGetEngineID":
-                            if (num > 1)
+                            if (infoCount > 1)
                             {
                                 return;
                             }
@@ -915,7 +915,7 @@ namespace MesServerFunctions
                         case "PartPalletCode":
                             break;
                         case "WritePartPalletCode":
-                            if (num > 1)
+                            if (infoCount > 1)
                             {
                                 return;
                             }
@@ -1007,7 +1007,7 @@ namespace MesServerFunctions
         private void InitializeSingalToWeb(string Opname)//state数据初始化
         {
             bool WorkStart_Subline;
-            bool EngineTypeGetOverMES_Subline;
+            bool EngineTypeGetOverPLC;
             bool FixAllow;
             bool MaterialVerifyOver;
             int MatchCompleted = 0;
@@ -1025,11 +1025,11 @@ namespace MesServerFunctions
             MesServerWork.MIS_BASE.Read_EngineTypeGetOver_MES(Opname, out bool EngineTypeGetOverMES);
             sendmessage(Opname, Convert.ToInt32(EngineTypeGetOverMES), "EngineTypeGetOverMES_Subline");
 
-            MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(Opname, out EngineTypeGetOverMES_Subline);
-            if (EngineTypeGetOverMES_Subline)
+            MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(Opname, out EngineTypeGetOverPLC);
+            if (EngineTypeGetOverPLC)
             {
-                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(EngineTypeGetOverMES_Subline)), Opname);
-                sendmessage(Opname, Convert.ToInt32(EngineTypeGetOverMES_Subline), "EngineTypeGetOverMES_Subline");
+                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(EngineTypeGetOverPLC)), Opname);
+                sendmessage(Opname, Convert.ToInt32(EngineTypeGetOverPLC), "EngineTypeGetOverMES_Subline");
             }
 
             MesServerWork.MIS_BASE.Read_FixAllow(Opname, out FixAllow);
