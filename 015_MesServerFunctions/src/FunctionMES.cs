@@ -58,8 +58,8 @@ namespace MesServerFunctions
         #region 线程函数
         private void EngineTypeGetOver_PLC_Work(string OpName, int EngineTypeID, string EngineType, string EngineID, int PartPallet_Code, string OrderForm)
         {
-            int IsNG;
-            int temp1 = 0;
+            int IsCanWork;
+            int RepairStatusPLC = 0;
             int QualityMask = 1;   // 品质判定，1=OK,2=NG
 
             // A zero or negative type ID means the controller delivered no engine type; the
@@ -76,9 +76,9 @@ namespace MesServerFunctions
             // QualityMask starts at 1 (OK) but is overwritten by the pallet read; the later branch
             // depends only on the value read here.
             MIS_BASE.Read_PalletInfo(OpName, out QualityMask);
-            MIS_BASE.Read_RepairStatus_PLC(OpName, out temp1);
+            MIS_BASE.Read_RepairStatus_PLC(OpName, out RepairStatusPLC);
             SendInfomation("QualityMask", Convert.ToString(QualityMask), OpName);
-            SendInfomation("RepairPartStatusPLC", Convert.ToString(temp1), OpName);
+            SendInfomation("RepairPartStatusPLC", Convert.ToString(RepairStatusPLC), OpName);
             // NG pallets skip the work check and release material verification directly, telling
             // the web side to show the NG prompt.
             if (QualityMask == 2)   // 补焊确认提示
@@ -88,10 +88,10 @@ namespace MesServerFunctions
             }
             else    // 正常工作流程
             {
-                bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out IsNG);
-                // IsNG == 1 from the work check allows fixing; any other value keeps the station
-                // waiting for a material scan.
-                if (IsNG == 1)
+                bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out IsCanWork);
+                // IsCanWork == 1 from the work check allows fixing; any other value keeps the
+                // station waiting for a material scan.
+                if (IsCanWork == 1)
                 {
                     MIS_BASE.Write_FixAllow(OpName, true);
                 }
@@ -140,14 +140,14 @@ namespace MesServerFunctions
             Int32 EngineTypeID;
             string EngineType = "";
             string EngineID = "";
-            string Material_Code = "";
-            int PartPallet_Code;
-            string MesMaterial_Code = "";
+            string PartPallet_Code = "";
+            int IsRepairBarcode;
+            string RepairBarcode = "";
 
-            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out OrderForm, out EngineTypeID, out EngineType, out EngineID, out Material_Code, out PartPallet_Code, out MesMaterial_Code);
-            // Material_Code must be an integer string, otherwise Convert throws and the repair
-            // confirmation stops here; it is passed in the PartPallet_Code position.
-            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, Convert.ToInt32(Material_Code), OrderForm);
+            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out OrderForm, out EngineTypeID, out EngineType, out EngineID, out PartPallet_Code, out IsRepairBarcode, out RepairBarcode);
+            // PartPallet_Code must be an integer string, otherwise Convert throws and the repair
+            // confirmation stops here.
+            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, Convert.ToInt32(PartPallet_Code), OrderForm);
         }
 
         #endregion
@@ -226,16 +226,16 @@ namespace MesServerFunctions
 
         private void SendActuallyCount(string OpName, int tagValue)
         {
-            int countok;
-            int countng;
+            int opNameCount;
+            int opNameCountTime;
             if (tagValue == 0)
             {
                 try
                 {
-                    // Counts are sent only for tag value 0; the message body joins them as
-                    // "ok&ng", for example 12 OK and 3 NG gives "12&3".
-                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out countok, out countng);
-                    string messageA = "MES|ActuallyCount|" + OpName + "|" + countok.ToString() + "&" + countng.ToString();
+                    // Counts are sent only for tag value 0; the message body joins the count
+                    // and the takt as "count&takt", for example 12 at 95 s gives "12&95".
+                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out opNameCount, out opNameCountTime);
+                    string messageA = "MES|ActuallyCount|" + OpName + "|" + opNameCount.ToString() + "&" + opNameCountTime.ToString();
                     AsyncSendMessage(messageA);
                 }
                 catch (Exception ex)
@@ -347,7 +347,7 @@ namespace MesServerFunctions
                     string OpName = Convert.ToString(args.OpName);
                     string Code = Convert.ToString(args.TagValue);
                     string temp = "";
-                    int IsNG;
+                    int IsCanWork;
                     bool CodeValidT = false;
                     bool PLCEngineTypeOK;
                     // The controller engine type flag is read before the barcode is recorded, so a
@@ -361,13 +361,13 @@ namespace MesServerFunctions
                     }
                     //用料列表执行客户端
                     SendInfomation("MaterialList", "1", OpName);
-                    bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out IsNG);
+                    bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out IsCanWork);
 
                     // CodeValidT is always true here because the invalid case returned above; only
                     // the controller flag decides this branch.
                     if (PLCEngineTypeOK & CodeValidT)
                     {
-                        if (IsNG == 1)
+                        if (IsCanWork == 1)
                         {
                             Sendmessage("24", "11", OpName);
                             MIS_BASE.Write_FixAllow(OpName, true);
@@ -426,13 +426,13 @@ namespace MesServerFunctions
                     if (tagValue == 1)
                     {
                         Int32 EngineTypeID;
-                        Int32 Material_Code;
+                        Int32 PartPallet_Code;
                         string EngineType;
                         string EngineID;
                         string OrderForm;
                         // All five values come from the controller in one read before anything is
                         // stored, so the records below always belong to the same engine.
-                        MIS_BASE.GetEngineTypeFromPLC(OpName, out EngineTypeID, out EngineType, out EngineID, out Material_Code, out OrderForm);
+                        MIS_BASE.GetEngineTypeFromPLC(OpName, out EngineTypeID, out EngineType, out EngineID, out PartPallet_Code, out OrderForm);
                         System.Data.DataTable dt = bizFacade.BaseDataSystemMES.EngineTypeChange(OpName, EngineType);
                         // The differing material list is pushed only when EngineTypeChange returns
                         // rows; an empty table means no JSON message is sent for this engine type.
@@ -447,13 +447,11 @@ namespace MesServerFunctions
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineType, EngineType);
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineID, EngineID);
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.OrderForm, OrderForm);
-                        // Material_Code from the controller is stored under the PartPallet_Code
-                        // tag and later passed in the PartPallet_Code parameter position.
-                        bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.PartPallet_Code, Material_Code.ToString());
+                        bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.PartPallet_Code, PartPallet_Code.ToString());
                         SendMessage.ShowMoby(OpName);
                         // Runs the shared work only after the Moby records and the ShowMoby push,
                         // so the web screen already shows the new engine when notices follow.
-                        EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, Material_Code, OrderForm);
+                        EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, PartPallet_Code, OrderForm);
                     }
                 }
                 catch (Exception ex)
@@ -499,12 +497,12 @@ namespace MesServerFunctions
                     int tagValue = Convert.ToInt32(args.TagValue);
                     if (tagValue == 1)
                     {
-                        // The read result OK is used both as the material and the work start
-                        // result and in the "1&<OK>" quality push.
-                        int OK = MisDataSaveDateMesRead.Funtion.MesRead(OpName, tagValue.ToString(),args.TagID.ToString());
-                        bizFacade.BaseDataSystemMES.Material_Insert(OpName, OK);
-                        bizFacade.BaseDataSystemMES.WorkStartInsert(OpName, OK);
-                        SendInfomation("ShowTimelyQuality", "1&" + OK.ToString(), OpName);
+                        // The quality mask read here is used both as the material and the work
+                        // start result and in the "1&<mask>" quality push.
+                        int qualityMask = MisDataSaveDateMesRead.Funtion.MesRead(OpName, tagValue.ToString(),args.TagID.ToString());
+                        bizFacade.BaseDataSystemMES.Material_Insert(OpName, qualityMask);
+                        bizFacade.BaseDataSystemMES.WorkStartInsert(OpName, qualityMask);
+                        SendInfomation("ShowTimelyQuality", "1&" + qualityMask.ToString(), OpName);
                         // After a successful read all step flags are cleared for the next engine,
                         // and MesReadOver is set to report completion.
                         MIS_BASE.Write_MesReadOver(OpName, true);
@@ -548,15 +546,15 @@ namespace MesServerFunctions
 
                 // The web payload must be "<action>|<data>"; anything with more or fewer than one
                 // '|' is dropped without reply.
-                string[] arralocat = tagValue.Split('|');
-                if (arralocat.Length != 2) return;
-                string select = arralocat[0].ToString();
-                string receipt = arralocat[1].ToString();
+                string[] parts = tagValue.Split('|');
+                if (parts.Length != 2) return;
+                string command = parts[0].ToString();
+                string data = parts[1].ToString();
 
                 // Data may hold several '&'-separated values; actions that expect a single value
                 // return when more than one is present.
-                string[] arr = receipt.Split('&');
-                int arrlen = arr.Length;
+                string[] values = data.Split('&');
+                int valueCount = values.Length;
 
                 string EngineID = "";
                 // Same first-use creation as in SaveMobyMessage; EngineID stays empty when the
@@ -573,14 +571,14 @@ namespace MesServerFunctions
 
                 CustomeEvetnArgs arg = new CustomeEvetnArgs();
                 arg.OpName = OpName;
-                arg.TagValue = receipt;
+                arg.TagValue = data;
                 // Actions that do not match any case are ignored.
-                switch (select)
+                switch (command)
                 {
                     case "Barcode":
                         // The barcode is handed to the pool like a controller scan, so it runs on
                         // another thread after this call returns.
-                        if (arrlen > 1) return;
+                        if (valueCount > 1) return;
                         fun_Barcode(arg);
 
                         break;
@@ -606,13 +604,13 @@ namespace MesServerFunctions
                         {
                             // The return leaves the whole handler; conversion errors are swallowed
                             // by this inner catch and no state is written.
-                            if (arrlen > 1) return;
-                            int num = Convert.ToInt32(receipt);
+                            if (valueCount > 1) return;
+                            int onLineState = Convert.ToInt32(data);
                             // Only states up to 2 are stored; larger values leave both the
                             // database and the controller unchanged.
-                            if (num > 2) break;
-                            bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, receipt.ToString());
-                            MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(receipt));
+                            if (onLineState > 2) break;
+                            bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, data.ToString());
+                            MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(data));
                         }
                         catch
                         {
@@ -629,16 +627,16 @@ namespace MesServerFunctions
                         MIS_BASE.Write_FixAllow(OpName, true);
                         break;
                     case "IsAutoGetEngineID":
-                        if (arrlen > 1) return;
-                        MIS_BASE.Write_IsAutoGetEngineID(OpName, Convert.ToInt32(receipt));
+                        if (valueCount > 1) return;
+                        MIS_BASE.Write_IsAutoGetEngineID(OpName, Convert.ToInt32(data));
                         break;
 
                     case "PartPalletGoOver":
-                        int Value_PatPallet;
+                        int Value_PartPallet;
                         // The controller value is written back as 1 when it was 1 and as 0 for any
                         // other value, normalising it to the two states.
-                        MIS_BASE.Read_PartPalletGoOver(OpName, out Value_PatPallet);
-                        if (Value_PatPallet == 1)
+                        MIS_BASE.Read_PartPalletGoOver(OpName, out Value_PartPallet);
+                        if (Value_PartPallet == 1)
                         {
                             MIS_BASE.Write_PartPalletGoOver(OpName, 1);
                         }
@@ -661,8 +659,8 @@ namespace MesServerFunctions
 
                         break;
                     case "WritePartPalletCode":
-                        if (arrlen > 1) return;
-                        MIS_BASE.Write_PalletCode(OpName, Convert.ToInt32(receipt));
+                        if (valueCount > 1) return;
+                        MIS_BASE.Write_PalletCode(OpName, Convert.ToInt32(data));
                         break;
 
                     // Normal and UnNormal are always written as an opposite pair so both are never
@@ -684,13 +682,13 @@ namespace MesServerFunctions
                         // 1 marks the pallet as repair-confirmed (quality 3) and reruns the engine
                         // type work from stored data; 0 only releases material verification; other
                         // values do nothing.
-                        if (Convert.ToInt32(receipt) == 1)
+                        if (Convert.ToInt32(data) == 1)
                         {
                             MIS_BASE.Write_PalletInfo(OpName, 3); // 补焊确认质量状态
                             MIS_BASE.Write_UpdatePalletOK(OpName, true);
                             IsNeedRepaire_OK(OpName);
                         }
-                        else if (Convert.ToInt32(receipt) == 0)
+                        else if (Convert.ToInt32(data) == 0)
                         {
                             MIS_BASE.Write_UpdatePalletOK(OpName, true);
                             MIS_BASE.Write_MaterialVerifyOver(OpName, true);
