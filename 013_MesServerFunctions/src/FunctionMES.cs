@@ -318,7 +318,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP(opName, "ERROR", "Match", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP(opName, "ERROR", "Match", ex.Message);
             }
         }
         /// <summary>
@@ -448,7 +448,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                String OpName = Convert.ToString(eCE.OpName);
+                String OpName = eCE.OpName;
                 String msg = Convert.ToString(eCE.TagValue);//工件条码                
                 bool isok;
 
@@ -499,7 +499,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                String OpName = Convert.ToString(eCE.OpName);
+                String OpName = eCE.OpName;
                 int tagValue = Convert.ToInt32(eCE.TagValue);
 
                 if (tagValue == 1)
@@ -523,7 +523,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                String OpName = Convert.ToString(eCE.OpName);
+                String OpName = eCE.OpName;
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
                 {
@@ -566,7 +566,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                String OpName = Convert.ToString(eCE.OpName);
+                String OpName = eCE.OpName;
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
                 {
@@ -588,7 +588,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                String OpName = Convert.ToString(eCE.OpName);
+                String OpName = eCE.OpName;
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 if (tagValue == 1)
                 {
@@ -609,7 +609,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                String OpName = Convert.ToString(eCE.OpName);
+                String OpName = eCE.OpName;
                 string msg = Convert.ToString(eCE.TagValue);
                 string MachineNumber = "", EngineID = "";
                 // The page sends "Command|Value"; any other number of "|" parts is ignored. A
@@ -617,8 +617,8 @@ namespace MesServerFunctions
                 string[] parts = msg.Split(new char[] { '|' });
                 if (parts.Length != 2)
                     return;
-                string command = parts[0].ToString();
-                string value = parts[1].ToString();
+                string command = parts[0];
+                string value = parts[1];
                 string[] values = value.Split(new char[] { '&' });
                 int valueCount = values.Length;
                 //获取该工位的返修公用工位名称
@@ -675,7 +675,7 @@ namespace MesServerFunctions
                             // Only values up to 2 are written; larger ones are ignored.
                             if (onLineState <= 2)
                             {
-                                bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, value.ToString());
+                                bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, value);
                                 MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(value));
                             }
                         }
@@ -768,7 +768,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message);
             }
         }
         /// <summary>
@@ -874,7 +874,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs eCE = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                String OpName = Convert.ToString(eCE.OpName);
+                String OpName = eCE.OpName;
                 int tagValue = Convert.ToInt32(eCE.TagValue);
                 //清除匹配正确标志位	
                 MIS_BASE.Write_Match(OpName, false);
