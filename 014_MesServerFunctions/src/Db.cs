@@ -51,9 +51,7 @@ namespace MesServerFunctions
                         new SqlParameter("@基本型号",EngineType),
                         new SqlParameter("@工位号",OpName),
                     };
-            bool flag = false;
-            flag = DataAccess.ExecuteStoredProcedure(spName, ref parms);
-            return flag;
+            return DataAccess.ExecuteStoredProcedure(spName, ref parms);
         }
 
         

@@ -444,7 +444,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string opName = Convert.ToString(ee.OpName);
+                string opName = ee.OpName;
 
                 string tagValue = Convert.ToString(ee.TagValue);
                 bool IsWorkStart = false;
@@ -469,14 +469,13 @@ namespace MesServerFunctions
                 //(3) 保存条码到Mobyh
                 if (tagValue.Split(new char[] { '*' }).Length > 2)//说明是新的一排线 ,给主线保存机型
                 {
-                    string x = tagValue;
                     EngineID = tagValue;
                     // The serial is written to MOBY before the duplicate check, so even a rejected
                     // duplicate stays recorded there.
                     bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(opName, bizFacade.MobyTagType.EngineID_MES, EngineID);
 
                     //序列号查重  
-                    isNotRepeatedNumber = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(x);
+                    isNotRepeatedNumber = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(tagValue);
 
                     // EngineTypeID_IsNotRepeatedNumber returns true for a new serial. Only then
                     // are the type and order pushed to the PLC and EngineTypeGetOver_MES raised.
@@ -576,7 +575,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string opName = Convert.ToString(ee.OpName);
+                string opName = ee.OpName;
                 // TagValue must parse as an int, or Convert throws and the event is dropped
                 // silently. Only a rising value of 1 acts, and 0 is ignored.
                 int tagValue = Convert.ToInt32(ee.TagValue);
@@ -602,7 +601,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string opName = Convert.ToString(ee.OpName);
+                string opName = ee.OpName;
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 if (tagValue == 1)
                 {
@@ -675,7 +674,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string opName = Convert.ToString(ee.OpName);
+                string opName = ee.OpName;
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 if (tagValue == 1)
                 {
@@ -708,7 +707,7 @@ namespace MesServerFunctions
                 lock (lock1)
                 { 
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string opName = Convert.ToString(ee.OpName);
+                string opName = ee.OpName;
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 // Value 1 means the fixture went online. It records the line entry, reports work
                 // done, and acknowledges the PLC. Any other value is taken as the handshake reset
@@ -757,7 +756,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message);
             }
         }
 
@@ -784,7 +783,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string opName = Convert.ToString(ee.OpName);
+                string opName = ee.OpName;
                 string msg = Convert.ToString(ee.TagValue);
                 string OpNameRepair = "";
                 string engineID = "";
@@ -792,8 +791,8 @@ namespace MesServerFunctions
                 if (parts.Length != 2)
                     return;
               
-                string Command = parts[0].ToString();
-                string info = parts[1].ToString();
+                string Command = parts[0];
+                string info = parts[1];
                 string[] arrInfo = info.Split(new char[] { '&' });
                 int infoCount = arrInfo.Length;
                     if (MesServerWork.MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
@@ -875,7 +874,7 @@ namespace MesServerFunctions
                                 // A non-numeric value throws and is swallowed by the local catch.
                                 if (OnLineState <= 2)
                                 {
-                                    bizFacade.BaseDataSystemMES.IsOnLine_Update(opName, info.ToString());
+                                    bizFacade.BaseDataSystemMES.IsOnLine_Update(opName, info);
                                     MesServerWork.MIS_BASE.Write_OnLineState(opName, Convert.ToInt32(info));
                                 }
                             }
@@ -1095,7 +1094,7 @@ namespace MesServerFunctions
             try
             {
                 DeviceDriver_BasicData.CustomeEvetnArgs ee = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string opName = Convert.ToString(ee.OpName);
+                string opName = ee.OpName;
                 int tagValue = Convert.ToInt32(ee.TagValue);
                 // Value 1 is the product arriving: it closes the previous process and stamps the
                 // arrival time and flag, then refreshes every first-station panel. Value 0 only
