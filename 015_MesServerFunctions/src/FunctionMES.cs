@@ -336,17 +336,15 @@ namespace MesServerFunctions
         /// <param name="e"></param>
         public void Barcode(object e)
         {
-             // LockThis is the one static lock1 (the host makes a new instance for every
-             // message), so Barcode, engine type and save runs take their turn.
-             object LockThis = lock1;
-            lock (LockThis)
+             // lock1 is static (the host makes a new instance for every message), so
+             // Barcode, engine type and save runs take their turn.
+            lock (lock1)
             {
                 try
                 {
                     CustomeEvetnArgs args = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(args.OpName);
+                    string OpName = args.OpName;
                     string Code = Convert.ToString(args.TagValue);
-                    string temp = "";
                     int IsCanWork;
                     bool CodeValidT = false;
                     bool PLCEngineTypeOK;
@@ -384,7 +382,7 @@ namespace MesServerFunctions
                 }
                 catch (Exception ex)
                 {
-                    MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "Barcode", ex.Message.ToString());
+                    MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "Barcode", ex.Message);
                 }
             }
         }
@@ -394,7 +392,7 @@ namespace MesServerFunctions
             try
             {
                 CustomeEvetnArgs args = (CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(args.OpName);
+                string OpName = args.OpName;
                 // Only a rising value of 1 records an OK confirmation; 0 or other values are
                 // ignored.
                 int tagValue = Convert.ToInt32(args.TagValue);
@@ -414,14 +412,13 @@ namespace MesServerFunctions
         {
              // The same static lock as in Barcode, so two engine type signals for the same
              // station, or a scan, do not run at the same time.
-             object LockThis = lock1;
-            lock (LockThis)
+            lock (lock1)
             {
                 try
                 {
 
                     CustomeEvetnArgs args = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(args.OpName);
+                    string OpName = args.OpName;
                     int tagValue = Convert.ToInt32(args.TagValue);
                     if (tagValue == 1)
                     {
@@ -456,7 +453,7 @@ namespace MesServerFunctions
                 }
                 catch (Exception ex)
                 {
-                    MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
+                    MisDataFunDll.MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message);
                 }
             }
         }
@@ -467,7 +464,7 @@ namespace MesServerFunctions
             try
             {
                 CustomeEvetnArgs args = (CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(args.OpName);
+                string OpName = args.OpName;
                 int tagValue = Convert.ToInt32(args.TagValue);
 
                 if (tagValue == 1)
@@ -486,14 +483,13 @@ namespace MesServerFunctions
 
         private void MesRead(object e)
         {
-            object LockThis = lock1;
-            lock (LockThis)
+            lock (lock1)
             {
                 try
                 {
 
                     CustomeEvetnArgs args = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(args.OpName);
+                    string OpName = args.OpName;
                     int tagValue = Convert.ToInt32(args.TagValue);
                     if (tagValue == 1)
                     {
@@ -540,7 +536,7 @@ namespace MesServerFunctions
             {
 
                 CustomeEvetnArgs args = (CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(args.OpName);
+                string OpName = args.OpName;
                 string tagValue = Convert.ToString(args.TagValue);
 
 
@@ -548,8 +544,8 @@ namespace MesServerFunctions
                 // '|' is dropped without reply.
                 string[] parts = tagValue.Split('|');
                 if (parts.Length != 2) return;
-                string command = parts[0].ToString();
-                string data = parts[1].ToString();
+                string command = parts[0];
+                string data = parts[1];
 
                 // Data may hold several '&'-separated values; actions that expect a single value
                 // return when more than one is present.
@@ -609,7 +605,7 @@ namespace MesServerFunctions
                             // Only states up to 2 are stored; larger values leave both the
                             // database and the controller unchanged.
                             if (onLineState > 2) break;
-                            bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, data.ToString());
+                            bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, data);
                             MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(data));
                         }
                         catch
@@ -775,7 +771,7 @@ namespace MesServerFunctions
             try
             {
                 CustomeEvetnArgs args = (CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(args.OpName);
+                string OpName = args.OpName;
                 int tagValue = Convert.ToInt32(args.TagValue);
                 // Any positive value counts as work start and zero or negative as work end; each
                 // writes the current local time as text.
