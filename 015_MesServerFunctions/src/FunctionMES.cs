@@ -32,22 +32,22 @@ namespace MesServerFunctions
                     e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
                     switch (e.TagTypeCodeID)
                     {
-                        case 2:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.WorkStart:
                             this.fun_WorkStart(e);
                             break;
-                        case 19:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.MesRead:
                             this.fun_MesRead(e);
                             break;
-                        case 20:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.MesReadOver:
                             this.fun_MesReadOver(e);
                             break;
-                        case 44:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.EngineTypeGetOverPLC:
                             this.fun_EngineTypeGetOverPLC(e);
                             break;
-                        case 51:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.ConfirmOkGo:
                             this.fun_ConfirmOkGo(e);
                             break;
-                        case 8:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.FalseGo:
                             this.fun_FalseGo(e);
                             break;
                     }
