@@ -21,26 +21,26 @@ namespace MesWebFun_base
             string strReturn = "";
             try
             {
-                string strMobyModelName;
-                int intIdentifyingMode;
-                string strTagCode;
-                string strMarks;
-                string strMsg;
-                int ProcessID;
-                string _TM;
-                string _TMName;
+                string orderForm;
+                int engineTypeID;
+                string engineType;
+                string engineID;
+                string palletCode;
+                int isRepairBarcode;
+                string repairBarcode;
+                string engineTypeString;
 
-                MisDataFun.Moby_Select(OpName, out strMobyModelName, out intIdentifyingMode, out strTagCode, out strMarks, out strMsg, out ProcessID, out _TM, out _TMName);
+                MisDataFun.Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out isRepairBarcode, out repairBarcode, out engineTypeString);
 
                 // Fields are joined with '&' in a fixed order, and the caller splits on it by
-                // position. _TMName is not included. A value that itself holds '&' shifts every
-                // later field. For example, model "A", mode 2, tag "T1", marks "M", msg "",
-                // process 5, route "R" gives "A&2&T1&M&&5&R".
-                strReturn = strMobyModelName + "&" + intIdentifyingMode.ToString() + "&" + strTagCode + "&" + strMarks + "&" + strMsg + "&" + ProcessID.ToString() + "&" + _TM; //工艺路径
+                // position. engineTypeString is not included. A value that itself holds '&' shifts
+                // every later field. For example, order "A", type code 2, type "T1", product "M",
+                // pallet "", repair flag 0, repair code "0" gives "A&2&T1&M&&0&0".
+                strReturn = orderForm + "&" + engineTypeID.ToString() + "&" + engineType + "&" + engineID + "&" + palletCode + "&" + isRepairBarcode.ToString() + "&" + repairBarcode; //工艺路径
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(OpName, "ERROR", "MobySelect", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "MobySelect", ex.Message);
             }
             return strReturn;
         }
@@ -53,21 +53,21 @@ namespace MesWebFun_base
             string strReturn = "";
             try
             {
-                string strMobyModelName;
-                int intIdentifyingMode;
-                string strTagCode;
-                string strMarks;
-                string strMsg;
-                int ProcessID;
-                string _TM;
-                string _TMName;
+                string orderForm;
+                int engineTypeID;
+                string engineType;
+                string engineID;
+                string palletCode;
+                int isRepairBarcode;
+                string repairBarcode;
+                string engineTypeString;
 
-                // Only intIdentifyingMode from this lookup is used. It selects which image
+                // Only engineTypeID from this lookup is used. It selects which image
                 // GetImageFile returns.
-                MisDataFun.Moby_Select(OpName, out strMobyModelName, out intIdentifyingMode, out strTagCode, out strMarks, out strMsg, out ProcessID, out _TM, out _TMName);
+                MisDataFun.Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out isRepairBarcode, out repairBarcode, out engineTypeString);
 
                 byte[] image = null;
-                MisDataFun.GetImageFile(OpName, intIdentifyingMode, out image);
+                MisDataFun.GetImageFile(OpName, engineTypeID, out image);
                 if(image == null)
                 {
                     return strReturn;
@@ -83,7 +83,7 @@ namespace MesWebFun_base
             return strReturn;
         }
         /// <summary>
-        /// The material list depends on both the identifying mode and the tag code, so Moby_Select
+        /// The material list depends on both the product type code and the type, so Moby_Select
         /// must run first.
         /// </summary>
         public static string MaterialList(string OpName)
@@ -91,19 +91,19 @@ namespace MesWebFun_base
             string strReturn = "";
             try
             {
-                string strMobyModelName;
-                int intIdentifyingMode;
-                string strTagCode;
-                string strMarks;
-                string strMsg;
-                int ProcessID;
-                string _TM;
-                string _TMName;
+                string orderForm;
+                int engineTypeID;
+                string engineType;
+                string engineID;
+                string palletCode;
+                int isRepairBarcode;
+                string repairBarcode;
+                string engineTypeString;
 
-                MisDataFun.Moby_Select(OpName, out strMobyModelName, out intIdentifyingMode, out strTagCode, out strMarks, out strMsg, out ProcessID, out _TM, out _TMName);
+                MisDataFun.Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out isRepairBarcode, out repairBarcode, out engineTypeString);
                 
                 DataTable dt;
-                if (!MisDataFun.PartMaterialVerify_Select(OpName, intIdentifyingMode, strTagCode, out dt))
+                if (!MisDataFun.PartMaterialVerify_Select(OpName, engineTypeID, engineType, out dt))
                     MisDataFun.LogRecording_OP(OpName, "ERROR", "MaterialList", "电子看板_装配零件_临时表_查询 失败");
 
                 // A null table and an empty table both give an empty string instead of "[]".
@@ -117,12 +117,12 @@ namespace MesWebFun_base
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(OpName, "ERROR", "MaterialList", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "MaterialList", ex.Message);
             }
             return strReturn;
         }
         /// <summary>
-        /// Returns the process list for the station's current identifying mode as a JSON array of
+        /// Returns the process list for the station's current product type code as a JSON array of
         /// rows, or an empty string.
         /// </summary>
         public static string ProcessList(string OpName)
@@ -130,20 +130,20 @@ namespace MesWebFun_base
             string strReturn = "";
             try
             {
-                string strMobyModelName;
-                int intIdentifyingMode;
-                string strTagCode;
-                string strMarks;
-                string strMsg;
-                int ProcessID;
-                string _TM;
-                string _TMName;
+                string orderForm;
+                int engineTypeID;
+                string engineType;
+                string engineID;
+                string palletCode;
+                int isRepairBarcode;
+                string repairBarcode;
+                string engineTypeString;
 
-                MisDataFun.Moby_Select(OpName, out strMobyModelName, out intIdentifyingMode, out strTagCode, out strMarks, out strMsg, out ProcessID, out _TM, out _TMName);
+                MisDataFun.Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out isRepairBarcode, out repairBarcode, out engineTypeString);
 
 
                 DataTable dt;
-                MisDataFun.Process_Select(OpName, intIdentifyingMode, out dt);
+                MisDataFun.Process_Select(OpName, engineTypeID, out dt);
                 if (dt != null)
                 {
                     if (dt.Rows.Count > 0)
@@ -159,27 +159,27 @@ namespace MesWebFun_base
         }
 
         /// <summary>
-        /// Returns the shaft-position rows for the station's identifying mode as JSON, or an empty
+        /// Returns the shaft-position rows for the station's product type code as JSON, or an empty
         /// string.
         /// </summary>
-        public static string ShaftPotion_Select(string OpName)
+        public static string ShaftPosition_Select(string OpName)
         {
             string strReturn = "";
             try
             {
-                string strMobyModelName;
-                int intIdentifyingMode;
-                string strTagCode;
-                string strMarks;
-                string strMsg;
-                int ProcessID;
-                string _TM;
-                string _TMName;
+                string orderForm;
+                int engineTypeID;
+                string engineType;
+                string engineID;
+                string palletCode;
+                int isRepairBarcode;
+                string repairBarcode;
+                string engineTypeString;
 
-                MisDataFun.Moby_Select(OpName, out strMobyModelName, out intIdentifyingMode, out strTagCode, out strMarks, out strMsg, out ProcessID, out _TM, out _TMName);
+                MisDataFun.Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out isRepairBarcode, out repairBarcode, out engineTypeString);
 
                 DataTable dt;
-                MisDataFun.ShaftPositionSelect(OpName, intIdentifyingMode, out dt);
+                MisDataFun.ShaftPositionSelect(OpName, engineTypeID, out dt);
 
                 if (dt != null)
                 {
@@ -196,26 +196,26 @@ namespace MesWebFun_base
         }
 
         /// <summary>
-        /// Here the quality query is keyed by strMarks, not by the identifying mode.
+        /// Here the quality query is keyed by the product's engineID, not by its type code.
         /// </summary>
         public static string Quality_Select(string OpName)
         {
             string strReturn = "";
             try
             {
-                string strMobyModelName;
-                int intIdentifyingMode;
-                string strTagCode;
-                string strMarks;
-                string strMsg;
-                int ProcessID;
-                string _TM;
-                string _TMName;
+                string orderForm;
+                int engineTypeID;
+                string engineType;
+                string engineID;
+                string palletCode;
+                int isRepairBarcode;
+                string repairBarcode;
+                string engineTypeString;
 
-                MisDataFun.Moby_Select(OpName, out strMobyModelName, out intIdentifyingMode, out strTagCode, out strMarks, out strMsg, out ProcessID, out _TM, out _TMName);
+                MisDataFun.Moby_Select(OpName, out orderForm, out engineTypeID, out engineType, out engineID, out palletCode, out isRepairBarcode, out repairBarcode, out engineTypeString);
                 
                 DataTable dt;
-                MisDataFun.QualitySelect(OpName, strMarks, out dt);
+                MisDataFun.QualitySelect(OpName, engineID, out dt);
 
                 if (dt != null)
                 {
@@ -265,7 +265,7 @@ namespace MesWebFun_base
                     {
                         int num_plan;
                         int num_complete;
-                        int flag;
+                        int overPlan;
                         int selectFlag;
                         int selectAuthority;
                         string sts;
@@ -273,7 +273,7 @@ namespace MesWebFun_base
                         {
                             num_plan = 0;
                             num_complete = 0;
-                            flag = 0;
+                            overPlan = 0;
                             selectFlag = 0;
                             selectAuthority = 0;
                             sts = "";
@@ -301,20 +301,20 @@ namespace MesWebFun_base
                             {
                                 sts = "√";
                             }
-                            // Flag 0 means under plan, 1 means done, 2 means over plan. For
+                            // overPlan 0 means under plan, 1 means done, 2 means over plan. For
                             // example, plan 10 with 10 done gives 1, and with 12 done gives 2.
                             // Both 0 planned and 0 done also give 1.
                             if (num_complete == num_plan)
                             {
-                                flag = 1;
+                                overPlan = 1;
                             }
                             if (num_complete > num_plan)
                             {
-                                flag = 2;
+                                overPlan = 2;
                             }
 
                             ds.Rows[i]["状态"] = sts;
-                            ds.Rows[i]["是否超标"] = flag;
+                            ds.Rows[i]["是否超标"] = overPlan;
                             // Writing the parsed values back turns empty cells into 0 in the JSON
                             // output.
                             ds.Rows[i]["选择标志"] = selectFlag;

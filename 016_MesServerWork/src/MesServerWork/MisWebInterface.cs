@@ -18,7 +18,7 @@ namespace MesServerWork
                 case "PicShow": return MesWebFun_base.MesWebFun_base.PictureShow(opName);
                 case "MaterialList": return MesWebFun_base.MesWebFun_base.MaterialList(opName);
                 case "ProcessList": return MesWebFun_base.MesWebFun_base.ProcessList(opName);
-                case "ShaftPosition": return MesWebFun_base.MesWebFun_base.ShaftPotion_Select(opName);
+                case "ShaftPosition": return MesWebFun_base.MesWebFun_base.ShaftPosition_Select(opName);
                 case "ShowQuality": return MesWebFun_base.MesWebFun_base.Quality_Select(opName);
                 case "OrderFormList": return MesWebFun_base.MesWebFun_base.OrderFormList(opName);
                 case "Notice": return MesWebFun_base.MesWebFun_base.ShowWindowNotice(opName);
