@@ -67,12 +67,12 @@ namespace MisDataSaveDateMesRead
                          newPKValue, qualityMaskPLC, engineID, opName, newTable_row,false);
                     if (MisDataFun.GetSpecialOpExist(opName, "存质量电芯条码工位"))
                         MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_OP170Status(newPKValue, qualityMaskPLC, engineID, "72200001",
-                                                                             engineID.ToString(), qualityMask, opName);
+                                                                             engineID, qualityMask, opName);
                 }
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(opName, "ERROR", "MesRead_Cell", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(opName, "ERROR", "MesRead_Cell", ex.Message);
             }
         }
         /// <summary>
@@ -135,7 +135,7 @@ namespace MisDataSaveDateMesRead
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(opName, "ERROR", "GetRealTimeQualityData", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(opName, "ERROR", "GetRealTimeQualityData", ex.Message);
             }
             // Serialization runs outside the try, so a JSON string is always returned, even after
             // a failure.
@@ -154,10 +154,10 @@ namespace MisDataSaveDateMesRead
         {
             int newPKValue;
             int qualityMaskPLC = 0;
-            int shaftID_P = 0;
+            int engineTypeID = 0;
             string tagIDPLC = "";
-            string memo = "";
-            string qualityMemo = "";
+            string engineType = "";
+            string orderForm = "";
             try
             {
                 // 获取实时质量数据
@@ -170,12 +170,12 @@ namespace MisDataSaveDateMesRead
                 GetQualityDataTable(valuList, out dt);
                 // Both keys come from the controller's tags. A missing tag yields "-3" from
                 // GetValueByTagTypeCodeID, so Convert.ToInt32 gives -3 rather than failing.
-                shaftID_P = Convert.ToInt32(GetValueByTagTypeCodeID(tagValues, Convert.ToInt32(EnumTagTypeCodeID.EngineTypeID)));
-                string type = GetValueByTagTypeCodeID(tagValues, Convert.ToInt32(EnumTagTypeCodeID.EngineID)).ToString();
+                engineTypeID = Convert.ToInt32(GetValueByTagTypeCodeID(tagValues, Convert.ToInt32(EnumTagTypeCodeID.EngineTypeID)));
+                string engineID = GetValueByTagTypeCodeID(tagValues, Convert.ToInt32(EnumTagTypeCodeID.EngineID)).ToString();
 
-                // shaftID_P is an out argument here, so the value read from the tags just above is
-                // always overwritten by Moby_Select_PDC.
-                MisDataFun.Moby_Select_PDC(type, out qualityMemo, out memo, out shaftID_P);
+                // engineTypeID is an out argument here, so the value read from the tags just above
+                // is always overwritten by Moby_Select_PDC.
+                MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID);
                
                 // The split by the "_首件" suffix only happens at OP170 when tag type 62 reads "1".
                 // If no row matches the filter, the unfiltered table is kept.
@@ -185,7 +185,7 @@ namespace MisDataSaveDateMesRead
                     {
                         DataRow[] dataRows;
 
-                        if (type == "FirstpartVisionData")
+                        if (engineID == "FirstpartVisionData")
                         {
                             dataRows = dt.Select("测量项目 LIKE '*_首件'");
                         }
@@ -206,10 +206,10 @@ namespace MisDataSaveDateMesRead
                 qualityMaskPLC = Convert.ToInt32(GetValueByTagTypeCodeID(tagValues, Convert.ToInt32(EnumTagTypeCodeID.QualityMask)));
 
                 // A mask other than 1 is only logged; the data is still saved.
-                if (qualityMaskPLC != 1) MisDataFun.LogRecording_OP(opName, "ERROR", "MIS", type + "工位总合格标志不合格 产品不合格放行!");
+                if (qualityMaskPLC != 1) MisDataFun.LogRecording_OP(opName, "ERROR", "MIS", engineID + "工位总合格标志不合格 产品不合格放行!");
 
                 MisDataFun.BaseData_tagTable_QualityData_B5A_IndexInsert(
-                     type, tagID, memo, shaftID_P, opName, qualityMaskPLC, tagIDPLC, out newPKValue);
+                     engineID, tagID, engineType, engineTypeID, opName, qualityMaskPLC, tagIDPLC, out newPKValue);
 
                 // Detail rows and all station extras are only written when the header insert
                 // returned a positive key.
@@ -217,7 +217,7 @@ namespace MisDataSaveDateMesRead
                 {
                     // 存储明细数据
                     MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_table(
-                            newPKValue, shaftID_P, type, opName, dt, isCheck);
+                            newPKValue, engineTypeID, engineID, opName, dt, isCheck);
                     //它到需要处理的状态
                     if (MisDataFun.GetSpecialOpExist(opName, "焊接工位"))
                     {
@@ -228,14 +228,14 @@ namespace MisDataSaveDateMesRead
                             .OrderBy(x=>x.Key).ToDictionary(k=>k.Key,v=>v.Value);
                         foreach (var item in hjValues)
                         {
-                            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_OP170Status(newPKValue, shaftID_P,
-                          type, item.Value.TagID.ToString(), item.Value.TagValue.ToString(),
+                            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_OP170Status(newPKValue, engineTypeID,
+                          engineID, item.Value.TagID.ToString(), item.Value.TagValue.ToString(),
                           qualityMaskPLC, opName);
                         }
                     }
                     if (MisDataFun.GetSpecialOpExist(opName, "电芯堆叠工位"))
                     {
-                        MisDataFun.SaveOP100_CellCode(opName, type);
+                        MisDataFun.SaveOP100_CellCode(opName, engineID);
                     }
 
                     if (MisDataFun.GetSpecialOpExist(opName, "手动OKNG放行"))
@@ -245,37 +245,37 @@ namespace MisDataSaveDateMesRead
                         // Values such as 0, 2 or -3 all store "0".
                         if (qualityMaskPLC == 1)
                             okngResult = "1";
-                        MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_OP170Status(newPKValue, shaftID_P,
-                          type, "72210001", okngResult,
+                        MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_OP170Status(newPKValue, engineTypeID,
+                          engineID, "72210001", okngResult,
                           qualityMaskPLC, opName);
                     }
 
                     if(MisDataFun.GetSpecialOpExist(opName, "电芯清洗时间管控工位"))
                     {
                         int cleanoutTime;
-                        bool cleanoutResult = MisDataFun.CheckCleanoutTime(opName, type, out cleanoutTime);
+                        bool cleanoutResult = MisDataFun.CheckCleanoutTime(opName, engineID, out cleanoutTime);
                         // A failed cleaning-time check sets the mask to 2 for this status row and
                         // for the caller's return value. The header row was already written with
                         // the earlier mask.
                         if (!cleanoutResult)
                             qualityMaskPLC = 2;
-                        MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_OP170Status(newPKValue, shaftID_P,
-                         type, "72300031", cleanoutTime.ToString(), qualityMaskPLC, opName);
+                        MisDataFun.BaseData_tagTable_QualityData_B5A_Insert_OP170Status(newPKValue, engineTypeID,
+                         engineID, "72300031", cleanoutTime.ToString(), qualityMaskPLC, opName);
                     }
                     //涂胶免看时间卡控
-                    if ((shaftID_P == 1 && shaftID_P == 1) || !(opName == "OP120" || opName == "OP140" || opName == "OP160"))
+                    if ((engineTypeID == 1 && engineTypeID == 1) || !(opName == "OP120" || opName == "OP140" || opName == "OP160"))
                     {
                        
                         if (MisDataFun.GetSpecialOpExist(opName, "涂胶时间差校验"))
                         {
                             // The check's result is not used here, so a failure does not change
                             // the returned mask.
-                            int tjCheckResult = MisDataFun.CheckTJTimeAndSave(opName, type, "", 1, 1);
+                            MisDataFun.CheckTJTimeAndSave(opName, engineID, "", 1, 1);
                         }
 
                         if (MisDataFun.GetSpecialOpExist(opName, "涂胶时间差校验2"))
                         {
-                            int tjCheckResult = MisDataFun.CheckTJTimeAndSave(opName, type, "", 1, 2);
+                            MisDataFun.CheckTJTimeAndSave(opName, engineID, "", 1, 2);
                         }
                        
                     }
@@ -285,7 +285,7 @@ namespace MisDataSaveDateMesRead
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(opName, "ERROR", "SaveQualityData", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(opName, "ERROR", "SaveQualityData", ex.Message);
             }
             // The caller receives 0, 1 or 2 from the paths above, or the raw controller value when
             // it differs from these.
@@ -546,33 +546,33 @@ namespace MisDataSaveDateMesRead
         /// <summary>
         /// 定义数据类型
         /// </summary>
-        /// <param name="TF"></param>
+        /// <param name="source"></param>
         /// <returns></returns>
-        public static CustomeEvetnArgs GetQualityDataType(CustomeEvetnArgs TF)
+        public static CustomeEvetnArgs GetQualityDataType(CustomeEvetnArgs source)
         {
             // This makes a new object, so setting limits on the result leaves the source tag
             // unchanged. A failed int.TryParse silently stores 0 for quality and ordering.
             CustomeEvetnArgs customeEvetnArgs = new CustomeEvetnArgs();
-            customeEvetnArgs.TagID = TF.TagID.ToString();
-            customeEvetnArgs.TagTypeID = Convert.ToInt32(TF.TagTypeID);
-            customeEvetnArgs.OpName = TF.OpName.ToString();
+            customeEvetnArgs.TagID = source.TagID.ToString();
+            customeEvetnArgs.TagTypeID = Convert.ToInt32(source.TagTypeID);
+            customeEvetnArgs.OpName = source.OpName.ToString();
             int TagQuality;
-            int.TryParse(TF.TagQuality.ToString(), out TagQuality);
+            int.TryParse(source.TagQuality.ToString(), out TagQuality);
             customeEvetnArgs.TagQuality = TagQuality;
             // The type code is stored in TagValueType, not in TagTypeCodeID, so later filters on
             // TagTypeCodeID will not see it on the copy.
-            customeEvetnArgs.TagValueType = Convert.ToInt32(TF.TagTypeCodeID);
+            customeEvetnArgs.TagValueType = Convert.ToInt32(source.TagTypeCodeID);
             int TagOrderBy;
-            int.TryParse(TF.TagOrderBy.ToString(), out TagOrderBy);
+            int.TryParse(source.TagOrderBy.ToString(), out TagOrderBy);
             customeEvetnArgs.TagOrderBy = TagOrderBy;
             int tagItemOrderBy;
-            int.TryParse(TF.TagItemOrderBy.ToString(), out tagItemOrderBy);
+            int.TryParse(source.TagItemOrderBy.ToString(), out tagItemOrderBy);
             customeEvetnArgs.TagItemOrderBy = tagItemOrderBy;
-            customeEvetnArgs.TagProperty = Convert.ToInt32(TF.TagProperty);
-            customeEvetnArgs.TagValue = TF.TagValue;
-            customeEvetnArgs.ShaftID = TF.ShaftID;
-            customeEvetnArgs.ItemName = TF.ItemName;
-            customeEvetnArgs.Unit = TF.Unit;
+            customeEvetnArgs.TagProperty = Convert.ToInt32(source.TagProperty);
+            customeEvetnArgs.TagValue = source.TagValue;
+            customeEvetnArgs.ShaftID = source.ShaftID;
+            customeEvetnArgs.ItemName = source.ItemName;
+            customeEvetnArgs.Unit = source.Unit;
             return customeEvetnArgs;
         }
 
@@ -583,7 +583,6 @@ namespace MisDataSaveDateMesRead
         public static DataTable BuildDataTables_WWW()
         {
             DataTable dt = new DataTable();
-            DataColumnCollection CC = dt.Columns;
             dt.Columns.Add("TagID", typeof(string));
             dt.Columns.Add("TagValue", typeof(string));
             dt.Columns.Add("IsGoodBad", typeof(int));     // 数据是否合格
