@@ -64,17 +64,17 @@ namespace MisDataSaveDate
         {
             //加载xml模板
             string apiNameCreateFile = "电芯校验：miCheckInventoryAttributes";
-            string temp1 = "";
-            string temp2 = "";
+            string requiredQuantity = "";
+            string inventoryElements = "";
 
             // Each barcode becomes its own repeated inventoryArray element, which is how the
             // service receives a list. An empty list sends no elements.
             for (int i = 0; i < miCheckInventoryAttributes.inventoryArray.Count; i++)
             {
-                temp2 = temp2 + " <inventoryArray>" + EscapeXml(miCheckInventoryAttributes.inventoryArray[i]) + "</inventoryArray>";                
+                inventoryElements = inventoryElements + " <inventoryArray>" + EscapeXml(miCheckInventoryAttributes.inventoryArray[i]) + "</inventoryArray>";                
             }
-            // Placeholder {8} receives temp1, which is always empty here, so requiredQuantity is
-            // sent as an empty element. {9} receives the repeated inventory elements.
+            // Placeholder {8} receives requiredQuantity, which is always empty here, so it is sent
+            // as an empty element. {9} receives the repeated inventory elements.
             string requestContent = string.Format(@"
                <soapenv:Envelope xmlns:soapenv=""http://schemas.xmlsoap.org/soap/envelope/"" xmlns:mac=""http://machineintegration.ws.velnovan.com/"">
                    <soapenv:Header/>
@@ -96,7 +96,7 @@ namespace MisDataSaveDate
                       </mac:miCheckInventoryAttributes>
                    </soapenv:Body>
                 </soapenv:Envelope>
-                ", EscapeXml(miCheckInventoryAttributes.site), EscapeXml(miCheckInventoryAttributes.sfc), EscapeXml(miCheckInventoryAttributes.operation), EscapeXml(miCheckInventoryAttributes.operationRevision), EscapeXml(miCheckInventoryAttributes.resource), EscapeXml(miCheckInventoryAttributes.user), EscapeXml(miCheckInventoryAttributes.activityId), EscapeXml(miCheckInventoryAttributes.modeCheckInventory), temp1, temp2);
+                ", EscapeXml(miCheckInventoryAttributes.site), EscapeXml(miCheckInventoryAttributes.sfc), EscapeXml(miCheckInventoryAttributes.operation), EscapeXml(miCheckInventoryAttributes.operationRevision), EscapeXml(miCheckInventoryAttributes.resource), EscapeXml(miCheckInventoryAttributes.user), EscapeXml(miCheckInventoryAttributes.activityId), EscapeXml(miCheckInventoryAttributes.modeCheckInventory), requiredQuantity, inventoryElements);
 
             // Only the sfc is logged. The individual barcodes appear only inside the logged
             // request content.
@@ -110,17 +110,17 @@ namespace MisDataSaveDate
         {
             //加载xml模板
             string apiNameCreateFile = "电芯K值：cellCustomDCCheck";
-            string temp2 = "";
+            string inventoryListElements = "";
 
             // Each inventoryList entry nests its own repeated inventoryDatalist name/value pairs.
             // The inner string is rebuilt per entry so data never carries over between entries.
             for (int i = 0; i < cellCustomDCCheck.inventoryList.Count; i++)
             {
                 List<InventoryData> inventoryDatalist = cellCustomDCCheck.inventoryList[i].inventoryDatalist;
-                string temp3 = "";
+                string inventoryDataElements = "";
                 for (int m = 0; m < inventoryDatalist.Count; m++)
                 {
-                    temp3 = temp3 + @"
+                    inventoryDataElements = inventoryDataElements + @"
                         <inventoryDatalist>
                             <name>" + EscapeXml(inventoryDatalist[m].name) + @"</name>
                             <value>" + EscapeXml(inventoryDatalist[m].value) + @"</value>
@@ -128,11 +128,11 @@ namespace MisDataSaveDate
                     ";
                 }
 
-                temp2 = temp2 + @" 
+                inventoryListElements = inventoryListElements + @" 
                     <inventoryList>
                         <inventoryId>" + EscapeXml(cellCustomDCCheck.inventoryList[i] .inventoryId)+ @"</inventoryId>
                         <marking>" + EscapeXml(cellCustomDCCheck.inventoryList[i].marking) + @"</marking>
-                        " + temp3 + @"
+                        " + inventoryDataElements + @"
                     </inventoryList>
                 ";
             }
@@ -149,7 +149,7 @@ namespace MisDataSaveDate
                             <Multispec>" + EscapeXml(cellCustomDCCheck.Multispec) + @"</Multispec>
                             <operation>" + EscapeXml(cellCustomDCCheck.operation) + @"</operation>
                             <resource>" + EscapeXml(cellCustomDCCheck.resource)+ @"</resource>
-                            " + temp2 + @"
+                            " + inventoryListElements + @"
                          </Request>
                       </cus:cellCustomDCCheck>
                    </soapenv:Body>
@@ -261,12 +261,12 @@ namespace MisDataSaveDate
         {
             //加载xml模板
             string apiNameCreateFile = "产品出站：dataCollectForSfcEx";
-            string temp1 = "";
+            string parametricDataElements = "";
             List<ParametricData> lParametricData = dataCollectForSfcEx.parametricDataArray;
             // Each parameter becomes one repeated parametricDataArray element, in list order.
             for (int i = 0; i < lParametricData.Count; i++)
             {
-                temp1 = temp1 + @"
+                parametricDataElements = parametricDataElements + @"
                     <parametricDataArray>
                         <name>" + EscapeXml(lParametricData[i].name) + @"</name>
                         <value>" + EscapeXml(lParametricData[i].value) + @"</value>
@@ -299,7 +299,7 @@ namespace MisDataSaveDate
                       </mac:dataCollectForSfcEx>
                    </soapenv:Body>
                 </soapenv:Envelope>
-                ", EscapeXml(dataCollectForSfcEx.site), EscapeXml(dataCollectForSfcEx.sfc), EscapeXml(dataCollectForSfcEx.dcGroup), EscapeXml(dataCollectForSfcEx.dcGroupRevision), EscapeXml(dataCollectForSfcEx.operation), EscapeXml(dataCollectForSfcEx.operationRevision), EscapeXml(dataCollectForSfcEx.resource), EscapeXml(dataCollectForSfcEx.user), EscapeXml(dataCollectForSfcEx.activityId), EscapeXml(dataCollectForSfcEx.modeProcessSfc), temp1);
+                ", EscapeXml(dataCollectForSfcEx.site), EscapeXml(dataCollectForSfcEx.sfc), EscapeXml(dataCollectForSfcEx.dcGroup), EscapeXml(dataCollectForSfcEx.dcGroupRevision), EscapeXml(dataCollectForSfcEx.operation), EscapeXml(dataCollectForSfcEx.operationRevision), EscapeXml(dataCollectForSfcEx.resource), EscapeXml(dataCollectForSfcEx.user), EscapeXml(dataCollectForSfcEx.activityId), EscapeXml(dataCollectForSfcEx.modeProcessSfc), parametricDataElements);
 
             cmdApi(apiName, dataCollectForSfcEx.sfc, requestContent, opName, apiNameCreateFile, out code, out message);
         }
@@ -314,13 +314,13 @@ namespace MisDataSaveDate
         {
             //加载xml模板
             string apiNameCreateFile = "产品出站：dataCollectForMoudleTest";
-            string temp1 = "";
+            string parametricDataElements = "";
             List<ParametricData> lParametricData = dataCollectForMoudleTest.parametricDataArray;
             // This method follows the same layout as dataCollectForSfcEx, but dataType is sent
             // exactly as given.
             for (int i = 0; i < lParametricData.Count; i++)
             {
-                temp1 = temp1 + @"
+                parametricDataElements = parametricDataElements + @"
                     <parametricDataArray>
                         <name>" + EscapeXml(lParametricData[i].name) + @"</name>
                         <value>" + EscapeXml(lParametricData[i].value) + @"</value>
@@ -352,7 +352,7 @@ namespace MisDataSaveDate
                      </mac:dataCollectForModuleTest>
                    </soapenv:Body>
                 </soapenv:Envelope>
-                ", EscapeXml(dataCollectForMoudleTest.site), EscapeXml(dataCollectForMoudleTest.sfc), EscapeXml(dataCollectForMoudleTest.dcGroup), EscapeXml(dataCollectForMoudleTest.dcGroupRevision), EscapeXml(dataCollectForMoudleTest.operation), EscapeXml(dataCollectForMoudleTest.operationRevision), EscapeXml(dataCollectForMoudleTest.resource), EscapeXml(dataCollectForMoudleTest.user), EscapeXml(dataCollectForMoudleTest.activityId), EscapeXml(dataCollectForMoudleTest.modeProcessSfc), temp1);
+                ", EscapeXml(dataCollectForMoudleTest.site), EscapeXml(dataCollectForMoudleTest.sfc), EscapeXml(dataCollectForMoudleTest.dcGroup), EscapeXml(dataCollectForMoudleTest.dcGroupRevision), EscapeXml(dataCollectForMoudleTest.operation), EscapeXml(dataCollectForMoudleTest.operationRevision), EscapeXml(dataCollectForMoudleTest.resource), EscapeXml(dataCollectForMoudleTest.user), EscapeXml(dataCollectForMoudleTest.activityId), EscapeXml(dataCollectForMoudleTest.modeProcessSfc), parametricDataElements);
 
             cmdApi(apiName, dataCollectForMoudleTest.sfc, requestContent, opName, apiNameCreateFile, out code, out message);
         }
@@ -396,17 +396,17 @@ namespace MisDataSaveDate
             //加载xml模板
             string apiNameCreateFile = "物料装配：miAssmebleAndCollectDataForSfc";
 
-            string temp1 = "";
+            string inventoryElements = "";
             List<InventoryItem> lInventoryArray = miAssmebleAndCollectDataForSfc.inventoryArray;
             // For each inventory item, its assemblyDataFields are built first, then wrapped
             // together with inventory and qty. The inner string is reset per item.
             for (int i = 0; i < lInventoryArray.Count; i++)
             {
-                string temp2 = "";
+                string assemblyDataElements = "";
                 List<AssemblyDataField> lAssemblyDataFields = lInventoryArray[i].assemblyDataFields;
                 for (int j = 0; j < lAssemblyDataFields.Count; j++)
                 {
-                    temp2 = temp2 + @"
+                    assemblyDataElements = assemblyDataElements + @"
                         <assemblyDataFields>
                             <attribute>" + EscapeXml(lAssemblyDataFields[j].attribute) + @"</attribute>
                             <value>" + EscapeXml(lAssemblyDataFields[j].value) + @"</value>
@@ -414,11 +414,11 @@ namespace MisDataSaveDate
                     ";
                 }
 
-                temp1 = temp1 + @"
+                inventoryElements = inventoryElements + @"
                     <inventoryArray>
                     <inventory>" + EscapeXml(lInventoryArray[i].inventory) + @"</inventory>
                     <qty>" + EscapeXml(lInventoryArray[i].qty) + @"</qty>
-                    " + temp2 + @"
+                    " + assemblyDataElements + @"
                     </inventoryArray>
                 ";
             }
@@ -444,7 +444,7 @@ namespace MisDataSaveDate
                       </mac:miAssmebleAndCollectDataForSfc>
                    </soapenv:Body>
                 </soapenv:Envelope>
-                ", EscapeXml(miAssmebleAndCollectDataForSfc.site), EscapeXml(miAssmebleAndCollectDataForSfc.sfc), EscapeXml(miAssmebleAndCollectDataForSfc.operation), EscapeXml(miAssmebleAndCollectDataForSfc.operationRevision), EscapeXml(miAssmebleAndCollectDataForSfc.resource), EscapeXml(miAssmebleAndCollectDataForSfc.user), EscapeXml(miAssmebleAndCollectDataForSfc.activityId), EscapeXml(miAssmebleAndCollectDataForSfc.modeProcessSFC), EscapeXml(miAssmebleAndCollectDataForSfc.partialAssembly), temp1);
+                ", EscapeXml(miAssmebleAndCollectDataForSfc.site), EscapeXml(miAssmebleAndCollectDataForSfc.sfc), EscapeXml(miAssmebleAndCollectDataForSfc.operation), EscapeXml(miAssmebleAndCollectDataForSfc.operationRevision), EscapeXml(miAssmebleAndCollectDataForSfc.resource), EscapeXml(miAssmebleAndCollectDataForSfc.user), EscapeXml(miAssmebleAndCollectDataForSfc.activityId), EscapeXml(miAssmebleAndCollectDataForSfc.modeProcessSFC), EscapeXml(miAssmebleAndCollectDataForSfc.partialAssembly), inventoryElements);
 
 
             cmdApi(apiName, miAssmebleAndCollectDataForSfc.sfc, requestContent, opName, apiNameCreateFile, out code, out message);
@@ -492,10 +492,10 @@ namespace MisDataSaveDate
             // Each inspection parameter becomes one repeated parametricDataArray element after the
             // fixed header fields.
             List<ParametricData> lParametricData = dataCollectForResourceInspect.parametricDataArray;
-            string temp2 = "";
+            string parametricDataElements = "";
             for (int i = 0; i < lParametricData.Count; i++)
             {
-                temp2 = temp2 + @"
+                parametricDataElements = parametricDataElements + @"
 
                  <parametricDataArray>
                     <name>" + EscapeXml(lParametricData[i].name) + @"</name>
@@ -522,7 +522,7 @@ namespace MisDataSaveDate
                             <dcGroup>" + EscapeXml(dataCollectForResourceInspect.dcGroup) + @"</dcGroup>
                             <dcGroupRevision>" + EscapeXml(dataCollectForResourceInspect.dcGroupRevision) + @"</dcGroupRevision>
                             <dcSequence>" + EscapeXml(dataCollectForResourceInspect.dcSequence) + @"</dcSequence>
-                                " + temp2 + @"
+                                " + parametricDataElements + @"
                          </DataCollectForResourceInspectTaskRequest>
                       </dat:dataCollectForResourceInspectTask>
                    </soapenv:Body>
@@ -545,7 +545,7 @@ namespace MisDataSaveDate
             message = "未知错误";
             // Both timestamps start equal. If the call is skipped or ends before a response
             // arrives, the logged duration is 0 ms.
-            string requestenTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            string requestTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
             string responseTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
             //查询API用户相关权限
             MisDataFunDll.MisDataFun.GetApiAuth(apiName, out string userName, out string password, out int timeOut, out string address, out code, out message);
@@ -634,7 +634,7 @@ namespace MisDataSaveDate
             }
 
             ///记录本地日志文件
-            RecordApiLog(apiName, apiNameCreateFile, opName, sfc, requestContent, requestenTime, code, message, responseTime);
+            RecordApiLog(apiName, apiNameCreateFile, opName, sfc, requestContent, requestTime, code, message, responseTime);
         }
         
 
