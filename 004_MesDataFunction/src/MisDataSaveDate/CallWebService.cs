@@ -46,13 +46,13 @@ namespace MisDataSaveDate
             if (api_enable == "0")
             {// 接口不用 禁用
                 MisDataFun.LogRecording_OP(opName, "WARNING", "MOM", "申请条码接口被禁用，将采用本地方式生成模组码/PACK码!");
-                int engineType;
-                string engineName;
-                MisDataFun.GetEngineType_EngineID(opName, out sfc, out engineType, out engineName);
+                int isCheckOk;
+                string checkMessage;
+                MisDataFun.GetEngineType_EngineID(opName, out sfc, out isCheckOk, out checkMessage);
                 // The third value is the plan lookup's isCheckOk (1 = serial issued, 2 = none):
                 // 1 is passed on as code 0.
-                code = engineType == 1 ? "0" : engineType.ToString();
-                message = engineName;
+                code = isCheckOk == 1 ? "0" : isCheckOk.ToString();
+                message = checkMessage;
                 return;
             }
             // 读取接口参数
@@ -78,9 +78,9 @@ namespace MisDataSaveDate
             {
                 // Only parameters listed for this interface in the configuration table are set.
                 // Fields with no row keep their type defaults, and unknown names are ignored.
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -194,10 +194,10 @@ namespace MisDataSaveDate
             SfcStart api_obj = new SfcStart();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 // A DBNull default turns into an empty string, not null.
                 object defaultValue = row["默认值"];// 默认值 对应于 服务器 xml配置文件中的值
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -298,9 +298,9 @@ namespace MisDataSaveDate
             MiFindCustomAndSfcData api_obj = new MiFindCustomAndSfcData();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -404,9 +404,9 @@ namespace MisDataSaveDate
             MiCheckSFCStatusEx api_obj = new MiCheckSFCStatusEx();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -493,9 +493,9 @@ namespace MisDataSaveDate
             MiAssmebleAndCollectDataForSfc api_obj = new MiAssmebleAndCollectDataForSfc();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -635,9 +635,9 @@ namespace MisDataSaveDate
             MiCheckBOMInventory api_obj = new MiCheckBOMInventory();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -740,9 +740,9 @@ namespace MisDataSaveDate
             DataCollectForSfcEx api_obj = new DataCollectForSfcEx();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -885,9 +885,9 @@ namespace MisDataSaveDate
             DataCollectForMoudleTest api_obj = new DataCollectForMoudleTest();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -1004,9 +1004,9 @@ namespace MisDataSaveDate
             SfcComplete api_obj = new SfcComplete();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -1088,9 +1088,9 @@ namespace MisDataSaveDate
             MiCheckInventoryAttributes api_obj = new MiCheckInventoryAttributes();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     // For this interface the sfc comes only from the configured default value, not
                     // from a caller argument.
@@ -1210,9 +1210,9 @@ namespace MisDataSaveDate
             CellCustomDCCheck api_obj = new CellCustomDCCheck();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "dcSequence":
                         api_obj.dcSequence = defaultValue?.ToString() ?? "";
@@ -1338,9 +1338,9 @@ namespace MisDataSaveDate
             CellCustomDCCheck api_obj = new CellCustomDCCheck();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "dcSequence":
                         api_obj.dcSequence = defaultValue?.ToString() ?? "";
@@ -1475,9 +1475,9 @@ namespace MisDataSaveDate
             GetAllLabelContents api_obj = new GetAllLabelContents();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -1625,9 +1625,9 @@ namespace MisDataSaveDate
             DataCollectForResourceInspect api_obj = new DataCollectForResourceInspect();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
@@ -1758,9 +1758,9 @@ namespace MisDataSaveDate
             GetSfcStatusAndOperationParams api_obj = new GetSfcStatusAndOperationParams();
             foreach (DataRow row in Api_Params.Rows)
             {
-                string parampName = row["参数名称"].ToString();
+                string paramName = row["参数名称"].ToString();
                 object defaultValue = row["默认值"];
-                switch (parampName)
+                switch (paramName)
                 {
                     case "site":
                         api_obj.site = defaultValue?.ToString() ?? "";
