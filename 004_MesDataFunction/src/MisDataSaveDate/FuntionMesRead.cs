@@ -65,27 +65,27 @@ namespace MisDataSaveDate
         /// 发送报警需要发送的报文
         /// </summary>
         /// <param name="tagid"></param>
-        /// <param name="tagVvalue"></param>
-        public static void Send_AlarmMsg(string tagid, string tagVvalue)
+        /// <param name="tagValue"></param>
+        public static void Send_AlarmMsg(string tagid, string tagValue)
         {
             //判断是否包含，包含才执行
             if (Base_TagIdList[tagid] != null)
             {
                 // Taken once so the client message and the stored row carry the same time.
-                string dt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                string alarmTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 string Message = Base_TagIdList[tagid].ToString();
                 // e.g. value "1" turns "...|9001&@TagValue&<item>&<position>" into
                 // "...|9001&1&<item>&<position>&2024-01-01 08:00:00".
-                string SendMessage = Message.Replace("@TagValue", tagVvalue) + "&" + dt;
+                string SendMessage = Message.Replace("@TagValue", tagValue) + "&" + alarmTime;
                 //数据报文
                 SendMessageFun.AsyncSendMessage(SendMessage); //往客户端发送消息
 
                 //数据存储
                 DataRow tagObj = (DataRow)Base_ObjList[tagid];
                 // The message has already been sent when this runs, so a failing insert leaves a
-                // sent message with no stored row; tagVvalue must be integer text or
+                // sent message with no stored row; tagValue must be integer text or
                 // Convert.ToInt32 throws.
-                MisDataFun.Alarm_Insert2(Convert.ToInt32(tagObj["TagID"]), tagObj["工位号"].ToString(), tagObj["测量项目"].ToString(), Convert.ToInt32(tagVvalue), tagObj["测量位置"].ToString(), dt);
+                MisDataFun.Alarm_Insert2(Convert.ToInt32(tagObj["TagID"]), tagObj["工位号"].ToString(), tagObj["测量项目"].ToString(), Convert.ToInt32(tagValue), tagObj["测量位置"].ToString(), alarmTime);
             }
         }
 
@@ -174,7 +174,7 @@ namespace MisDataSaveDate
                 if (tagId[0].ToString() == "9")
                 {
                     string TagValue = data.TagValue.ToString();
-                    if ((object)data.TagValue == null) return;
+                    if (data.TagValue == null) return;
                     switch (TagValue.ToLower())
                     {
                         case "1":
@@ -269,15 +269,15 @@ namespace MisDataSaveDate
 
                 // e must be a CustomeEvetnArgs; any other object throws here and is caught below
                 // after the first log line has already been written.
-                CustomeEvetnArgs partCode = (CustomeEvetnArgs)e;
-                string opName = Convert.ToString(partCode.OpName);
-                int engineNo;
+                CustomeEvetnArgs tagEvent = (CustomeEvetnArgs)e;
+                string opName = Convert.ToString(tagEvent.OpName);
+                int engineTypeID;
                 string engineModel, engineCode, orderNo;
                 int palletNo;
                 // Product details are read from the PLC for the station at the time of the error,
                 // not taken from the event.
-                MIS_BASE.GetEngineTypeFromPLC(opName, out engineNo, out engineModel, out engineCode, out palletNo, out orderNo);
-                MyLogHelper.Error(FunName + errorOperate + "操作异常：", string.Format("工位号：{0}、总成号：{1}、机型：{2}、机型代码：{3}、订单号：{4}、托盘号：{5}", opName, engineCode, engineModel, engineNo, orderNo, palletNo));
+                MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineModel, out engineCode, out palletNo, out orderNo);
+                MyLogHelper.Error(FunName + errorOperate + "操作异常：", string.Format("工位号：{0}、总成号：{1}、机型：{2}、机型代码：{3}、订单号：{4}、托盘号：{5}", opName, engineCode, engineModel, engineTypeID, orderNo, palletNo));
 
                 string recordInfo = string.Format("{0}{1}操作异常  Message:{2}    InnerException: {3}：工位号：{4}、总成号：{5}、机型：{6}、机型代码：{7}、订单号：{8}、托盘号：{9}",
                     FunName,
@@ -287,7 +287,7 @@ namespace MisDataSaveDate
                     opName,
                     engineCode,   // 产品号
                     engineModel,        // 机型
-                    engineNo,        // 机型代码
+                    engineTypeID,        // 机型代码
                     orderNo,        // 订单号
                     palletNo);      // 托盘号
                 MisDataFun.LogRecording_OP(opName, "ERROR", "Manage", recordInfo);
