@@ -34,11 +34,11 @@ namespace MisDataFunDll
                 MesServerWork.MIS_BASE.Read_TagValueByTagTypeID((int)tagType.BarCodeReturn, OpName, out BarCodeExist);
                 if(BarCodeExist !="1")
                 {
-                    bool mqttSend;
+                    bool engineTypeGetOver;
                     // The controller must have reported the model handover before the scan can be
                     // compared. Without it the method stops with 2 and never reads the barcode.
-                    MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(OpName, out mqttSend);
-                    if(!mqttSend)
+                    MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(OpName, out engineTypeGetOver);
+                    if(!engineTypeGetOver)
                     {
                         string str = "无法扫码，PLC未传递机型!";
 
@@ -50,17 +50,17 @@ namespace MisDataFunDll
 
                    // The part-code lookup always runs, even when the next option replaces its
                    // result.
-                   string barCode1 = MisDataFun.GetPartCodeByBarCodde(OpName, BarCode);
+                   string productCode = MisDataFun.GetPartCodeByBarCodde(OpName, BarCode);
                     //托盘条码校验不车架号
                     if (MisDataFun.GetSpecialOpExist(OpName, "校验托盘码不拉PACK码"))
                     {
                         // With "校验托盘码不拉PACK码" configured, the raw scanned code is compared instead
                         // of the looked-up part code.
-                        barCode1 = BarCode;
+                        productCode = BarCode;
                     }
                     // This is an ordinal, case-sensitive string match. A null EngineID never
                     // matches a non-null code.
-                    if(EngineID == barCode1)
+                    if(EngineID == productCode)
                     {
                        // ReadOver is written true on a match and false on a mismatch, so the
                        // controller gets an explicit result either way.
@@ -229,11 +229,11 @@ namespace MisDataFunDll
                 // been written.
                 int EngineTypeID = Convert.ToInt32(dt.Rows[0]["机型代码"]);
                 string EngineName = dt.Rows[0]["产品型号"].ToString();
-                string OrderFrom = dt.Rows[0]["订单号"].ToString();
+                string OrderForm = dt.Rows[0]["订单号"].ToString();
                 MesServerWork.MIS_BASE.Write_EngineTypeID_MES(OpName, EngineTypeID);
                 MesServerWork.MIS_BASE.Write_EngineID_MES(OpName,EngineID);
                 MesServerWork.MIS_BASE.Write_EngineType_MES(OpName, EngineName);
-                MesServerWork.MIS_BASE.Write_OrderForm_MES(OpName, OrderFrom);
+                MesServerWork.MIS_BASE.Write_OrderForm_MES(OpName, OrderForm);
 
                 // The two completion flags are written last, after all four MES values are already
                 // in place.
