@@ -61,7 +61,7 @@ namespace MisDataFunDll
             }
             catch (Exception ex)
             {
-                message = ex.Message.ToString();
+                message = ex.Message;
             }
         }
 
@@ -92,7 +92,7 @@ namespace MisDataFunDll
             }
             catch (Exception ex)
             {
-                message = ex.Message.ToString();
+                message = ex.Message;
             }
         }
 
@@ -1247,7 +1247,7 @@ namespace MisDataFunDll
         /// With result 1, a non-empty message is logged as INFO. Any other result is logged as
         /// ERROR.
         /// </summary>
-        public static int CheckTJTimeAndSave(string opName, string EngineID,string barCode,int isSave,int checkTpye=1)
+        public static int CheckTJTimeAndSave(string opName, string EngineID,string barCode,int isSave,int checkType=1)
         {
             string queryStoreName;
             DataTable dt = new DataTable();
@@ -1258,7 +1258,7 @@ namespace MisDataFunDll
                         new SqlParameter("@工件编号", EngineID),
                         new SqlParameter("@物料码值", barCode),
                         new SqlParameter("@是否保存", isSave),
-                        new SqlParameter("@checkTpye", checkTpye),
+                        new SqlParameter("@checkTpye", checkType),
                     };
             DataLinkMesWork1.DataAccess.ExecuteStoredProcedure(queryStoreName, ref param, out dt);
             if (dt != null && dt.Rows.Count > 0)
@@ -1631,13 +1631,13 @@ namespace MisDataFunDll
             DataLinkMesWork1.DataAccess.ExecuteStoredProcedure(queryStoreName, ref param);
         }
 
-        public static void WorkStartInsert_FX(string opName, string opName1, string engineID, int isOK)
+        public static void WorkStartInsert_FX(string opName, string onlineOpName, string engineID, int isOK)
         {
             string queryStoreName = "测量数据发动机在线状态_增加数据_FX";
 
             SqlParameter[] param = new SqlParameter[] {
                     new SqlParameter("@工位号", opName),
-                    new SqlParameter("@上线工位号", opName1),
+                    new SqlParameter("@上线工位号", onlineOpName),
                     new SqlParameter("@发动机号", engineID),
                     new SqlParameter("@是否合格",isOK.ToString())
                 };
@@ -2469,23 +2469,23 @@ namespace MisDataFunDll
             hashtable_TagName = new Hashtable();
             hashtable_TagTypeTagName = new Hashtable();
 
-            String TagName, TagTypeName;
+            String TagName, TagTypeCode;
             DataTable dt_BaseData_tagTable_TagName = BaseData_tagTable_TagName();
             if (dt_BaseData_tagTable_TagName != null)
             {
                 for (int i = 0; i < dt_BaseData_tagTable_TagName.Rows.Count; i++)
                 {
                     TagName = dt_BaseData_tagTable_TagName.Rows[i]["TagName"].ToString();
-                    TagTypeName = dt_BaseData_tagTable_TagName.Rows[i]["变量类型代码"].ToString();
+                    TagTypeCode = dt_BaseData_tagTable_TagName.Rows[i]["变量类型代码"].ToString();
                     if (!hashtable_TagName.Contains(TagName))
                     {
-                        hashtable_TagName.Add(TagName, TagTypeName);
+                        hashtable_TagName.Add(TagName, TagTypeCode);
                     }
 
 
-                    if (!hashtable_TagTypeTagName.Contains(TagTypeName))
+                    if (!hashtable_TagTypeTagName.Contains(TagTypeCode))
                     {
-                        hashtable_TagTypeTagName.Add(TagTypeName, TagName);
+                        hashtable_TagTypeTagName.Add(TagTypeCode, TagName);
                     }
                 }
             }
@@ -2500,14 +2500,14 @@ namespace MisDataFunDll
         {
             hashtable_MesServerCode = new Hashtable();
             hashtable_MesDll = new Hashtable();
-            string opName, TagName, MesDll;
+            string opName, MesServerCode, MesDll;
             DataTable dt_MesServerCode = GetMesServerCodeFromMIS();
             if (dt_MesServerCode != null)
             {
                 for (int i = 0; i < dt_MesServerCode.Rows.Count; i++)
                 {
                     opName = dt_MesServerCode.Rows[i]["工位号"].ToString();
-                    TagName = dt_MesServerCode.Rows[i]["MesServerCode"].ToString();
+                    MesServerCode = dt_MesServerCode.Rows[i]["MesServerCode"].ToString();
                     MesDll = dt_MesServerCode.Rows[i]["MesDll"].ToString();
                     if (!hashtable_MesDll.Contains(opName))
                     {
@@ -2515,7 +2515,7 @@ namespace MisDataFunDll
                     }
                     if (!hashtable_MesServerCode.Contains(opName))
                     {
-                        hashtable_MesServerCode.Add(opName, TagName);
+                        hashtable_MesServerCode.Add(opName, MesServerCode);
                     }
                 }
             }
@@ -2540,13 +2540,13 @@ namespace MisDataFunDll
                 // then throws and is caught.
                 List<string> cmdList = GetCmdStringList(cmd);
                 //传递类型
-                String cmdType = cmdList[0].ToString();
+                String cmdType = cmdList[0];
                 //传递来源
-                String cmdFrom = cmdList[1].ToString();
+                String cmdFrom = cmdList[1];
                 //传递目的
-                String toOpname = cmdList[2].ToString();
+                String toOpname = cmdList[2];
                 //传递数据值
-                String content = cmdList[3].ToString();
+                String content = cmdList[3];
 
                 //获取目标工位dll路径
                 String path = "";
@@ -2586,7 +2586,7 @@ namespace MisDataFunDll
                 }
 
                 //执行dll方法
-                string result = MesWork.General.Reflection.ReflectionMethod(assembly, "MesServerFunctions", "FunctionMES", "FunWork", new object[] { text });
+                MesWork.General.Reflection.ReflectionMethod(assembly, "MesServerFunctions", "FunctionMES", "FunWork", new object[] { text });
 
             }
             catch (Exception ex)
