@@ -822,20 +822,20 @@ namespace DataLinkMesWork1
             try
             {
                 //使用事務進行數據的備份
-                using (SqlBulkCopy a = new SqlBulkCopy(connectionString,
+                using (SqlBulkCopy bulkCopy = new SqlBulkCopy(connectionString,
                     SqlBulkCopyOptions.UseInternalTransaction))
                 {
-                    a.DestinationTableName = dt.TableName;
+                    bulkCopy.DestinationTableName = dt.TableName;
                     // Columns are mapped by name, one to one. Every dt column must exist in the
                     // destination table under the same name, otherwise WriteToServer throws.
                     for (int i = 0; i < dt.Columns.Count; i++)  //dt數據性盤點表結構
 
                     {
-                        string columnName = dt.Columns[i].ColumnName.ToString();
-                        a.ColumnMappings.Add(columnName, columnName);
+                        string columnName = dt.Columns[i].ColumnName;
+                        bulkCopy.ColumnMappings.Add(columnName, columnName);
                     }
 
-                    a.WriteToServer(dt);//寫入數據庫
+                    bulkCopy.WriteToServer(dt);//寫入數據庫
                 }
                 flag = true;
             }
