@@ -13,7 +13,7 @@ SELECT [IDG],[TemplateName],[DefSelect],[UpdateTime] FROM [OL_Repair_Print_Templ
 ORDER BY [UpdateTime]
 ";
             // The ret flag comes from the helper; dt is handed back even if the query failed.
-            ret = DataLinkMesWork.SQLCommon.ExecuteDataTable(str, PP.ConnectionString_MES, out DataTable dt, out string str1);
+            ret = DataLinkMesWork.SQLCommon.ExecuteDataTable(str, PP.ConnectionString_MES, out DataTable dt, out string errorMessage);
             dt_Print_Template = dt;
             return ret;
         }
@@ -29,7 +29,7 @@ ORDER BY [UpdateTime]
 SELECT [TemplateContent] FROM [OL_Repair_Print_Template]
 WHERE [IDG] = @IDG
 ";
-            ret = DataLinkMesWork.SQLCommon.ExecuteDataTable(str, PP.ConnectionString_MES, out DataTable dt, out string str1);
+            ret = DataLinkMesWork.SQLCommon.ExecuteDataTable(str, PP.ConnectionString_MES, out DataTable dt, out string errorMessage);
             // No matching row leaves templateStr empty while ret may still be true.
             if (dt.Rows.Count > 0)
             {
@@ -48,7 +48,7 @@ WHERE [IDG] = @IDG
 SELECT top 1 [TemplateContent] FROM [OL_Repair_Print_Template]
 WHERE [DefSelect]= 'True'
 ";
-            ret = DataLinkMesWork.SQLCommon.ExecuteDataTable(str, PP.ConnectionString_MES, out DataTable dt, out string str1);
+            ret = DataLinkMesWork.SQLCommon.ExecuteDataTable(str, PP.ConnectionString_MES, out DataTable dt, out string errorMessage);
             if (dt.Rows.Count > 0)
             {
                 templateStr = dt.Rows[0]["TemplateContent"].ToString();
