@@ -31,7 +31,7 @@ namespace MesDataFunction
             {
                 string TagTypeDataType = dt.Rows[i]["TagTypeDataType"].ToString();
                 string TagName = dt.Rows[i]["TagName"].ToString();
-                string Detail = dt.Rows[i]["变量类型代码"].ToString();
+                string TagTypeCode = dt.Rows[i]["变量类型代码"].ToString();
                 string TagTypeChange = dt.Rows[i]["TagTypeChange"].ToString();
                 string WebTagTypeChange = dt.Rows[i]["WebTagTypeChange"].ToString();
                 string MesTagTypeChange = dt.Rows[i]["MesTagTypeChange"].ToString();
@@ -39,12 +39,12 @@ namespace MesDataFunction
                 // First row wins: a repeated TagName or code keeps its earliest value, so sheet
                 // order decides which duplicate is used.
                 if (!MIS_BASE.hashtable_TagType.AllKeys.Contains(TagName))
-                    MIS_BASE.hashtable_TagType.Add(TagName, Detail);
+                    MIS_BASE.hashtable_TagType.Add(TagName, TagTypeCode);
 
                 // Keyed by code rather than TagName, so two tag names sharing one code map back to
                 // whichever appears first.
-                if (!MIS_BASE.hashtable_TagTypeTagName.AllKeys.Contains(Detail))
-                    MIS_BASE.hashtable_TagTypeTagName.Add(Detail, TagName);
+                if (!MIS_BASE.hashtable_TagTypeTagName.AllKeys.Contains(TagTypeCode))
+                    MIS_BASE.hashtable_TagTypeTagName.Add(TagTypeCode, TagName);
 
                 if (!MIS_BASE.hashtable_TagTypeChange.AllKeys.Contains(TagName))
                     MIS_BASE.hashtable_TagTypeChange.Add(TagName, TagTypeChange);
@@ -55,8 +55,8 @@ namespace MesDataFunction
                 if (!MIS_BASE.hashtable_WebTagTypeChange.AllKeys.Contains(TagName))
                     MIS_BASE.hashtable_WebTagTypeChange.Add(TagName, WebTagTypeChange);
 
-                if (!MIS_BASE.hashtable_TagTypeDataType.AllKeys.Contains(Detail))
-                    MIS_BASE.hashtable_TagTypeDataType.Add(Detail, TagTypeDataType);
+                if (!MIS_BASE.hashtable_TagTypeDataType.AllKeys.Contains(TagTypeCode))
+                    MIS_BASE.hashtable_TagTypeDataType.Add(TagTypeCode, TagTypeDataType);
             }
 
             // The _Temp copies are built only after the loop, so they hold the de-duplicated final
@@ -99,23 +99,23 @@ namespace MesDataFunction
             {
                 string TagTypeDataType = dt.Rows[i]["TagTypeDataType"].ToString();
                 string TagName = dt.Rows[i]["TagName"].ToString();
-                string Detail = dt.Rows[i]["变量类型代码"].ToString();
+                string TagTypeCode = dt.Rows[i]["变量类型代码"].ToString();
                 string TagTypeChange = dt.Rows[i]["TagTypeChange"].ToString();
                 string WebTagTypeChange = dt.Rows[i]["WebTagTypeChange"].ToString();
                 string MesTagTypeChange = dt.Rows[i]["MesTagTypeChange"].ToString();
 
                 if (!MIS_BASE.hashtable_TagType.AllKeys.Contains(TagName))
-                    MIS_BASE.hashtable_TagType.Add(TagName, Detail);
-                if (!MIS_BASE.hashtable_TagTypeTagName.AllKeys.Contains(Detail))
-                    MIS_BASE.hashtable_TagTypeTagName.Add(Detail, TagName);
+                    MIS_BASE.hashtable_TagType.Add(TagName, TagTypeCode);
+                if (!MIS_BASE.hashtable_TagTypeTagName.AllKeys.Contains(TagTypeCode))
+                    MIS_BASE.hashtable_TagTypeTagName.Add(TagTypeCode, TagName);
                 if (!MIS_BASE.hashtable_TagTypeChange.AllKeys.Contains(TagName))
                     MIS_BASE.hashtable_TagTypeChange.Add(TagName, TagTypeChange);
                 if (!MIS_BASE.hashtable_MesTagTypeChange.AllKeys.Contains(TagName))
                     MIS_BASE.hashtable_MesTagTypeChange.Add(TagName, MesTagTypeChange);
                 if (!MIS_BASE.hashtable_WebTagTypeChange.AllKeys.Contains(TagName))
                     MIS_BASE.hashtable_WebTagTypeChange.Add(TagName, WebTagTypeChange);
-                if (!MIS_BASE.hashtable_TagTypeDataType.AllKeys.Contains(Detail))
-                    MIS_BASE.hashtable_TagTypeDataType.Add(Detail, TagTypeDataType);
+                if (!MIS_BASE.hashtable_TagTypeDataType.AllKeys.Contains(TagTypeCode))
+                    MIS_BASE.hashtable_TagTypeDataType.Add(TagTypeCode, TagTypeDataType);
             }
 
             // Copied after all rows are processed, mirroring the file overload so both sources
