@@ -22,36 +22,36 @@ namespace MesDataFunction
             // @TowCode is replaced first, so a field value containing that marker is left as
             // literal text.
             string zplStr = Template_Make_Zpl(templateStr, code);
-            string p1 = "";
-            string p2 = "";
-            string p3 = "";
+            string leftTop = "";
+            string rightTop = "";
+            string leftBottom = "";
             for (int i = 0; i < labelFields.Count; i++)
             {
                 if (labelFields[i].Field == "TEXT1")
                 {
                     zplStr = zplStr.Replace("@LeftTop", labelFields[i].Value);
-                    p1 = labelFields[i].Value;
+                    leftTop = labelFields[i].Value;
                 }
                 if (labelFields[i].Field == "TEXT2")
                 {
                     zplStr = zplStr.Replace("@RightTop", labelFields[i].Value);
-                    p2 = labelFields[i].Value;
+                    rightTop = labelFields[i].Value;
 
 
                 }
                 if (labelFields[i].Field == "TEXT3")
                 {
                     zplStr = zplStr.Replace("@LeftBottom", labelFields[i].Value);
-                    p3 = labelFields[i].Value;
+                    leftBottom = labelFields[i].Value;
                 }
             }
 
             // The record is stored before publishing, so a failed publish still leaves a print
             // record.
-            if (p1 != "" && p2 != "" && p3 != "")
+            if (leftTop != "" && rightTop != "" && leftBottom != "")
             {
-                MisDataFunDll.MisDataFun.OpPrintBarCodeRecord_Add(opName, code, p1, p2, p3);
-                ret = PrintTo.PrintByMqtt(opName, p1, p2, p3, code);
+                MisDataFunDll.MisDataFun.OpPrintBarCodeRecord_Add(opName, code, leftTop, rightTop, leftBottom);
+                ret = PrintTo.PrintByMqtt(opName, leftTop, rightTop, leftBottom, code);
             }
             else
             {
