@@ -21,11 +21,11 @@ namespace MesServerFunctions
         #region 总程序入口，处理旧的web传递入PLC数据
         public void FunWork(string recData)
         {
-            // The command string must yield at least four fields: device, line, station and value.
+            // The command string must yield at least four fields: device, web request type, station and value.
             // For PLC, the value is the JSON of the event args.
             List<string> list = MisDataFun.GetCmdStringList(recData);
             string deviceID = list[0].ToString();
-            string lineNumber = list[1].ToString();
+            string webRequestType = list[1].ToString();
             string opName = list[2].ToString();
             string recValue = list[3].ToString();
             CustomeEvetnArgs e = new CustomeEvetnArgs();
@@ -38,7 +38,7 @@ namespace MesServerFunctions
                     break;
                 case "WEB":
                     e.OpName = opName;
-                    e.TagValue = lineNumber + "|" + recValue;
+                    e.TagValue = webRequestType + "|" + recValue;
                     fun_WebSubmit(e);
                     break;
                 case "PLC":
@@ -99,10 +99,10 @@ namespace MesServerFunctions
                         case "67":
                             break;
                         case "63":
-                            string PlcStatusStr = "";
-                            MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, opName, out PlcStatusStr);
+                            string plcStatus = "";
+                            MesServerWork.MIS_BASE.Read_TagValueByTagTypeID(63, opName, out plcStatus);
                             // "true" or "1" is reported as 1 (running), any other value as 0.
-                            if (PlcStatusStr.ToLower() != "true" && PlcStatusStr.ToLower() != "1")
+                            if (plcStatus.ToLower() != "true" && plcStatus.ToLower() != "1")
                             {
                                 SendMessageFun.SendInfomation("PlcStatus", "0", opName);
                             }
@@ -226,7 +226,7 @@ namespace MesServerFunctions
                 bool isHaveNg = false;
                 // The call overwrites workStepProperty through its out parameter. The value read
                 // from the table is only used for the check above.
-                bool isOver = GetShaftWoringStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
+                bool isOver = GetShaftWorkingStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
 
                 // The position and socket number must be written to the PLC before FixAllow is
                 // set, so the PLC never tightens with stale codes.
@@ -269,7 +269,7 @@ namespace MesServerFunctions
         /// <param name="workStepProperty"></param>
         /// <param name="isHaveNg"></param>
         /// <returns></returns>
-        private bool GetShaftWoringStepIsWorked_WorkGroup(string opName, int engineTypeID, string engineType, out int ProcessCode, out int BoltCode, out int workStepProperty, out bool isHaveNg)
+        private bool GetShaftWorkingStepIsWorked_WorkGroup(string opName, int engineTypeID, string engineType, out int ProcessCode, out int BoltCode, out int workStepProperty, out bool isHaveNg)
         {
             ProcessCode = 0;
             BoltCode = 0;
@@ -308,9 +308,9 @@ namespace MesServerFunctions
             //工况图输出 
             SendMessageFun.SendMessage("5123", "1111", OpName);//出站图输出
 
-            int repairStatuPLC = 0;
-            MesServerWork.MIS_BASE.Read_RepairStatus_PLC(OpName, out repairStatuPLC);
-            SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(repairStatuPLC), OpName);
+            int repairStatusPLC = 0;
+            MesServerWork.MIS_BASE.Read_RepairStatus_PLC(OpName, out repairStatusPLC);
+            SendMessageFun.SendInfomation("RepairPartStatusPLC", Convert.ToString(repairStatusPLC), OpName);
 
             MisDataFun.MesServer_Judge_IsCanWork(OpName, out mesErrorType);
 
@@ -416,47 +416,47 @@ namespace MesServerFunctions
         /// <param name="OpName"></param>
         private string Sendmessage(char Num, string Value, string OpName)
         {
-            String temps;
+            String message;
             string resultInfo = "";
             switch (Num)
             {
                 case '1':
-                    temps = "MES|ProcessList|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);//工艺卡
+                    message = "MES|ProcessList|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);//工艺卡
                     break;
                 case '2':
-                    temps = "MES|MaterialList|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);//物料清单
+                    message = "MES|MaterialList|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);//物料清单
                     break;
                 case '3':
-                    temps = "MES|PicShow|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);//发动机图片
+                    message = "MES|PicShow|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);//发动机图片
                     break;
                 case '4':
-                    temps = "MES|OrderFormList|" + OpName + "|" + Value;
-                    AsyncSendMessage(temps);//定义表信息
+                    message = "MES|OrderFormList|" + OpName + "|" + Value;
+                    AsyncSendMessage(message);//定义表信息
                     break;
                 case '5':
-                    temps = "MES|ShowMoby|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);//出站图
+                    message = "MES|ShowMoby|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);//出站图
                     break;
                 case '6':
-                    temps = "MES|MaterialCheckPosition|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);
+                    message = "MES|MaterialCheckPosition|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);
                     break;
                 case '7':
-                    temps = "MES|WorkStart|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);//开始工作
+                    message = "MES|WorkStart|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);//开始工作
                     break;
                 case '8'://不合格
                     break;
                 case '9':
-                    temps = "MES|ConfirmOkGo|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);//允许出站
+                    message = "MES|ConfirmOkGo|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);//允许出站
                     break;
                 case 'a':
-                    temps = "MES|FixAllow|" + OpName + "|" + Value;
-                    resultInfo = AsyncSendMessage(temps);//是否允许拧紧
+                    message = "MES|FixAllow|" + OpName + "|" + Value;
+                    resultInfo = AsyncSendMessage(message);//是否允许拧紧
                     break;
                 default:
                     break;
@@ -467,8 +467,8 @@ namespace MesServerFunctions
 
         private string SendInfomation(string Command, string Value, string OpName)
         {
-            string temps = "MES|" + Command + "|" + OpName + "|" + Value;
-            return AsyncSendMessage(temps);
+            string message = "MES|" + Command + "|" + OpName + "|" + Value;
+            return AsyncSendMessage(message);
         }
 
         /// <summary>
@@ -544,9 +544,9 @@ namespace MesServerFunctions
 
                 bool plcPartLoad;
                 MesServerWork.MIS_BASE.Read_PartLoad(opName, out plcPartLoad);
-                bool icZZ_EngineTypeGetOver_MES;
-                MesServerWork.MIS_BASE.Read_EngineTypeGetOver_MES(opName, out icZZ_EngineTypeGetOver_MES);
-                if (plcPartLoad && (!icZZ_EngineTypeGetOver_MES))
+                bool engineTypeGetOverMES;
+                MesServerWork.MIS_BASE.Read_EngineTypeGetOver_MES(opName, out engineTypeGetOverMES);
+                if (plcPartLoad && (!engineTypeGetOverMES))
                 {
                     if (MisDataBaseFun.WriteEngineDataByEngineID(opName, materialCode)) return;
                 }
@@ -554,26 +554,26 @@ namespace MesServerFunctions
                 #endregion
 
                 #region 判断MES点是否具备申请条件
-                bool icZZ_EngineGetOver_PLC;
-                MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opName, out icZZ_EngineGetOver_PLC);
+                bool engineGetOverPLC;
+                MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opName, out engineGetOverPLC);
                 //工件到位，PLC上传打标机型信息 开始申请二维码信息，机型为空返回
 
-                if (!icZZ_EngineGetOver_PLC)
+                if (!engineGetOverPLC)
                 {
-                    string mes1 = "【" + opName + "】无法扫码，PLC未传递机型";
-                    SendMessageFun.AsyncSendMessage_Notice_Error(opName, mes1, "条码扫描");
-                    MisDataFun.LogRecording_OP(opName, "ERROR", "barcode", mes1);
+                    string message = "【" + opName + "】无法扫码，PLC未传递机型";
+                    SendMessageFun.AsyncSendMessage_Notice_Error(opName, message, "条码扫描");
+                    MisDataFun.LogRecording_OP(opName, "ERROR", "barcode", message);
                     return;
                 }
 
-                int EngineType_PLCParameter;
+                int EngineTypeID_PLC;
                 string EngineType_PLCString;
                 string EngineID_PLCString;
                 int PartPallet_Code;
-                string outOrderFrom;
-                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out EngineType_PLCParameter, out EngineType_PLCString, out EngineID_PLCString, out PartPallet_Code, out outOrderFrom);
+                string outOrderForm;
+                MesServerWork.MIS_BASE.GetEngineTypeFromPLC(opName, out EngineTypeID_PLC, out EngineType_PLCString, out EngineID_PLCString, out PartPallet_Code, out outOrderForm);
                 int engineTypeID_PDC = 0;
-                MisDataFun.Moby_Select_PDC(EngineID_PLCString, out outOrderFrom, out EngineType_PLCString, out engineTypeID_PDC);//对号加工单，机型
+                MisDataFun.Moby_Select_PDC(EngineID_PLCString, out outOrderForm, out EngineType_PLCString, out engineTypeID_PDC);//对号加工单，机型
                 #endregion
 
 
@@ -586,8 +586,8 @@ namespace MesServerFunctions
                 if (palletState == 2) return;
                 if (palletState == 3)//没有工序
                 {
-                    MisDataFun.OpName_MIS_MOBY_Insert(opName, EngineType_PLCParameter, EngineType_PLCString, EngineID_PLCString, PartPallet_Code, outOrderFrom, 0, 0, "");
-                    EngineTypeGetOver_PLC_Work(opName, EngineType_PLCParameter, EngineType_PLCString, EngineID_PLCString, PartPallet_Code, outOrderFrom);
+                    MisDataFun.OpName_MIS_MOBY_Insert(opName, EngineTypeID_PLC, EngineType_PLCString, EngineID_PLCString, PartPallet_Code, outOrderForm, 0, 0, "");
+                    EngineTypeGetOver_PLC_Work(opName, EngineTypeID_PLC, EngineType_PLCString, EngineID_PLCString, PartPallet_Code, outOrderForm);
                     return;
                 }
                 #endregion
@@ -616,7 +616,7 @@ namespace MesServerFunctions
                     //发送消息给工位机条码信息 同时发送工位名
                     SendMessageFun.SendMessage("2", "11", opName);
                     //开始工作
-                    InitWorkStep(opName, EngineType_PLCParameter, EngineType_PLCString, EngineID_PLCString);
+                    InitWorkStep(opName, EngineTypeID_PLC, EngineType_PLCString, EngineID_PLCString);
                 }
                 else
                 {
@@ -924,7 +924,7 @@ namespace MesServerFunctions
                     int BoltCode = 0;
                     int ProcessCode = 0;
                     bool isHaveNg = false;
-                    bool isOver = GetShaftWoringStepIsWorked_WorkGroup(opName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
+                    bool isOver = GetShaftWorkingStepIsWorked_WorkGroup(opName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
                     if (!isOver)
                     {
                         //本次拧紧合格 才允许下一颗
@@ -1002,7 +1002,7 @@ namespace MesServerFunctions
                 int BoltCode = 0;
                 int ProcessCode = 0;
                 bool isHaveNg = false;
-                bool isOver = GetShaftWoringStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
+                bool isOver = GetShaftWorkingStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
                 if (!isOver)
                 {
                     SendInfomation("FixAllowGuid", System.Convert.ToString(ProcessCode) + "&" + System.Convert.ToString(BoltCode), OpName);
@@ -1318,7 +1318,7 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(engineGetOverPLC)), Opname);
                 SendMessageFun.SendMessage("5123", "1111", Opname);
-                bool isOver = GetShaftWoringStepIsWorked_WorkGroup(Opname, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
+                bool isOver = GetShaftWorkingStepIsWorked_WorkGroup(Opname, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out isHaveNg);
                 if (fixAllow)
                 {
                     if (!isOver)
@@ -1519,19 +1519,19 @@ namespace MesServerFunctions
         {
             int result = 1;
             int tagID, tagID1, tagID2;
-            string tavIDValue1, tavIDValue2;
+            string tagValue1, tagValue2;
             int isGoodBad1, isGoodBad2;
             string MaxValue1, MaxValue2, MinValue1, MinValue2;
             Hashtable valueList;
             MesServerWork.MIS_BASE.ReadPLC_Sync_ValueList(opName, out valueList);
-            GetTagIDBytagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tavIDValue1, out tavIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
+            GetTagIDByTagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tagValue1, out tagValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
             if (tagID == -1 || tagID1 == -1)
             {
                 return 0;
             }
             else
             {
-                GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tavIDValue1, tavIDValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
+                GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tagValue1, tagValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
                 // Whatever result this returns is treated by GetTagValue as 1 (pass) or anything
                 // else (fail), so 0 and other codes both mean NG.
                 if (isGoodBad1 != 1) result = isGoodBad1;
@@ -1550,15 +1550,15 @@ namespace MesServerFunctions
         /// group by TagItemOrderBy: 0 is the result, 1 the value, 2 the maximum and 3 the minimum.
         /// A result of -1 is always turned into 0.
         /// </summary>
-        private void GetTagIDBytagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tavIDValue1, out string tavIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
+        private void GetTagIDByTagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tagValue1, out string tagValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
         {
             int[] resultArray = new int[32];
             bool isArrayResult = false;
             tagID = -1;
             tagID1 = -1;
             tagID2 = -1;
-            tavIDValue1 = "";
-            tavIDValue2 = "";
+            tagValue1 = "";
+            tagValue2 = "";
             MaxValue1 = "";
             MaxValue2 = "";
             MinValue1 = "";
@@ -1644,7 +1644,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID1 = tagIDValue;
-                                tavIDValue1 = tagValueStr;
+                                tagValue1 = tagValueStr;
                                 break;
                             case 2:
                                 MaxValue1 = tagValueStr;
@@ -1682,7 +1682,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID2 = tagIDValue;
-                                tavIDValue2 = tagValueStr;
+                                tagValue2 = tagValueStr;
                                 break;
                             case 2:
                                 MaxValue2 = tagValueStr;
@@ -1698,8 +1698,8 @@ namespace MesServerFunctions
                     tagID = -1;
                     tagID1 = -1;
                     tagID2 = -1;
-                    tavIDValue1 = "";
-                    tavIDValue2 = "";
+                    tagValue1 = "";
+                    tagValue2 = "";
                     MaxValue1 = "";
                     MaxValue2 = "";
                     MinValue1 = "";
@@ -1710,11 +1710,11 @@ namespace MesServerFunctions
             }
         }
 
-        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tavIDValue1, string tavIDValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
+        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tagValue1, string tagValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
         {
             // One row is written per result group, and each call passes the same tag id twice.
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tavIDValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tavIDValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
         }
 
         /// <summary>
