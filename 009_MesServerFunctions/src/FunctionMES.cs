@@ -24,10 +24,10 @@ namespace MesServerFunctions
             // The command string must yield at least four fields: device, web request type, station and value.
             // For PLC, the value is the JSON of the event args.
             List<string> list = MisDataFun.GetCmdStringList(recData);
-            string deviceID = list[0].ToString();
-            string webRequestType = list[1].ToString();
-            string opName = list[2].ToString();
-            string recValue = list[3].ToString();
+            string deviceID = list[0];
+            string webRequestType = list[1];
+            string opName = list[2];
+            string recValue = list[3];
             CustomeEvetnArgs e = new CustomeEvetnArgs();
             switch (deviceID)
             {
@@ -358,7 +358,7 @@ namespace MesServerFunctions
             if (EngineTypeID <= 0 || EngineID == "")
             {
                 MesServerWork.MIS_BASE.Write_TagValueByTagTypeID(34, OpName, true);
-                string message = string.Format("【{0}】PLC机型写入为空，EngineTypeID：{1}，EngineID：{2}", OpName, EngineTypeID, EngineID); ;
+                string message = string.Format("【{0}】PLC机型写入为空，EngineTypeID：{1}，EngineID：{2}", OpName, EngineTypeID, EngineID);
                 SendMessage.AsyncSendMessage_Notice(OpName, message);
                 MisDataFun.LogRecording_OP(OpName, "ERROR", "EngineTypeGetOver", message);
             }
@@ -691,7 +691,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "ConfirmOkGo", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "ConfirmOkGo", ex.Message);
             }
         }
 
@@ -1100,8 +1100,8 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MyLogHelper.Error("PartLoad", ex.Message.ToString());
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "PartLoad", ex.Message.ToString());
+                MyLogHelper.Error("PartLoad", ex.Message);
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "PartLoad", ex.Message);
             }
         }
 
@@ -1119,8 +1119,8 @@ namespace MesServerFunctions
                 string engineID = "";
                 string[] recList = recValue.Split('|');
                 if (recList.Length != 2) return;
-                string command = recList[0].ToString();
-                string commandValue = recList[1].ToString();
+                string command = recList[0];
+                string commandValue = recList[1];
                 int valueCount = commandValue.Split('&').Length;
                 // The null check looks at the EngineTypeID table, but the lookup uses the EngineID
                 // table. Both are filled by the same init call.
@@ -1359,7 +1359,7 @@ namespace MesServerFunctions
             }
             if (qualityMask == 1)
             {
-                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(qualityMask)), Opname);
+                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(qualityMask), Opname);
             }
             if (plcStatus.ToLower() != "true" && plcStatus.ToLower() != "1")
             {
@@ -1445,7 +1445,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", ex.Message);
             }
         }
 
