@@ -21,14 +21,14 @@ namespace MesServerFunctions
         #region 公共方法
         public void FunWork(string recData)
         {
-            // The message must carry at least four fields in this order: command, remote IP,
+            // The message must carry at least four fields in this order: command, web request type,
             // station name and value. With fewer fields this indexing throws, and nothing in this
             // method catches it.
-            List<string> RecData = MisDataFun.GetCmdStringList(recData);
-            string Command = RecData[0].ToString();
-            string RemoteIP = RecData[1].ToString();
-            string OpName = RecData[2].ToString();
-            string Value = RecData[3].ToString();
+            List<string> list = MisDataFun.GetCmdStringList(recData);
+            string Command = list[0].ToString();
+            string webRequestType = list[1].ToString();
+            string OpName = list[2].ToString();
+            string Value = list[3].ToString();
 
             //2.1 发送过来的数据解析
             CustomeEvetnArgs customizeEvents = new CustomeEvetnArgs();
@@ -44,10 +44,10 @@ namespace MesServerFunctions
                 case "WEB":
 
                     customizeEvents.OpName = OpName;
-                    // The remote IP is placed in front of the web value with a '|' between them.
+                    // The web request type is placed in front of the web value with a '|' between them.
                     // WebSubmit later splits TagValue on '|' and stops unless it gets exactly two
                     // fields.
-                    customizeEvents.TagValue = (RemoteIP + "|" + Value);
+                    customizeEvents.TagValue = (webRequestType + "|" + Value);
                     fun_WebSubmit(customizeEvents);
                     break;
                 case "PLC"://PLC
@@ -57,29 +57,29 @@ namespace MesServerFunctions
                     // built above.
                     customizeEvents = Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(Value);
 
-                    string TagTypeCode = customizeEvents.TagID.ToString();
+                    string tagID = customizeEvents.TagID.ToString();
 
 
                     // Boolean tag values are turned into "0"/"1" before dispatch. The handlers
                     // compare against "1" or call Convert.ToInt32, and Convert.ToInt32("True")
                     // would throw. For example, "True" becomes "1", while "12.5" or "abc" pass
                     // through unchanged.
-                    string Value_serial;
+                    string tagValueStr;
                     switch (customizeEvents.TagValue.ToString().ToLower())
                     {
                         case "false":
-                            Value_serial = "0";
+                            tagValueStr = "0";
                             break;
                         case "true":
-                            Value_serial = "1";
+                            tagValueStr = "1";
                             break;
                         default:
-                            Value_serial = customizeEvents.TagValue.ToString();
+                            tagValueStr = customizeEvents.TagValue.ToString();
                             break;
 
                     }
 
-                    customizeEvents.TagValue = Value_serial;
+                    customizeEvents.TagValue = tagValueStr;
 
                     // Dispatch uses TagTypeCodeID, the kind of signal, not the individual tag.
                     // Each case hands the event to a worker, so this switch returns at once.
@@ -321,9 +321,9 @@ namespace MesServerFunctions
                 return;
             }
 
-            // The lookup may overwrite the order, type and type ID through ref before they are
-            // stored. The insert and the follow-up therefore use the looked-up values when there
-            // are any.
+            // The lookup overwrites the order, type and type ID through out before they are
+            // stored (with empty values and 0 when it finds no row). The insert and the follow-up
+            // therefore use the looked-up values.
             MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineType, out EngineTypeID);
             //添加事务箱体码对应
             MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, PartPallet_Code, OrderForm, 0, 0, "");
@@ -976,8 +976,7 @@ namespace MesServerFunctions
                 var customizeEvents = (CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(customizeEvents.OpName);
 
-                string SN = "";
-                string workName = "";
+                string engineID = "";
                 string[] strArray = Convert.ToString(customizeEvents.TagValue).Split('|');
                 // TagValue must split into exactly two fields, the button name and its value. Any
                 // other shape is ignored.
@@ -987,8 +986,7 @@ namespace MesServerFunctions
                 string Value = strArray[1].ToString();
                 // The value may hold several '&'-separated items. Their count limits the Barcode
                 // button below.
-                string[] strArray1 = Value.Split('&');
-                int SmallCount = strArray1.Length;
+                int valueCount = Value.Split('&').Length;
                 // The station tables are built on first use, so the lookups below do not fail on a
                 // fresh start.
                 if (MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
@@ -998,7 +996,7 @@ namespace MesServerFunctions
 
                 if (MIS_BASE.hashtable_EngineGetOver_EngineID.ContainsKey(OpName))
                 {
-                    workName = MIS_BASE.hashtable_EngineGetOver_EngineID[OpName].ToString();
+                    engineID = MIS_BASE.hashtable_EngineGetOver_EngineID[OpName].ToString();
                 }
 
                 if (MIS_BASE.hashtable_OpNameRepair == null)
@@ -1011,12 +1009,13 @@ namespace MesServerFunctions
                 //从该操作员对应的客户端
                 webEvents.OpName = OpName;
                 webEvents.TagValue = Value;
+                bool workStart;
                
                 switch (button)
                 {
                     case "Barcode":
                         // A barcode submit with more than one '&' item is dropped.
-                        if (SmallCount > 1)
+                        if (valueCount > 1)
                             return;
                         fun_Barcode(webEvents);
                         break;
@@ -1094,8 +1093,8 @@ namespace MesServerFunctions
 
                         // A reload request is sent to tag 35 only while a workpiece-present signal
                         // exists.
-                        MIS_BASE.Read_WorkStart(OpName, out bool b);
-                        if (b)
+                        MIS_BASE.Read_WorkStart(OpName, out workStart);
+                        if (workStart)
                         {
                             MIS_BASE.Write_TagValueByTagTypeID(35, OpName, 1);
 
@@ -1109,8 +1108,8 @@ namespace MesServerFunctions
                         }
                         break;
                     case "skipWork":
-                        MIS_BASE.Read_WorkStart(OpName, out bool b1);
-                        if (b1)
+                        MIS_BASE.Read_WorkStart(OpName, out workStart);
+                        if (workStart)
                         {
                             // Skipping raises every handshake flag the controller waits for, so
                             // the workpiece can move on without any checks. This happens only when
@@ -1158,46 +1157,46 @@ namespace MesServerFunctions
             // connected. Only flags that are set get sent, so the screen must start from a cleared
             // state.
             MIS_BASE.GetEngineTypeFromDB(Opname, out EngineTypeID, out EngineType, out EngineID, out PartPallet_Code);
-            MIS_BASE.Read_FixAllow(Opname, out bool b);
-            MIS_BASE.Read_FixOK(Opname, out bool b1);
-            MIS_BASE.Read_FixOver(Opname, out bool b2);
-            MIS_BASE.Read_WorkStart(Opname, out bool b3);
-            MIS_BASE.Read_PartLoad(Opname, out bool b4);
-            MIS_BASE.Read_EngineGetOver_PLC(Opname, out bool b5);
-            MIS_BASE.Read_QualityData_Read_CF(Opname, out bool b6);
-            MIS_BASE.Read_MesReadOver(Opname, out bool b7);
-            MIS_BASE.Read_MaterialVerifyOver(Opname, out bool b8);
+            MIS_BASE.Read_FixAllow(Opname, out bool fixAllow);
+            MIS_BASE.Read_FixOK(Opname, out bool fixOK);
+            MIS_BASE.Read_FixOver(Opname, out bool fixOver);
+            MIS_BASE.Read_WorkStart(Opname, out bool workStart);
+            MIS_BASE.Read_PartLoad(Opname, out bool partLoad);
+            MIS_BASE.Read_EngineGetOver_PLC(Opname, out bool engineGetOverPLC);
+            MIS_BASE.Read_QualityData_Read_CF(Opname, out bool qualityDataRead);
+            MIS_BASE.Read_MesReadOver(Opname, out bool mesReadOver);
+            MIS_BASE.Read_MaterialVerifyOver(Opname, out bool materialVerifyOver);
             MIS_BASE.Read_QualityMask(Opname, out int QualityMask);
 
-            if (b3)
+            if (workStart)
             {
-                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(b3)), Opname);
+                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(workStart)), Opname);
             }
 
-            if (b4)
+            if (partLoad)
             {
-                SendMessageFun.SendInfomation("PartLoad", Convert.ToString(Convert.ToInt32(b4)), Opname);
+                SendMessageFun.SendInfomation("PartLoad", Convert.ToString(Convert.ToInt32(partLoad)), Opname);
             }
-            if (b5)
+            if (engineGetOverPLC)
             {
-                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(b5)), Opname);
+                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(engineGetOverPLC)), Opname);
                 SendMessageFun.SendMessage("5123", "1111", Opname);
             }
-            if (b)
+            if (fixAllow)
             {
-                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(b)), Opname);
+                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(fixAllow)), Opname);
             }
-            if (b6)
+            if (qualityDataRead)
             {
-                SendMessageFun.SendInfomation("MesRead", Convert.ToString(Convert.ToInt32(b6)), Opname);
+                SendMessageFun.SendInfomation("MesRead", Convert.ToString(Convert.ToInt32(qualityDataRead)), Opname);
             }
-            if (b7)
+            if (mesReadOver)
             {
-                SendMessageFun.SendInfomation("MesReadOver", Convert.ToString(Convert.ToInt32(b7)), Opname);
+                SendMessageFun.SendInfomation("MesReadOver", Convert.ToString(Convert.ToInt32(mesReadOver)), Opname);
             }
-            if (b8)
+            if (materialVerifyOver)
             {
-                SendMessageFun.SendInfomation("MaterialVerifyOver", Convert.ToString(Convert.ToInt32(b8)), Opname);
+                SendMessageFun.SendInfomation("MaterialVerifyOver", Convert.ToString(Convert.ToInt32(materialVerifyOver)), Opname);
             }
             // The mask is shown only when it equals 1.
             if (QualityMask == 1)
@@ -1217,17 +1216,17 @@ namespace MesServerFunctions
 
 
             #region 维修问题在界面显示
-            if (b)
+            if (fixAllow)
             {
-                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(b)), Opname);
+                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(fixAllow)), Opname);
             }
-            if (b1)
+            if (fixOK)
             {
-                SendMessageFun.SendInfomation("FixOK", Convert.ToString(Convert.ToInt32(b1)), Opname);
+                SendMessageFun.SendInfomation("FixOK", Convert.ToString(Convert.ToInt32(fixOK)), Opname);
             }
-            if (b2)
+            if (fixOver)
             {
-                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(b2)), Opname);
+                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(fixOver)), Opname);
             }
 
             //报警索引
@@ -1248,8 +1247,8 @@ namespace MesServerFunctions
             foreach (DictionaryEntry de in hashtable_AlarmMsg_LocalHistory)
             {
                 string AlarmId = de.Key.ToString();
-                string AlarmType = de.Value.ToString();
-                MisDataSaveDate.FuntionMesRead.Send_AlarmMsg(AlarmId, AlarmType);
+                string AlarmValue = de.Value.ToString();
+                MisDataSaveDate.FuntionMesRead.Send_AlarmMsg(AlarmId, AlarmValue);
             }
         }
 
@@ -1263,23 +1262,23 @@ namespace MesServerFunctions
             {
                 var customizeEvents = (CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(customizeEvents.OpName);
-                string button = customizeEvents.TagValue.ToString();
+                string tagValue = customizeEvents.TagValue.ToString();
 
-                if (button == "1")
+                if (tagValue == "1")
                 {
-                    string LineCode;
-                    MIS_BASE.Read_TagValueByTagTypeID(10, OpName, out LineCode);
+                    string boxCode;
+                    MIS_BASE.Read_TagValueByTagTypeID(10, OpName, out boxCode);
 
-                    string LinePackCode = null;
-                    MisDataFun.GetPackByXT(OpName, LineCode, out LinePackCode);
-                    MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "获取箱体码1对应的PACK码1：" + LinePackCode);
+                    string packCode = null;
+                    MisDataFun.GetPackByXT(OpName, boxCode, out packCode);
+                    MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "获取箱体码1对应的PACK码1：" + packCode);
 
                     // Tag 31, the done flag, is raised even when no pack code was found. The
                     // controller always gets a reply, and it sees an empty tag 74 in the failure
                     // case.
-                    if (LinePackCode != "")
+                    if (packCode != "")
                     {
-                        MIS_BASE.Write_TagValueByTagTypeID(74, OpName, LinePackCode);
+                        MIS_BASE.Write_TagValueByTagTypeID(74, OpName, packCode);
                         MIS_BASE.Write_TagValueByTagTypeID(31, OpName, true);
                         MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "PACK码1写入完成！");
                     }
@@ -1317,20 +1316,20 @@ namespace MesServerFunctions
             {
                 var customizeEvents = (CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(customizeEvents.OpName);
-                string button = customizeEvents.TagValue.ToString();
+                string tagValue = customizeEvents.TagValue.ToString();
 
-                if (button == "1")
+                if (tagValue == "1")
                 {
-                     string SpeedCode;
-                    MIS_BASE.Read_TagValueByTagTypeID(11, OpName, out  SpeedCode);
+                    string boxCode;
+                    MIS_BASE.Read_TagValueByTagTypeID(11, OpName, out boxCode);
 
-                     string SpeedPackCode = null;
-                    MisDataFun.GetPackByXT(OpName, SpeedCode, out SpeedPackCode);
-                    MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "获取箱体码2对应的PACK码2：" + SpeedPackCode);
+                    string packCode = null;
+                    MisDataFun.GetPackByXT(OpName, boxCode, out packCode);
+                    MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "获取箱体码2对应的PACK码2：" + packCode);
 
-                    if (SpeedPackCode != "")
+                    if (packCode != "")
                     {
-                        MIS_BASE.Write_TagValueByTagTypeID(75, OpName, SpeedPackCode);
+                        MIS_BASE.Write_TagValueByTagTypeID(75, OpName, packCode);
                         MIS_BASE.Write_TagValueByTagTypeID(32, OpName, true);
                         MisDataFun.LogRecording_OP(OpName, "INFO", "GetPackCode", "PACK码2写入完成！");
                     }
