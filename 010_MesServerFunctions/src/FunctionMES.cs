@@ -6,7 +6,6 @@ using System.Data;
 using System.Threading;
 using MesServerWork;
 using MisDataFunDll;
-using Convert = System.Convert;
 using MisDataSaveDateMesRead;
 
 namespace MesServerFunctions
@@ -25,10 +24,10 @@ namespace MesServerFunctions
             // station name and value. With fewer fields this indexing throws, and nothing in this
             // method catches it.
             List<string> list = MisDataFun.GetCmdStringList(recData);
-            string Command = list[0].ToString();
-            string webRequestType = list[1].ToString();
-            string OpName = list[2].ToString();
-            string Value = list[3].ToString();
+            string Command = list[0];
+            string webRequestType = list[1];
+            string OpName = list[2];
+            string Value = list[3];
 
             //2.1 发送过来的数据解析
             CustomeEvetnArgs customizeEvents = new CustomeEvetnArgs();
@@ -432,9 +431,7 @@ namespace MesServerFunctions
             // Screen messages use the form MES|Command|Station|Value, for example
             // "MES|FixAllow|OP10|1".
             string str = "MES|" + Command + "|" + OpName + "|" + Value;
-            string sendValue = AsyncSendMessage(str);
-
-            return sendValue;
+            return AsyncSendMessage(str);
         }
 
         private void SendActuallyCount(string OpName, int tagValue)
@@ -641,7 +638,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1057", "ERROR", "EngineTypeGetOver", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1057", "ERROR", "EngineTypeGetOver", ex.Message);
             }
         }
 
@@ -982,8 +979,8 @@ namespace MesServerFunctions
                 // other shape is ignored.
                 if (strArray.Length != 2)
                     return;
-                string button = strArray[0].ToString();
-                string Value = strArray[1].ToString();
+                string button = strArray[0];
+                string Value = strArray[1];
                 // The value may hold several '&'-separated items. Their count limits the Barcode
                 // button below.
                 int valueCount = Value.Split('&').Length;
@@ -1201,7 +1198,7 @@ namespace MesServerFunctions
             // The mask is shown only when it equals 1.
             if (QualityMask == 1)
             {
-                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
+                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(QualityMask), Opname);
             }
 
 
@@ -1302,7 +1299,7 @@ namespace MesServerFunctions
             {
                 // The log entry uses a fixed source name, because the station name is not known
                 // when the cast or the read fails.
-                MisDataFun.LogRecording_OP("Function1057", "ERROR", "GetPackCode", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1057", "ERROR", "GetPackCode", ex.Message);
             }
         }
 
@@ -1349,7 +1346,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1057", "ERROR", "GetPackCode", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1057", "ERROR", "GetPackCode", ex.Message);
             }
         }
 
@@ -1404,7 +1401,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", ex.Message);
             }
         }
 
