@@ -152,12 +152,12 @@ namespace MesServerFunctions
             // The command string must hold at least four '|'-separated fields
             // (TagID|TagTypeID|OpName|TagValue). With fewer fields the indexing throws before any
             // handler runs.
-            string ws = (string)cmdList[0];
-            string funName = (string)cmdList[1];
-            string opName = (string)cmdList[2];
-            string tagValue = (string)cmdList[3];
+            string command = cmdList[0];
+            string funName = cmdList[1];
+            string opName = cmdList[2];
+            string tagValue = cmdList[3];
             DeviceDriver_BasicData.CustomeEvetnArgs tagEvent = new DeviceDriver_BasicData.CustomeEvetnArgs();
-            switch (ws)
+            switch (command)
             {
                 case "BarCode":
                     tagEvent.OpName = opName;
