@@ -432,10 +432,10 @@ namespace MesServerFunctions
             int engineTypeID;
             string engineType;
             string engineID;
-            int ProcessLine;
-            string HandleSeq;
+            int palletCode;
+            string orderForm;
 
-            MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+            MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
 
             // An empty ID or a non-positive type means the controller did not pass a product. Tag
             // 34 flags the error and nothing is written to the database.
@@ -448,11 +448,11 @@ namespace MesServerFunctions
             }
             else
             {
-                // The PDC lookup can replace the controller's sequence, type and type ID before
+                // The PDC lookup replaces the controller's order form, type and type ID before
                 // the product is recorded.
-                MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID);
-                MisDataFun.OpName_MIS_MOBY_Insert(OpName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq, 0, 0, "");
-                EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq);
+                MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID);
+                MisDataFun.OpName_MIS_MOBY_Insert(OpName, engineTypeID, engineType, engineID, palletCode, orderForm, 0, 0, "");
+                EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, palletCode, orderForm);
             }
         }
 
@@ -869,10 +869,10 @@ namespace MesServerFunctions
                     int engineTypeID = 0;
                     string engineType = "";
                     string engineID = "";
-                    int ProcessLine = 0;
-                    string HandleSeq = "";
+                    int palletCode = 0;
+                    string orderForm = "";
 
-                    MIS_BASE.GetEngineTypeFromPLC(opname, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+                    MIS_BASE.GetEngineTypeFromPLC(opname, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
                     if (!pass_OK)
                     {
                         string notice = "无法扫码，PLC未传递机型!";
@@ -964,15 +964,15 @@ namespace MesServerFunctions
                         int engineTypeID;
                         string engineType;
                         string engineID;
-                        int ProcessLine;
-                        string HandleSeq;
+                        int palletCode;
+                        string orderForm;
 
-                        MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+                        MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
 
                         int engineTypeID_Moby = 0;
-                        // The lookup can change HandleSeq and engineType, but the type check below
+                        // The lookup replaces orderForm and engineType, but the type check below
                         // still uses the type ID read from the controller.
-                        MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID_Moby);
+                        MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID_Moby);
 
                         if (!MisDataBaseFun.EngineTypeVerify(opName, engineID, engineTypeID))
                         {
@@ -996,9 +996,9 @@ namespace MesServerFunctions
                         {
                             string logNotice = "进站成功：" + engineID;
                             MisDataFun.LogRecording_OP(opName, "INFO", "MOM", logNotice);
-                            MisDataFun.OpName_MIS_MOBY_Insert(opName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq, 0, 0, "");
+                            MisDataFun.OpName_MIS_MOBY_Insert(opName, engineTypeID, engineType, engineID, palletCode, orderForm, 0, 0, "");
 
-                            EngineTypeGetOver_PLC_Work(opName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq);
+                            EngineTypeGetOver_PLC_Work(opName, engineTypeID, engineType, engineID, palletCode, orderForm);
                         }
                         else
                         {
@@ -1047,9 +1047,9 @@ namespace MesServerFunctions
                 int engineTypeID;
                 string engineType;
                 string engineID;
-                int ProcessLine;
+                int palletCode;
 
-                MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out ProcessLine);
+                MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out palletCode);
 
                 // A falling edge only clears FixOver. The result is read and saved only on the
                 // rising edge.
@@ -1076,7 +1076,7 @@ namespace MesServerFunctions
                     workGroupIndex = Convert.ToInt32(MIS_BASE.hashtable_WorkGroupIndex[opName]);
                 }
 
-                int result_tigten = GetTagValue(opName, engineTypeID, engineType, engineID, workGroupIndex, ProcessLine);
+                int result_tigten = GetTagValue(opName, engineTypeID, engineType, engineID, workGroupIndex, palletCode);
 
                 SendInfomation("ShowTimelyQuality_Tight", Convert.ToString(workGroupIndex) + "&" + Convert.ToString(result_tigten), opName);
 
@@ -1120,8 +1120,8 @@ namespace MesServerFunctions
                     int engineTypeID;
                     string engineType;
                     string engineID;
-                    int ProcessLine;
-                    MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out ProcessLine);
+                    int palletCode;
+                    MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out palletCode);
 
                     // The default of 1 lets the sequence continue for a station that has no cached
                     // result.
@@ -1224,9 +1224,9 @@ namespace MesServerFunctions
                 int engineTypeID;
                 string engineType;
                 string engineID;
-                int ProcessLine;
+                int palletCode;
 
-                MIS_BASE.GetEngineTypeFromDB(OpName, out engineTypeID, out engineType, out engineID, out ProcessLine);
+                MIS_BASE.GetEngineTypeFromDB(OpName, out engineTypeID, out engineType, out engineID, out palletCode);
 
                 int boltCode = 0;
                 int ProcessCode = 0;
@@ -1302,12 +1302,12 @@ namespace MesServerFunctions
                     int engineTypeID;
                     string engineType;
                     string engineID;
-                    int ProcessLine;
-                    string HandleSeq;
-                    MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+                    int palletCode;
+                    string orderForm;
+                    MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
 
                     #region 保存数据
-                    MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID);
+                    MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID);
 
                     // Materials and work-start records are written before check-out. If check-out
                     // fails they stay saved, but the station is not released.
@@ -1404,7 +1404,7 @@ namespace MesServerFunctions
                     string barcode = null;
                     string rt_code = null;
                     string rt_message = null;
-                    // The service hands out the next serial number. It becomes HandleSeq and is
+                    // The service hands out the next serial number. It becomes engineID and is
                     // written to the controller as the product ID.
                     CallWebService.Call_miReleaseSfcWithActivity(opName, out barcode, out rt_code, out rt_message);
                     string logNotice = $"申请条码完成：{barcode}，code：{rt_code}，message：{rt_message}";
@@ -1421,21 +1421,21 @@ namespace MesServerFunctions
                     else
                     {
                         MIS_BASE.Write_TagValueByTagTypeID(34, opName, false);
-                        string HandleSeq = barcode;
+                        string engineID = barcode;
 
                         int engineTypeID = 0;
                         string engineType = null;
-                        string engineID = null;
-                        int ProcessLine = 0;
-                        string workTaskInfoId = null;
-                        MisDataFun.GetEngineType_PackOrder(HandleSeq, out engineTypeID, out engineType, out engineID, out ProcessLine, out workTaskInfoId);
+                        string orderForm = null;
+                        int isCheckOk = 0;
+                        string checkMessage = null;
+                        MisDataFun.GetEngineType_PackOrder(engineID, out engineTypeID, out engineType, out orderForm, out isCheckOk, out checkMessage);
 
                         int palletCode;
                         MIS_BASE.Read_PalletCode(opName, out palletCode);
 
-                        // The same values are passed for both the current and the previous fields
+                        // The same values are passed for both the line-side and the MES-side fields
                         // because this is the first station for the product.
-                        MisDataFun.OpName_MIS_MOBY_Insert_FirstOpName(opName, engineTypeID, engineTypeID, engineType, engineType, HandleSeq, HandleSeq, palletCode, engineID, engineID);
+                        MisDataFun.OpName_MIS_MOBY_Insert_FirstOpName(opName, engineTypeID, engineTypeID, engineType, engineType, engineID, engineID, palletCode, orderForm, orderForm);
                         MisDataFun.MesServer_ProcessList_EngineTypeOver(opName);
                         MisDataFun.MesServer_Process_EngineTypeOver(opName);
 
@@ -1446,11 +1446,11 @@ namespace MesServerFunctions
                         MisDataFun.LogRecording_OP(opName, "INFO", "PackPartLoad", and);
                         SendMessageFun.AsyncSendMessage_Notice(opName, and, "misServer");
                         MIS_BASE.Write_EngineTypeID_MES(opName, engineTypeID);
-                        MIS_BASE.Write_EngineID_MES(opName, HandleSeq);
+                        MIS_BASE.Write_EngineID_MES(opName, engineID);
                         MIS_BASE.Write_EngineType_MES(opName, engineType);
-                        // Here the order number (engineID from the pack order) goes into the
-                        // order-form tag, and the serial number into the engine-ID tag.
-                        MIS_BASE.Write_OrderForm_MES(opName, engineID);
+                        // The order number from the pack order goes into the order-form tag, and
+                        // the serial number into the engine-ID tag.
+                        MIS_BASE.Write_OrderForm_MES(opName, orderForm);
 
                         // EngineTypeGetOver is raised last, so the controller reads the type only
                         // after all product tags are written.
@@ -1700,9 +1700,9 @@ namespace MesServerFunctions
             int engineTypeID;
             string engineType;
             string engineID;
-            int ProcessLine;
+            int palletCode;
 
-            MIS_BASE.GetEngineTypeFromDB(Opname, out engineTypeID, out engineType, out engineID, out ProcessLine);
+            MIS_BASE.GetEngineTypeFromDB(Opname, out engineTypeID, out engineType, out engineID, out palletCode);
 
             #region 以下是不需要写进基础标签的数据，每次请求到占用位宽比较大
 
@@ -1757,7 +1757,7 @@ namespace MesServerFunctions
                     {
                         SendMessageFun.SendInfomation("ShaftPosition", "1", Opname);
 
-                        int tagValue = GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, ProcessLine);
+                        int tagValue = GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, palletCode);
                         SendMessageFun.SendInfomation("ShowTimelyQuality_Tight", workStep.ToString() + "&" + 2, Opname);
                         SendMessageFun.SendInfomation("FixAllowGuid", Convert.ToString(workStep) + "&" + Convert.ToString(boltCode), Opname);
                     }
