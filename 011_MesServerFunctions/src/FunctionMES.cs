@@ -861,10 +861,10 @@ namespace MesServerFunctions
                     // Scanning before that is refused below.
                     MIS_BASE.Read_EngineGetOver_PLC(opname, out pass_OK);
                     int engineTypeID_Get = 0;
+                    string engineType_Get = "";
                     string engineID_Get = "";
-                    string orderNumber_Get = "";
-                    string material_Get = "";
-                    MIS_BASE.GetEngineTypeFromPLC_MES(opname, out engineTypeID_Get, out engineID_Get, out orderNumber_Get, out material_Get);
+                    string orderForm_Get = "";
+                    MIS_BASE.GetEngineTypeFromPLC_MES(opname, out engineTypeID_Get, out engineType_Get, out engineID_Get, out orderForm_Get);
 
                     int engineTypeID = 0;
                     string engineType = "";
@@ -885,22 +885,22 @@ namespace MesServerFunctions
                     // failure here just returns without further logging.
                     if (!MisDataBaseFun.CheckMesApiIsOk(opname, engineID, "miFindCustomAndSfcData")) { return; }
 
-                    if (!MisDataBaseFun.EngineTypeVerifyOnLine(opname, engineID, engineTypeID, orderNumber_Get, engineTypeID_Get)) { return; }
+                    if (!MisDataBaseFun.EngineTypeVerifyOnLine(opname, engineID, engineTypeID, engineID_Get, engineTypeID_Get)) { return; }
 
-                    int Material_isNeedVerify = 0;
-                    bool part_IsNormalSupplier = false;
-                    bool part_NonStandardBarcode = false;
-                    bool part_RepeatOccupyAssembly = false;
+                    int checkIsOk = 0;
+                    bool mesCheck = false;
+                    bool isAllBatchCheck = false;
+                    bool showBox = false;
                     string partScanErrorNotice = null;
-                    string partLocationVerifySwith = null;
-                    string partLocationStandard = null;
-                    int partLocationVerifyError = 0;
-                    bool partBarcodeIsVerificate_OK = false;
+                    string materialsCode = null;
+                    string batchCode = null;
+                    int materialRowID = 0;
+                    bool isBatch = false;
 
                     // The material check records its outcome in the database. Whether work may
-                    // start is read back below instead of from these ref values.
-                    MisDataFun.PartMaterial_DM_Check(opname, barcode, orderNumber_Get, out Material_isNeedVerify, out part_IsNormalSupplier, out part_NonStandardBarcode,
-                       out part_RepeatOccupyAssembly, out partScanErrorNotice, out partLocationVerifySwith, out partLocationStandard, out partLocationVerifyError, out partBarcodeIsVerificate_OK);
+                    // start is read back below instead of from these out values.
+                    MisDataFun.PartMaterial_DM_Check(opname, barcode, engineID_Get, out checkIsOk, out mesCheck, out isAllBatchCheck,
+                       out showBox, out partScanErrorNotice, out materialsCode, out batchCode, out materialRowID, out isBatch);
 
                     int isCanWork = 0;
                     MisDataFun.MesServer_Judge_IsCanWork(opname, out isCanWork);
