@@ -78,8 +78,8 @@ namespace MesServerFunctions
 
                 // The step, bolt and property values come from the database and overwrite the
                 // defaults set just above.
-                bool ShaftWoringStepIsWorked = GetShaftWoringStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out WorkStepProperty, out isHaveNg);
-                if (!ShaftWoringStepIsWorked)
+                bool ShaftWorkingStepIsWorked = GetShaftWorkingStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out WorkStepProperty, out isHaveNg);
+                if (!ShaftWorkingStepIsWorked)
                 {
                     SendInfomation("ShaftPosition", "1", OpName);
                     SendInfomation("FixAllowGuid", Convert.ToString(ProcessCode) + "&" + Convert.ToString(BoltCode), OpName);
@@ -113,7 +113,7 @@ namespace MesServerFunctions
         /// <param name="workStepProperty"></param>
         /// <param name="isHaveNg"></param>
         /// <returns></returns>
-        private bool GetShaftWoringStepIsWorked_WorkGroup(string opName, int engineTypeID, string engineType, out int ProcessCode, out int BoltCode, out int workStepProperty, out bool isHaveNg)
+        private bool GetShaftWorkingStepIsWorked_WorkGroup(string opName, int engineTypeID, string engineType, out int ProcessCode, out int BoltCode, out int workStepProperty, out bool isHaveNg)
         {
             ProcessCode = 0;
             BoltCode = 0;
@@ -519,8 +519,8 @@ namespace MesServerFunctions
             MIS_BASE.ReadPLC_Sync_ValueList(opName, out valueList);
 
             int tagID, tagID1, tagID2, isGoodBad1, isGoodBad2;
-            string tavIDValue1, tavIDValue2, MaxValue1, MaxValue2, MinValue1, MinValue2;
-            GetTagIDBytagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tavIDValue1, out tavIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
+            string tagIDValue1, tagIDValue2, MaxValue1, MaxValue2, MinValue1, MinValue2;
+            GetTagIDBytagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tagIDValue1, out tagIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
 
             // If no result tag or no first value tag was found, nothing is saved and 0 is
             // returned, which GetTagValue counts as not OK.
@@ -529,7 +529,7 @@ namespace MesServerFunctions
                 return 0;
             }
 
-            GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tavIDValue1, tavIDValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
+            GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tagIDValue1, tagIDValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
 
             // When both channels differ from 1, the second channel's code wins. A -1 is then
             // folded into 0, so the result is 1 only when both channels report OK.
@@ -542,15 +542,15 @@ namespace MesServerFunctions
             return result;
         }
 
-        private void GetTagIDBytagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tavIDValue1, out string tavIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
+        private void GetTagIDBytagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tagIDValue1, out string tagIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
         {
             int[] resultArray = new int[32];
             bool isArrayResult = false;
             tagID = -1;
             tagID1 = -1;
             tagID2 = -1;
-            tavIDValue1 = "";
-            tavIDValue2 = "";
+            tagIDValue1 = "";
+            tagIDValue2 = "";
             MaxValue1 = "";
             MaxValue2 = "";
             MinValue1 = "";
@@ -640,7 +640,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID1 = currentTagID;
-                                tavIDValue1 = valueText;
+                                tagIDValue1 = valueText;
                                 break;
                             case 2:
                                 MaxValue1 = valueText;
@@ -678,7 +678,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID2 = currentTagID;
-                                tavIDValue2 = valueText;
+                                tagIDValue2 = valueText;
                                 break;
                             case 2:
                                 MaxValue2 = valueText;
@@ -696,8 +696,8 @@ namespace MesServerFunctions
                     tagID = -1;
                     tagID1 = -1;
                     tagID2 = -1;
-                    tavIDValue1 = "";
-                    tavIDValue2 = "";
+                    tagIDValue1 = "";
+                    tagIDValue2 = "";
                     MaxValue1 = "";
                     MaxValue2 = "";
                     MinValue1 = "";
@@ -708,12 +708,12 @@ namespace MesServerFunctions
             }
         }
 
-        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tavIDValue1, string tavIDValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
+        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tagIDValue1, string tagIDValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
         {
             // Both channels are written as separate rows, with channel numbers 1 and 2, under the
             // same step number.
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tavIDValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tavIDValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagIDValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagIDValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
         }
 
         private static string GetNoNormalReal(object vDataValue)
@@ -736,15 +736,15 @@ namespace MesServerFunctions
             }
         }
 
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                // Each character of MessageNumm picks a message, and the character at the same
+                // Each character of MessageNums picks a message, and the character at the same
                 // position in Value is its payload, so Value must be at least as long as
-                // MessageNumm. For example, ("51", "10") sends ShowMoby with 1 and ProcessList
+                // MessageNums. For example, ("51", "10") sends ShowMoby with 1 and ProcessList
                 // with 0.
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
@@ -1076,16 +1076,16 @@ namespace MesServerFunctions
                     workGroupIndex = Convert.ToInt32(MIS_BASE.hashtable_WorkGroupIndex[opName]);
                 }
 
-                int result_tigten = GetTagValue(opName, engineTypeID, engineType, engineID, workGroupIndex, palletCode);
+                int result_tighten = GetTagValue(opName, engineTypeID, engineType, engineID, workGroupIndex, palletCode);
 
-                SendInfomation("ShowTimelyQuality_Tight", Convert.ToString(workGroupIndex) + "&" + Convert.ToString(result_tigten), opName);
+                SendInfomation("ShowTimelyQuality_Tight", Convert.ToString(workGroupIndex) + "&" + Convert.ToString(result_tighten), opName);
 
-                MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "PLC本次拧紧结果！" + result_tigten.ToString());
+                MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "PLC本次拧紧结果！" + result_tighten.ToString());
                 bool result = true;
                 // The step result is saved and cached before FixOver is raised, so the controller
                 // sees completion only after the database holds the result and the FixOver handler
                 // reads this step's result.
-                MisDataFun.MesServer_ShaftPosition_Update(opName, workGroupIndex, result_tigten, out result);
+                MisDataFun.MesServer_ShaftPosition_Update(opName, workGroupIndex, result_tighten, out result);
 
                 if (MIS_BASE.hashtable_QualityMesRead == null)
                 {
@@ -1097,7 +1097,7 @@ namespace MesServerFunctions
                     // FixOver reads this value next. Only a 1 (OK) lets it hand out the following
                     // step, so an NG stops the sequence until an operator command such as
                     // FixAllow_Ng.
-                    MIS_BASE.hashtable_QualityMesRead[opName] = result_tigten;
+                    MIS_BASE.hashtable_QualityMesRead[opName] = result_tighten;
                 }
 
                 MIS_BASE.Write_FixOver(opName, true);
@@ -1139,7 +1139,7 @@ namespace MesServerFunctions
                     int ProcessCode = 0;
                     int BoltCode = 0;
                     int workStepProperty = 0;
-                    bool isFinish = GetShaftWoringStepIsWorked_WorkGroup(opName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out bool isHaveNg);
+                    bool isFinish = GetShaftWorkingStepIsWorked_WorkGroup(opName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out bool isHaveNg);
 
                     // If steps are still open, the next lowest open group and its bolt are sent to
                     // both the web page and the controller.
@@ -1234,9 +1234,9 @@ namespace MesServerFunctions
 
                 // Unlike WorkAgain, this asks the database for the lowest open group, so an NG
                 // group that was reopened there is tightened again.
-                bool ShaftWoringStepIsWorked = GetShaftWoringStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out boltCode, out workStepProperty, out bool isHaveNg);
+                bool ShaftWorkingStepIsWorked = GetShaftWorkingStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out boltCode, out workStepProperty, out bool isHaveNg);
 
-                if (!ShaftWoringStepIsWorked)
+                if (!ShaftWorkingStepIsWorked)
                 {
                     SendInfomation("FixAllowGuid", Convert.ToString(ProcessCode) + "&" + Convert.ToString(boltCode), OpName);
                     MIS_BASE.Write_ProcessCode(OpName, ProcessCode);
@@ -1709,7 +1709,7 @@ namespace MesServerFunctions
             MIS_BASE.Read_FixAllow(Opname, out bool fixAllow);
             MIS_BASE.Read_FixOK(Opname, out bool fixOk);
             MIS_BASE.Read_FixOver(Opname, out bool fixOver);
-            MIS_BASE.Read_WorkStart(Opname, out bool workStat);
+            MIS_BASE.Read_WorkStart(Opname, out bool workStart);
             MIS_BASE.Read_PartLoad(Opname, out bool partLoad);
             MIS_BASE.Read_EngineGetOver_PLC(Opname, out bool engineGetOver_PLC);
             MIS_BASE.Read_QualityData_Read_CF(Opname, out bool qualityData_Read_CF);
@@ -1721,9 +1721,9 @@ namespace MesServerFunctions
             bool falseGo = false;
             MIS_BASE.Read_FalseGo(Opname, ref falseGo);
 
-            if (workStat)
+            if (workStart)
             {
-                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(workStat)), Opname);
+                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(workStart)), Opname);
             }
 
             if (partLoad)
@@ -1739,10 +1739,10 @@ namespace MesServerFunctions
 
                 // The open step is looked up again so that a page reloaded mid-sequence shows the
                 // same step and bolt as the controller.
-                bool shaftWoringStepIsWorked = GetShaftWoringStepIsWorked_WorkGroup(Opname, engineTypeID, engineType, out int workStep, out int boltCode, out int workStepProperty, out _);
+                bool shaftWorkingStepIsWorked = GetShaftWorkingStepIsWorked_WorkGroup(Opname, engineTypeID, engineType, out int workStep, out int boltCode, out int workStepProperty, out _);
                 if (fixAllow)
                 {
-                    if (!shaftWoringStepIsWorked)
+                    if (!shaftWorkingStepIsWorked)
                     {
                         SendMessageFun.SendInfomation("ShaftPosition", "1", Opname);
                         SendMessageFun.SendInfomation("ShowTimelyQuality_Tight", workStep.ToString() + "&" + 0, Opname);
