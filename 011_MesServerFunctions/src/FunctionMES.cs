@@ -1315,15 +1315,15 @@ namespace MesServerFunctions
 
                     MisDataFun.WorkStartInsert(opName, qualityResult_Read);
 
-                    DataTable resultResult = null;
+                    DataTable qualityGroupParams = null;
                     string rt_code = null;
                     string rt_message = null;
-                    MisDataFun.GetPartQualityGroupParams(opName, engineID, out resultResult);
+                    MisDataFun.GetPartQualityGroupParams(opName, engineID, out qualityGroupParams);
                     // If quality parameter groups are configured, the data is uploaded with
                     // check-out; otherwise a plain completion is sent.
-                    if (resultResult.Rows.Count > 0)
+                    if (qualityGroupParams.Rows.Count > 0)
                     {
-                        CallWebService.Call_dataCollectForSfcEx(opName, engineID, resultResult, qualityResult_Read, out rt_code, out rt_message);
+                        CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityGroupParams, qualityResult_Read, out rt_code, out rt_message);
                     }
                     else
                     {
@@ -1442,9 +1442,9 @@ namespace MesServerFunctions
                         SendMessage.ShowMoby_FirstOpName(opName);
                         SendMessage.ProcessList_FirstOpName(opName);
                         SendMessage.MaterialList_FirstOpName(opName);
-                        string and = "请扫描物料码！";
-                        MisDataFun.LogRecording_OP(opName, "INFO", "PackPartLoad", and);
-                        SendMessageFun.AsyncSendMessage_Notice(opName, and, "misServer");
+                        string notice = "请扫描物料码！";
+                        MisDataFun.LogRecording_OP(opName, "INFO", "PackPartLoad", notice);
+                        SendMessageFun.AsyncSendMessage_Notice(opName, notice, "misServer");
                         MIS_BASE.Write_EngineTypeID_MES(opName, engineTypeID);
                         MIS_BASE.Write_EngineID_MES(opName, engineID);
                         MIS_BASE.Write_EngineType_MES(opName, engineType);
@@ -1498,8 +1498,8 @@ namespace MesServerFunctions
 
                 string workContent = workContent_signal[0].ToString();
                 string tagValue = workContent_signal[1].ToString();
-                string[] singalTagValue = tagValue.Split('&');
-                int singalTagValueNumber = singalTagValue.Length;
+                string[] tagValueParts = tagValue.Split('&');
+                int tagValuePartCount = tagValueParts.Length;
 
                 if (MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
                 {
@@ -1524,7 +1524,7 @@ namespace MesServerFunctions
                 {
                     case "Barcode":
                         // A scan containing '&' is treated as several values and rejected.
-                        if (singalTagValueNumber > 1)
+                        if (tagValuePartCount > 1)
                         {
                             return;
                         }
@@ -1829,12 +1829,12 @@ namespace MesServerFunctions
         /// <param name="Opname"></param>
         private void InitAlarm(string Opname)
         {
-            Hashtable palletTerminalalarms = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out palletTerminalalarms);
+            Hashtable alarms = null;
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out alarms);
 
             // Each entry is sent as a separate alarm message: key as the alarm code, value as its
             // text.
-            foreach (DictionaryEntry item in palletTerminalalarms)
+            foreach (DictionaryEntry item in alarms)
             {
                 string alarmMsgKey = item.Key.ToString();
                 string alarmMsgMsg = item.Value.ToString();
