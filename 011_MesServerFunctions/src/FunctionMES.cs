@@ -1465,9 +1465,9 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MyLog4Net.MyLogHelper.Error("PartLoad", ex.Message.ToString());
+                MyLog4Net.MyLogHelper.Error("PartLoad", ex.Message);
                 // Errors are logged under a fixed station name rather than the requesting one.
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "PartLoad", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "PartLoad", ex.Message);
             }
         }
 
@@ -1489,15 +1489,14 @@ namespace MesServerFunctions
                 string opName = Convert.ToString(tag.OpName);
                 string signal = Convert.ToString(tag.TagValue);
 
-                string BarCode = "";
                 string engineId = "";
 
                 string[] workContent_signal = signal.Split('|');
                 // Web commands must be exactly "command|value". Anything else is ignored.
                 if (workContent_signal.Length != 2) { return; }
 
-                string workContent = workContent_signal[0].ToString();
-                string tagValue = workContent_signal[1].ToString();
+                string workContent = workContent_signal[0];
+                string tagValue = workContent_signal[1];
                 string[] tagValueParts = tagValue.Split('&');
                 int tagValuePartCount = tagValueParts.Length;
 
@@ -1757,7 +1756,7 @@ namespace MesServerFunctions
                     {
                         SendMessageFun.SendInfomation("ShaftPosition", "1", Opname);
 
-                        int tagValue = GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, palletCode);
+                        GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, palletCode);
                         SendMessageFun.SendInfomation("ShowTimelyQuality_Tight", workStep.ToString() + "&" + 2, Opname);
                         SendMessageFun.SendInfomation("FixAllowGuid", Convert.ToString(workStep) + "&" + Convert.ToString(boltCode), Opname);
                     }
@@ -1793,7 +1792,7 @@ namespace MesServerFunctions
 
             #endregion
 
-            // The PLC's communication state (type 63), read as 009 and 012 read it.
+            // The PLC's communication state (type 63).
             string PlcStatus = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
 
             if (PlcStatus.ToLower() != "true" && PlcStatus.ToLower() != "1")
@@ -1899,7 +1898,7 @@ namespace MesServerFunctions
             catch (Exception e1)
             {
                 // Errors are logged under a fixed station name rather than the signalling one.
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e1.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e1.Message);
             }
         }
     }
