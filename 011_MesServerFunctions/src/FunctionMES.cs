@@ -173,8 +173,8 @@ namespace MesServerFunctions
                     break;
                 case "PLC":
                     // For controller signals the fourth field is a JSON event. From here on, its
-                    // own OpName and TagValue are used instead of the list fields, except in case
-                    // 48, which uses opName from the list.
+                    // own OpName and TagValue are used instead of the list fields, except in cases
+                    // 48 and 61, which use opName from the list.
                     tagEvent = JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(tagValue);
                     String ID = tagEvent.TagID.ToString();
                     // Boolean tag values are normalised to "0"/"1" because the handlers parse
