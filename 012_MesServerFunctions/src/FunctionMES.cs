@@ -25,10 +25,10 @@ namespace MesServerFunctions
         public void FunWork(string recData)
         {
             List<string> list = MisDataFun.GetCmdStringList(recData);
-            string command = list[0].ToString();
-            string tagTypeName = list[1].ToString();
-            string opName = list[2].ToString();
-            string value = list[3].ToString();
+            string command = list[0];
+            string tagTypeName = list[1];
+            string opName = list[2];
+            string value = list[3];
             CustomeEvetnArgs customeEvetnArgs = new CustomeEvetnArgs();
             switch (command)
             {
@@ -52,23 +52,23 @@ namespace MesServerFunctions
                         // inside the JSON.
                         customeEvetnArgs = JsonConvert.DeserializeObject<CustomeEvetnArgs>(value);
                         string tagID = customeEvetnArgs.TagID.ToString();
-                        string str;
+                        string normalizedValue;
                         // Normalizes boolean text, ignoring case, so the handlers' Convert.ToInt32
                         // calls can parse it. For example "True" becomes "1" and "False" becomes
                         // "0". Other values pass through unchanged.
                         switch (customeEvetnArgs.TagValue.ToString().ToLower())
                         {
                             case "false":
-                                str = "0";
+                                normalizedValue = "0";
                                 break;
                             case "true":
-                                str = "1";
+                                normalizedValue = "1";
                                 break;
                             default:
-                                str = customeEvetnArgs.TagValue.ToString();
+                                normalizedValue = customeEvetnArgs.TagValue.ToString();
                                 break;
                         }
-                        customeEvetnArgs.TagValue = str;
+                        customeEvetnArgs.TagValue = normalizedValue;
                         // Type codes with no case here are dropped silently.
                         switch (customeEvetnArgs.TagTypeCodeID.ToString())
                         {
