@@ -215,7 +215,7 @@ namespace MesServerFunctions
             // Tag 34 is cleared first and set back to true only on the failure path. The tag
             // therefore stays false after a successful read.
             MIS_BASE.Write_TagValueByTagTypeID(34, OpName, false);
-            MIS_BASE.GetEngineTypeFromPLC(OpName, out int EngineTypeID, out string EngineType, out string EngineID, out int OrderForm, out string VehicleModel);
+            MIS_BASE.GetEngineTypeFromPLC(OpName, out int EngineTypeID, out string EngineType, out string EngineID, out int PalletCode, out string OrderForm);
             // A non-positive type ID or an empty engine ID counts as an empty write from the PLC.
             // The attempt is aborted before any database insert.
             if (EngineTypeID <= 0 || EngineID == "")
@@ -226,11 +226,11 @@ namespace MesServerFunctions
                 MisDataFun.LogRecording_OP(OpName, "ERROR", "EngineTypeGetOver", msgInfo);
                 return;
             }
-            // The lookup may overwrite the PLC-supplied values through ref. The insert and the
-            // follow-up call then use the looked-up values.
-            MisDataFun.Moby_Select_PDC(EngineID, out VehicleModel, out EngineType, out EngineTypeID);
-            MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel, 0, 0, "");
-            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel);
+            // The lookup replaces the PLC-supplied order form, type and type ID. The insert and
+            // the follow-up call then use the looked-up values.
+            MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineType, out EngineTypeID);
+            MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, PalletCode, OrderForm, 0, 0, "");
+            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, PalletCode, OrderForm);
         }
 
         private void EngineTypeGetOver_PLC_Work_Skip(string OpName)
@@ -393,7 +393,7 @@ namespace MesServerFunctions
                 {
                     MisDataFun.LogRecording_OP(opname, "INFO", "MIS", "PLC传递机型！");
                     MIS_BASE.Write_TagValueByTagTypeID(34, opname, false);
-                    MIS_BASE.GetEngineTypeFromPLC(opname, out var EngineTypeID, out var EngineType, out var EngineID, out var OrderForm, out var VehicleModel);
+                    MIS_BASE.GetEngineTypeFromPLC(opname, out var EngineTypeID, out var EngineType, out var EngineID, out var PalletCode, out var OrderForm);
                     // On an empty type ID or engine ID, work-finish is cleared and tag 34 is
                     // restored before returning, so no record is inserted.
                     if (EngineTypeID <= 0 || EngineID == "")
@@ -405,8 +405,8 @@ namespace MesServerFunctions
                         MisDataFun.LogRecording_OP(opname, "ERROR", "EngineTypeGetOver", msgInfo);
                         return;
                     }
-                    MisDataFun.Moby_Select_PDC(EngineID, out VehicleModel, out EngineType, out EngineTypeID);
-                    MisDataFun.OpName_MIS_MOBY_FX_Insert(opname, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel);
+                    MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineType, out EngineTypeID);
+                    MisDataFun.OpName_MIS_MOBY_FX_Insert(opname, EngineTypeID, EngineType, EngineID, PalletCode, OrderForm);
                     // Work-finish is set only after the offline record has been inserted.
                     MIS_BASE.Write_MesWorkFinish(opname, true);
                     MisDataFun.LogRecording_OP(opname, "INFO", "MIS", "返修下线完成！");
@@ -489,10 +489,10 @@ namespace MesServerFunctions
                     int IsOk = 1;
                     MIS_BASE.Read_TagValueByTagTypeID(74, opname, out string VIN);
                     MIS_BASE.Read_TagValueByTagTypeID(110, opname, out PartPalletCode);
-                    string BC = null;
-                    string model = null;
-                    int CX = 0;
-                    MisDataFun.Moby_Select_PDC(VIN, out BC, out model, out CX);
+                    string orderForm = null;
+                    string engineType = null;
+                    int engineTypeID = 0;
+                    MisDataFun.Moby_Select_PDC(VIN, out orderForm, out engineType, out engineTypeID);
                     MisDataFun.WorkStartInsert_FX(opname, PartPalletCode, VIN, IsOk);
                     // Read-over is raised only after the insert has completed.
                     MIS_BASE.Write_MesReadOver(opname, true);
@@ -652,7 +652,7 @@ namespace MesServerFunctions
         /// </summary>
         private void InitializeSingalToWeb(string Opname)
         {
-            MIS_BASE.GetEngineTypeFromDB(Opname, out var EngineTypeID, out var EngineCode, out var EngineID, out var OrderFrom);
+            MIS_BASE.GetEngineTypeFromDB(Opname, out var EngineTypeID, out var EngineCode, out var EngineID, out var PalletCode);
             // The PLC's communication state (type 63), as FunWork reports its changes.
             string PlcOnline = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
             MIS_BASE.Read_FixAllow(Opname, out var FixAllow);
