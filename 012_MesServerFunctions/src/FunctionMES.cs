@@ -531,7 +531,7 @@ namespace MesServerFunctions
         }
 
         /// <summary>
-        /// Expects TagValue in the form "action|status". Status parts are separated by '&amp;' and,
+        /// Expects TagValue in the form "command|value". Value parts are separated by '&amp;' and,
         /// for repair upline, by '^'. An error is logged.
         /// </summary>
         private void WebSubmit(object e)
@@ -540,18 +540,17 @@ namespace MesServerFunctions
             {
                 CustomeEvetnArgs customeEvetnArgs = (CustomeEvetnArgs)e;
                 string opname = Convert.ToString(customeEvetnArgs.OpName);
-                string TagValue = Convert.ToString(customeEvetnArgs.TagValue);
-                string CmmdWork = "";
+                string signal = Convert.ToString(customeEvetnArgs.TagValue);
                 string VIN = "";
-                string[] array = TagValue.Split('|');
-                if (array.Length != 2)
+                string[] workContent_signal = signal.Split('|');
+                if (workContent_signal.Length != 2)
                 {
                     return;
                 }
-                string ManualWork = array[0].ToString();
-                string mesMachineStatus = array[1].ToString();
-                string[] array2 = mesMachineStatus.Split('&');
-                int mesMachineStatusLength = array2.Length;
+                string workContent = workContent_signal[0];
+                string tagValue = workContent_signal[1];
+                string[] tagValueParts = tagValue.Split('&');
+                int tagValuePartCount = tagValueParts.Length;
                 // The lookup tables are initialized lazily on first use. VIN stays empty when the
                 // station has no cached engine.
                 if (MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
@@ -568,13 +567,13 @@ namespace MesServerFunctions
                 }
                 CustomeEvetnArgs customeEvetnArgs2 = new CustomeEvetnArgs();
                 customeEvetnArgs2.OpName = opname;
-                customeEvetnArgs2.TagValue = mesMachineStatus;
-                switch (ManualWork)
+                customeEvetnArgs2.TagValue = tagValue;
+                switch (workContent)
                 {
                     case "Barcode":
-                        // A barcode is accepted only when the status holds no '&', meaning a
+                        // A barcode is accepted only when the value holds no '&', meaning a
                         // single part.
-                        if (mesMachineStatusLength <= 1)
+                        if (tagValuePartCount <= 1)
                         {
                             fun_Barcode(customeEvetnArgs2);
                         }
@@ -604,7 +603,7 @@ namespace MesServerFunctions
                         // Expects exactly five '^' fields: station^vin^order^code^typeID. For
                         // example "OP30^V1^O1^C1^5" writes type ID 5 and writes "30" to tag 118. A
                         // non-numeric fifth field throws before any write is made.
-                        string[] timelyInfo = mesMachineStatus.Split('^');
+                        string[] timelyInfo = tagValue.Split('^');
                         if (timelyInfo.Length == 5)
                         {
                             string fixOperateName = timelyInfo[0];
@@ -624,7 +623,7 @@ namespace MesServerFunctions
                         }
                         else
                         {
-                            MisDataFun.LogRecording_OP(opname, "ERROR", "WEB", "MES申请返修上线信息错误！信息：" + mesMachineStatus);
+                            MisDataFun.LogRecording_OP(opname, "ERROR", "WEB", "MES申请返修上线信息错误！信息：" + tagValue);
                         }
                         break;
                     case "EmptyUplineMES":
