@@ -419,7 +419,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message);
             }
         }
 
@@ -522,7 +522,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message);
             }
         }
 
@@ -641,7 +641,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message);
             }
         }
 
@@ -777,7 +777,7 @@ namespace MesServerFunctions
             catch (Exception e2)
             {
                 // The log is written under a fixed name rather than the station name.
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e2.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e2.Message);
             }
         }
 
