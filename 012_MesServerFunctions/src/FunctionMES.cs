@@ -243,15 +243,15 @@ namespace MesServerFunctions
         }
 
         /// <summary>
-        /// Pairs each character of MessageNumm with the character at the same index in Value, so
+        /// Pairs each character of MessageNums with the character at the same index in Value, so
         /// Value must be at least as long. For example ("24", "11") sends MaterialList with "1",
         /// then OrderFormList with "1".
         /// </summary>
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
