@@ -78,8 +78,8 @@ namespace MesServerFunctions
 
                 // The step, bolt and property values come from the database and overwrite the
                 // defaults set just above.
-                bool ShaftWoringStepIsWorked = GetShaftWoringStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out WorkStepProperty, out isHaveNg);
-                if (!ShaftWoringStepIsWorked)
+                bool ShaftWorkingStepIsWorked = GetShaftWorkingStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out BoltCode, out WorkStepProperty, out isHaveNg);
+                if (!ShaftWorkingStepIsWorked)
                 {
                     SendInfomation("ShaftPosition", "1", OpName);
                     SendInfomation("FixAllowGuid", Convert.ToString(ProcessCode) + "&" + Convert.ToString(BoltCode), OpName);
@@ -113,7 +113,7 @@ namespace MesServerFunctions
         /// <param name="workStepProperty"></param>
         /// <param name="isHaveNg"></param>
         /// <returns></returns>
-        private bool GetShaftWoringStepIsWorked_WorkGroup(string opName, int engineTypeID, string engineType, out int ProcessCode, out int BoltCode, out int workStepProperty, out bool isHaveNg)
+        private bool GetShaftWorkingStepIsWorked_WorkGroup(string opName, int engineTypeID, string engineType, out int ProcessCode, out int BoltCode, out int workStepProperty, out bool isHaveNg)
         {
             ProcessCode = 0;
             BoltCode = 0;
@@ -152,12 +152,12 @@ namespace MesServerFunctions
             // The command string must hold at least four '|'-separated fields
             // (TagID|TagTypeID|OpName|TagValue). With fewer fields the indexing throws before any
             // handler runs.
-            string ws = (string)cmdList[0];
-            string funName = (string)cmdList[1];
-            string opName = (string)cmdList[2];
-            string tagValue = (string)cmdList[3];
+            string command = cmdList[0];
+            string funName = cmdList[1];
+            string opName = cmdList[2];
+            string tagValue = cmdList[3];
             DeviceDriver_BasicData.CustomeEvetnArgs tagEvent = new DeviceDriver_BasicData.CustomeEvetnArgs();
-            switch (ws)
+            switch (command)
             {
                 case "BarCode":
                     tagEvent.OpName = opName;
@@ -173,8 +173,8 @@ namespace MesServerFunctions
                     break;
                 case "PLC":
                     // For controller signals the fourth field is a JSON event. From here on, its
-                    // own OpName and TagValue are used instead of the list fields, except in case
-                    // 48, which uses opName from the list.
+                    // own OpName and TagValue are used instead of the list fields, except in cases
+                    // 48 and 61, which use opName from the list.
                     tagEvent = JsonConvert.DeserializeObject<DeviceDriver_BasicData.CustomeEvetnArgs>(tagValue);
                     String ID = tagEvent.TagID.ToString();
                     // Boolean tag values are normalised to "0"/"1" because the handlers parse
@@ -432,10 +432,10 @@ namespace MesServerFunctions
             int engineTypeID;
             string engineType;
             string engineID;
-            int ProcessLine;
-            string HandleSeq;
+            int palletCode;
+            string orderForm;
 
-            MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+            MIS_BASE.GetEngineTypeFromPLC(OpName, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
 
             // An empty ID or a non-positive type means the controller did not pass a product. Tag
             // 34 flags the error and nothing is written to the database.
@@ -448,11 +448,11 @@ namespace MesServerFunctions
             }
             else
             {
-                // The PDC lookup can replace the controller's sequence, type and type ID before
+                // The PDC lookup replaces the controller's order form, type and type ID before
                 // the product is recorded.
-                MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID);
-                MisDataFun.OpName_MIS_MOBY_Insert(OpName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq, 0, 0, "");
-                EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq);
+                MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID);
+                MisDataFun.OpName_MIS_MOBY_Insert(OpName, engineTypeID, engineType, engineID, palletCode, orderForm, 0, 0, "");
+                EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, palletCode, orderForm);
             }
         }
 
@@ -519,8 +519,8 @@ namespace MesServerFunctions
             MIS_BASE.ReadPLC_Sync_ValueList(opName, out valueList);
 
             int tagID, tagID1, tagID2, isGoodBad1, isGoodBad2;
-            string tavIDValue1, tavIDValue2, MaxValue1, MaxValue2, MinValue1, MinValue2;
-            GetTagIDBytagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tavIDValue1, out tavIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
+            string tagIDValue1, tagIDValue2, MaxValue1, MaxValue2, MinValue1, MinValue2;
+            GetTagIDBytagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tagIDValue1, out tagIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
 
             // If no result tag or no first value tag was found, nothing is saved and 0 is
             // returned, which GetTagValue counts as not OK.
@@ -529,7 +529,7 @@ namespace MesServerFunctions
                 return 0;
             }
 
-            GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tavIDValue1, tavIDValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
+            GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tagIDValue1, tagIDValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
 
             // When both channels differ from 1, the second channel's code wins. A -1 is then
             // folded into 0, so the result is 1 only when both channels report OK.
@@ -542,15 +542,15 @@ namespace MesServerFunctions
             return result;
         }
 
-        private void GetTagIDBytagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tavIDValue1, out string tavIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
+        private void GetTagIDBytagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tagIDValue1, out string tagIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
         {
             int[] resultArray = new int[32];
             bool isArrayResult = false;
             tagID = -1;
             tagID1 = -1;
             tagID2 = -1;
-            tavIDValue1 = "";
-            tavIDValue2 = "";
+            tagIDValue1 = "";
+            tagIDValue2 = "";
             MaxValue1 = "";
             MaxValue2 = "";
             MinValue1 = "";
@@ -640,7 +640,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID1 = currentTagID;
-                                tavIDValue1 = valueText;
+                                tagIDValue1 = valueText;
                                 break;
                             case 2:
                                 MaxValue1 = valueText;
@@ -678,7 +678,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID2 = currentTagID;
-                                tavIDValue2 = valueText;
+                                tagIDValue2 = valueText;
                                 break;
                             case 2:
                                 MaxValue2 = valueText;
@@ -696,8 +696,8 @@ namespace MesServerFunctions
                     tagID = -1;
                     tagID1 = -1;
                     tagID2 = -1;
-                    tavIDValue1 = "";
-                    tavIDValue2 = "";
+                    tagIDValue1 = "";
+                    tagIDValue2 = "";
                     MaxValue1 = "";
                     MaxValue2 = "";
                     MinValue1 = "";
@@ -708,12 +708,12 @@ namespace MesServerFunctions
             }
         }
 
-        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tavIDValue1, string tavIDValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
+        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tagIDValue1, string tagIDValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
         {
             // Both channels are written as separate rows, with channel numbers 1 and 2, under the
             // same step number.
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tavIDValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tavIDValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagIDValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagIDValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
         }
 
         private static string GetNoNormalReal(object vDataValue)
@@ -736,15 +736,15 @@ namespace MesServerFunctions
             }
         }
 
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                // Each character of MessageNumm picks a message, and the character at the same
+                // Each character of MessageNums picks a message, and the character at the same
                 // position in Value is its payload, so Value must be at least as long as
-                // MessageNumm. For example, ("51", "10") sends ShowMoby with 1 and ProcessList
+                // MessageNums. For example, ("51", "10") sends ShowMoby with 1 and ProcessList
                 // with 0.
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
@@ -861,18 +861,18 @@ namespace MesServerFunctions
                     // Scanning before that is refused below.
                     MIS_BASE.Read_EngineGetOver_PLC(opname, out pass_OK);
                     int engineTypeID_Get = 0;
+                    string engineType_Get = "";
                     string engineID_Get = "";
-                    string orderNumber_Get = "";
-                    string material_Get = "";
-                    MIS_BASE.GetEngineTypeFromPLC_MES(opname, out engineTypeID_Get, out engineID_Get, out orderNumber_Get, out material_Get);
+                    string orderForm_Get = "";
+                    MIS_BASE.GetEngineTypeFromPLC_MES(opname, out engineTypeID_Get, out engineType_Get, out engineID_Get, out orderForm_Get);
 
                     int engineTypeID = 0;
                     string engineType = "";
                     string engineID = "";
-                    int ProcessLine = 0;
-                    string HandleSeq = "";
+                    int palletCode = 0;
+                    string orderForm = "";
 
-                    MIS_BASE.GetEngineTypeFromPLC(opname, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+                    MIS_BASE.GetEngineTypeFromPLC(opname, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
                     if (!pass_OK)
                     {
                         string notice = "无法扫码，PLC未传递机型!";
@@ -885,22 +885,22 @@ namespace MesServerFunctions
                     // failure here just returns without further logging.
                     if (!MisDataBaseFun.CheckMesApiIsOk(opname, engineID, "miFindCustomAndSfcData")) { return; }
 
-                    if (!MisDataBaseFun.EngineTypeVerifyOnLine(opname, engineID, engineTypeID, orderNumber_Get, engineTypeID_Get)) { return; }
+                    if (!MisDataBaseFun.EngineTypeVerifyOnLine(opname, engineID, engineTypeID, engineID_Get, engineTypeID_Get)) { return; }
 
-                    int Material_isNeedVerify = 0;
-                    bool part_IsNormalSupplier = false;
-                    bool part_NonStandardBarcode = false;
-                    bool part_RepeatOccupyAssembly = false;
+                    int checkIsOk = 0;
+                    bool mesCheck = false;
+                    bool isAllBatchCheck = false;
+                    bool showBox = false;
                     string partScanErrorNotice = null;
-                    string partLocationVerifySwith = null;
-                    string partLocationStandard = null;
-                    int partLocationVerifyError = 0;
-                    bool partBarcodeIsVerificate_OK = false;
+                    string materialsCode = null;
+                    string batchCode = null;
+                    int materialRowID = 0;
+                    bool isBatch = false;
 
                     // The material check records its outcome in the database. Whether work may
-                    // start is read back below instead of from these ref values.
-                    MisDataFun.PartMaterial_DM_Check(opname, barcode, orderNumber_Get, out Material_isNeedVerify, out part_IsNormalSupplier, out part_NonStandardBarcode,
-                       out part_RepeatOccupyAssembly, out partScanErrorNotice, out partLocationVerifySwith, out partLocationStandard, out partLocationVerifyError, out partBarcodeIsVerificate_OK);
+                    // start is read back below instead of from these out values.
+                    MisDataFun.PartMaterial_DM_Check(opname, barcode, engineID_Get, out checkIsOk, out mesCheck, out isAllBatchCheck,
+                       out showBox, out partScanErrorNotice, out materialsCode, out batchCode, out materialRowID, out isBatch);
 
                     int isCanWork = 0;
                     MisDataFun.MesServer_Judge_IsCanWork(opname, out isCanWork);
@@ -964,15 +964,15 @@ namespace MesServerFunctions
                         int engineTypeID;
                         string engineType;
                         string engineID;
-                        int ProcessLine;
-                        string HandleSeq;
+                        int palletCode;
+                        string orderForm;
 
-                        MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+                        MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
 
                         int engineTypeID_Moby = 0;
-                        // The lookup can change HandleSeq and engineType, but the type check below
+                        // The lookup replaces orderForm and engineType, but the type check below
                         // still uses the type ID read from the controller.
-                        MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID_Moby);
+                        MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID_Moby);
 
                         if (!MisDataBaseFun.EngineTypeVerify(opName, engineID, engineTypeID))
                         {
@@ -996,9 +996,9 @@ namespace MesServerFunctions
                         {
                             string logNotice = "进站成功：" + engineID;
                             MisDataFun.LogRecording_OP(opName, "INFO", "MOM", logNotice);
-                            MisDataFun.OpName_MIS_MOBY_Insert(opName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq, 0, 0, "");
+                            MisDataFun.OpName_MIS_MOBY_Insert(opName, engineTypeID, engineType, engineID, palletCode, orderForm, 0, 0, "");
 
-                            EngineTypeGetOver_PLC_Work(opName, engineTypeID, engineType, engineID, ProcessLine, HandleSeq);
+                            EngineTypeGetOver_PLC_Work(opName, engineTypeID, engineType, engineID, palletCode, orderForm);
                         }
                         else
                         {
@@ -1047,9 +1047,9 @@ namespace MesServerFunctions
                 int engineTypeID;
                 string engineType;
                 string engineID;
-                int ProcessLine;
+                int palletCode;
 
-                MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out ProcessLine);
+                MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out palletCode);
 
                 // A falling edge only clears FixOver. The result is read and saved only on the
                 // rising edge.
@@ -1076,16 +1076,16 @@ namespace MesServerFunctions
                     workGroupIndex = Convert.ToInt32(MIS_BASE.hashtable_WorkGroupIndex[opName]);
                 }
 
-                int result_tigten = GetTagValue(opName, engineTypeID, engineType, engineID, workGroupIndex, ProcessLine);
+                int result_tighten = GetTagValue(opName, engineTypeID, engineType, engineID, workGroupIndex, palletCode);
 
-                SendInfomation("ShowTimelyQuality_Tight", Convert.ToString(workGroupIndex) + "&" + Convert.ToString(result_tigten), opName);
+                SendInfomation("ShowTimelyQuality_Tight", Convert.ToString(workGroupIndex) + "&" + Convert.ToString(result_tighten), opName);
 
-                MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "PLC本次拧紧结果！" + result_tigten.ToString());
+                MisDataFun.LogRecording_OP(opName, "INFO", "MIS", "PLC本次拧紧结果！" + result_tighten.ToString());
                 bool result = true;
                 // The step result is saved and cached before FixOver is raised, so the controller
                 // sees completion only after the database holds the result and the FixOver handler
                 // reads this step's result.
-                MisDataFun.MesServer_ShaftPosition_Update(opName, workGroupIndex, result_tigten, out result);
+                MisDataFun.MesServer_ShaftPosition_Update(opName, workGroupIndex, result_tighten, out result);
 
                 if (MIS_BASE.hashtable_QualityMesRead == null)
                 {
@@ -1097,7 +1097,7 @@ namespace MesServerFunctions
                     // FixOver reads this value next. Only a 1 (OK) lets it hand out the following
                     // step, so an NG stops the sequence until an operator command such as
                     // FixAllow_Ng.
-                    MIS_BASE.hashtable_QualityMesRead[opName] = result_tigten;
+                    MIS_BASE.hashtable_QualityMesRead[opName] = result_tighten;
                 }
 
                 MIS_BASE.Write_FixOver(opName, true);
@@ -1120,8 +1120,8 @@ namespace MesServerFunctions
                     int engineTypeID;
                     string engineType;
                     string engineID;
-                    int ProcessLine;
-                    MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out ProcessLine);
+                    int palletCode;
+                    MIS_BASE.GetEngineTypeFromDB(opName, out engineTypeID, out engineType, out engineID, out palletCode);
 
                     // The default of 1 lets the sequence continue for a station that has no cached
                     // result.
@@ -1139,7 +1139,7 @@ namespace MesServerFunctions
                     int ProcessCode = 0;
                     int BoltCode = 0;
                     int workStepProperty = 0;
-                    bool isFinish = GetShaftWoringStepIsWorked_WorkGroup(opName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out bool isHaveNg);
+                    bool isFinish = GetShaftWorkingStepIsWorked_WorkGroup(opName, engineTypeID, engineType, out ProcessCode, out BoltCode, out workStepProperty, out bool isHaveNg);
 
                     // If steps are still open, the next lowest open group and its bolt are sent to
                     // both the web page and the controller.
@@ -1224,9 +1224,9 @@ namespace MesServerFunctions
                 int engineTypeID;
                 string engineType;
                 string engineID;
-                int ProcessLine;
+                int palletCode;
 
-                MIS_BASE.GetEngineTypeFromDB(OpName, out engineTypeID, out engineType, out engineID, out ProcessLine);
+                MIS_BASE.GetEngineTypeFromDB(OpName, out engineTypeID, out engineType, out engineID, out palletCode);
 
                 int boltCode = 0;
                 int ProcessCode = 0;
@@ -1234,9 +1234,9 @@ namespace MesServerFunctions
 
                 // Unlike WorkAgain, this asks the database for the lowest open group, so an NG
                 // group that was reopened there is tightened again.
-                bool ShaftWoringStepIsWorked = GetShaftWoringStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out boltCode, out workStepProperty, out bool isHaveNg);
+                bool ShaftWorkingStepIsWorked = GetShaftWorkingStepIsWorked_WorkGroup(OpName, engineTypeID, engineType, out ProcessCode, out boltCode, out workStepProperty, out bool isHaveNg);
 
-                if (!ShaftWoringStepIsWorked)
+                if (!ShaftWorkingStepIsWorked)
                 {
                     SendInfomation("FixAllowGuid", Convert.ToString(ProcessCode) + "&" + Convert.ToString(boltCode), OpName);
                     MIS_BASE.Write_ProcessCode(OpName, ProcessCode);
@@ -1302,12 +1302,12 @@ namespace MesServerFunctions
                     int engineTypeID;
                     string engineType;
                     string engineID;
-                    int ProcessLine;
-                    string HandleSeq;
-                    MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out ProcessLine, out HandleSeq);
+                    int palletCode;
+                    string orderForm;
+                    MIS_BASE.GetEngineTypeFromPLC(opName, out engineTypeID, out engineType, out engineID, out palletCode, out orderForm);
 
                     #region 保存数据
-                    MisDataFun.Moby_Select_PDC(engineID, out HandleSeq, out engineType, out engineTypeID);
+                    MisDataFun.Moby_Select_PDC(engineID, out orderForm, out engineType, out engineTypeID);
 
                     // Materials and work-start records are written before check-out. If check-out
                     // fails they stay saved, but the station is not released.
@@ -1315,15 +1315,15 @@ namespace MesServerFunctions
 
                     MisDataFun.WorkStartInsert(opName, qualityResult_Read);
 
-                    DataTable resultResult = null;
+                    DataTable qualityGroupParams = null;
                     string rt_code = null;
                     string rt_message = null;
-                    MisDataFun.GetPartQualityGroupParams(opName, engineID, out resultResult);
+                    MisDataFun.GetPartQualityGroupParams(opName, engineID, out qualityGroupParams);
                     // If quality parameter groups are configured, the data is uploaded with
                     // check-out; otherwise a plain completion is sent.
-                    if (resultResult.Rows.Count > 0)
+                    if (qualityGroupParams.Rows.Count > 0)
                     {
-                        CallWebService.Call_dataCollectForSfcEx(opName, engineID, resultResult, qualityResult_Read, out rt_code, out rt_message);
+                        CallWebService.Call_dataCollectForSfcEx(opName, engineID, qualityGroupParams, qualityResult_Read, out rt_code, out rt_message);
                     }
                     else
                     {
@@ -1404,7 +1404,7 @@ namespace MesServerFunctions
                     string barcode = null;
                     string rt_code = null;
                     string rt_message = null;
-                    // The service hands out the next serial number. It becomes HandleSeq and is
+                    // The service hands out the next serial number. It becomes engineID and is
                     // written to the controller as the product ID.
                     CallWebService.Call_miReleaseSfcWithActivity(opName, out barcode, out rt_code, out rt_message);
                     string logNotice = $"申请条码完成：{barcode}，code：{rt_code}，message：{rt_message}";
@@ -1421,36 +1421,36 @@ namespace MesServerFunctions
                     else
                     {
                         MIS_BASE.Write_TagValueByTagTypeID(34, opName, false);
-                        string HandleSeq = barcode;
+                        string engineID = barcode;
 
                         int engineTypeID = 0;
                         string engineType = null;
-                        string engineID = null;
-                        int ProcessLine = 0;
-                        string workTaskInfoId = null;
-                        MisDataFun.GetEngineType_PackOrder(HandleSeq, out engineTypeID, out engineType, out engineID, out ProcessLine, out workTaskInfoId);
+                        string orderForm = null;
+                        int isCheckOk = 0;
+                        string checkMessage = null;
+                        MisDataFun.GetEngineType_PackOrder(engineID, out engineTypeID, out engineType, out orderForm, out isCheckOk, out checkMessage);
 
                         int palletCode;
                         MIS_BASE.Read_PalletCode(opName, out palletCode);
 
-                        // The same values are passed for both the current and the previous fields
+                        // The same values are passed for both the line-side and the MES-side fields
                         // because this is the first station for the product.
-                        MisDataFun.OpName_MIS_MOBY_Insert_FirstOpName(opName, engineTypeID, engineTypeID, engineType, engineType, HandleSeq, HandleSeq, palletCode, engineID, engineID);
+                        MisDataFun.OpName_MIS_MOBY_Insert_FirstOpName(opName, engineTypeID, engineTypeID, engineType, engineType, engineID, engineID, palletCode, orderForm, orderForm);
                         MisDataFun.MesServer_ProcessList_EngineTypeOver(opName);
                         MisDataFun.MesServer_Process_EngineTypeOver(opName);
 
                         SendMessage.ShowMoby_FirstOpName(opName);
                         SendMessage.ProcessList_FirstOpName(opName);
                         SendMessage.MaterialList_FirstOpName(opName);
-                        string and = "请扫描物料码！";
-                        MisDataFun.LogRecording_OP(opName, "INFO", "PackPartLoad", and);
-                        SendMessageFun.AsyncSendMessage_Notice(opName, and, "misServer");
+                        string notice = "请扫描物料码！";
+                        MisDataFun.LogRecording_OP(opName, "INFO", "PackPartLoad", notice);
+                        SendMessageFun.AsyncSendMessage_Notice(opName, notice, "misServer");
                         MIS_BASE.Write_EngineTypeID_MES(opName, engineTypeID);
-                        MIS_BASE.Write_EngineID_MES(opName, HandleSeq);
+                        MIS_BASE.Write_EngineID_MES(opName, engineID);
                         MIS_BASE.Write_EngineType_MES(opName, engineType);
-                        // Here the order number (engineID from the pack order) goes into the
-                        // order-form tag, and the serial number into the engine-ID tag.
-                        MIS_BASE.Write_OrderForm_MES(opName, engineID);
+                        // The order number from the pack order goes into the order-form tag, and
+                        // the serial number into the engine-ID tag.
+                        MIS_BASE.Write_OrderForm_MES(opName, orderForm);
 
                         // EngineTypeGetOver is raised last, so the controller reads the type only
                         // after all product tags are written.
@@ -1465,9 +1465,9 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MyLog4Net.MyLogHelper.Error("PartLoad", ex.Message.ToString());
+                MyLog4Net.MyLogHelper.Error("PartLoad", ex.Message);
                 // Errors are logged under a fixed station name rather than the requesting one.
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "PartLoad", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "PartLoad", ex.Message);
             }
         }
 
@@ -1489,17 +1489,16 @@ namespace MesServerFunctions
                 string opName = Convert.ToString(tag.OpName);
                 string signal = Convert.ToString(tag.TagValue);
 
-                string BarCode = "";
                 string engineId = "";
 
                 string[] workContent_signal = signal.Split('|');
                 // Web commands must be exactly "command|value". Anything else is ignored.
                 if (workContent_signal.Length != 2) { return; }
 
-                string workContent = workContent_signal[0].ToString();
-                string tagValue = workContent_signal[1].ToString();
-                string[] singalTagValue = tagValue.Split('&');
-                int singalTagValueNumber = singalTagValue.Length;
+                string workContent = workContent_signal[0];
+                string tagValue = workContent_signal[1];
+                string[] tagValueParts = tagValue.Split('&');
+                int tagValuePartCount = tagValueParts.Length;
 
                 if (MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
                 {
@@ -1524,7 +1523,7 @@ namespace MesServerFunctions
                 {
                     case "Barcode":
                         // A scan containing '&' is treated as several values and rejected.
-                        if (singalTagValueNumber > 1)
+                        if (tagValuePartCount > 1)
                         {
                             return;
                         }
@@ -1700,16 +1699,16 @@ namespace MesServerFunctions
             int engineTypeID;
             string engineType;
             string engineID;
-            int ProcessLine;
+            int palletCode;
 
-            MIS_BASE.GetEngineTypeFromDB(Opname, out engineTypeID, out engineType, out engineID, out ProcessLine);
+            MIS_BASE.GetEngineTypeFromDB(Opname, out engineTypeID, out engineType, out engineID, out palletCode);
 
             #region 以下是不需要写进基础标签的数据，每次请求到占用位宽比较大
 
             MIS_BASE.Read_FixAllow(Opname, out bool fixAllow);
             MIS_BASE.Read_FixOK(Opname, out bool fixOk);
             MIS_BASE.Read_FixOver(Opname, out bool fixOver);
-            MIS_BASE.Read_WorkStart(Opname, out bool workStat);
+            MIS_BASE.Read_WorkStart(Opname, out bool workStart);
             MIS_BASE.Read_PartLoad(Opname, out bool partLoad);
             MIS_BASE.Read_EngineGetOver_PLC(Opname, out bool engineGetOver_PLC);
             MIS_BASE.Read_QualityData_Read_CF(Opname, out bool qualityData_Read_CF);
@@ -1721,9 +1720,9 @@ namespace MesServerFunctions
             bool falseGo = false;
             MIS_BASE.Read_FalseGo(Opname, ref falseGo);
 
-            if (workStat)
+            if (workStart)
             {
-                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(workStat)), Opname);
+                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(workStart)), Opname);
             }
 
             if (partLoad)
@@ -1739,10 +1738,10 @@ namespace MesServerFunctions
 
                 // The open step is looked up again so that a page reloaded mid-sequence shows the
                 // same step and bolt as the controller.
-                bool shaftWoringStepIsWorked = GetShaftWoringStepIsWorked_WorkGroup(Opname, engineTypeID, engineType, out int workStep, out int boltCode, out int workStepProperty, out _);
+                bool shaftWorkingStepIsWorked = GetShaftWorkingStepIsWorked_WorkGroup(Opname, engineTypeID, engineType, out int workStep, out int boltCode, out int workStepProperty, out _);
                 if (fixAllow)
                 {
-                    if (!shaftWoringStepIsWorked)
+                    if (!shaftWorkingStepIsWorked)
                     {
                         SendMessageFun.SendInfomation("ShaftPosition", "1", Opname);
                         SendMessageFun.SendInfomation("ShowTimelyQuality_Tight", workStep.ToString() + "&" + 0, Opname);
@@ -1757,7 +1756,7 @@ namespace MesServerFunctions
                     {
                         SendMessageFun.SendInfomation("ShaftPosition", "1", Opname);
 
-                        int tagValue = GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, ProcessLine);
+                        GetTagValue(Opname, engineTypeID, engineType, engineID, workStep, palletCode);
                         SendMessageFun.SendInfomation("ShowTimelyQuality_Tight", workStep.ToString() + "&" + 2, Opname);
                         SendMessageFun.SendInfomation("FixAllowGuid", Convert.ToString(workStep) + "&" + Convert.ToString(boltCode), Opname);
                     }
@@ -1793,7 +1792,7 @@ namespace MesServerFunctions
 
             #endregion
 
-            // The PLC's communication state (type 63), read as 009 and 012 read it.
+            // The PLC's communication state (type 63).
             string PlcStatus = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
 
             if (PlcStatus.ToLower() != "true" && PlcStatus.ToLower() != "1")
@@ -1829,12 +1828,12 @@ namespace MesServerFunctions
         /// <param name="Opname"></param>
         private void InitAlarm(string Opname)
         {
-            Hashtable palletTerminalalarms = null;
-            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out palletTerminalalarms);
+            Hashtable alarms = null;
+            MisDataSaveDate.FuntionMesRead.Alarm_InitAlarm_Send(Opname, out alarms);
 
             // Each entry is sent as a separate alarm message: key as the alarm code, value as its
             // text.
-            foreach (DictionaryEntry item in palletTerminalalarms)
+            foreach (DictionaryEntry item in alarms)
             {
                 string alarmMsgKey = item.Key.ToString();
                 string alarmMsgMsg = item.Value.ToString();
@@ -1899,7 +1898,7 @@ namespace MesServerFunctions
             catch (Exception e1)
             {
                 // Errors are logged under a fixed station name rather than the signalling one.
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e1.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e1.Message);
             }
         }
     }

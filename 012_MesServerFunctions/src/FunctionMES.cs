@@ -25,10 +25,10 @@ namespace MesServerFunctions
         public void FunWork(string recData)
         {
             List<string> list = MisDataFun.GetCmdStringList(recData);
-            string command = list[0].ToString();
-            string tagTypeName = list[1].ToString();
-            string opName = list[2].ToString();
-            string value = list[3].ToString();
+            string command = list[0];
+            string tagTypeName = list[1];
+            string opName = list[2];
+            string value = list[3];
             CustomeEvetnArgs customeEvetnArgs = new CustomeEvetnArgs();
             switch (command)
             {
@@ -52,23 +52,23 @@ namespace MesServerFunctions
                         // inside the JSON.
                         customeEvetnArgs = JsonConvert.DeserializeObject<CustomeEvetnArgs>(value);
                         string tagID = customeEvetnArgs.TagID.ToString();
-                        string str;
+                        string normalizedValue;
                         // Normalizes boolean text, ignoring case, so the handlers' Convert.ToInt32
                         // calls can parse it. For example "True" becomes "1" and "False" becomes
                         // "0". Other values pass through unchanged.
                         switch (customeEvetnArgs.TagValue.ToString().ToLower())
                         {
                             case "false":
-                                str = "0";
+                                normalizedValue = "0";
                                 break;
                             case "true":
-                                str = "1";
+                                normalizedValue = "1";
                                 break;
                             default:
-                                str = customeEvetnArgs.TagValue.ToString();
+                                normalizedValue = customeEvetnArgs.TagValue.ToString();
                                 break;
                         }
-                        customeEvetnArgs.TagValue = str;
+                        customeEvetnArgs.TagValue = normalizedValue;
                         // Type codes with no case here are dropped silently.
                         switch (customeEvetnArgs.TagTypeCodeID.ToString())
                         {
@@ -215,7 +215,7 @@ namespace MesServerFunctions
             // Tag 34 is cleared first and set back to true only on the failure path. The tag
             // therefore stays false after a successful read.
             MIS_BASE.Write_TagValueByTagTypeID(34, OpName, false);
-            MIS_BASE.GetEngineTypeFromPLC(OpName, out int EngineTypeID, out string EngineType, out string EngineID, out int OrderForm, out string VehicleModel);
+            MIS_BASE.GetEngineTypeFromPLC(OpName, out int EngineTypeID, out string EngineType, out string EngineID, out int PalletCode, out string OrderForm);
             // A non-positive type ID or an empty engine ID counts as an empty write from the PLC.
             // The attempt is aborted before any database insert.
             if (EngineTypeID <= 0 || EngineID == "")
@@ -226,11 +226,11 @@ namespace MesServerFunctions
                 MisDataFun.LogRecording_OP(OpName, "ERROR", "EngineTypeGetOver", msgInfo);
                 return;
             }
-            // The lookup may overwrite the PLC-supplied values through ref. The insert and the
-            // follow-up call then use the looked-up values.
-            MisDataFun.Moby_Select_PDC(EngineID, out VehicleModel, out EngineType, out EngineTypeID);
-            MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel, 0, 0, "");
-            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel);
+            // The lookup replaces the PLC-supplied order form, type and type ID. The insert and
+            // the follow-up call then use the looked-up values.
+            MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineType, out EngineTypeID);
+            MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineType, EngineID, PalletCode, OrderForm, 0, 0, "");
+            EngineTypeGetOver_PLC_Work(OpName, EngineTypeID, EngineType, EngineID, PalletCode, OrderForm);
         }
 
         private void EngineTypeGetOver_PLC_Work_Skip(string OpName)
@@ -243,15 +243,15 @@ namespace MesServerFunctions
         }
 
         /// <summary>
-        /// Pairs each character of MessageNumm with the character at the same index in Value, so
+        /// Pairs each character of MessageNums with the character at the same index in Value, so
         /// Value must be at least as long. For example ("24", "11") sends MaterialList with "1",
         /// then OrderFormList with "1".
         /// </summary>
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
@@ -393,7 +393,7 @@ namespace MesServerFunctions
                 {
                     MisDataFun.LogRecording_OP(opname, "INFO", "MIS", "PLC传递机型！");
                     MIS_BASE.Write_TagValueByTagTypeID(34, opname, false);
-                    MIS_BASE.GetEngineTypeFromPLC(opname, out var EngineTypeID, out var EngineType, out var EngineID, out var OrderForm, out var VehicleModel);
+                    MIS_BASE.GetEngineTypeFromPLC(opname, out var EngineTypeID, out var EngineType, out var EngineID, out var PalletCode, out var OrderForm);
                     // On an empty type ID or engine ID, work-finish is cleared and tag 34 is
                     // restored before returning, so no record is inserted.
                     if (EngineTypeID <= 0 || EngineID == "")
@@ -405,8 +405,8 @@ namespace MesServerFunctions
                         MisDataFun.LogRecording_OP(opname, "ERROR", "EngineTypeGetOver", msgInfo);
                         return;
                     }
-                    MisDataFun.Moby_Select_PDC(EngineID, out VehicleModel, out EngineType, out EngineTypeID);
-                    MisDataFun.OpName_MIS_MOBY_FX_Insert(opname, EngineTypeID, EngineType, EngineID, OrderForm, VehicleModel);
+                    MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineType, out EngineTypeID);
+                    MisDataFun.OpName_MIS_MOBY_FX_Insert(opname, EngineTypeID, EngineType, EngineID, PalletCode, OrderForm);
                     // Work-finish is set only after the offline record has been inserted.
                     MIS_BASE.Write_MesWorkFinish(opname, true);
                     MisDataFun.LogRecording_OP(opname, "INFO", "MIS", "返修下线完成！");
@@ -419,7 +419,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "EngineTypeGetOver_PLC", ex.Message);
             }
         }
 
@@ -489,10 +489,10 @@ namespace MesServerFunctions
                     int IsOk = 1;
                     MIS_BASE.Read_TagValueByTagTypeID(74, opname, out string VIN);
                     MIS_BASE.Read_TagValueByTagTypeID(110, opname, out PartPalletCode);
-                    string BC = null;
-                    string model = null;
-                    int CX = 0;
-                    MisDataFun.Moby_Select_PDC(VIN, out BC, out model, out CX);
+                    string orderForm = null;
+                    string engineType = null;
+                    int engineTypeID = 0;
+                    MisDataFun.Moby_Select_PDC(VIN, out orderForm, out engineType, out engineTypeID);
                     MisDataFun.WorkStartInsert_FX(opname, PartPalletCode, VIN, IsOk);
                     // Read-over is raised only after the insert has completed.
                     MIS_BASE.Write_MesReadOver(opname, true);
@@ -522,7 +522,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "MesRead", ex.Message);
             }
         }
 
@@ -531,7 +531,7 @@ namespace MesServerFunctions
         }
 
         /// <summary>
-        /// Expects TagValue in the form "action|status". Status parts are separated by '&amp;' and,
+        /// Expects TagValue in the form "command|value". Value parts are separated by '&amp;' and,
         /// for repair upline, by '^'. An error is logged.
         /// </summary>
         private void WebSubmit(object e)
@@ -540,18 +540,17 @@ namespace MesServerFunctions
             {
                 CustomeEvetnArgs customeEvetnArgs = (CustomeEvetnArgs)e;
                 string opname = Convert.ToString(customeEvetnArgs.OpName);
-                string TagValue = Convert.ToString(customeEvetnArgs.TagValue);
-                string CmmdWork = "";
+                string signal = Convert.ToString(customeEvetnArgs.TagValue);
                 string VIN = "";
-                string[] array = TagValue.Split('|');
-                if (array.Length != 2)
+                string[] workContent_signal = signal.Split('|');
+                if (workContent_signal.Length != 2)
                 {
                     return;
                 }
-                string ManualWork = array[0].ToString();
-                string mesMachineStatus = array[1].ToString();
-                string[] array2 = mesMachineStatus.Split('&');
-                int mesMachineStatusLength = array2.Length;
+                string workContent = workContent_signal[0];
+                string tagValue = workContent_signal[1];
+                string[] tagValueParts = tagValue.Split('&');
+                int tagValuePartCount = tagValueParts.Length;
                 // The lookup tables are initialized lazily on first use. VIN stays empty when the
                 // station has no cached engine.
                 if (MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
@@ -568,13 +567,13 @@ namespace MesServerFunctions
                 }
                 CustomeEvetnArgs customeEvetnArgs2 = new CustomeEvetnArgs();
                 customeEvetnArgs2.OpName = opname;
-                customeEvetnArgs2.TagValue = mesMachineStatus;
-                switch (ManualWork)
+                customeEvetnArgs2.TagValue = tagValue;
+                switch (workContent)
                 {
                     case "Barcode":
-                        // A barcode is accepted only when the status holds no '&', meaning a
+                        // A barcode is accepted only when the value holds no '&', meaning a
                         // single part.
-                        if (mesMachineStatusLength <= 1)
+                        if (tagValuePartCount <= 1)
                         {
                             fun_Barcode(customeEvetnArgs2);
                         }
@@ -604,7 +603,7 @@ namespace MesServerFunctions
                         // Expects exactly five '^' fields: station^vin^order^code^typeID. For
                         // example "OP30^V1^O1^C1^5" writes type ID 5 and writes "30" to tag 118. A
                         // non-numeric fifth field throws before any write is made.
-                        string[] timelyInfo = mesMachineStatus.Split('^');
+                        string[] timelyInfo = tagValue.Split('^');
                         if (timelyInfo.Length == 5)
                         {
                             string fixOperateName = timelyInfo[0];
@@ -624,7 +623,7 @@ namespace MesServerFunctions
                         }
                         else
                         {
-                            MisDataFun.LogRecording_OP(opname, "ERROR", "WEB", "MES申请返修上线信息错误！信息：" + mesMachineStatus);
+                            MisDataFun.LogRecording_OP(opname, "ERROR", "WEB", "MES申请返修上线信息错误！信息：" + tagValue);
                         }
                         break;
                     case "EmptyUplineMES":
@@ -642,7 +641,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "ERROR", "WebSubmit", ex.Message);
             }
         }
 
@@ -652,7 +651,7 @@ namespace MesServerFunctions
         /// </summary>
         private void InitializeSingalToWeb(string Opname)
         {
-            MIS_BASE.GetEngineTypeFromDB(Opname, out var EngineTypeID, out var EngineCode, out var EngineID, out var OrderFrom);
+            MIS_BASE.GetEngineTypeFromDB(Opname, out var EngineTypeID, out var EngineCode, out var EngineID, out var PalletCode);
             // The PLC's communication state (type 63), as FunWork reports its changes.
             string PlcOnline = MIS_BASE.Read_TagValueByTagTypeID(63, Opname);
             MIS_BASE.Read_FixAllow(Opname, out var FixAllow);
@@ -778,7 +777,7 @@ namespace MesServerFunctions
             catch (Exception e2)
             {
                 // The log is written under a fixed name rather than the station name.
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e2.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", e2.Message);
             }
         }
 
