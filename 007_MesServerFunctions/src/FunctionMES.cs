@@ -167,7 +167,7 @@ namespace MesServerFunctions
         {
             MIS_BASE.Write_TagValueByTagTypeID(66, OpName, true);//写入机型读取完成
             string flowTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            string materialNumOn = "";//MES执行上料1总成编号
+            string materialNumOne = "";//MES执行上料1总成编号
             string materialNumTwo = "";//JSG悬置右前壳体总成编号
             string materialNumThree = "";//JSG悬置左前壳体总成编号
             string materialNumFour = "";//JSG悬置右悬置总成编号
@@ -177,7 +177,7 @@ namespace MesServerFunctions
             string materialNumEight = "";//JSG悬置传动轴材料编号
              // Read_TagValueByTagTypeID must return non-null here, or ToString throws before any
              // check is done.
-             materialNumOn = MIS_BASE.Read_TagValueByTagTypeID(200, OpName).ToString();
+             materialNumOne = MIS_BASE.Read_TagValueByTagTypeID(200, OpName).ToString();
              materialNumTwo = MIS_BASE.Read_TagValueByTagTypeID(201, OpName).ToString();
              materialNumThree = MIS_BASE.Read_TagValueByTagTypeID(202, OpName).ToString();
              materialNumFour = MIS_BASE.Read_TagValueByTagTypeID(203, OpName).ToString();
@@ -187,7 +187,7 @@ namespace MesServerFunctions
              materialNumEight = MIS_BASE.Read_TagValueByTagTypeID(207, OpName).ToString();
             List<string> materialNumList = new List<string>
             {
-                materialNumOn,
+                materialNumOne,
                 materialNumTwo,
                 materialNumThree,
                 materialNumFour,
@@ -210,7 +210,7 @@ namespace MesServerFunctions
             }
 
             // 1-合格 999-不合格
-            int result1 = Convert.ToInt32(materialNumAndResult[materialNumOn]);
+            int result1 = Convert.ToInt32(materialNumAndResult[materialNumOne]);
             int result2 = Convert.ToInt32(materialNumAndResult[materialNumTwo]);
             int result3 = Convert.ToInt32(materialNumAndResult[materialNumThree]);
             int result4 = Convert.ToInt32(materialNumAndResult[materialNumFour]);
@@ -221,7 +221,7 @@ namespace MesServerFunctions
 
             // Every slot is logged and passed through, even an empty or failed one. The same
             // flowTime ties all eight records to one cycle.
-            MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumOn, flowTime, result1);
+            MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumOne, flowTime, result1);
             MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumTwo, flowTime, result2);
             MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumThree, flowTime, result3);
             MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumFour, flowTime, result4);
@@ -230,7 +230,7 @@ namespace MesServerFunctions
             MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumSeven, flowTime, result7);
             MisDataFunDll.MisDataFun.Cell_CheckDataAdd(OpName, materialNumEight, flowTime, result8);
 
-            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumOn, flowTime, 1, result1);
+            MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumOne, flowTime, 1, result1);
             MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumTwo, flowTime, 1, result2);
             MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumThree, flowTime, 1, result3);
             MisDataFunDll.MisDataFun.Cell_PassStation(OpName, materialNumFour, flowTime, 1, result4);
@@ -296,16 +296,16 @@ namespace MesServerFunctions
         /// <summary>
         /// 发送消息到OP机，标记计数值
         /// </summary>
-        /// <param name="MessageNumm"></param>
+        /// <param name="MessageNums"></param>
         /// <param name="Value"></param>
         /// <param name="OpName"></param>
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            // Sends one message per character of MessageNumm, taking the value at the same index
-            // of Value. Value must be at least as long as MessageNumm, or indexing throws.
-            for (int i = 0; i < MessageNumm.Length; i++)
+            // Sends one message per character of MessageNums, taking the value at the same index
+            // of Value. Value must be at least as long as MessageNums, or indexing throws.
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
@@ -385,8 +385,8 @@ namespace MesServerFunctions
 
         private string SendInfomation(string Command, string Value, string OpName)
         {
-            string SenndCommand = "MES|" + Command + "|" + OpName + "|" + Value;
-            string ReadStr = AsyncSendMessage(SenndCommand);
+            string SendCommand = "MES|" + Command + "|" + OpName + "|" + Value;
+            string ReadStr = AsyncSendMessage(SendCommand);
             return ReadStr;
         }
 
@@ -749,7 +749,7 @@ namespace MesServerFunctions
         {
             //状态信息
 
-            InitOpPosion(Opname);
+            InitOpPosition(Opname);
             SendMessage.PicShow_FirstOpName(Opname);
             SendMessage.ProcessList_FirstOpName(Opname);
             SendMessageFun.SendMessage("5", "1", Opname);
@@ -760,8 +760,8 @@ namespace MesServerFunctions
 
         private void sendmessage(string OpName, int tagValue, string Command)
         {
-            string SenndCommand = "MES|" + Command + "|" + OpName + "|" + tagValue.ToString();
-            string Result = SendMessageFun.AsyncSendMessage(SenndCommand);
+            string SendCommand = "MES|" + Command + "|" + OpName + "|" + tagValue.ToString();
+            string Result = SendMessageFun.AsyncSendMessage(SendCommand);
         }
 
         private void InitAlarm(string Opname)
@@ -780,7 +780,7 @@ namespace MesServerFunctions
         /// 更新所有OP工位之前所显示记录的状态
         /// </summary>
         /// <param name="Opname"></param>
-        private void InitOpPosion(string Opname)
+        private void InitOpPosition(string Opname)
         {
             // Each state is sent only when set, so the page only ever gets "on" values here.
             // Fields that are off keep whatever the page already shows.
@@ -801,10 +801,10 @@ namespace MesServerFunctions
                 SendMessage.ShowMoby_FirstOpName(Opname);
                 SendMessage.MaterialList_FirstOpName(Opname);
             }
-            MIS_BASE.Read_FixAllow(Opname, out bool svFixAllow);
-            if (svFixAllow)
+            MIS_BASE.Read_FixAllow(Opname, out bool FixAllow);
+            if (FixAllow)
             {
-                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(svFixAllow)), Opname);
+                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(FixAllow)), Opname);
             }
             MIS_BASE.Read_QualityData_Read_CF(Opname, out bool QualityData_Read_CF);
             if (QualityData_Read_CF)
