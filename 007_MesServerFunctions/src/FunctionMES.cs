@@ -29,10 +29,10 @@ namespace MesServerFunctions
             // The message must split into at least four fields (sender, receiver, station, JSON
             // payload), or the indexing below throws.
             List<string> cmdStrList = MisDataFun.GetCmdStringList(recData);
-            string Sender = cmdStrList[0].ToString();
-            string Receiver = cmdStrList[1].ToString();
-            string OpName = cmdStrList[2].ToString();
-            string mesDataInfo = cmdStrList[3].ToString();
+            string Sender = cmdStrList[0];
+            string Receiver = cmdStrList[1];
+            string OpName = cmdStrList[2];
+            string mesDataInfo = cmdStrList[3];
 
             //反序列化十进制的MesDataInfo的数据
             CustomeEvetnArgs CEvetnArgs = new CustomeEvetnArgs();
@@ -386,8 +386,7 @@ namespace MesServerFunctions
         private string SendInfomation(string Command, string Value, string OpName)
         {
             string SendCommand = "MES|" + Command + "|" + OpName + "|" + Value;
-            string ReadStr = AsyncSendMessage(SendCommand);
-            return ReadStr;
+            return AsyncSendMessage(SendCommand);
         }
 
         private void SendActuallyCount(string OpName, int tagValue)
@@ -575,7 +574,7 @@ namespace MesServerFunctions
                 {
                     return;
                 }
-                string reString = TagValues[0].ToString();
+                string reString = TagValues[0];
                 string reOpName = TagValues[1];
 
                 string[] reTagValues = reOpName.Split('&');
@@ -761,7 +760,7 @@ namespace MesServerFunctions
         private void sendmessage(string OpName, int tagValue, string Command)
         {
             string SendCommand = "MES|" + Command + "|" + OpName + "|" + tagValue.ToString();
-            string Result = SendMessageFun.AsyncSendMessage(SendCommand);
+            SendMessageFun.AsyncSendMessage(SendCommand);
         }
 
         private void InitAlarm(string Opname)
