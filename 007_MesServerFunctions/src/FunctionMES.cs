@@ -574,10 +574,10 @@ namespace MesServerFunctions
                 {
                     return;
                 }
-                string reString = TagValues[0];
-                string reOpName = TagValues[1];
+                string command = TagValues[0];
+                string commandArgs = TagValues[1];
 
-                string[] reTagValues = reOpName.Split('&');
+                string[] reTagValues = commandArgs.Split('&');
                 int tagValueCount = reTagValues.Length;
 
                 // The station tables are built on first use if the earlier setup has not created
@@ -597,9 +597,9 @@ namespace MesServerFunctions
 
                 CustomeEvetnArgs CEvetnArgsClick = new CustomeEvetnArgs();
                 CEvetnArgsClick.OpName = OpName;
-                CEvetnArgsClick.TagValue = reOpName;
+                CEvetnArgsClick.TagValue = commandArgs;
 
-                switch (reString)
+                switch (command)
                 {
                     case "Barcode":		///   请求连接码
                         if (tagValueCount > 1)
@@ -661,13 +661,13 @@ namespace MesServerFunctions
                     case "IsNeedRepaire":
                         // The argument must be an integer; text such as "yes" throws and the
                         // command is lost (the error is logged). Values other than 0 or 1 do nothing.
-                        if (Convert.ToInt32(reOpName) == 1)
+                        if (Convert.ToInt32(commandArgs) == 1)
                         {
                             MIS_BASE.Write_PalletInfo(OpName, 3);
                             MIS_BASE.Write_UpdatePalletOK(OpName, true);
                             IsNeedRepaire_OK(OpName);
                         }
-                        else if (Convert.ToInt32(reOpName) == 0)
+                        else if (Convert.ToInt32(commandArgs) == 0)
                         {
                             MIS_BASE.Write_MesWorkFinish(OpName, true);
                         }
@@ -675,7 +675,7 @@ namespace MesServerFunctions
                         break;
                     //pallet GO
                     case "PalletGO":
-                        if (Convert.ToInt32(reOpName) == 1)
+                        if (Convert.ToInt32(commandArgs) == 1)
                         {
                             MIS_BASE.Write_MesWorkFinish(OpName, true);
                         }
