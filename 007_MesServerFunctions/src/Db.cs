@@ -13,7 +13,7 @@ namespace MesServerFunctions
         /// their defaults: isCheckOk 2, counts 0, strings empty.
         /// </summary>
         public static DataTable GetEngineType_Order(string opName, string Program_No, out int EngineTypeID, out string EngineType, out string EngineID,
-               out string OrderForm, out int isCheckOk, out int planCount, out int haveUplaodCount, out int remainingQuantity, out string msg)
+               out string OrderForm, out int isCheckOk, out int planCount, out int haveUploadCount, out int remainingQuantity, out string msg)
         {
             DataTable dt = new DataTable();
             // 2 is the value before any row is read, so callers can tell "no answer" from the
@@ -24,7 +24,7 @@ namespace MesServerFunctions
             EngineID = "";
             OrderForm = "";
             planCount = 0;
-            haveUplaodCount = 0;
+            haveUploadCount = 0;
             remainingQuantity = 0;
             msg = "";
             string ProcName = "平芝_生产上线_判断机型订单是否匹配_分线";
@@ -44,7 +44,7 @@ namespace MesServerFunctions
                     OrderForm = dt.Rows[0]["订单号"].ToString();
                     isCheckOk = Convert.ToInt32(dt.Rows[0]["是否匹配"]);
                     planCount = Convert.ToInt32(dt.Rows[0]["计划上料数量"]);
-                    haveUplaodCount = Convert.ToInt32(dt.Rows[0]["已上料数量"]);
+                    haveUploadCount = Convert.ToInt32(dt.Rows[0]["已上料数量"]);
                     remainingQuantity = Convert.ToInt32(dt.Rows[0]["待上料数量"]);
                     msg = (dt.Rows[0]["msg"].ToString());
                     return dt;
@@ -111,7 +111,7 @@ namespace MesServerFunctions
         /// isCheckOk left at 2.
         /// </summary>
         public static bool GethandType_Order(string opName, out int EngineTypeID, out string EngineType, out string EngineID,
-               out string OrderForm, out int isCheckOk, out int planCount, out int haveUplaodCount, out int remainingQuantity)
+               out string OrderForm, out int isCheckOk, out int planCount, out int haveUploadCount, out int remainingQuantity)
         {
             DataTable dt = new DataTable();
             isCheckOk = 2;
@@ -120,7 +120,7 @@ namespace MesServerFunctions
             EngineID = "";
             OrderForm = "";
             planCount = 0;
-            haveUplaodCount = 0;
+            haveUploadCount = 0;
             remainingQuantity = 0;
             string ProcName = "合力_生产上线_分线_判断机型订单是否匹配";
             SqlParameter[] parameter1 = new SqlParameter[]
@@ -140,7 +140,7 @@ namespace MesServerFunctions
                         OrderForm = dt.Rows[0]["订单号"].ToString();
                         isCheckOk = Convert.ToInt32(dt.Rows[0]["是否匹配"]);
                         planCount = Convert.ToInt32(dt.Rows[0]["计划上料数量"]);
-                        haveUplaodCount = Convert.ToInt32(dt.Rows[0]["已上料数量"]);
+                        haveUploadCount = Convert.ToInt32(dt.Rows[0]["已上料数量"]);
                         remainingQuantity = Convert.ToInt32(dt.Rows[0]["待上料数量"]);
                         return true;
                     }
