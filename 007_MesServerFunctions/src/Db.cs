@@ -68,8 +68,6 @@ namespace MesServerFunctions
         public static bool SubLine_WorkFinish(string EngineID, string opName, string OrderForm, int qualityMask)
         {
             DataTable dt = new DataTable();
-            // Unlike the other two calls here, this procedure name starts with 合力 rather than
-            // evvetra.
             string ProcName = "合力_分装线上线完成_扣数";
             SqlParameter[] parameter1 = new SqlParameter[]
                         {
