@@ -33,21 +33,21 @@ namespace MesServerFunctions
         {
             // Expects at least four fields; fewer makes the indexing below throw, and nothing here
             // catches it.
-            List<string> listRet = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
-            string A = listRet[0].ToString();
-            string B = listRet[1].ToString();
-            string C = listRet[2].ToString();
-            string D = listRet[3].ToString();
+            List<string> cmdStrList = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            string Sender = cmdStrList[0];
+            string Receiver = cmdStrList[1];
+            string OpName = cmdStrList[2];
+            string mesDataInfo = cmdStrList[3];
             CustomeEvetnArgs e = new CustomeEvetnArgs();
-            switch (A)
+            switch (Sender)
             {
                 case "Mes":
                     break;
                 case "PLC":
                     string value = "";
-                    // D carries the event arguments as JSON; a null or malformed payload throws
-                    // before any handler is queued.
-                    e = JsonConvert.DeserializeObject<CustomeEvetnArgs>(D);
+                    // mesDataInfo carries the event arguments as JSON; a null or malformed payload
+                    // throws before any handler is queued.
+                    e = JsonConvert.DeserializeObject<CustomeEvetnArgs>(mesDataInfo);
 
                     // Booleans are normalised to "0"/"1" so handlers can parse TagValue with
                     // Convert.ToInt32.
@@ -84,7 +84,7 @@ namespace MesServerFunctions
                         case "61":
                             // Writing 0 clears the station's alarm code, for example the 1004 set
                             // after a failed barcode read.
-                            MIS_BASE.Write_MesErrorType(C, 0);//将报警复位
+                            MIS_BASE.Write_MesErrorType(OpName, 0);//将报警复位
                             break;
                         default:
                             break;
