@@ -752,67 +752,67 @@ namespace MesServerFunctions
 
             MIS_BASE.GetEngineTypeFromDB(Opname, out EngineTypeID, out EngineTypeName, out EngineID, out PlansPreproductionID);
 
-            bool Value1 = false;
-            bool Value2 = false;
-            bool Value3 = false;
-            bool Value4 = false;
-            bool Value5 = false;
-            bool Value6 = false;
-            bool Value7 = false;
-            bool Value8 = false;
-            bool Value9 = false;
-            int Value12 = 0;
+            bool FixAllow = false;
+            bool FixOK = false;
+            bool FixOver = false;
+            bool WorkStart = false;
+            bool PartLoad = false;
+            bool EngineGetOver_PLC = false;
+            bool QualityData_Read_CF = false;
+            bool MesReadOver = false;
+            bool MaterialVerifyOver = false;
+            int QualityMask = 0;
 
-            MIS_BASE.Read_FixAllow(Opname, out Value1);
-            MIS_BASE.Read_FixOK(Opname, out Value2);
-            MIS_BASE.Read_FixOver(Opname, out Value3);
-            MIS_BASE.Read_WorkStart(Opname, out Value4);
-            MIS_BASE.Read_PartLoad(Opname, out Value5);
-            MIS_BASE.Read_EngineGetOver_PLC(Opname, out Value6);
-            MIS_BASE.Read_QualityData_Read_CF(Opname, out Value7);
-            MIS_BASE.Read_MesReadOver(Opname, out Value8);
-            MIS_BASE.Read_MaterialVerifyOver(Opname, out Value9);
+            MIS_BASE.Read_FixAllow(Opname, out FixAllow);
+            MIS_BASE.Read_FixOK(Opname, out FixOK);
+            MIS_BASE.Read_FixOver(Opname, out FixOver);
+            MIS_BASE.Read_WorkStart(Opname, out WorkStart);
+            MIS_BASE.Read_PartLoad(Opname, out PartLoad);
+            MIS_BASE.Read_EngineGetOver_PLC(Opname, out EngineGetOver_PLC);
+            MIS_BASE.Read_QualityData_Read_CF(Opname, out QualityData_Read_CF);
+            MIS_BASE.Read_MesReadOver(Opname, out MesReadOver);
+            MIS_BASE.Read_MaterialVerifyOver(Opname, out MaterialVerifyOver);
             // Quality mask is an int; only the value 1 is pushed to the client.
-            MIS_BASE.Read_QualityMask(Opname, out Value12);
+            MIS_BASE.Read_QualityMask(Opname, out QualityMask);
 
             //给前端信号
-            if (Value4)
+            if (WorkStart)
             {
-                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(Value4)), Opname);
+                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(WorkStart)), Opname);
             }
-            if (Value5)
+            if (PartLoad)
             {
-                SendMessageFun.SendInfomation("PartLoad", Convert.ToString(Convert.ToInt32(Value5)), Opname);
+                SendMessageFun.SendInfomation("PartLoad", Convert.ToString(Convert.ToInt32(PartLoad)), Opname);
             }
 
             //需要单独处理
-            if (Value6)
+            if (EngineGetOver_PLC)
             {
-                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(Value6)), Opname);
+                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(EngineGetOver_PLC)), Opname);
 
 
                 SendMessage.ShowMoby(Opname, 1);
                 SendMessage.MaterialList(Opname);
             }
-            if (Value1)
+            if (FixAllow)
             {
-                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(Value1)), Opname);
+                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(FixAllow)), Opname);
             }
-            if (Value7)
+            if (QualityData_Read_CF)
             {
-                SendMessageFun.SendInfomation("MesRead", Convert.ToString(Convert.ToInt32(Value7)), Opname);
+                SendMessageFun.SendInfomation("MesRead", Convert.ToString(Convert.ToInt32(QualityData_Read_CF)), Opname);
             }
-            if (Value8)
+            if (MesReadOver)
             {
-                SendMessageFun.SendInfomation("MesReadOver", Convert.ToString(Convert.ToInt32(Value8)), Opname);
+                SendMessageFun.SendInfomation("MesReadOver", Convert.ToString(Convert.ToInt32(MesReadOver)), Opname);
             }
-            if (Value9)
+            if (MaterialVerifyOver)
             {
-                SendMessageFun.SendInfomation("MaterialVerifyOver", Convert.ToString(Convert.ToInt32(Value9)), Opname);
+                SendMessageFun.SendInfomation("MaterialVerifyOver", Convert.ToString(Convert.ToInt32(MaterialVerifyOver)), Opname);
             }
-            if (Value12 == 1)
+            if (QualityMask == 1)
             {
-                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(Value12)), Opname);
+                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
             }
 
 
@@ -829,17 +829,17 @@ namespace MesServerFunctions
             }
 
             // FixAllow is pushed a second time when set.
-            if (Value1)
+            if (FixAllow)
             {
-                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(Value1)), Opname);
+                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(FixAllow)), Opname);
             }
-            if (Value2)
+            if (FixOK)
             {
-                SendMessageFun.SendInfomation("FixOK", Convert.ToString(Convert.ToInt32(Value2)), Opname);
+                SendMessageFun.SendInfomation("FixOK", Convert.ToString(Convert.ToInt32(FixOK)), Opname);
             }
-            if (Value3)
+            if (FixOver)
             {
-                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(Value3)), Opname);
+                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(FixOver)), Opname);
             }
 
 
@@ -875,18 +875,18 @@ namespace MesServerFunctions
                 CustomeEvetnArgs arg = (CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(arg.OpName);
                 int tagValue = Convert.ToInt32(arg.TagValue);
-                int tagValue1;
-                MIS_BASE.Read_QualityMask(OpName, out tagValue1);
+                int QualityMask;
+                MIS_BASE.Read_QualityMask(OpName, out QualityMask);
                 // Any mask value other than 1 is sent as 0.
-                if (tagValue1 == 1)
+                if (QualityMask == 1)
                 {
-                    tagValue1 = 1;
+                    QualityMask = 1;
                 }
                 else
                 {
-                    tagValue1 = 0;
+                    QualityMask = 0;
                 }
-                string Message = "MES|QualityMask|" + OpName + "|" + tagValue1.ToString();
+                string Message = "MES|QualityMask|" + OpName + "|" + QualityMask.ToString();
                 SendMessage.AsyncSendMessage(Message);
 
             }
