@@ -191,10 +191,10 @@ namespace MesServerFunctions
             }
             else
             {
-                string MeassgeInfo = "电芯码读取失败：【1】" + tagvalue1 + "【2】" + tagvalue2 + "【3】" + tagvalue3 + "【4】" + tagvalue4 + "【5】" + tagvalue5 + "【6】" + tagvalue6 + "【7】" + tagvalue7 + "【8】" + tagvalue8;
+                string MessageInfo = "电芯码读取失败：【1】" + tagvalue1 + "【2】" + tagvalue2 + "【3】" + tagvalue3 + "【4】" + tagvalue4 + "【5】" + tagvalue5 + "【6】" + tagvalue6 + "【7】" + tagvalue7 + "【8】" + tagvalue8;
 
-                MisDataFun.LogRecording_OP(OpName, "ERROR", "MIS", MeassgeInfo);
-                MyLogHelper.Error("EngineTypeGetOver", MeassgeInfo);
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "MIS", MessageInfo);
+                MyLogHelper.Error("EngineTypeGetOver", MessageInfo);
                 // Error code 1004 stays set until a code 61 event writes 0.
                 MIS_BASE.Write_MesErrorType(OpName, 1004);
             }
@@ -216,9 +216,9 @@ namespace MesServerFunctions
             if (EngineTypeID <= 0 || EngineID == "")
             {
                 MIS_BASE.Write_TagValueByTagTypeID(34, OpName, true);
-                string MeassgeInfo = "【" + OpName + "】PLC机型写入为空，EngineTypeID：" + EngineTypeID + "，EngineID：" + EngineID;
-                SendMessage.AsyncSendMessage_Notice(OpName, MeassgeInfo);
-                MisDataFun.LogRecording_OP(OpName, "ERROR", "EngineTypeGetOver", MeassgeInfo);
+                string MessageInfo = "【" + OpName + "】PLC机型写入为空，EngineTypeID：" + EngineTypeID + "，EngineID：" + EngineID;
+                SendMessage.AsyncSendMessage_Notice(OpName, MessageInfo);
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "EngineTypeGetOver", MessageInfo);
             }
             else
             {
@@ -244,14 +244,14 @@ namespace MesServerFunctions
         {
         }
 
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            // Each character of MessageNumm selects a message, and the character at the same index
-            // of Value is its payload, so Value must be at least as long as MessageNumm, for
+            // Each character of MessageNums selects a message, and the character at the same index
+            // of Value is its payload, so Value must be at least as long as MessageNums, for
             // example "13" with "01" sends ProcessList 0 and PicShow 1.
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
@@ -590,8 +590,8 @@ namespace MesServerFunctions
 
 
                 // Content may hold several '&'-separated values; a barcode must be a single value.
-                string[] msg = Content.Split('&');
-                int iconut = msg.Length;
+                string[] values = Content.Split('&');
+                int valueCount = values.Length;
 
                 //============================================================================================
                 //如果静态数据表为空
@@ -620,7 +620,7 @@ namespace MesServerFunctions
                 switch (Type)
                 {
                     case "Barcode":
-                        if (iconut > 1) return;
+                        if (valueCount > 1) return;
                         fun_Barcode(arg1);
                         break;
                     case "ConfirmOkGo":
@@ -693,13 +693,13 @@ namespace MesServerFunctions
                         if (Flag)
                         {
                             MIS_BASE.Write_TagValueByTagTypeID(35, opname, 1);
-                            string MeassgeInfo = "【" + opname + "】重新申请上线完成！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】重新申请上线完成！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         else
                         {
-                            string MeassgeInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         break;
                     case "skipWork":
@@ -713,13 +713,13 @@ namespace MesServerFunctions
                             MIS_BASE.Write_TagValueByTagTypeID(30, opname, 1);
                             MIS_BASE.Write_MesReadOver(opname, true);
                             MIS_BASE.Write_MesWorkFinish(opname, true);
-                            string MeassgeInfo = "【" + opname + "】跳过交互完成！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】跳过交互完成！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         else
                         {
-                            string MeassgeInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         break;
                     case "twoWorkSkip":
