@@ -224,7 +224,6 @@ namespace MesServerFunctions
             {
 
                 int ProductSpecID = 0;
-                long OrderFordetailID = 1;
                 // The PDC lookup overwrites EngineTypeID and OrderForm with values tied to
                 // EngineID.
                 MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineTypeName, out EngineTypeID);
@@ -542,7 +541,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message);
             }
         }
 
@@ -585,8 +584,8 @@ namespace MesServerFunctions
                 string[] strTypes = strText.Split('|');
                 // Input must be exactly Type|Content; anything else is ignored.
                 if (strTypes.Length != 2) return;
-                string Type = strTypes[0].ToString();
-                string Content = strTypes[1].ToString();
+                string Type = strTypes[0];
+                string Content = strTypes[1];
 
 
                 // Content may hold several '&'-separated values; a barcode must be a single value.
@@ -735,7 +734,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message);
             }
         }
 
