@@ -224,8 +224,8 @@ namespace MesServerFunctions
             {
 
                 int ProductSpecID = 0;
-                // The PDC lookup overwrites EngineTypeID and OrderForm with values tied to
-                // EngineID.
+                // The PDC lookup overwrites OrderForm, EngineTypeName and EngineTypeID with values
+                // tied to EngineID.
                 MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineTypeName, out EngineTypeID);
                 MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineTypeName, EngineID, PlansPreproductionID, OrderForm, ProductSpecID, 0, "");
                 // The barcode passes run only after the carrier record has been inserted.
