@@ -33,21 +33,21 @@ namespace MesServerFunctions
         {
             // Expects at least four fields; fewer makes the indexing below throw, and nothing here
             // catches it.
-            List<string> listRet = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
-            string A = listRet[0].ToString();
-            string B = listRet[1].ToString();
-            string C = listRet[2].ToString();
-            string D = listRet[3].ToString();
+            List<string> cmdStrList = MisDataFunDll.MisDataFun.GetCmdStringList(recData);
+            string Sender = cmdStrList[0];
+            string Receiver = cmdStrList[1];
+            string OpName = cmdStrList[2];
+            string mesDataInfo = cmdStrList[3];
             CustomeEvetnArgs e = new CustomeEvetnArgs();
-            switch (A)
+            switch (Sender)
             {
                 case "Mes":
                     break;
                 case "PLC":
                     string value = "";
-                    // D carries the event arguments as JSON; a null or malformed payload throws
-                    // before any handler is queued.
-                    e = JsonConvert.DeserializeObject<CustomeEvetnArgs>(D);
+                    // mesDataInfo carries the event arguments as JSON; a null or malformed payload
+                    // throws before any handler is queued.
+                    e = JsonConvert.DeserializeObject<CustomeEvetnArgs>(mesDataInfo);
 
                     // Booleans are normalised to "0"/"1" so handlers can parse TagValue with
                     // Convert.ToInt32.
@@ -84,7 +84,7 @@ namespace MesServerFunctions
                         case "61":
                             // Writing 0 clears the station's alarm code, for example the 1004 set
                             // after a failed barcode read.
-                            MIS_BASE.Write_MesErrorType(C, 0);//将报警复位
+                            MIS_BASE.Write_MesErrorType(OpName, 0);//将报警复位
                             break;
                         default:
                             break;
@@ -191,10 +191,10 @@ namespace MesServerFunctions
             }
             else
             {
-                string MeassgeInfo = "电芯码读取失败：【1】" + tagvalue1 + "【2】" + tagvalue2 + "【3】" + tagvalue3 + "【4】" + tagvalue4 + "【5】" + tagvalue5 + "【6】" + tagvalue6 + "【7】" + tagvalue7 + "【8】" + tagvalue8;
+                string MessageInfo = "电芯码读取失败：【1】" + tagvalue1 + "【2】" + tagvalue2 + "【3】" + tagvalue3 + "【4】" + tagvalue4 + "【5】" + tagvalue5 + "【6】" + tagvalue6 + "【7】" + tagvalue7 + "【8】" + tagvalue8;
 
-                MisDataFun.LogRecording_OP(OpName, "ERROR", "MIS", MeassgeInfo);
-                MyLogHelper.Error("EngineTypeGetOver", MeassgeInfo);
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "MIS", MessageInfo);
+                MyLogHelper.Error("EngineTypeGetOver", MessageInfo);
                 // Error code 1004 stays set until a code 61 event writes 0.
                 MIS_BASE.Write_MesErrorType(OpName, 1004);
             }
@@ -216,17 +216,16 @@ namespace MesServerFunctions
             if (EngineTypeID <= 0 || EngineID == "")
             {
                 MIS_BASE.Write_TagValueByTagTypeID(34, OpName, true);
-                string MeassgeInfo = "【" + OpName + "】PLC机型写入为空，EngineTypeID：" + EngineTypeID + "，EngineID：" + EngineID;
-                SendMessage.AsyncSendMessage_Notice(OpName, MeassgeInfo);
-                MisDataFun.LogRecording_OP(OpName, "ERROR", "EngineTypeGetOver", MeassgeInfo);
+                string MessageInfo = "【" + OpName + "】PLC机型写入为空，EngineTypeID：" + EngineTypeID + "，EngineID：" + EngineID;
+                SendMessage.AsyncSendMessage_Notice(OpName, MessageInfo);
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "EngineTypeGetOver", MessageInfo);
             }
             else
             {
 
                 int ProductSpecID = 0;
-                long OrderFordetailID = 1;
-                // The PDC lookup overwrites EngineTypeID and OrderForm with values tied to
-                // EngineID.
+                // The PDC lookup overwrites OrderForm, EngineTypeName and EngineTypeID with values
+                // tied to EngineID.
                 MisDataFun.Moby_Select_PDC(EngineID, out OrderForm, out EngineTypeName, out EngineTypeID);
                 MisDataFun.OpName_MIS_MOBY_Insert(OpName, EngineTypeID, EngineTypeName, EngineID, PlansPreproductionID, OrderForm, ProductSpecID, 0, "");
                 // The barcode passes run only after the carrier record has been inserted.
@@ -244,14 +243,14 @@ namespace MesServerFunctions
         {
         }
 
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            // Each character of MessageNumm selects a message, and the character at the same index
-            // of Value is its payload, so Value must be at least as long as MessageNumm, for
+            // Each character of MessageNums selects a message, and the character at the same index
+            // of Value is its payload, so Value must be at least as long as MessageNums, for
             // example "13" with "01" sends ProcessList 0 and PicShow 1.
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
@@ -542,7 +541,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message);
             }
         }
 
@@ -585,13 +584,13 @@ namespace MesServerFunctions
                 string[] strTypes = strText.Split('|');
                 // Input must be exactly Type|Content; anything else is ignored.
                 if (strTypes.Length != 2) return;
-                string Type = strTypes[0].ToString();
-                string Content = strTypes[1].ToString();
+                string Type = strTypes[0];
+                string Content = strTypes[1];
 
 
                 // Content may hold several '&'-separated values; a barcode must be a single value.
-                string[] msg = Content.Split('&');
-                int iconut = msg.Length;
+                string[] values = Content.Split('&');
+                int valueCount = values.Length;
 
                 //============================================================================================
                 //如果静态数据表为空
@@ -620,7 +619,7 @@ namespace MesServerFunctions
                 switch (Type)
                 {
                     case "Barcode":
-                        if (iconut > 1) return;
+                        if (valueCount > 1) return;
                         fun_Barcode(arg1);
                         break;
                     case "ConfirmOkGo":
@@ -693,13 +692,13 @@ namespace MesServerFunctions
                         if (Flag)
                         {
                             MIS_BASE.Write_TagValueByTagTypeID(35, opname, 1);
-                            string MeassgeInfo = "【" + opname + "】重新申请上线完成！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】重新申请上线完成！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         else
                         {
-                            string MeassgeInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         break;
                     case "skipWork":
@@ -713,13 +712,13 @@ namespace MesServerFunctions
                             MIS_BASE.Write_TagValueByTagTypeID(30, opname, 1);
                             MIS_BASE.Write_MesReadOver(opname, true);
                             MIS_BASE.Write_MesWorkFinish(opname, true);
-                            string MeassgeInfo = "【" + opname + "】跳过交互完成！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】跳过交互完成！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         else
                         {
-                            string MeassgeInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
-                            SendMessage.AsyncSendMessage_Notice(opname, MeassgeInfo);
+                            string MessageInfo = "【" + opname + "】当前无工件到位信号，请确认是否存在工件！";
+                            SendMessage.AsyncSendMessage_Notice(opname, MessageInfo);
                         }
                         break;
                     case "twoWorkSkip":
@@ -735,7 +734,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ex.Message);
             }
         }
 
@@ -752,67 +751,67 @@ namespace MesServerFunctions
 
             MIS_BASE.GetEngineTypeFromDB(Opname, out EngineTypeID, out EngineTypeName, out EngineID, out PlansPreproductionID);
 
-            bool Value1 = false;
-            bool Value2 = false;
-            bool Value3 = false;
-            bool Value4 = false;
-            bool Value5 = false;
-            bool Value6 = false;
-            bool Value7 = false;
-            bool Value8 = false;
-            bool Value9 = false;
-            int Value12 = 0;
+            bool FixAllow = false;
+            bool FixOK = false;
+            bool FixOver = false;
+            bool WorkStart = false;
+            bool PartLoad = false;
+            bool EngineGetOver_PLC = false;
+            bool QualityData_Read_CF = false;
+            bool MesReadOver = false;
+            bool MaterialVerifyOver = false;
+            int QualityMask = 0;
 
-            MIS_BASE.Read_FixAllow(Opname, out Value1);
-            MIS_BASE.Read_FixOK(Opname, out Value2);
-            MIS_BASE.Read_FixOver(Opname, out Value3);
-            MIS_BASE.Read_WorkStart(Opname, out Value4);
-            MIS_BASE.Read_PartLoad(Opname, out Value5);
-            MIS_BASE.Read_EngineGetOver_PLC(Opname, out Value6);
-            MIS_BASE.Read_QualityData_Read_CF(Opname, out Value7);
-            MIS_BASE.Read_MesReadOver(Opname, out Value8);
-            MIS_BASE.Read_MaterialVerifyOver(Opname, out Value9);
+            MIS_BASE.Read_FixAllow(Opname, out FixAllow);
+            MIS_BASE.Read_FixOK(Opname, out FixOK);
+            MIS_BASE.Read_FixOver(Opname, out FixOver);
+            MIS_BASE.Read_WorkStart(Opname, out WorkStart);
+            MIS_BASE.Read_PartLoad(Opname, out PartLoad);
+            MIS_BASE.Read_EngineGetOver_PLC(Opname, out EngineGetOver_PLC);
+            MIS_BASE.Read_QualityData_Read_CF(Opname, out QualityData_Read_CF);
+            MIS_BASE.Read_MesReadOver(Opname, out MesReadOver);
+            MIS_BASE.Read_MaterialVerifyOver(Opname, out MaterialVerifyOver);
             // Quality mask is an int; only the value 1 is pushed to the client.
-            MIS_BASE.Read_QualityMask(Opname, out Value12);
+            MIS_BASE.Read_QualityMask(Opname, out QualityMask);
 
             //给前端信号
-            if (Value4)
+            if (WorkStart)
             {
-                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(Value4)), Opname);
+                SendMessageFun.SendInfomation("WorkStart", Convert.ToString(Convert.ToInt32(WorkStart)), Opname);
             }
-            if (Value5)
+            if (PartLoad)
             {
-                SendMessageFun.SendInfomation("PartLoad", Convert.ToString(Convert.ToInt32(Value5)), Opname);
+                SendMessageFun.SendInfomation("PartLoad", Convert.ToString(Convert.ToInt32(PartLoad)), Opname);
             }
 
             //需要单独处理
-            if (Value6)
+            if (EngineGetOver_PLC)
             {
-                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(Value6)), Opname);
+                SendMessageFun.SendInfomation("EngineTypeGetOverPLC", Convert.ToString(Convert.ToInt32(EngineGetOver_PLC)), Opname);
 
 
                 SendMessage.ShowMoby(Opname, 1);
                 SendMessage.MaterialList(Opname);
             }
-            if (Value1)
+            if (FixAllow)
             {
-                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(Value1)), Opname);
+                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(FixAllow)), Opname);
             }
-            if (Value7)
+            if (QualityData_Read_CF)
             {
-                SendMessageFun.SendInfomation("MesRead", Convert.ToString(Convert.ToInt32(Value7)), Opname);
+                SendMessageFun.SendInfomation("MesRead", Convert.ToString(Convert.ToInt32(QualityData_Read_CF)), Opname);
             }
-            if (Value8)
+            if (MesReadOver)
             {
-                SendMessageFun.SendInfomation("MesReadOver", Convert.ToString(Convert.ToInt32(Value8)), Opname);
+                SendMessageFun.SendInfomation("MesReadOver", Convert.ToString(Convert.ToInt32(MesReadOver)), Opname);
             }
-            if (Value9)
+            if (MaterialVerifyOver)
             {
-                SendMessageFun.SendInfomation("MaterialVerifyOver", Convert.ToString(Convert.ToInt32(Value9)), Opname);
+                SendMessageFun.SendInfomation("MaterialVerifyOver", Convert.ToString(Convert.ToInt32(MaterialVerifyOver)), Opname);
             }
-            if (Value12 == 1)
+            if (QualityMask == 1)
             {
-                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(Value12)), Opname);
+                SendMessageFun.SendInfomation("QualityMask", Convert.ToString(Convert.ToInt32(QualityMask)), Opname);
             }
 
 
@@ -829,17 +828,17 @@ namespace MesServerFunctions
             }
 
             // FixAllow is pushed a second time when set.
-            if (Value1)
+            if (FixAllow)
             {
-                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(Value1)), Opname);
+                SendMessageFun.SendInfomation("FixAllow", Convert.ToString(Convert.ToInt32(FixAllow)), Opname);
             }
-            if (Value2)
+            if (FixOK)
             {
-                SendMessageFun.SendInfomation("FixOK", Convert.ToString(Convert.ToInt32(Value2)), Opname);
+                SendMessageFun.SendInfomation("FixOK", Convert.ToString(Convert.ToInt32(FixOK)), Opname);
             }
-            if (Value3)
+            if (FixOver)
             {
-                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(Value3)), Opname);
+                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(FixOver)), Opname);
             }
 
 
@@ -875,18 +874,18 @@ namespace MesServerFunctions
                 CustomeEvetnArgs arg = (CustomeEvetnArgs)e;
                 string OpName = Convert.ToString(arg.OpName);
                 int tagValue = Convert.ToInt32(arg.TagValue);
-                int tagValue1;
-                MIS_BASE.Read_QualityMask(OpName, out tagValue1);
+                int QualityMask;
+                MIS_BASE.Read_QualityMask(OpName, out QualityMask);
                 // Any mask value other than 1 is sent as 0.
-                if (tagValue1 == 1)
+                if (QualityMask == 1)
                 {
-                    tagValue1 = 1;
+                    QualityMask = 1;
                 }
                 else
                 {
-                    tagValue1 = 0;
+                    QualityMask = 0;
                 }
-                string Message = "MES|QualityMask|" + OpName + "|" + tagValue1.ToString();
+                string Message = "MES|QualityMask|" + OpName + "|" + QualityMask.ToString();
                 SendMessage.AsyncSendMessage(Message);
 
             }
