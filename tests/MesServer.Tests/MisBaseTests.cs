@@ -170,9 +170,8 @@ namespace MesServer.Tests
 
                 terminal.Publish("MesClient/OP010", "WEB|NgGO|OP010|1");
                 string held = "SELECT COUNT(*) FROM 测量数据发动机不合格 WHERE 工位号 = 'OP010' AND 发动机号 = '" + engineID + "'";
-                Assert.True(ServerFixture.WaitFor(() => Count(held) == 1));
-                Assert.Equal("1", Plc("10008"));
-                Assert.Equal("0", Plc("10051"));
+                // The hold row is stored before FalseGO and ConfirmOkGo are written.
+                Assert.True(ServerFixture.WaitFor(() => Count(held) == 1 && Plc("10008") == "1" && Plc("10051") == "0"));
 
                 terminal.Publish("MesClient/OP010", "WEB|ConfirmOkGo|OP010|1");
                 Assert.True(ServerFixture.WaitFor(() => Count(held) == 0 && Plc("10051") == "1"));
