@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 
 namespace MesServerFunctions
 {
-    // The host calls MesServerFunctions.FunctionMES.FunWork(string) (was Function0051).
+    // The host calls MesServerFunctions.FunctionMES.FunWork(string).
     public class FunctionMES
     {
         //通用数据传输通道: "type|from|station|value", routed as 002's FunWork routes it
