@@ -33,15 +33,15 @@ namespace MesServerFunctions
                     break;
             }
         }
-        private object lock1 = new object();
+        private object funWorkLock = new object();
         public void FunWork(DeviceDriver_BasicData.CustomeEvetnArgs e)
         {
             // A new lock object is created on every call before locking, so two calls never
             // contend on the same object and this lock does not serialize them. The handlers below
             // run on the thread pool in any case, so ordering between signals is not guaranteed by
             // this method.
-            lock1 = new object();
-            lock (lock1)
+            funWorkLock = new object();
+            lock (funWorkLock)
             {
                 // The tag type code picks the handler. Codes not listed here are ignored without
                 // any notice.
@@ -138,7 +138,7 @@ namespace MesServerFunctions
         /// </summary>
         private void EngineTypeGetOver_PLC_Work(string OpName, int EngineTypeID, string EngineType, string EngineID, int PartPallet_Code, string OrderForm)
         {
-            int isNeedRepaire = 0;
+            int isCanWork = 0;
             // This local hides the static field of the same name, so nothing in this method
             // changes the shared count.
             int SubLineLoadPartCountMatch = 0;
@@ -150,8 +150,8 @@ namespace MesServerFunctions
             }
             bizFacade.BaseDataSystemMES.MesServer_Process_EngineTypeOverBQ(OpName);
             SendMessageFun.SendMessage("123", "111", OpName);
-            bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out isNeedRepaire);
-            if (isNeedRepaire == 1)
+            bizFacade.BaseDataSystemMES.MesServer_Judge_IsCanWork(OpName, out isCanWork);
+            if (isCanWork == 1)
             {
                 MesServerWork.MIS_BASE.Write_FixAllow(OpName, true);
             }
@@ -303,7 +303,7 @@ namespace MesServerFunctions
             try
             {
                 bool isReadOver = false;
-                bool mainIsReadOver = false;
+                bool subIsReadOver = false;
                 int mainEngineTypeID;
                 int engineTypeID;
                 string mainEngineTypeName;
@@ -327,10 +327,10 @@ namespace MesServerFunctions
                 MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(mainOpName, out isReadOver);
                 if (!isReadOver)
                     return;
-                // Despite its name, mainIsReadOver holds the sub-line station's own flag. Both
+                // subIsReadOver holds the sub-line station's own flag. Both
                 // stations must report read-over before forcing a match.
-                MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opName, out mainIsReadOver);
-                if (!mainIsReadOver)
+                MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opName, out subIsReadOver);
+                if (!subIsReadOver)
                     return;
                 int palletID;
                 MesServerWork.MIS_BASE.GetEngineTypeFromPLC(mainOpName, out mainEngineTypeID, out mainEngineTypeName, out mainEngineID, out palletID, out orderForm);
@@ -363,7 +363,7 @@ namespace MesServerFunctions
             string OpName;
             string BarCode;
             string engineID;
-            bool exitBarcode = false;
+            bool isNewSerial = false;
             bool workStart;
             int EngineTypeID = 0;
             string EngineType = null;
@@ -381,7 +381,7 @@ namespace MesServerFunctions
                 barcodeEventArgs = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
                 OpName = Convert.ToString(barcodeEventArgs.OpName);
                 BarCode = Convert.ToString(barcodeEventArgs.TagValue);
-                exitBarcode = false;
+                isNewSerial = false;
                 // The station must be in position and must have requested to go online. Both flags
                 // are checked before any barcode is handled, and each missing flag stops the scan
                 // with its own notice.
@@ -407,8 +407,8 @@ namespace MesServerFunctions
                     if (BarCode.Split('*').Length > 2)
                     {
                         engineID = BarCode;
-                        exitBarcode = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(BarCode);
-                        if (exitBarcode == true)
+                        isNewSerial = bizFacade.BaseDataSystemMES.EngineTypeID_IsNotRepeatedNumber(BarCode);
+                        if (isNewSerial == true)
                         {
                             // The scanned serial number is stored only once the duplicate check
                             // has passed; a duplicate is rejected below without being recorded.
@@ -427,10 +427,10 @@ namespace MesServerFunctions
                             // This is only a default address. PLCRcipeCurrent receives it by
                             // reference and may replace both the address and the data before the
                             // byte write.
-                            string webApi = "DB411.10";
+                            string recipeAddress = "DB411.10";
                             byte[] recipeData = null;
-                            bizFacade.BaseDataSystemMES.PLCRcipeCurrent(ref recipeData, ref webApi);
-                            object WebResult = ReadWritePLC.WritePLC_Bytes_Op(OpName, webApi, recipeData);
+                            bizFacade.BaseDataSystemMES.PLCRcipeCurrent(ref recipeData, ref recipeAddress);
+                            object writeResult = ReadWritePLC.WritePLC_Bytes_Op(OpName, recipeAddress, recipeData);
 
 
 
@@ -508,9 +508,9 @@ namespace MesServerFunctions
         {
             try
             {
-                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(confirm.OpName);
-                int tagValue = Convert.ToInt32(confirm.TagValue);
+                DeviceDriver_BasicData.CustomeEvetnArgs eventArgs = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int tagValue = Convert.ToInt32(eventArgs.TagValue);
                 // Only a rising value of 1 acts. A value of 0 is ignored, so the flag is never
                 // cleared here.
                 if (tagValue == 1)
@@ -534,9 +534,9 @@ namespace MesServerFunctions
         {
             try
             {
-                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(confirm.OpName);
-                int tagValue = Convert.ToInt32(confirm.TagValue);
+                DeviceDriver_BasicData.CustomeEvetnArgs eventArgs = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int tagValue = Convert.ToInt32(eventArgs.TagValue);
                 if (tagValue == 1)
                 {
                     bool ok = false;
@@ -570,9 +570,9 @@ namespace MesServerFunctions
                         // below.
                         if (MaterialList.Rows.Count > 0)
                         {
-                            string DT = JsonConvert.SerializeObject(MaterialList);
-                            string SendMessageQiangZhi = "MES" + "|" + "MaterialList_Dif_Resources" + "|" + OpName + "|" + DT;
-                            SendMessage.AsyncSendMessage(SendMessageQiangZhi);
+                            string materialListJson = JsonConvert.SerializeObject(MaterialList);
+                            string materialListMessage = "MES" + "|" + "MaterialList_Dif_Resources" + "|" + OpName + "|" + materialListJson;
+                            SendMessage.AsyncSendMessage(materialListMessage);
                         }
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineTypeID, engineTypeID.ToString());
                         bizFacade.BaseDataSystemMES.OpName_MIS_MOBY_Insert(OpName, bizFacade.MobyTagType.EngineType, engineType);
@@ -602,10 +602,10 @@ namespace MesServerFunctions
         {
             try
             {
-                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(confirm.OpName);
+                DeviceDriver_BasicData.CustomeEvetnArgs eventArgs = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
+                string OpName = Convert.ToString(eventArgs.OpName);
 
-                int tagValue = Convert.ToInt32(confirm.TagValue);
+                int tagValue = Convert.ToInt32(eventArgs.TagValue);
                 if (tagValue == 1)
                 {
                     MesServerWork.MIS_BASE.Write_MaterialVerifyOver(OpName, true);
@@ -622,9 +622,9 @@ namespace MesServerFunctions
         {
             try
             {
-                DeviceDriver_BasicData.CustomeEvetnArgs confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                string OpName = Convert.ToString(confirm.OpName);
-                int tagValue = Convert.ToInt32(confirm.TagValue);
+                DeviceDriver_BasicData.CustomeEvetnArgs eventArgs = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int tagValue = Convert.ToInt32(eventArgs.TagValue);
                 // A value of 1 saves the online data and sets the read-over and confirm flags. Any
                 // other value clears the station flags for the next part.
                 if (tagValue == 1)
@@ -639,9 +639,9 @@ namespace MesServerFunctions
                     // waits until the next signal.
                     if (Db.UpLoadOpNameInsert(engineID, engineTypeID, engineType, OpName))
                     {
-                        int lsh = MisDataSaveDateMesRead.Funtion.MesRead(OpName, tagValue.ToString(), confirm.TagID.ToString());
+                        int qualityMask = MisDataSaveDateMesRead.Funtion.MesRead(OpName, tagValue.ToString(), eventArgs.TagID.ToString());
                         bizFacade.BaseDataSystemMES.Material_Insert(OpName, tagValue);
-                        bizFacade.BaseDataSystemMES.WorkStartInsert(OpName, lsh);
+                        bizFacade.BaseDataSystemMES.WorkStartInsert(OpName, qualityMask);
                         MesServerWork.MIS_BASE.Write_ConfirmOkGo(OpName, true);
                         MesServerWork.MIS_BASE.Write_MesReadOver(OpName, true);
                         SendMessage.SendActuallyCount(OpName, tagValue);
@@ -694,13 +694,13 @@ namespace MesServerFunctions
                 // The console sends "command|value". Any other number of '|' fields is dropped.
                 // The value may hold several serial numbers joined by '&', and some commands
                 // reject more than one.
-                string[] State = TagValue.Split('|');
-                if (State.Length != 2)
+                string[] fields = TagValue.Split('|');
+                if (fields.Length != 2)
                     return;
-                string command = State[0].ToString();
-                string EngineID = State[1].ToString();
-                string[] EngineIDs = EngineID.Split('&');
-                int countEngine = EngineIDs.Length;
+                string command = fields[0];
+                string commandValue = fields[1];
+                string[] values = commandValue.Split('&');
+                int valueCount = values.Length;
                 if (MesServerWork.MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
                 {
                     MesServerWork.MIS_BASE.InitHashtable_MesServerCode();
@@ -723,15 +723,15 @@ namespace MesServerFunctions
                 {
                     return;
                 }
-                DeviceDriver_BasicData.CustomeEvetnArgs webAPIBarConde = new DeviceDriver_BasicData.CustomeEvetnArgs();
-                webAPIBarConde.OpName = OpName;
-                webAPIBarConde.TagValue = EngineID;
+                DeviceDriver_BasicData.CustomeEvetnArgs commandArgs = new DeviceDriver_BasicData.CustomeEvetnArgs();
+                commandArgs.OpName = OpName;
+                commandArgs.TagValue = commandValue;
                 switch (command)
                 {
                     case "Barcode":
-                        if (countEngine > 1)
+                        if (valueCount > 1)
                             return;
-                        fun_Barcode(webAPIBarConde);
+                        fun_Barcode(commandArgs);
                         break;
                     case "ConfirmOkGo":
                         bizFacade.BaseDataSystemMES.BaseData_tagTable_Engine_IsNG_Delete(OpName, engineID);
@@ -751,15 +751,15 @@ namespace MesServerFunctions
                     case "OnLineState":
                         try
                         {
-                            if (countEngine > 1)
+                            if (valueCount > 1)
                                 return;
-                            int onLine = Convert.ToInt32(EngineID);
+                            int onLine = Convert.ToInt32(commandValue);
                             // Only online states up to 2 are stored. Larger values and non-numeric
                             // text are ignored, the text through the inner catch.
                             if (onLine <= 2)
                             {
-                                bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, EngineID.ToString());
-                                MesServerWork.MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(EngineID));
+                                bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, commandValue);
+                                MesServerWork.MIS_BASE.Write_OnLineState(OpName, Convert.ToInt32(commandValue));
                             }
                         }
                         catch
@@ -772,9 +772,9 @@ namespace MesServerFunctions
                     case "FixAllow":
                         break;
                     case "IsAutoGetEngineID":
-                        if (countEngine > 1)
+                        if (valueCount > 1)
                             return;
-                        MesServerWork.MIS_BASE.Write_IsAutoGetEngineID(OpName, Convert.ToInt32(EngineID));
+                        MesServerWork.MIS_BASE.Write_IsAutoGetEngineID(OpName, Convert.ToInt32(commandValue));
                         break;
                     case "PartPalletGoOver":
                         MesServerWork.MIS_BASE.Write_RepairUpline_MES(MainOpName, true);
@@ -791,9 +791,9 @@ namespace MesServerFunctions
                     case "PartPalletCode":
                         break;
                     case "WritePartPalletCode":
-                        if (countEngine > 1)
+                        if (valueCount > 1)
                             return;
-                        MesServerWork.MIS_BASE.Write_PalletCode(OpName, Convert.ToInt32(EngineID));
+                        MesServerWork.MIS_BASE.Write_PalletCode(OpName, Convert.ToInt32(commandValue));
                         break;
                     case "Normal":
                         MesServerWork.MIS_BASE.Write_Normal(OpName, 1);
@@ -814,36 +814,36 @@ namespace MesServerFunctions
                         // A value of 1 marks the pallet level as 3, sets the pallet-OK flag, then
                         // runs the model check again from the stored tag data. A value of 0 only
                         // ends material verification.
-                        if (Convert.ToInt32(EngineID) == 1)
+                        if (Convert.ToInt32(commandValue) == 1)
                         {
                             MesServerWork.MIS_BASE.Write_PalletInfo(OpName, 3);
                             MesServerWork.MIS_BASE.Write_UpdatePalletOK(OpName, true);
                             IsNeedRepaire_OK(OpName);
                             return;
                         }
-                        else if (Convert.ToInt32(EngineID) == 0)
+                        else if (Convert.ToInt32(commandValue) == 0)
                         {
                             MesServerWork.MIS_BASE.Write_MaterialVerifyOver(OpName, true);
                         }
                         break;
                     case "ForceMatch":
-                        if (Convert.ToInt32(EngineID) == 1)
+                        if (Convert.ToInt32(commandValue) == 1)
                         {
                             ForceMatch(OpName);
                             return;
                         }
                         break;
                     case "PalletGO":
-                        if (Convert.ToInt32(EngineID) == 1)
+                        if (Convert.ToInt32(commandValue) == 1)
                         {
                             MesServerWork.MIS_BASE.Write_MaterialVerifyOver(MainOpName, true);
                         }
                         break;
                     case "ContinueMatch":
                         bizFacade.BaseDataSystemMES.QualityVerifyStatus_Hash_Write(OpName, true);
-                        // The quality flag is set before the model-read handler is queued, and
-                        // that handler reads the same flag to decide whether to reset.
-                        fun_EngineTypeGetOverPLC(webAPIBarConde);
+                        // The quality flag is set before the model-read handler is queued; that
+                        // handler does not read it, but asks for a reset when the PLC MesRead tag is set.
+                        fun_EngineTypeGetOverPLC(commandArgs);
                         break;
                     case "IniSingalToWeb":
                         InitializeSingalToWeb(OpName);
@@ -852,7 +852,7 @@ namespace MesServerFunctions
             }
             catch (Exception ep)
             {
-                MisDataFunDll.MisDataFun.LogRecording_OP(((DeviceDriver_BasicData.CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ep.Message.ToString());
+                MisDataFunDll.MisDataFun.LogRecording_OP(((DeviceDriver_BasicData.CustomeEvetnArgs)e).OpName, "ERROR", "WebSubmit", ep.Message);
             }
         }
         private void SetMoby(string OpName)
@@ -881,8 +881,8 @@ namespace MesServerFunctions
             bool fixAllow;
             bool materialVerifyOver;
             int palletCode = 0;
-            int count = 0;
-            int countPLC = 0;
+            int matchingCompleted = 0;
+            int match = 0;
             MesServerWork.MIS_BASE.Read_WorkStart(Opname, out workStart);
             if (workStart)
             {
@@ -907,17 +907,17 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("MaterialVerifyOver", Convert.ToString(Convert.ToInt32(materialVerifyOver)), Opname);
             }
-            MesServerWork.MIS_BASE.Read_MatchingCompleted(Opname, out count);
-            MesServerWork.MIS_BASE.Read_Match(Opname, out countPLC);
+            MesServerWork.MIS_BASE.Read_MatchingCompleted(Opname, out matchingCompleted);
+            MesServerWork.MIS_BASE.Read_Match(Opname, out match);
             // Both flags must be 1 for success. Completion with a 0 match reports failure, and an
             // incomplete match sends nothing.
-            if (count == 1 && countPLC == 1)
+            if (matchingCompleted == 1 && match == 1)
             {
                 SendMessageFun.SendInfomation("MatchingCompleted", "1", Opname);
                 SendMessageFun.SendInfomation("Match", "1", Opname);
                 SendMessageFun.SendInfomation("MatchSuccess", "1", Opname);
             }
-            else if (count == 1 && countPLC == 0)
+            else if (matchingCompleted == 1 && match == 0)
             {
                 SendMessageFun.SendInfomation("MatchSuccess", "0", Opname);
             }
@@ -947,14 +947,14 @@ namespace MesServerFunctions
         }
         private void WorkStart(object e)
         {
-            DeviceDriver_BasicData.CustomeEvetnArgs confirm;
+            DeviceDriver_BasicData.CustomeEvetnArgs eventArgs;
             string OpName;
             int tagValue;
             try
             {
-                confirm = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
-                OpName = Convert.ToString(confirm.OpName);
-                tagValue = Convert.ToInt32(confirm.TagValue);
+                eventArgs = (DeviceDriver_BasicData.CustomeEvetnArgs)e;
+                OpName = Convert.ToString(eventArgs.OpName);
+                tagValue = Convert.ToInt32(eventArgs.TagValue);
                 // A value of 1 means a new part came online, and the recipe tags written during
                 // the previous scan are cleared. A value of 0 only records when the part left.
                 if (tagValue == 1)
