@@ -79,10 +79,10 @@ namespace MesServerFunctions
                 {
                     string sLeftTop = dt.Rows[0]["LeftTop"].ToString();//左上编码
                     string sRightTop = dt.Rows[0]["RightTop"].ToString();//右上编号
-                    string sLeftbototm = dt.Rows[0]["LeftBottom"].ToString();//左下编码
+                    string sLeftBottom = dt.Rows[0]["LeftBottom"].ToString();//左下编码
 
                     MIS_BASE.Write_TagValueByTagTypeID(116, OpName, sLeftTop);
-                    MIS_BASE.Write_TagValueByTagTypeID(117, OpName, sLeftbototm);
+                    MIS_BASE.Write_TagValueByTagTypeID(117, OpName, sLeftBottom);
                     MIS_BASE.Write_TagValueByTagTypeID(121, OpName, sRightTop);
                 }
             }
@@ -217,10 +217,10 @@ namespace MesServerFunctions
         {
 
             List<string> list = MisDataFun.GetCmdStringList(recData);
-            string CommandSource = list[0].ToString();
-            string CommandType = list[1].ToString();
-            string OpName = list[2].ToString();
-            string TagValue = list[3].ToString();
+            string CommandSource = list[0];
+            string CommandType = list[1];
+            string OpName = list[2];
+            string TagValue = list[3];
 
             CustomeEvetnArgs e = new CustomeEvetnArgs();
 
@@ -307,9 +307,9 @@ namespace MesServerFunctions
                                 break;
                             case "63": //PLC通讯状态
                                 {
-                                    string iPlcStatus = "";
-                                    MIS_BASE.Read_TagValueByTagTypeID(63, OpName, out iPlcStatus);
-                                    if (iPlcStatus.ToLower() != "true" && iPlcStatus.ToLower() != "1")
+                                    string sPlcStatus = "";
+                                    MIS_BASE.Read_TagValueByTagTypeID(63, OpName, out sPlcStatus);
+                                    if (sPlcStatus.ToLower() != "true" && sPlcStatus.ToLower() != "1")
                                     {
                                         SendMessageFun.SendInfomation("PlcStatus", "0", OpName);
                                     }
@@ -427,12 +427,12 @@ namespace MesServerFunctions
         public void Barcode(Object e)
         {
             // 从参数中恢复  
-            CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+            CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
             //标签采集编号
 
 
-            string OpName = Convert.ToString(tagARR.OpName);
-            string sBarcode = Convert.ToString(tagARR.TagValue);
+            string OpName = Convert.ToString(eventArgs.OpName);
+            string sBarcode = Convert.ToString(eventArgs.TagValue);
 
             try
             {
@@ -444,10 +444,10 @@ namespace MesServerFunctions
 
                 MIS_BASE.GetEngineTypeFromPLC(OpName, out NewEngineTypeID, out NewEngineType, out NewEngineID, out NewPartPallet_Code, out NewOrderForm);
 
-                int iCntrlID = 0;
+                int iEngineTypeCode = 0;
 
                 //去USOM中取机型信息
-                MisDataFun.Moby_Select_PDC(NewEngineID, out NewOrderForm, out NewEngineType, out iCntrlID);
+                MisDataFun.Moby_Select_PDC(NewEngineID, out NewOrderForm, out NewEngineType, out iEngineTypeCode);
 
 
 
@@ -465,7 +465,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(OpName, "ERROR", "Barcode", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(OpName, "ERROR", "Barcode", ex.Message);
             }
         }
 
@@ -474,12 +474,12 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号
 
 
-                string OpName = Convert.ToString(tagARR.OpName);
-                int TagValue = Convert.ToInt32(tagARR.TagValue);
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int TagValue = Convert.ToInt32(eventArgs.TagValue);
                 if (TagValue == 1)
                 {
                 }
@@ -497,10 +497,10 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号      
-                string OpName = Convert.ToString(tagARR.OpName);
-                int TagValue = Convert.ToInt32(tagARR.TagValue);
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int TagValue = Convert.ToInt32(eventArgs.TagValue);
 
                 if (TagValue == 1)
                 {
@@ -515,9 +515,9 @@ namespace MesServerFunctions
                     string sOrderForm = "";
                     MIS_BASE.GetEngineTypeFromPLC(OpName, out iEngineTypeID, out sEngineType, out sEngineID, out iPartPallet_Code, out sOrderForm);
                     //取机型
-                    int iCntrlID = 0;
+                    int iEngineTypeCode = 0;
 
-                    MisDataFun.Moby_Select_PDC(sEngineID, out sOrderForm, out sEngineType, out iCntrlID);
+                    MisDataFun.Moby_Select_PDC(sEngineID, out sOrderForm, out sEngineType, out iEngineTypeCode);
 
                     //上送当前工序
                     SendMessageFun.SendMessage("5", "1", OpName);
@@ -558,7 +558,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "EngineTypeGetOver_PLC", ex.Message);
             }
         }
 
@@ -567,12 +567,12 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号
 
 
-                string OpName = Convert.ToString(tagARR.OpName);
-                int TagValue = Convert.ToInt32(tagARR.TagValue);
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int TagValue = Convert.ToInt32(eventArgs.TagValue);
                 if (TagValue == 1)
                 {
                 }
@@ -587,16 +587,16 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号
 
 
-                string OpName = Convert.ToString(tagARR.OpName);
-                int TagValue = Convert.ToInt32(tagARR.TagValue);
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int TagValue = Convert.ToInt32(eventArgs.TagValue);
 
 
-                string DataTableNow = MisDataSaveDateMesRead.Funtion.GetRealTimeQualityData(OpName);
-                SendMessage.AsyncSendMessage("MES|ShowTimelyQuality_Resources|" + OpName + "|" + DataTableNow);//发送消息
+                string qualityJson = MisDataSaveDateMesRead.Funtion.GetRealTimeQualityData(OpName);
+                SendMessage.AsyncSendMessage("MES|ShowTimelyQuality_Resources|" + OpName + "|" + qualityJson);//发送消息
             }
             catch (Exception ex)
             {
@@ -609,12 +609,12 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号
 
 
-                string OpName = Convert.ToString(tagARR.OpName);
-                int TagValue = Convert.ToInt32(tagARR.TagValue);
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int TagValue = Convert.ToInt32(eventArgs.TagValue);
                 MIS_BASE.Write_TagValueByTagTypeID(15, OpName, TagValue);
 
             }
@@ -629,10 +629,10 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号
-                string OpName = Convert.ToString(tagARR.OpName);
-                int TagValue = Convert.ToInt32(tagARR.TagValue);
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int TagValue = Convert.ToInt32(eventArgs.TagValue);
                 if (TagValue == 1)
                 {
                     MisDataFun.LogRecording_OP(OpName, "INFO", "MIS", "PLC允许保存数据！");
@@ -651,16 +651,16 @@ namespace MesServerFunctions
                     //PACK自动入箱工位
                     if (MisDataFun.GetSpecialOpExist(OpName, "自动入箱工位"))
                     {
-                        string sMomel = MIS_BASE.Read_TagValueByTagTypeID(203, OpName);
+                        string sModule = MIS_BASE.Read_TagValueByTagTypeID(203, OpName);
 
-                        CallWebService.Call_miAssmebleAndCollectDataForSfc(OpName, sEngineID, sMomel, "", out sCode, out sMessage);
+                        CallWebService.Call_miAssmebleAndCollectDataForSfc(OpName, sEngineID, sModule, "", out sCode, out sMessage);
                         if (sCode != "0")
                         {
                             MisDataFun.LogRecording_OP(OpName, "ERROR", "MIS", "PACK装配模组失败！message: " + sMessage);
                             return;
                         }
                         //模组完成
-                        MisDataFun.WorkPlan_TurnLine(sEngineID, sMomel, 1);
+                        MisDataFun.WorkPlan_TurnLine(sEngineID, sModule, 1);
 
                     }
 
@@ -669,11 +669,11 @@ namespace MesServerFunctions
 
 
                     //取机型
-                    int iCntrlID = 0;
-                    MisDataFun.Moby_Select_PDC(sEngineID, out sOrderForm, out sEngineType, out iCntrlID);
+                    int iEngineTypeCode = 0;
+                    MisDataFun.Moby_Select_PDC(sEngineID, out sOrderForm, out sEngineType, out iEngineTypeCode);
 
                     //MES保存机型结束
-                    MisDataSaveDateMesRead.Funtion.MesRead(OpName, TagValue.ToString(), tagARR.TagID.ToString(), false);  //保存所有数据               
+                    MisDataSaveDateMesRead.Funtion.MesRead(OpName, TagValue.ToString(), eventArgs.TagID.ToString(), false);  //保存所有数据               
                     //工作开始插入一条新纪录
                     MisDataFun.WorkStartInsert(OpName, iMask);
 
@@ -765,7 +765,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message.ToString());
+                MisDataFun.LogRecording_OP(((CustomeEvetnArgs)e).OpName, "ERROR", "MesRead", ex.Message);
             }
         }
 
@@ -784,17 +784,16 @@ namespace MesServerFunctions
 
                 string OpName = Convert.ToString(tag.OpName);
                 string tagValue = Convert.ToString(tag.TagValue);
-                string SMELGo = "";
                 string EngineID = "";
                 string[] arr = tagValue.Split('|');
                 if (arr.Length != 2)
                     return;
 
-                string commandType = arr[0].ToString();
-                string commandValue = arr[1].ToString();
+                string commandType = arr[0];
+                string commandValue = arr[1];
 
                 string[] valueArr = commandValue.Split('&');
-                int num = valueArr.Length;
+                int valueCount = valueArr.Length;
 
                 if (MIS_BASE.hashtable_EngineGetOver_EngineTypeID == null)
                 {
@@ -815,17 +814,17 @@ namespace MesServerFunctions
 
 
 
-                CustomeEvetnArgs e1 = new CustomeEvetnArgs();
-                e1.OpName = OpName;
-                e1.TagValue = commandValue;
+                CustomeEvetnArgs commandArgs = new CustomeEvetnArgs();
+                commandArgs.OpName = OpName;
+                commandArgs.TagValue = commandValue;
 
                 switch (commandType)
                 {
                     //条码
                     case "Barcode":
-                        if (num > 1)
+                        if (valueCount > 1)
                             return;
-                        fun_Barcode(e1);
+                        fun_Barcode(commandArgs);
 
                         break;
 
@@ -915,7 +914,7 @@ namespace MesServerFunctions
                         }
                     case "ContinueMatch":
                         {
-                            fun_EngineTypeGetOverPLC(e1);
+                            fun_EngineTypeGetOverPLC(commandArgs);
                             break;
                         }
                     case "IniSingalToWeb":
@@ -1032,7 +1031,7 @@ namespace MesServerFunctions
 
             bool Value_FixAllow;
             bool Value_FixOk;
-            bool Value_FixIsOk;
+            bool Value_FixOver;
             bool Value_WorkStart;
             bool Value_PartLoad;
             bool Value_EngineGetOver_PLC;
@@ -1042,7 +1041,7 @@ namespace MesServerFunctions
             int Value_QualityMask = 0;
             MIS_BASE.Read_FixAllow(Opname, out Value_FixAllow);
             MIS_BASE.Read_FixOK(Opname, out Value_FixOk);
-            MIS_BASE.Read_FixOver(Opname, out Value_FixIsOk);
+            MIS_BASE.Read_FixOver(Opname, out Value_FixOver);
             MIS_BASE.Read_WorkStart(Opname, out Value_WorkStart);
             MIS_BASE.Read_PartLoad(Opname, out Value_PartLoad);
             MIS_BASE.Read_EngineGetOver_PLC(Opname, out Value_EngineGetOver_PLC);
@@ -1109,9 +1108,9 @@ namespace MesServerFunctions
             {
                 SendMessageFun.SendInfomation("FixOK", Convert.ToString(Convert.ToInt32(Value_FixOk)), Opname);
             }
-            if (Value_FixIsOk)
+            if (Value_FixOver)
             {
-                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(Value_FixIsOk)), Opname);
+                SendMessageFun.SendInfomation("FixOver", Convert.ToString(Convert.ToInt32(Value_FixOver)), Opname);
             }
             InitAlarm(Opname);
         }
@@ -1138,10 +1137,10 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号
-                string OpName = Convert.ToString(tagARR.OpName);
-                string TagValue = tagARR.TagValue.ToString();
+                string OpName = Convert.ToString(eventArgs.OpName);
+                string TagValue = eventArgs.TagValue.ToString();
                 if (TagValue == "1")
                 {
 
@@ -1183,7 +1182,7 @@ namespace MesServerFunctions
             }
             catch (Exception ex)
             {
-                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", ex.Message.ToString());
+                MisDataFun.LogRecording_OP("Function1051", "INFO", "WorkStart", ex.Message);
             }
         }
         //BIN是否可以放行
@@ -1192,12 +1191,12 @@ namespace MesServerFunctions
             try
             {
                 // 从参数中恢复  
-                CustomeEvetnArgs tagARR = (CustomeEvetnArgs)e;
+                CustomeEvetnArgs eventArgs = (CustomeEvetnArgs)e;
                 //标签采集编号
 
 
-                string OpName = Convert.ToString(tagARR.OpName);
-                int TagValue = Convert.ToInt32(tagARR.TagValue);
+                string OpName = Convert.ToString(eventArgs.OpName);
+                int TagValue = Convert.ToInt32(eventArgs.TagValue);
 
                 //发送消息去前端，声光报警
                 int MesValue = 0;
