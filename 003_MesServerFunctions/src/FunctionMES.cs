@@ -29,19 +29,19 @@ namespace MesServerFunctions
                     e.TagValue = e.TagValue.ToString().ToLower() == "true" ? "1" : e.TagValue.ToString().ToLower() == "false" ? "0" : e.TagValue.ToString();
                     switch (e.TagTypeCodeID)
                     {
-                        case 2:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.WorkStart:
                             this.fun_WorkStart(e);
                             break;
-                        case 20:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.MesReadOver:
                             this.fun_MesReadOver(e);
                             break;
-                        case 44:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.EngineTypeGetOverPLC:
                             this.fun_EngineTypeGetOverPLC(e);
                             break;
-                        case 51:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.ConfirmOkGo:
                             this.fun_ConfirmOkGo(e);
                             break;
-                        case 8:
+                        case (int)MisDataFunDll.EnumTagTypeCodeID.FalseGo:
                             this.fun_FalseGo(e);
                             break;
                     }
@@ -459,15 +459,15 @@ namespace MesServerFunctions
 
 
         #region “1”= ProcessList “2”= MaterialList “3”= PicShow “4”= OrderFormList “5”= ShowMoby “6”= MaterialCheckPosition “7”= WorkStart “8”= OrderFormList”9”= ConfirmOkGo  “a”= FixAllow  “b”= ShaftPosition “c”= ShowQuality
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            // Each character of MessageNumm is paired with the character at the same index in
-            // Value, so Value must be at least as long as MessageNumm or the indexer throws.
+            // Each character of MessageNums is paired with the character at the same index in
+            // Value, so Value must be at least as long as MessageNums or the indexer throws.
             // Sendmessage("5123", "1111", op) sends ShowMoby, ProcessList, MaterialList and
             // PicShow, each with value 1.
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
         #endregion
