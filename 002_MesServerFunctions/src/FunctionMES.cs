@@ -282,15 +282,15 @@ namespace MesServerFunctions
         #region 通用函数
 
         /// <summary>
-        /// MessageNumm and Value are read position by position, so Value must be at least as long
-        /// as MessageNumm. For example, ("5123", "1111") sends ShowMoby, ProcessList, MaterialList
+        /// MessageNums and Value are read position by position, so Value must be at least as long
+        /// as MessageNums. For example, ("5123", "1111") sends ShowMoby, ProcessList, MaterialList
         /// and PicShow, each with the value "1".
         /// </summary>
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
         /// <summary>

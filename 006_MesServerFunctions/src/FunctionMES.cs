@@ -156,11 +156,11 @@ namespace MesServerFunctions
 
 
         //向消息系统发送消息
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
         private string Sendmessage(char Num, string Value, string OpName)

@@ -390,15 +390,15 @@ namespace MesServerFunctions
         }
 
         /// <summary>
-        /// Sends one screen message for each character of MessageNumm, using the character of Value
-        /// at the same index. Value must be at least as long as MessageNumm. For example, "24" with
+        /// Sends one screen message for each character of MessageNums, using the character of Value
+        /// at the same index. Value must be at least as long as MessageNums. For example, "24" with
         /// "11" sends types 2 and 4, each with "1".
         /// </summary>
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 

@@ -520,7 +520,7 @@ namespace MesServerFunctions
 
             int tagID, tagID1, tagID2, isGoodBad1, isGoodBad2;
             string tagIDValue1, tagIDValue2, MaxValue1, MaxValue2, MinValue1, MinValue2;
-            GetTagIDBytagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tagIDValue1, out tagIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
+            GetTagIDByTagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tagIDValue1, out tagIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
 
             // If no result tag or no first value tag was found, nothing is saved and 0 is
             // returned, which GetTagValue counts as not OK.
@@ -542,7 +542,7 @@ namespace MesServerFunctions
             return result;
         }
 
-        private void GetTagIDBytagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tagIDValue1, out string tagIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
+        private void GetTagIDByTagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tagIDValue1, out string tagIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
         {
             int[] resultArray = new int[32];
             bool isArrayResult = false;

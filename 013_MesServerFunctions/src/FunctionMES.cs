@@ -383,14 +383,14 @@ namespace MesServerFunctions
         /// For example, "5123" with "1111" sends ShowMoby, ProcessList, MaterialList and PicShow,
         /// each with value 1.
         /// </summary>
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                // Each character of MessageNumm picks a message and the character at the same
-                // index of Value is its value, so Value must be at least as long as MessageNumm,
+                // Each character of MessageNums picks a message and the character at the same
+                // index of Value is its value, so Value must be at least as long as MessageNums,
                 // or indexing throws.
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
         private void Sendmessage(char Num, string Value, string OpName)

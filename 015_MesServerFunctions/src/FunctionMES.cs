@@ -153,16 +153,16 @@ namespace MesServerFunctions
         #endregion
 
         #region 发送工序列表
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            // Each character of MessageNumm selects a message kind and the character at the same
-            // index of Value is its payload, so Value must be at least as long as MessageNumm;
+            // Each character of MessageNums selects a message kind and the character at the same
+            // index of Value is its payload, so Value must be at least as long as MessageNums;
             // "24" with "11" sends MaterialList=1 and OrderFormList=1.
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
                 // Dispatches per character to the char overload, which builds
                 // "MES|<kind>|<OpName>|<value>".
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
         private string Sendmessage(char Num, string Value, string OpName)
