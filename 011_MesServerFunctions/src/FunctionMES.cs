@@ -519,8 +519,8 @@ namespace MesServerFunctions
             MIS_BASE.ReadPLC_Sync_ValueList(opName, out valueList);
 
             int tagID, tagID1, tagID2, isGoodBad1, isGoodBad2;
-            string tagIDValue1, tagIDValue2, MaxValue1, MaxValue2, MinValue1, MinValue2;
-            GetTagIDByTagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tagIDValue1, out tagIDValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
+            string tagValue1, tagValue2, MaxValue1, MaxValue2, MinValue1, MinValue2;
+            GetTagIDByTagOrder(valueList, sn_ShaftStep, out tagID, out tagID1, out tagID2, out tagValue1, out tagValue2, out isGoodBad1, out isGoodBad2, out MaxValue1, out MaxValue2, out MinValue1, out MinValue2);
 
             // If no result tag or no first value tag was found, nothing is saved and 0 is
             // returned, which GetTagValue counts as not OK.
@@ -529,7 +529,7 @@ namespace MesServerFunctions
                 return 0;
             }
 
-            GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tagIDValue1, tagIDValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
+            GetPressData_Save(opName, engineTypeID, engineType, engineID, sn_ShaftStep, tagID, tagID1, tagID2, tagValue1, tagValue2, isGoodBad1, isGoodBad2, PartPallet_Code, MaxValue1, MaxValue2, MinValue1, MinValue2, sn_ShaftStep);
 
             // When both channels differ from 1, the second channel's code wins. A -1 is then
             // folded into 0, so the result is 1 only when both channels report OK.
@@ -542,15 +542,15 @@ namespace MesServerFunctions
             return result;
         }
 
-        private void GetTagIDByTagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tagIDValue1, out string tagIDValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
+        private void GetTagIDByTagOrder(Hashtable valueList, int sn_ShaftStep, out int tagID, out int tagID1, out int tagID2, out string tagValue1, out string tagValue2, out int isGoodBad1, out int isGoodBad2, out string MaxValue1, out string MaxValue2, out string MinValue1, out string MinValue2)
         {
             int[] resultArray = new int[32];
             bool isArrayResult = false;
             tagID = -1;
             tagID1 = -1;
             tagID2 = -1;
-            tagIDValue1 = "";
-            tagIDValue2 = "";
+            tagValue1 = "";
+            tagValue2 = "";
             MaxValue1 = "";
             MaxValue2 = "";
             MinValue1 = "";
@@ -640,7 +640,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID1 = currentTagID;
-                                tagIDValue1 = valueText;
+                                tagValue1 = valueText;
                                 break;
                             case 2:
                                 MaxValue1 = valueText;
@@ -678,7 +678,7 @@ namespace MesServerFunctions
                                 break;
                             case 1:
                                 tagID2 = currentTagID;
-                                tagIDValue2 = valueText;
+                                tagValue2 = valueText;
                                 break;
                             case 2:
                                 MaxValue2 = valueText;
@@ -696,8 +696,8 @@ namespace MesServerFunctions
                     tagID = -1;
                     tagID1 = -1;
                     tagID2 = -1;
-                    tagIDValue1 = "";
-                    tagIDValue2 = "";
+                    tagValue1 = "";
+                    tagValue2 = "";
                     MaxValue1 = "";
                     MaxValue2 = "";
                     MinValue1 = "";
@@ -708,12 +708,12 @@ namespace MesServerFunctions
             }
         }
 
-        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tagIDValue1, string tagIDValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
+        private void GetPressData_Save(string opName, int engineTypeID, string engineType, string engineID, int tagOrderBy, int tagID, int tagID1, int tagID2, string tagValue1, string tagValue2, int isGoodBad1, int isGoodBad2, int PartPallet_Code, string MaxValue1, string MaxValue2, string MinValue1, string MinValue2, int sn_ShaftStep)
         {
             // Both channels are written as separate rows, with channel numbers 1 and 2, under the
             // same step number.
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagIDValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
-            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagIDValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagValue1, isGoodBad1, opName, PartPallet_Code.ToString(), tagID1, tagID1, MaxValue1, MinValue1, sn_ShaftStep, 1);
+            MisDataFun.BaseData_tagTable_QualityData_B5A_Insert(engineTypeID, engineType, engineID, tagValue2, isGoodBad2, opName, PartPallet_Code.ToString(), tagID2, tagID2, MaxValue2, MinValue2, sn_ShaftStep, 2);
         }
 
         private static string GetNoNormalReal(object vDataValue)
