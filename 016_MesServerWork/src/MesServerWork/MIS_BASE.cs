@@ -53,7 +53,7 @@ namespace MesServerWork
         public static Hashtable hashtableTagID_OpNameFrom;
         private static Hashtable hashtableTagID_OpName_Name;
         public static Hashtable hashtableTagID_ShaftID;
-        public static Hashtable hashtableTagID_ItemVale;
+        public static Hashtable hashtableTagID_ItemValue;
         public static Hashtable hashtable_tagTable_TagID_TagTypeID_All;
         public static Hashtable m_MachineStatus_OpName;
         public static Hashtable m_WorkStart_OpName;
@@ -204,8 +204,8 @@ namespace MesServerWork
                     string OpName = Convert.ToString(eArgs.OpName);
                     // TagValue must be numeric. Any other text throws, is swallowed, and nothing
                     // is written.
-                    int PLC_Ancwser_Str = Convert.ToInt32(eArgs.TagValue);
-                    if (PLC_Ancwser_Str == 1)
+                    int plcAnswer = Convert.ToInt32(eArgs.TagValue);
+                    if (plcAnswer == 1)
                     {
                         // The code string "24" with values "11" sends MaterialList=1 and then
                         // OrderFormList=1 to the terminal.
@@ -341,11 +341,11 @@ namespace MesServerWork
             string engineID = "";
             int PalletMobyReadOver = 0;
             string LsEngineDate = "";
-            string LsSerialNumer = "";
-            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out LsOrderForm, out engineTypeID, out engineType, out engineID, out LsSerialNumer, out PalletMobyReadOver, out LsEngineDate);
+            string LsPalletCode = "";
+            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(OpName, out LsOrderForm, out engineTypeID, out engineType, out engineID, out LsPalletCode, out PalletMobyReadOver, out LsEngineDate);
             // The stored pallet serial is text; an empty or non-numeric one counts as 0 (the
             // table's default), so the replay still runs.
-            int.TryParse(LsSerialNumer, out int palletNo);
+            int.TryParse(LsPalletCode, out int palletNo);
             EngineTypeGetOver_PLC_Work(OpName, engineTypeID, engineType, engineID, palletNo);
         }
 
@@ -360,8 +360,8 @@ namespace MesServerWork
                 {
                     CustomeEvetnArgs eArgs = (CustomeEvetnArgs)e;
                     string OpName = Convert.ToString(eArgs.OpName);
-                    int PLC_Ancwser_Str = Convert.ToInt32(eArgs.TagValue);
-                    if (PLC_Ancwser_Str == 1)
+                    int plcAnswer = Convert.ToInt32(eArgs.TagValue);
+                    if (plcAnswer == 1)
                     {
                         Sendmessage("24", "11", OpName);
                         Write_MaterialVerifyOver(OpName, true);
@@ -419,15 +419,15 @@ namespace MesServerWork
                 {
                     CustomeEvetnArgs eArgs = (CustomeEvetnArgs)e;
                     string OpName = Convert.ToString(eArgs.OpName);
-                    string StrOp0924 = eArgs.TagValue.ToString();
-                    if (StrOp0924 == "1" | StrOp0924.ToLower() == "true")
+                    string tagValue = eArgs.TagValue.ToString();
+                    if (tagValue == "1" | tagValue.ToLower() == "true")
                     {
-                        int Material_Bolt_Machine;
-                        Read_QualityMask(OpName, out Material_Bolt_Machine);
+                        int qualityMask;
+                        Read_QualityMask(OpName, out qualityMask);
                         // The terminal receives "1&" followed by the quality mask, for example
                         // "1&1" for a good part.
-                        SendInfomation("ShowTimelyQuality", "1&" + Material_Bolt_Machine, OpName);
-                        if (Material_Bolt_Machine == 1)
+                        SendInfomation("ShowTimelyQuality", "1&" + qualityMask, OpName);
+                        if (qualityMask == 1)
                         {
                             // A quality mask of 1 releases the part as good. Any other value,
                             // including 0 from a failed read, releases it on the NG path.
@@ -551,9 +551,9 @@ namespace MesServerWork
             {
                 try
                 {
-                    int actuallyCount = 0, errorCount = 0;
-                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out actuallyCount, out errorCount);
-                    string WordMessage = "MES|ActuallyCount|" + OpName + "|" + actuallyCount.ToString() + "&" + errorCount.ToString();
+                    int actuallyCount = 0, taktTime = 0;
+                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out actuallyCount, out taktTime);
+                    string WordMessage = "MES|ActuallyCount|" + OpName + "|" + actuallyCount.ToString() + "&" + taktTime.ToString();
                     AsyncSendMessage(WordMessage);
                 }
                 catch (Exception)
@@ -581,7 +581,7 @@ namespace MesServerWork
                     string cmd = messageSubStr[0].ToString();
                     string tagStr = messageSubStr[1].ToString();
                     string[] tagValueAry = tagStr.Split('&');
-                    int ArrrayLen = tagValueAry.Length;
+                    int arrayLen = tagValueAry.Length;
                     string lsEngineID = "";
                     // Loads the shared tables lazily so the cached engine ID below can be read
                     // even before full initialisation.
@@ -604,7 +604,7 @@ namespace MesServerWork
                         case "Barcode"://条码 
                             // A barcode must be a single field. A payload containing '&' is
                             // ignored.
-                            if (ArrrayLen > 1)
+                            if (arrayLen > 1)
                                 return;
                             // Handed to the thread pool so this lock is released at once. Barcode
                             // then takes its own lock.
@@ -636,7 +636,7 @@ namespace MesServerWork
                         case "OnLineState":
                             try
                             {
-                                if (ArrrayLen > 1)
+                                if (arrayLen > 1)
                                     return;
                                 int code = Convert.ToInt32(tagStr);
                                 // Only codes up to 2 are written to the database and the
@@ -660,7 +660,7 @@ namespace MesServerWork
                             Write_FixAllow(OpName, true);
                             break;
                         case "IsAutoGetEngineID":
-                            if (ArrrayLen > 1)
+                            if (arrayLen > 1)
                                 return;
                             Write_IsAutoGetEngineID(OpName, Convert.ToInt32(tagStr));
                             break;
@@ -689,7 +689,7 @@ namespace MesServerWork
                         case "PartPalletCode":
                             break;
                         case "WritePartPalletCode":
-                            if (ArrrayLen > 1)
+                            if (arrayLen > 1)
                                 return;
                             Write_PalletCode(OpName, Convert.ToInt32(tagStr));
                             break;
@@ -734,7 +734,7 @@ namespace MesServerWork
                             bizFacade.BaseDataSystemMES.QualityVerifyStatus_Hash_Write(OpName, true);
                             break;
                         case "IniSingalToWeb":
-                            InitializeSingalToWeb(OpName);
+                            InitializeSignalToWeb(OpName);
                             break;
                         case "Reset_Engine":
                             SetMoby(OpName);
@@ -778,7 +778,7 @@ namespace MesServerWork
         /// Resends to a reconnecting web terminal only the signals that are currently set. Cleared
         /// signals send nothing.
         /// </summary>
-        private static void InitializeSingalToWeb(string Opname)
+        private static void InitializeSignalToWeb(string Opname)
         {
             bool WorkStart, FixAllow, EngineGetOver, MaterialVerifyOver;
             Read_WorkStart(Opname, out WorkStart);
@@ -856,16 +856,16 @@ namespace MesServerWork
         /// </summary>
         private void InitHashtable_QualityData_GoodBad()
         {
-            string tagID;
-            int TagIndex;
+            string value;
+            int key;
             // Maps TagID to column position. A duplicate TagID throws.
             DataTable dt = bizFacade.BaseDataSystemMES.BaseData_tagTable_All_B5A();//高低信号是否含有该机床计算机
             hashtable_QualityData_GoodBad_Index = new Hashtable();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                TagIndex = Convert.ToInt32(dt.Rows[i]["TagID"]);
-                tagID = dt.Rows[i]["列位置"].ToString();
-                hashtable_QualityData_GoodBad_Index.Add(TagIndex, tagID);
+                key = Convert.ToInt32(dt.Rows[i]["TagID"]);
+                value = dt.Rows[i]["列位置"].ToString();
+                hashtable_QualityData_GoodBad_Index.Add(key, value);
             }
 
             //发动机机型代码
@@ -873,9 +873,9 @@ namespace MesServerWork
             dt = bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_EngineTypeID();//保存高低信号的工位集合
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                TagIndex = Convert.ToInt32(dt.Rows[i]["发动机机型代码"]);
-                tagID = dt.Rows[i]["ID"].ToString();
-                hashtable_EngineTypeID.Add(TagIndex, tagID);
+                key = Convert.ToInt32(dt.Rows[i]["发动机机型代码"]);
+                value = dt.Rows[i]["ID"].ToString();
+                hashtable_EngineTypeID.Add(key, value);
             }
 
             hashtable_QualityData_GoodBad_MIS_OpName = new Hashtable();
@@ -906,14 +906,14 @@ namespace MesServerWork
                             {
                                 for (int k = 0; k < dt_3.Rows.Count; k++)
                                 {
-                                    TagIndex = Convert.ToInt32(dt_3.Rows[k]["TagID"]);
+                                    key = Convert.ToInt32(dt_3.Rows[k]["TagID"]);
                                     // Used as a set: the key and the value are the same TagID.
-                                    hashtableFinal.Add(TagIndex, TagIndex);
+                                    hashtableFinal.Add(key, key);
                                 }
                             }
                             //保存工位号+数据表
-                            TagIndex = Convert.ToInt32(dt_2.Rows[j]["TagID"]);
-                            hashtableTable.Add(TagIndex, hashtableFinal);
+                            key = Convert.ToInt32(dt_2.Rows[j]["TagID"]);
+                            hashtableTable.Add(key, hashtableFinal);
 
                         }
                     }
@@ -952,7 +952,7 @@ namespace MesServerWork
             hashtableTagID_OpNameFrom = new Hashtable();
             hashtableTagID_OpName_Name = new Hashtable();
             hashtableTagID_ShaftID = new Hashtable();
-            hashtableTagID_ItemVale = new Hashtable();
+            hashtableTagID_ItemValue = new Hashtable();
             hashtable_tagTable_TagID_TagTypeID_All = new Hashtable();
             hashtableOpName_OpType = new Hashtable();
             hashtableOpName_LedID = new Hashtable();
@@ -999,7 +999,7 @@ namespace MesServerWork
                 hashtableTagID_TagName.Add(tagID, tagName);
                 hashtableTagID_OpName.Add(tagID, opName);
                 hashtableTagID_ShaftID.Add(tagID, shaftID);
-                hashtableTagID_ItemVale.Add(tagID, lsItemValue);
+                hashtableTagID_ItemValue.Add(tagID, lsItemValue);
                 hashtable_tagTable_TagID_TagTypeID_All.Add(tagID, TagTypeID);
                 hashtable_tagTable_TagID_TagItemOrderBy.Add(tagID, tagItemOrderBy);
                 hashtable_tagTable_TagID_TagProperty.Add(tagID, itemProperty);
@@ -1676,14 +1676,14 @@ namespace MesServerWork
         /// <param name="PartPallet_Code">栈板代码</param>
         public static void GetEngineTypeFromDB(string opName, out int EngineTypeID, out string EngineType, out string EngineID, out int PartPallet_Code)
         {
-            string lsString = "";
+            string lsOrderForm = "";
             string LsPartTuoPanID = "0";
             int laAnswer = 0;
             string strVal = "";
             EngineTypeID = 0;
             EngineType = "";
             EngineID = "";
-            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(opName, out lsString, out EngineTypeID, out EngineType, out EngineID, out LsPartTuoPanID, out laAnswer, out strVal);
+            bizFacade.BaseDataSystemMES.OpName_MIS_Moby_Select(opName, out lsOrderForm, out EngineTypeID, out EngineType, out EngineID, out LsPartTuoPanID, out laAnswer, out strVal);
             PartPallet_Code = Convert.ToInt32(LsPartTuoPanID);
         }
 
@@ -2230,7 +2230,7 @@ namespace MesServerWork
         private static void ReadPLCData(string opName, out Hashtable valueList)
         {
             valueList = new Hashtable();
-            QualityDataType pTotalSystemConfig = new QualityDataType();
+            QualityDataType qualityData = new QualityDataType();
             DataTable dt = bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_Item_B5A();
             object tagValue = "0";
             // Reads only the rows for this station. Each TagID must appear once, because Add
@@ -2239,27 +2239,27 @@ namespace MesServerWork
             {
                 if (opName == dt.Rows[i]["工位号"].ToString())
                 {
-                    pTotalSystemConfig.tagID = dt.Rows[i]["TagID"].ToString();
-                    pTotalSystemConfig.tagTypeID = Convert.ToInt32(dt.Rows[i]["TagTypeID"]);
-                    pTotalSystemConfig.opName = opName;
-                    pTotalSystemConfig.isGoodBad = (int)Dimension.IsNone;
-                    pTotalSystemConfig.tagQuality = (int)Dimension.IsNone;
-                    pTotalSystemConfig.tagValueType = Convert.ToInt32(dt.Rows[i]["变量类型代码"]);
-                    pTotalSystemConfig.tagOrderBy = Convert.ToInt32(dt.Rows[i]["列位置"]);
-                    pTotalSystemConfig.tagItemOrderBy = Convert.ToInt32(dt.Rows[i]["变量排序"]);
-                    pTotalSystemConfig.tagProperty = Convert.ToInt32(dt.Rows[i]["变量特点"]);
-                    Read_TagID(pTotalSystemConfig.tagID, out tagValue);
-                    if (pTotalSystemConfig.tagTypeID == (int)ReadTypeForTagTrace.PPMOverCount)
+                    qualityData.tagID = dt.Rows[i]["TagID"].ToString();
+                    qualityData.tagTypeID = Convert.ToInt32(dt.Rows[i]["TagTypeID"]);
+                    qualityData.opName = opName;
+                    qualityData.isGoodBad = (int)Dimension.IsNone;
+                    qualityData.tagQuality = (int)Dimension.IsNone;
+                    qualityData.tagValueType = Convert.ToInt32(dt.Rows[i]["变量类型代码"]);
+                    qualityData.tagOrderBy = Convert.ToInt32(dt.Rows[i]["列位置"]);
+                    qualityData.tagItemOrderBy = Convert.ToInt32(dt.Rows[i]["变量排序"]);
+                    qualityData.tagProperty = Convert.ToInt32(dt.Rows[i]["变量特点"]);
+                    Read_TagID(qualityData.tagID, out tagValue);
+                    if (qualityData.tagTypeID == (int)ReadTypeForTagTrace.PPMOverCount)
                     {
                         // Counter-type tags are stored as integers. Other tags keep the raw value
                         // read from the controller.
-                        pTotalSystemConfig.tagValue = Convert.ToInt32(tagValue);
+                        qualityData.tagValue = Convert.ToInt32(tagValue);
                     }
                     else
                     {
-                        pTotalSystemConfig.tagValue = tagValue;
+                        qualityData.tagValue = tagValue;
                     }
-                    valueList.Add(pTotalSystemConfig.tagID, pTotalSystemConfig);
+                    valueList.Add(qualityData.tagID, qualityData);
                 }
 
             }
@@ -2277,11 +2277,11 @@ namespace MesServerWork
             // inside it, so a slow response delays all stations.
             lock (locker)
             {
-                string[] utilize_Message = Message.Split('|');
+                string[] messageFields = Message.Split('|');
                 // Message must have at least three '|' fields, or indexing throws. For example
                 // "MES|Notice|OP10|1" goes to the topic formed from MqttTargetTopic, "/" and OP10.
-                string Cmd = utilize_Message[1];
-                string opName = utilize_Message[2];
+                string Cmd = messageFields[1];
+                string opName = messageFields[2];
                 string topic = MqttTargetTopic + "/" + opName;
                 // The MQTT publish runs on the thread pool and is not awaited, so its order
                 // relative to the web call is not guaranteed.
@@ -2309,9 +2309,9 @@ namespace MesServerWork
         {
             lock (locker)
             {
-                string[] utilize_Message = Message.Split('|');
-                string Cmd = utilize_Message[1];
-                string opName = utilize_Message[2];
+                string[] messageFields = Message.Split('|');
+                string Cmd = messageFields[1];
+                string opName = messageFields[2];
                 string topic = MqttTargetTopic + "/" + opName;
                 string responseStr = "";
                 return responseStr;
