@@ -139,7 +139,7 @@ namespace MesServerWork
                 try
                 {
                     CustomeEvetnArgs eArgs = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(eArgs.OpName);
+                    string OpName = eArgs.OpName;
                     string LsBarcode = Convert.ToString(eArgs.TagValue);
                     string strValue = "";
                     int MaterialVerifyStatus;
@@ -201,7 +201,7 @@ namespace MesServerWork
                 try
                 {
                     CustomeEvetnArgs eArgs = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(eArgs.OpName);
+                    string OpName = eArgs.OpName;
                     // TagValue must be numeric. Any other text throws, is swallowed, and nothing
                     // is written.
                     int plcAnswer = Convert.ToInt32(eArgs.TagValue);
@@ -359,7 +359,7 @@ namespace MesServerWork
                 try
                 {
                     CustomeEvetnArgs eArgs = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(eArgs.OpName);
+                    string OpName = eArgs.OpName;
                     int plcAnswer = Convert.ToInt32(eArgs.TagValue);
                     if (plcAnswer == 1)
                     {
@@ -418,7 +418,7 @@ namespace MesServerWork
                 try
                 {
                     CustomeEvetnArgs eArgs = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(eArgs.OpName);
+                    string OpName = eArgs.OpName;
                     string tagValue = eArgs.TagValue.ToString();
                     if (tagValue == "1" | tagValue.ToLower() == "true")
                     {
@@ -462,12 +462,10 @@ namespace MesServerWork
 
         private static string SendInfomation(string Command, string Value, string OpName)
         {
-            string LsMes = "";
             // Message format is MES|command|station|value. asyncSendMessage relies on at least
             // three fields.
             string Message = "MES|" + Command + "|" + OpName + "|" + Value;
-            LsMes = AsyncSendMessage(Message);
-            return LsMes;
+            return AsyncSendMessage(Message);
         }
         //发送消息
         private static string AsyncSendMessage(string Message)
@@ -572,14 +570,14 @@ namespace MesServerWork
                 try
                 {
                     CustomeEvetnArgs cuArgs = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(cuArgs.OpName);
+                    string OpName = cuArgs.OpName;
                     string tagvalue = Convert.ToString(cuArgs.TagValue);
                     string[] messageSubStr = tagvalue.Split('|');
                     int iLen = messageSubStr.Length;
                     if (iLen != 2)
                         return;
-                    string cmd = messageSubStr[0].ToString();
-                    string tagStr = messageSubStr[1].ToString();
+                    string cmd = messageSubStr[0];
+                    string tagStr = messageSubStr[1];
                     string[] tagValueAry = tagStr.Split('&');
                     int arrayLen = tagValueAry.Length;
                     string lsEngineID = "";
@@ -643,7 +641,7 @@ namespace MesServerWork
                                 // controller. Non-numeric text throws and is ignored.
                                 if (code <= 2)
                                 {
-                                    bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, tagStr.ToString());
+                                    bizFacade.BaseDataSystemMES.IsOnLine_Update(OpName, tagStr);
                                     Write_OnLineState(OpName, Convert.ToInt32(tagStr));
                                 }
                             }
@@ -811,7 +809,7 @@ namespace MesServerWork
                 try
                 {
                     CustomeEvetnArgs eArgs = (CustomeEvetnArgs)e;
-                    string OpName = Convert.ToString(eArgs.OpName);
+                    string OpName = eArgs.OpName;
                     int WorkStart = Convert.ToInt32(eArgs.TagValue);
                 }
                 catch (Exception)
@@ -1954,7 +1952,6 @@ namespace MesServerWork
         /// </summary>
         private static void Write_MesReadOver(string opName, object tagValue)
         {
-            int LaAnswer = 0;
             try
             {
                 string LsAddress = "20";
@@ -1968,7 +1965,6 @@ namespace MesServerWork
 
         private static void Write_TagValueByTagTypeName(string cmd, string opName, object tagValue)
         {
-            int LaAnswer = 0;
             try
             {
                 DtWebApi.ReadWritePLC.Write_TagValueByTagTypeName(cmd, opName, tagValue);
@@ -1980,7 +1976,6 @@ namespace MesServerWork
 
         public static void Write_TagValueByTagTypeID(int tagTypeID, string opName, object tagValue)
         {
-            object tagValueNew = tagValue;
             try
             {
                 DtWebApi.ReadWritePLC.Write_TagValueByTagTypeID(tagTypeID.ToString(), opName, tagValue);
@@ -2313,8 +2308,7 @@ namespace MesServerWork
                 string Cmd = messageFields[1];
                 string opName = messageFields[2];
                 string topic = MqttTargetTopic + "/" + opName;
-                string responseStr = "";
-                return responseStr;
+                return "";
             }
         }
 
