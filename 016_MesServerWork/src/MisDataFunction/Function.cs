@@ -3,6 +3,7 @@ namespace MisDataFunction
     using DataLinkMesWork;
     using DeviceDriver_BasicData;
     using MesServerWork;
+    using MisDataFunDll;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -16,18 +17,18 @@ namespace MisDataFunction
     public class Function : MIS_BASE
     {
         /// <summary>
-        /// Any value other than "1" clears tag type 15, so an empty or unexpected heartbeat value
+        /// Any value other than "1" clears HeartBeatMIS, so an empty or unexpected heartbeat value
         /// also writes false.
         /// </summary>
         private static void Heartbeat(string opName, string tagValue)
         {
             if (tagValue == "1")
             {
-                MIS_BASE.Write_TagTypeID(15, opName, true);
+                MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.HeartBeatMIS, opName, true);
             }
             else
             {
-                MIS_BASE.Write_TagTypeID(15, opName, false);
+                MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.HeartBeatMIS, opName, false);
             }
         }
 
@@ -38,54 +39,54 @@ namespace MisDataFunction
         public static Hashtable ReadPLC_Sync_DataList_MesRead(string opName)
         {
             Hashtable hashtable;
-            lock (lockerReadPLC_Sync_DataList_MesRead1)
+            lock (lockerReadPLC_Sync_DataList_MesRead)
             {
                 hashtable = new Hashtable();
                 List<TagIDTagFormat> list = DtWebApi.OpcDemo.ReadPLC_GroupData(opName);
-                foreach (TagIDTagFormat format in list)
+                foreach (TagIDTagFormat tag in list)
                 {
                     // Hashtable.Add throws on a repeated key, so the group data must not hold the
                     // same TagID twice.
-                    int key = Convert.ToInt32(format.TagID);
-                    TagFormat tF = format.TF;
+                    int key = Convert.ToInt32(tag.TagID);
+                    TagFormat tagFormat = tag.TF;
                     // Each entry starts with isGoodBad 0xc0. GetQualityData_GoodBad_Values
                     // overwrites it only for tag properties 2 and 6.
-                    QualityDataType type = new QualityDataType
+                    QualityDataType data = new QualityDataType
                     {
-                        tagID = tF.TagID,
-                        tagTypeID = tF.TagTypeID,
+                        tagID = tagFormat.TagID,
+                        tagTypeID = tagFormat.TagTypeID,
                         opName = opName,
                         isGoodBad = 0xc0
                     };
                     // A quality or order value that does not parse is stored as 0 rather than
                     // failing the read.
-                    int result = 0;
-                    int.TryParse(tF.TagQuality, out result);
-                    type.tagQuality = result;
-                    type.tagValueType = tF.TagTypeCodeID;
+                    int quality = 0;
+                    int.TryParse(tagFormat.TagQuality, out quality);
+                    data.tagQuality = quality;
+                    data.tagValueType = tagFormat.TagTypeCodeID;
                     int orderBy = 0;
-                    int.TryParse(tF.TagOrderBy, out orderBy);
-                    type.tagOrderBy = orderBy;
+                    int.TryParse(tagFormat.TagOrderBy, out orderBy);
+                    data.tagOrderBy = orderBy;
                     int itemOrderBy = 0;
-                    int.TryParse(tF.TagItemOrderBy, out itemOrderBy);
-                    type.tagItemOrderBy = itemOrderBy;
-                    type.tagProperty = tF.TagProperty;
-                    type.tagValue = tF.TagValue;
-                    hashtable.Add(key, type);
+                    int.TryParse(tagFormat.TagItemOrderBy, out itemOrderBy);
+                    data.tagItemOrderBy = itemOrderBy;
+                    data.tagProperty = tagFormat.TagProperty;
+                    data.tagValue = tagFormat.TagValue;
+                    hashtable.Add(key, data);
                 }
             }
             return hashtable;
         }
 
         /// <summary>
-        /// A value of "0" only clears tag type 20. Any other value must convert to an int, or the
+        /// A value of "0" only clears MesReadOver. Any other value must convert to an int, or the
         /// conversion throws.
         /// </summary>
         private static void MesRead(string opName, string tagValue, int tagid)
         {
             if (tagValue == "0")
             {
-                MIS_BASE.Write_TagTypeID(20, opName, false);
+                MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.MesReadOver, opName, false);
             }
             else
             {
@@ -94,7 +95,7 @@ namespace MisDataFunction
         }
 
         /// <summary>
-        /// Tag type 20 is written true on both the success and the exception path, so the
+        /// MesReadOver is written true on both the success and the exception path, so the
         /// controller sees completion even when saving fails.
         /// </summary>
         private static void SaveQualityData(string opName, int tagValue, int tagID)
@@ -103,73 +104,71 @@ namespace MisDataFunction
             {
                 int indexID;
                 int qualityMark = 0;
-                int productID = 0;
-                string productNo = "";
-                string payLoad = "";
-                string outText1 = "";
-                string outText2 = "";
-                string mainProductNo = "";
+                int engineTypeID = 0;
+                string engineID = "";
+                string engineType = "";
+                string orderForm = "";
+                string engineTypeKey = "";
+                string partPalletCode = "";
                 DataTable baseDataTable = bizFacade.BaseDataSystemMES.BuildDataTables_WWW();
                 Hashtable hashtable = ReadPLC_Sync_DataList_MesRead(opName);
                 hashtable = GetQualityData_GoodBad_Values(hashtable);
-                int outCount1 = 0;
-                int outCount2 = 0;
-                int outCount3 = 0;
-                int outCount4 = 0;
-                int outCount5 = 0;
-                bizFacade.BaseDataSystemMES.GetQualityDataTable_B5A(hashtable, opName, BasicDataTagValue, BasicDataTagValueUpDown, ref baseDataTable, ref qualityMark, ref productID, ref productNo, ref payLoad, ref mainProductNo, ref outText1, ref outText2, hashtable_EngineTypeID, ref outCount1, ref outCount2, ref outCount3, ref outCount4, ref outCount5);
+                int rowCount = 0;
+                int goodCount = 0;
+                int badCount = 0;
+                int noneCount = 0;
+                int skipCount = 0;
+                bizFacade.BaseDataSystemMES.GetQualityDataTable_B5A(hashtable, opName, BasicDataTagValue, BasicDataTagValueUpDown, ref baseDataTable, ref qualityMark, ref engineTypeID, ref engineID, ref engineType, ref partPalletCode, ref orderForm, ref engineTypeKey, hashtable_EngineTypeID, ref rowCount, ref goodCount, ref badCount, ref noneCount, ref skipCount);
                 // The index and detail rows are written only when the station's save-data setting
                 // is nonzero. The flag write after this runs either way.
                 if (Convert.ToInt32(MIS_BASE.hashtable_tagTable_OpName_SaveData[opName]) != 0)
                 {
-                    DateTime now = DateTime.Now;
                     // The index insert returns the id that links the detail rows inserted next, so
                     // the two calls must stay in this order.
-                    bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_B5A_IndexInsert(productNo, tagID, payLoad, productID, opName, qualityMark, mainProductNo, out indexID);
-                    bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_B5A_Insert(indexID, productID, productNo, opName, baseDataTable);
+                    bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_B5A_IndexInsert(engineID, tagID, engineType, engineTypeID, opName, qualityMark, partPalletCode, out indexID);
+                    bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_B5A_Insert(indexID, engineTypeID, engineID, opName, baseDataTable);
                 }
-                MIS_BASE.Write_TagTypeID(20, opName, true);
+                MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.MesReadOver, opName, true);
             }
             catch (Exception)
             {
-                MIS_BASE.Write_TagTypeID(20, opName, true);
+                MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.MesReadOver, opName, true);
             }
         }
 
         /// <summary>
         /// This runs the same read and evaluation as SaveQualityData but writes only the index row.
-        /// Tag type 20 is written here only when an exception occurs.
+        /// MesReadOver is written here only when an exception occurs.
         /// </summary>
         public static void SaveQualityData_Mes(string opName, int tagID)
         {
             try
             {
-                int id;
+                int indexID;
                 int qualityMark = 0;
-                int productID = 0;
-                string productNo = "";
-                string payLoad = "";
-                string outText1 = "";
-                string outText2 = "";
-                string mainProductNo = "";
+                int engineTypeID = 0;
+                string engineID = "";
+                string engineType = "";
+                string orderForm = "";
+                string engineTypeKey = "";
+                string partPalletCode = "";
                 DataTable baseDataTable = bizFacade.BaseDataSystemMES.BuildDataTables_WWW();
                 Hashtable hashtable = ReadPLC_Sync_DataList_MesRead(opName);
                 hashtable = GetQualityData_GoodBad_Values(hashtable);
-                int outCount1 = 0;
-                int outCount2 = 0;
-                int outCount3 = 0;
-                int outCount4 = 0;
-                int outCount5 = 0;
-                bizFacade.BaseDataSystemMES.GetQualityDataTable_B5A(hashtable, opName, BasicDataTagValue, BasicDataTagValueUpDown, ref baseDataTable, ref qualityMark, ref productID, ref productNo, ref payLoad, ref mainProductNo, ref outText1, ref outText2, hashtable_EngineTypeID, ref outCount1, ref outCount2, ref outCount3, ref outCount4, ref outCount5);
+                int rowCount = 0;
+                int goodCount = 0;
+                int badCount = 0;
+                int noneCount = 0;
+                int skipCount = 0;
+                bizFacade.BaseDataSystemMES.GetQualityDataTable_B5A(hashtable, opName, BasicDataTagValue, BasicDataTagValueUpDown, ref baseDataTable, ref qualityMark, ref engineTypeID, ref engineID, ref engineType, ref partPalletCode, ref orderForm, ref engineTypeKey, hashtable_EngineTypeID, ref rowCount, ref goodCount, ref badCount, ref noneCount, ref skipCount);
                 if (Convert.ToInt32(MIS_BASE.hashtable_tagTable_OpName_SaveData[opName]) != 0)
                 {
-                    DateTime now = DateTime.Now;
-                    bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_B5A_IndexInsert(productNo, tagID, payLoad, productID, opName, qualityMark, mainProductNo, out id);
+                    bizFacade.BaseDataSystemMES.BaseData_tagTable_QualityData_B5A_IndexInsert(engineID, tagID, engineType, engineTypeID, opName, qualityMark, partPalletCode, out indexID);
                 }
             }
             catch (Exception)
             {
-                MIS_BASE.Write_TagTypeID(20, opName, true);
+                MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.MesReadOver, opName, true);
             }
         }
 
@@ -178,65 +177,65 @@ namespace MisDataFunction
         /// boolean tags (type 11) become "0" or "1". On any exception it returns the input
         /// unchanged.
         /// </summary>
-        public static Hashtable GetQualityData_GoodBad_Values(Hashtable valuList)
+        public static Hashtable GetQualityData_GoodBad_Values(Hashtable valueList)
         {
             try
             {
                 // Entries are modified and re-stored in the clone, so the caller's table keeps its
                 // keys untouched.
-                Hashtable hashtable = (Hashtable) valuList.Clone();
+                Hashtable hashtable = (Hashtable) valueList.Clone();
                 // With 0x80 slots, tagOrderBy must be 1 to 128. An entry outside that range
                 // throws, and the outer catch then returns the unmodified input.
                 int[] goodBadArray = new int[0x80];
-                foreach (DictionaryEntry entry in valuList)
+                foreach (DictionaryEntry entry in valueList)
                 {
                     int key = Convert.ToInt32(entry.Key);
-                    QualityDataType type = (QualityDataType) entry.Value;
-                    if (type.tagProperty == 1)
+                    QualityDataType data = (QualityDataType) entry.Value;
+                    if (data.tagProperty == 1)
                     {
-                        if (type.tagTypeID == 0x200b)
+                        if (data.tagTypeID == 0x200b)
                         {
                             // A tag of type 0x200b supplies the whole judgement array at once. Its
                             // value must be an int[], and the loop stops there, so entries
                             // enumerated later are not added.
-                            goodBadArray = (int[]) type.tagValue;
+                            goodBadArray = (int[]) data.tagValue;
                             break;
                         }
-                        goodBadArray[type.tagOrderBy - 1] = Convert.ToInt32(type.tagValue);
+                        goodBadArray[data.tagOrderBy - 1] = Convert.ToInt32(data.tagValue);
                     }
-                    else if (type.tagProperty == 8)
+                    else if (data.tagProperty == 8)
                     {
-                        if (type.tagTypeID == 0x200b)
+                        if (data.tagTypeID == 0x200b)
                         {
-                            goodBadArray = (int[]) type.tagValue;
+                            goodBadArray = (int[]) data.tagValue;
                             break;
                         }
-                        goodBadArray[type.tagOrderBy - 1] = Convert.ToInt32(type.tagValue);
+                        goodBadArray[data.tagOrderBy - 1] = Convert.ToInt32(data.tagValue);
                     }
-                    else if (type.tagProperty == 7)
+                    else if (data.tagProperty == 7)
                     {
-                        goodBadArray[type.tagOrderBy - 1] = Convert.ToInt32(type.tagValue);
+                        goodBadArray[data.tagOrderBy - 1] = Convert.ToInt32(data.tagValue);
                     }
                 }
-                foreach (DictionaryEntry itemEntry in valuList)
+                foreach (DictionaryEntry itemEntry in valueList)
                 {
                     int itemKey = Convert.ToInt32(itemEntry.Key);
-                    QualityDataType itemType = (QualityDataType) itemEntry.Value;
-                    if (itemType.tagTypeID == 11)
+                    QualityDataType itemData = (QualityDataType) itemEntry.Value;
+                    if (itemData.tagTypeID == 11)
                     {
                         // Only the exact text "False" maps to "0". Any other value, including an
                         // empty one, maps to "1".
-                        if (itemType.tagValue.ToString() == "False")
+                        if (itemData.tagValue.ToString() == "False")
                         {
-                            itemType.tagValue = "0";
+                            itemData.tagValue = "0";
                         }
                         else
                         {
-                            itemType.tagValue = "1";
+                            itemData.tagValue = "1";
                         }
-                        hashtable[itemKey] = itemType;
+                        hashtable[itemKey] = itemData;
                     }
-                    if ((itemType.tagProperty == 2) || (itemType.tagProperty == 6))
+                    if ((itemData.tagProperty == 2) || (itemData.tagProperty == 6))
                     {
                         // The inner catch skips one item whose order index falls outside the
                         // judgement array and leaves its isGoodBad unchanged, so the remaining
@@ -245,13 +244,13 @@ namespace MisDataFunction
                         {
                             if (goodBadArray != null)
                             {
-                                itemType.isGoodBad = Convert.ToInt32(goodBadArray[itemType.tagOrderBy - 1]);
-                                hashtable[itemKey] = itemType;
+                                itemData.isGoodBad = Convert.ToInt32(goodBadArray[itemData.tagOrderBy - 1]);
+                                hashtable[itemKey] = itemData;
                             }
                             else
                             {
-                                itemType.isGoodBad = 0;
-                                hashtable[itemKey] = itemType;
+                                itemData.isGoodBad = 0;
+                                hashtable[itemKey] = itemData;
                             }
                         }
                         catch (Exception)
@@ -263,7 +262,7 @@ namespace MisDataFunction
             }
             catch
             {
-                return valuList;
+                return valueList;
             }
         }
 
@@ -346,10 +345,10 @@ namespace MisDataFunction
                 {
                     return;
                 }
-                tagType = Convert.ToInt32(args.TagType);
+                tagType = args.TagType;
                 opName = args.OpName.ToString();
-                tagKey = Convert.ToInt32(args.TagKey);
-                int valueType = Convert.ToInt32(args.TagValueType);
+                tagKey = args.TagKey;
+                int valueType = args.TagValueType;
                 string tagValue;
                 // For value type 11 the value is converted to int first, so a boolean arrives as
                 // "1" or "0" instead of "True" or "False".
@@ -363,28 +362,28 @@ namespace MisDataFunction
                 }
                 switch (tagType)
                 {
-                    case 2:
+                    case (int)EnumTagTypeCodeID.WorkStart:
                         WorkStart(opName, tagValue);
                         return;
 
-                    case 8:
-                        // Tag types 8 and 0x33 save a result only for stations flagged "1" in the
-                        // computer table: 8 as FAIL (mark 2) and 0x33 as PASS (mark 1).
+                    case (int)EnumTagTypeCodeID.FalseGo:
+                        // FalseGo and ConfirmOkGo save a result only for stations flagged "1" in the
+                        // computer table: FalseGo as FAIL (mark 2) and ConfirmOkGo as PASS (mark 1).
                         if (hashtableOpName_IsHaveComputer[opName].ToString() == "1")
                         {
                             SaveProductLeaveData(opName, 2);
                         }
                         return;
 
-                    case 14:
+                    case (int)EnumTagTypeCodeID.HeartBeatPLC:
                         Heartbeat(opName, tagValue);
                         return;
 
-                    case 0x13:
+                    case (int)EnumTagTypeCodeID.MesRead:
                         MesRead(opName, tagValue, tagKey);
                         return;
 
-                    case 0x33:
+                    case (int)EnumTagTypeCodeID.ConfirmOkGo:
                         if (hashtableOpName_IsHaveComputer[opName].ToString() == "1")
                         {
                             SaveProductLeaveData(opName, 1);
@@ -394,7 +393,7 @@ namespace MisDataFunction
                     // Engine id and pallet are read from tags "10" and "80" when this tag reads
                     // "1". The ready flag is set just after they are stored, so the next leave
                     // save for the station can go ahead with this product's data.
-                    case 0x2c:
+                    case (int)EnumTagTypeCodeID.EngineTypeGetOverPLC:
                         if (tagValue == "1")
                         {
                             EngineData data = new EngineData(DtWebApi.ReadWritePLC.ReadPLC("10", opName).ToString(), Convert.ToInt32(DtWebApi.ReadWritePLC.ReadPLC("80", opName)));
@@ -420,17 +419,17 @@ namespace MisDataFunction
             {
                 if (tagValue == "0")
                 {
-                    MIS_BASE.Write_TagTypeID(5, opName, false);
-                    MIS_BASE.Write_TagTypeID(0x42, opName, false);
-                    MIS_BASE.Write_TagTypeID(0x33, opName, false);
-                    MIS_BASE.Write_TagTypeID(8, opName, false);
-                    MIS_BASE.Write_TagTypeID(7, opName, false);
-                    MIS_BASE.Write_TagTypeID(20, opName, false);
-                    string str = hashtableOpName_IsHaveComputer[opName].ToString();
-                    if (Convert.ToInt32(str) == 0)
+                    MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.EngineTypeGetOverMES, opName, false);
+                    MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.FixAllow, opName, false);
+                    MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.ConfirmOkGo, opName, false);
+                    MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.FalseGo, opName, false);
+                    MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.MaterialVerifyOver, opName, false);
+                    MIS_BASE.Write_TagTypeID((int)EnumTagTypeCodeID.MesReadOver, opName, false);
+                    string isHaveComputer = hashtableOpName_IsHaveComputer[opName].ToString();
+                    if (Convert.ToInt32(isHaveComputer) == 0)
                     {
                         // Stations flagged 0 save here, taking pass/fail from tag "21". Other
-                        // stations save through tag types 8 and 0x33 instead.
+                        // stations save through FalseGo and ConfirmOkGo instead.
                         if (IsEngTypeGetOver_Read(opName))
                         {
                             SaveProductLeaveData_AutoWorkStation(opName, Convert.ToInt32(DtWebApi.ReadWritePLC.ReadPLC("21", opName)));
@@ -454,7 +453,7 @@ namespace MisDataFunction
 
         /// <summary>
         /// The ready flag is cleared before the insert, so a repeated leave signal saves nothing
-        /// until tag type 0x2c reads "1" again.
+        /// until EngineTypeGetOverPLC reads "1" again.
         /// </summary>
         private static void SaveProductLeaveData(string opName, int QualityMark)
         {
@@ -465,8 +464,7 @@ namespace MisDataFunction
                     return;
                 }
                 IsEngTypeGetOver_Write(opName, false);
-                int productID = 0;
-                string productNo = "";
+                string lineType = "";
                 string result;
                 // Any mark other than 1 is stored as FAIL.
                 if (QualityMark == 1)
@@ -484,11 +482,11 @@ namespace MisDataFunction
                 DateTime now = DateTime.Now;
                 // Seconds on station, rounded. For example, a start at 10:00:00 and a leave at
                 // 10:01:30.4 gives 90.
-                int target = Convert.ToInt32(now.Subtract(time).TotalSeconds);
-                productNo = hashtableOpName_LineType[opName].ToString();
+                int timeDiff = Convert.ToInt32(now.Subtract(time).TotalSeconds);
+                lineType = hashtableOpName_LineType[opName].ToString();
                 if (Convert.ToInt32(m_WorkStart_OpName[opName]) == 1)
                 {
-                    WorkStartInsert(opName, time, now, target, Convert.ToInt32(hashtableOpName_TargetTime[opName]), productNo, result, opType);
+                    WorkStartInsert(opName, time, now, timeDiff, Convert.ToInt32(hashtableOpName_TargetTime[opName]), lineType, result, opType);
                 }
                 SendActuallyCount(opName, 0);
             }
@@ -507,8 +505,7 @@ namespace MisDataFunction
                     return;
                 }
                 IsEngTypeGetOver_Write(opName, false);
-                int productID = 0;
-                string productNo = "";
+                string lineType = "";
                 string result;
                 if (QualityMark == 1)
                 {
@@ -521,12 +518,12 @@ namespace MisDataFunction
                 int opType = Convert.ToInt32(hashtableOpName_OpType[opName]);
                 DateTime time = (DateTime) m_WorkStart_OpName_Time[opName];
                 DateTime now = DateTime.Now;
-                int target = Convert.ToInt32(now.Subtract(time).TotalSeconds);
-                productNo = hashtableOpName_LineType[opName].ToString();
+                int timeDiff = Convert.ToInt32(now.Subtract(time).TotalSeconds);
+                lineType = hashtableOpName_LineType[opName].ToString();
                 if (Convert.ToInt32(m_WorkStart_OpName[opName]) == 1)
                 {
                     EngineData data = (EngineData) EngineData_Hash_Read(opName);
-                    WorkStartInsert_AutoWorkStation(opName, data.EngineID, data.Pallet, time, now, target, Convert.ToInt32(hashtableOpName_TargetTime[opName]), productNo, result, opType);
+                    WorkStartInsert_AutoWorkStation(opName, data.EngineID, data.Pallet, time, now, timeDiff, Convert.ToInt32(hashtableOpName_TargetTime[opName]), lineType, result, opType);
                 }
             }
             catch (Exception)
@@ -554,7 +551,7 @@ namespace MisDataFunction
 
         /// <summary>
         /// Only a tagValue of 0 sends anything. The message has the form
-        /// "MES|ActuallyCount|&lt;station&gt;|&lt;first&gt;&amp;&lt;second&gt;", for example
+        /// "MES|ActuallyCount|&lt;station&gt;|&lt;count&gt;&amp;&lt;takt&gt;", for example
         /// "MES|ActuallyCount|OP10|12&amp;3".
         /// </summary>
         private static void SendActuallyCount(string OpName, int tagValue)
@@ -563,10 +560,10 @@ namespace MisDataFunction
             {
                 try
                 {
-                    int firstCount = 0;
-                    int secondCount = 0;
-                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out firstCount, out secondCount);
-                    string message = "MES|ActuallyCount|" + OpName + "|" + firstCount + "&" + secondCount;
+                    int actuallyCount = 0;
+                    int taktTime = 0;
+                    bizFacade.BaseDataSystemMES.OpNameCount_New(OpName, out actuallyCount, out taktTime);
+                    string message = "MES|ActuallyCount|" + OpName + "|" + actuallyCount + "&" + taktTime;
                     asyncSendMessage(message);
                 }
                 catch (Exception)
@@ -574,7 +571,7 @@ namespace MisDataFunction
                 }
             }
         }
-        private static object lockerReadPLC_Sync_DataList_MesRead1 = new object();
+        private static object lockerReadPLC_Sync_DataList_MesRead = new object();
         /// <summary>
         /// These station tables are plain Hashtables with no lock of their own.
         /// </summary>
@@ -583,7 +580,7 @@ namespace MisDataFunction
     }
 
     /// <summary>
-    /// The engine id and pallet number read at tag type 0x2c and kept per station until the
+    /// The engine id and pallet number read at EngineTypeGetOverPLC and kept per station until the
     /// automatic-station save uses them.
     /// </summary>
     internal struct EngineData
