@@ -66,14 +66,14 @@ namespace MesServerFunctions
         }
 
         /// <summary>
-        /// The station's counts from OpNameCount_New as "MES|ActuallyCount|station|a&amp;b"; the
+        /// The station's count and takt time from OpNameCount_New as "MES|ActuallyCount|station|count&amp;takt"; the
         /// plug-ins call it once a part is saved (tagValue is the MesRead value).
         /// </summary>
         public static void SendActuallyCount(string opName, int tagValue)
         {
-            int count1, count2;
-            bizFacade.BaseDataSystemMES.OpNameCount_New(opName, out count1, out count2);
-            SendInfomation("ActuallyCount", count1 + "&" + count2, opName);
+            int actuallyCount, taktTime;
+            bizFacade.BaseDataSystemMES.OpNameCount_New(opName, out actuallyCount, out taktTime);
+            SendInfomation("ActuallyCount", actuallyCount + "&" + taktTime, opName);
         }
 
         public static void MaterialList(string opName)
