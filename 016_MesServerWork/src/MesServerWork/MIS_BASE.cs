@@ -430,7 +430,7 @@ namespace MesServerWork
                         if (qualityMask == 1)
                         {
                             // A quality mask of 1 releases the part as good. Any other value,
-                            // including 0 from a failed read, releases it on the NG path.
+                            // including -1 from a failed read, releases it on the NG path.
                             Write_ConfirmOkGo(OpName, true);
                         }
                         else
