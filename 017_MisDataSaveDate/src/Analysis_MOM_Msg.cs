@@ -23,8 +23,7 @@ namespace MisDataSaveDate
         /// <returns></returns>
         public static string UuidUtil()
         {
-            string str = Guid.NewGuid().ToString();
-            return str;
+            return Guid.NewGuid().ToString();
         }
 
         /// <summary>
@@ -57,8 +56,7 @@ namespace MisDataSaveDate
             {
                 msg.Code = "500";
                 msg.Message = "参数格式不正确！";
-                string msgJsonError = JsonConvert.SerializeObject(msg);
-                return msgJsonError;
+                return JsonConvert.SerializeObject(msg);
             }
             try
             {
@@ -185,16 +183,16 @@ namespace MisDataSaveDate
                         MisDataFunDll.MisDataFun.Cell_PassStation(opCode, oneData.ProductionCode, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), 2, oneData.QualityMark);
                     }
                 }
-                bool bRet = false;
+                bool engineGetOver = false;
 
                 #region 过站动作
 
                 {
-                    MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opCode, out bRet);
+                    MesServerWork.MIS_BASE.Read_EngineGetOver_PLC(opCode, out engineGetOver);
 
                     if (opCode == "OP040")
                     {
-                        if (bRet)
+                        if (engineGetOver)
                         {
                             MesServerWork.MIS_BASE.Write_MesReadOver(opCode, true);
                             MesServerWork.MIS_BASE.Write_MesWorkFinish(opCode, true);
@@ -216,7 +214,7 @@ namespace MisDataSaveDate
                     }
                     else
                     {
-                        if (bRet)
+                        if (engineGetOver)
                         {
                             DataTable dt_CheckAllFinish = MisDataFunDll.MisDataFun.CheckAllFinish(opCode, listOnlineCheckData[0].ProductionCode, 2);
                             string tip = "查询PLC流程出错";
@@ -292,11 +290,11 @@ namespace MisDataSaveDate
         /// <summary>
         /// 在线监测次数查询
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="jobj"></param>
         /// <returns></returns>
         public static string OnlineCheckDataCount(string url, [FromBody] JObject jobj)
         {
-            msgResHeader2 msg = new msgResHeader2();
+            msgResHeaderCheckCount msg = new msgResHeaderCheckCount();
             msg.MsgId = "";
             msg.Message = "";
             msg.Code = "200";
@@ -377,7 +375,7 @@ namespace MisDataSaveDate
         /// <summary>
         /// 接收打印任务
         /// </summary>
-        /// <param name="str"></param>
+        /// <param name="jobj"></param>
         /// <returns></returns>
         public static string ReceivePrintTask(string url, [FromBody] JObject jobj)
         {

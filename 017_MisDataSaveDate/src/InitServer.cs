@@ -115,8 +115,7 @@ namespace MisDataSaveDate
 
             public ContentNegotiationResult Negotiate(Type type, HttpRequestMessage request, System.Collections.Generic.IEnumerable<MediaTypeFormatter> formatters)
             {
-                var result = new ContentNegotiationResult(_jsonFormatter, new System.Net.Http.Headers.MediaTypeHeaderValue("application/json"));
-                return result;
+                return new ContentNegotiationResult(_jsonFormatter, new System.Net.Http.Headers.MediaTypeHeaderValue("application/json"));
             }
         }
 

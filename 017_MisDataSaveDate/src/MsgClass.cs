@@ -21,7 +21,7 @@ namespace MisDataSaveDate
         /// </summary>
         public string Message { get; set; }
         /// <summary>
-        /// 消息返回消息
+        /// 消息返回数据
         /// </summary>
         public string Data { get; set; }
     }
@@ -29,7 +29,7 @@ namespace MisDataSaveDate
     /// <summary>
     /// 消息响应头
     /// </summary>
-    public class msgResHeader2
+    public class msgResHeaderCheckCount
     {
         /// <summary>
         /// 消息id
