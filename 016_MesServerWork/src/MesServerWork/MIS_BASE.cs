@@ -978,7 +978,7 @@ namespace MesServerWork
 
 
             string tagID, tagName, opName, shaftID, lsItemValue;
-            int TagTypeID, tagItemOrderBy, itemProperty, columLocation;
+            int TagTypeID, tagItemOrderBy, itemProperty, columnLocation;
             //基础数据表
             DateTime dtime_Now = DateTime.Now;
             DataTable dt_Tags;
@@ -993,7 +993,7 @@ namespace MesServerWork
                 TagTypeID = Convert.ToInt32(dt_Tags.Rows[i]["变量类型代码"]);
                 tagItemOrderBy = Convert.ToInt32(dt_Tags.Rows[i]["变量排序"]);
                 itemProperty = Convert.ToInt32(dt_Tags.Rows[i]["变量特点"]);
-                columLocation = Convert.ToInt32(dt_Tags.Rows[i]["列位置"]);
+                columnLocation = Convert.ToInt32(dt_Tags.Rows[i]["列位置"]);
                 hashtableTagID_TagName.Add(tagID, tagName);
                 hashtableTagID_OpName.Add(tagID, opName);
                 hashtableTagID_ShaftID.Add(tagID, shaftID);
@@ -1001,7 +1001,7 @@ namespace MesServerWork
                 hashtable_tagTable_TagID_TagTypeID_All.Add(tagID, TagTypeID);
                 hashtable_tagTable_TagID_TagItemOrderBy.Add(tagID, tagItemOrderBy);
                 hashtable_tagTable_TagID_TagProperty.Add(tagID, itemProperty);
-                hashtable_tagTable_TagID_TagOrderBy.Add(tagID, columLocation);
+                hashtable_tagTable_TagID_TagOrderBy.Add(tagID, columnLocation);
             }
             //保存数据工位表
             dt_Tags = bizFacade.BaseDataSystemMES.BaseData_tagTable_OpName();
