@@ -861,7 +861,7 @@ namespace MesServerFunctions
                         this.fun_EngineTypeGetOverPLC(comargs);
                         break;
                     case "IniSingalToWeb":
-                        this.InitializeSingalToWeb(OpName);
+                        this.InitializeSignalToWeb(OpName);
                         break;
                     case "checkWorkOver":
                         break;
@@ -987,7 +987,7 @@ namespace MesServerFunctions
         /// of the part as it stands now. Cleared flags are not sent, so the page has to start out
         /// with all flags cleared.
         /// </summary>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             int engineTypeID;
             string EngineType;

@@ -369,7 +369,7 @@ namespace MesServerFunctions
                     //未匹配成功
                     MesServerWork.MIS_BASE.Write_Match(opName, false);
                     // MatchingCompleted is set true on failure as well, so the PLC and
-                    // InitializeSingalToWeb can tell a failed match (Completed 1, Match 0) from
+                    // InitializeSignalToWeb can tell a failed match (Completed 1, Match 0) from
                     // one that has not run yet.
                     MesServerWork.MIS_BASE.Write_MatchingCompleted(opName, true);
                     AsyncSendMessage_Notice(opName, "匹配失败，工件型号不匹配！");
@@ -947,7 +947,7 @@ namespace MesServerFunctions
                         break;
 
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(OpName);
+                        InitializeSignalToWeb(OpName);
                         break;
                 }
             }
@@ -983,7 +983,7 @@ namespace MesServerFunctions
         #endregion
 
         #region 功能程序:初始化管理的工位的信号和状态告知Web2.0
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             bool WorkStart;
             bool EngineTypeGetOverPLC;

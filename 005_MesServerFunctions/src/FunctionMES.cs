@@ -846,7 +846,7 @@ namespace MesServerFunctions
                         fun_EngineTypeGetOverPLC(commandArgs);
                         break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(OpName);
+                        InitializeSignalToWeb(OpName);
                         break;
                 }
             }
@@ -874,7 +874,7 @@ namespace MesServerFunctions
         /// 刷新页面Web操作台信号
         /// </summary>
         /// <param name="Opname">MIS子站名称</param>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             bool workStart;
             bool engineTypeGetOver_PLC;

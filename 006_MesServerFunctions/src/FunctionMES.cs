@@ -919,7 +919,7 @@ namespace MesServerFunctions
                         }
                     case "IniSingalToWeb":
                         {
-                            InitializeSingalToWeb(OpName);
+                            InitializeSignalToWeb(OpName);
                             break;
                         }
                     //检查工作完成
@@ -1021,7 +1021,7 @@ namespace MesServerFunctions
         }
 
 
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             int iEngineTypeID = 0;
             string sEngineType = "";

@@ -687,7 +687,7 @@ namespace MesServerFunctions
                         break;
 
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(OpName);
+                        InitializeSignalToWeb(OpName);
                         break;
                     case "checkWorkOver":
                         break;
@@ -744,7 +744,7 @@ namespace MesServerFunctions
         /// Brings a reconnected web page up to date: first the station's stored states, then
         /// images, process list, type, materials and alarms.
         /// </summary>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             //状态信息
 

@@ -680,7 +680,7 @@ namespace MesServerFunctions
                         fun_EngineTypeGetOverPLC(arg1);
                         break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(opname);
+                        InitializeSignalToWeb(opname);
                         break;
                     case "checkWorkOver":
                         break;
@@ -742,7 +742,7 @@ namespace MesServerFunctions
         /// 接收前台请求，推送初始化单体数据
         /// </summary>
         /// <param name="Opname"></param>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             int EngineTypeID;
             string EngineTypeName;

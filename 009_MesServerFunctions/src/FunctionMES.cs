@@ -1210,7 +1210,7 @@ namespace MesServerFunctions
                         fun_EngineTypeGetOverPLC(args);
                         break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(opName);
+                        InitializeSignalToWeb(opName);
                         break;
                     case "checkWorkOver":
                         break;
@@ -1278,7 +1278,7 @@ namespace MesServerFunctions
         /// 将当前工位信号状态同步到Web
         /// </summary>
         /// <param name="Opname"></param>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             int engineTypeID;
             string engineType;

@@ -350,16 +350,16 @@ namespace MesServerFunctions
         /// <summary>
         /// 给前端返回信号
         /// </summary>
-        /// <param name="MessageNumm">发送的数字用于确定发送什么类型信号以List<char>的转为string方式连接</param>
+        /// <param name="MessageNums">发送的数字用于确定发送什么类型信号以List<char>的转为string方式连接</param>
         /// <param name="Value">List<string>对应的Value</param>
-        private void Sendmessage(string MessageNumm, string Value, string OpName)
+        private void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            // Each character of MessageNumm is paired with the character at the same position in
-            // Value. Value must be at least as long as MessageNumm, or the indexing throws. For
+            // Each character of MessageNums is paired with the character at the same position in
+            // Value. Value must be at least as long as MessageNums, or the indexing throws. For
             // example, ("57", "10") sends ShowMoby=1 and WorkStart=0.
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
         /// <summary>
@@ -1082,7 +1082,7 @@ namespace MesServerFunctions
                         fun_EngineTypeGetOverPLC(webEvents);
                         break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(OpName);
+                        InitializeSignalToWeb(OpName);
                         break;
                     case "checkWorkOver":
                         break;
@@ -1140,7 +1140,7 @@ namespace MesServerFunctions
             }
         }
 
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             int EngineTypeID;
             string EngineType;

@@ -1603,7 +1603,7 @@ namespace MesServerFunctions
                         fun_EngineTypeGetOverPLC(tagEvent);
                         break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(opName);
+                        InitializeSignalToWeb(opName);
                         break;
                     case "checkWorkOver":
                         break;
@@ -1694,7 +1694,7 @@ namespace MesServerFunctions
         /// 更新web端和矩阵端的状态值保持一致
         /// </summary>
         /// <param name="Opname"></param>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             int engineTypeID;
             string engineType;

@@ -635,7 +635,7 @@ namespace MesServerFunctions
                         SendMessage.AsyncSendNotOpMessage("RepairUplinePAD", "MES|EmptyUplineMES|" + opname + "|999");
                         break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(opname);
+                        InitializeSignalToWeb(opname);
                         break;
                 }
             }
@@ -649,7 +649,7 @@ namespace MesServerFunctions
         /// Replays the current station state to a newly opened web page. Only flags that are set
         /// are sent, so cleared flags keep the page's own defaults.
         /// </summary>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             MIS_BASE.GetEngineTypeFromDB(Opname, out var EngineTypeID, out var EngineCode, out var EngineID, out var PalletCode);
             // The PLC's communication state (type 63), as FunWork reports its changes.

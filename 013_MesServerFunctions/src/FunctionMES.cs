@@ -762,7 +762,7 @@ namespace MesServerFunctions
 						fun_EngineTypeGetOverPLC(eceSelf);
 						break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(OpName);
+                        InitializeSignalToWeb(OpName);
 						break;
                 }
             }
@@ -799,7 +799,7 @@ namespace MesServerFunctions
         /// Rebuilds the page state of a station from the controller signals, sending only the
         /// signals that are set.
         /// </summary>
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             bool WorkStart_Load, EngineTypeGetOver_Load, FixAllow_Load, MaterialVerifyOver_Load;
             int MatchingCompleted, Match_Load, PalletInfo_Load;

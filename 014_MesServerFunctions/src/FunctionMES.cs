@@ -972,7 +972,7 @@ namespace MesServerFunctions
 
                             break;
                         case "IniSingalToWeb":
-                            InitializeSingalToWeb(opName);//state数据初始化
+                            InitializeSignalToWeb(opName);//state数据初始化
                             break;
                     }
                 
@@ -1003,7 +1003,7 @@ namespace MesServerFunctions
             { }
         }
 
-        private void InitializeSingalToWeb(string Opname)//state数据初始化
+        private void InitializeSignalToWeb(string Opname)//state数据初始化
         {
             bool WorkStart_Subline;
             bool EngineTypeGetOverPLC;

@@ -701,7 +701,7 @@ namespace MesServerFunctions
                         bizFacade.BaseDataSystemMES.QualityVerifyStatus_Hash_Write(OpName, true);
                         break;
                     case "IniSingalToWeb":
-                        InitializeSingalToWeb(OpName);
+                        InitializeSignalToWeb(OpName);
                         break;
                     case "Reset_Engine":
                         SetMoby(OpName);
@@ -735,7 +735,7 @@ namespace MesServerFunctions
             }
         }
 
-        private void InitializeSingalToWeb(string Opname)
+        private void InitializeSignalToWeb(string Opname)
         {
             // Only flags that are currently set are pushed, so a freshly opened screen sees the
             // active states while cleared flags are not sent.

@@ -478,14 +478,14 @@ namespace MesServerWork
 
         /// <summary>
         /// Pairs each command character with the character at the same index of Value, so Value
-        /// must be at least as long as MessageNumm. For example, "24" with "11" sends
+        /// must be at least as long as MessageNums. For example, "24" with "11" sends
         /// MaterialList=1 and OrderFormList=1.
         /// </summary>
-        internal static void Sendmessage(string MessageNumm, string Value, string OpName)
+        internal static void Sendmessage(string MessageNums, string Value, string OpName)
         {
-            for (int i = 0; i < MessageNumm.Length; i++)
+            for (int i = 0; i < MessageNums.Length; i++)
             {
-                Sendmessage(MessageNumm[i], Value[i].ToString(), OpName);
+                Sendmessage(MessageNums[i], Value[i].ToString(), OpName);
             }
         }
 
