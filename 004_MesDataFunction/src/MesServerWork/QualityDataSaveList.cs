@@ -9,7 +9,7 @@ namespace MesServerWork
     /// </summary>
     public class QualityDataSaveList
     {
-        public Hashtable valuList;
+        public Hashtable valueList;
         public DataTable BasicDataTagValue;
         public DataTable BasicDataTagValueUpDown;
         public Hashtable hashtable_EngineTypeID;

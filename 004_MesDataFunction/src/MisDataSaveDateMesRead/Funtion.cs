@@ -42,10 +42,10 @@ namespace MisDataSaveDateMesRead
                 ConcurrentDictionary<string, CustomeEvetnArgs> tagValues =
                     MesServerWork.MIS_BASE.ReadPLC_OpName(opName);
                 // 转换为以TagID为索引的Hashtable
-                Hashtable valuList = ReadPLC_OpName_Qd(tagValues);
+                Hashtable valueList = ReadPLC_OpName_Qd(tagValues);
                 // 转换为标准DataTable
                 DataTable dt;
-                GetQualityDataTable(valuList, out dt);
+                GetQualityDataTable(valueList, out dt);
                 DataView dv = new DataView(dt);
                 // The rows are sorted by TagID in descending order before the per-cell filter, so
                 // each cell's detail table keeps that order.
@@ -89,10 +89,10 @@ namespace MisDataSaveDateMesRead
                 ConcurrentDictionary<string, CustomeEvetnArgs> tagValues =
                     MesServerWork.MIS_BASE.ReadPLC_OpName(opName);
                 // 转换为以TagID为索引的Hashtable
-                Hashtable valuList = ReadPLC_OpName_Qd(tagValues);
+                Hashtable valueList = ReadPLC_OpName_Qd(tagValues);
                 // 转换为标准DataTable
                 DataTable dt;
-                GetQualityDataTable(valuList, out dt);
+                GetQualityDataTable(valueList, out dt);
                 // A group with no row (变量排序 1 or 2) gives an empty table, so the other group is
                 // still shown.
                 DataTable dt1 = new DataView(dt, "变量排序 = 1", "", DataViewRowState.CurrentRows).ToTable();
@@ -164,10 +164,10 @@ namespace MisDataSaveDateMesRead
                 ConcurrentDictionary<string, CustomeEvetnArgs> tagValues =
                     MesServerWork.MIS_BASE.ReadPLC_OpName(opName);
                 // 转换为以TagID为索引的Hashtable
-                Hashtable valuList = ReadPLC_OpName_Qd(tagValues);
+                Hashtable valueList = ReadPLC_OpName_Qd(tagValues);
                 // 转换为标准DataTable
                 DataTable dt;
-                GetQualityDataTable(valuList, out dt);
+                GetQualityDataTable(valueList, out dt);
                 // Both keys come from the controller's tags. A missing tag yields "-3" from
                 // GetValueByTagTypeCodeID, so Convert.ToInt32 gives -3 rather than failing.
                 engineTypeID = Convert.ToInt32(GetValueByTagTypeCodeID(tagValues, Convert.ToInt32(EnumTagTypeCodeID.EngineTypeID)));
@@ -295,9 +295,9 @@ namespace MisDataSaveDateMesRead
         /// <summary>
         /// 将实时数据值转换到DataTable
         /// </summary>
-        /// <param name="valuList"></param>
+        /// <param name="valueList"></param>
         /// <param name="dt"></param>
-        public static void GetQualityDataTable(Hashtable valuList, out DataTable dt)
+        public static void GetQualityDataTable(Hashtable valueList, out DataTable dt)
         {
             dt = BuildDataTables_WWW();
             string ShaftID;
@@ -306,7 +306,7 @@ namespace MisDataSaveDateMesRead
             string TagValueUp;
             string TagValueDown;
             string TagValeNormal;
-            foreach (DictionaryEntry kvp in valuList)
+            foreach (DictionaryEntry kvp in valueList)
             {
                 try
                 {
